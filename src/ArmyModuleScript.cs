@@ -40,7 +40,7 @@ public class ArmyModuleScript : MonoBehaviour
 		colorPicker.passData(PaletteHandler.getArmyPaletteNum(armyColor), "0-6", 2, "Next", "Prev.");
 		// The checkbox stores "not human", so isHuman is inverted both when writing and when
 		// reading it.
-		notHumanCheckBox.passState(Util.boolToString(!isHuman), crossout: true);
+		notHumanCheckBox.passState(Util.boolToString(!isHuman), defaultToValue: true);
 		aiProfilePicker.passData(Util.getAIProfileNames(), aiProfile.profileName, "Next", "Prev", Util.getAIProfileTooltips());
 		if (isHuman)
 		{

@@ -146,7 +146,7 @@ public class ArmyOverviewScript : MonoBehaviour
 				Logger.Log(" unitRows " + i + " should be shown! " + unitsToDisplay[i].getName() + " with morale " + unitsToDisplay[i].stats["Morale"]);
 				// Equipment effects are applied before the row reads stats, so displayed morale
 				// includes them. This mutates the passed characters.
-				unitsToDisplay[i].applyEqEffects(showErrors: false);
+				unitsToDisplay[i].applyEqEffects(grantSkillsOnly: false);
 				Logger.Log(" now has morale " + unitsToDisplay[i].stats["Morale"] + " after applying equipment effects");
 				unitRows[i].passData(unitsToDisplay[i], armyColor, dismissalAllowed);
 				unitRows[i].show();

@@ -19,7 +19,7 @@ public class AttackTags
         }
     }
 
-    public List<AttackTag> getTagsAffectingTarget(string ofType, LoadedCharacter targetData)
+    public List<AttackTag> getTagsAffectingTarget(string ofType, LoadedCharacter targetData = null)
     {
         List<AttackTag> tags = new List<AttackTag>();
         if (attackTags.Count > 0)

@@ -550,7 +550,7 @@ public partial class BattlefieldScript : MonoBehaviour {
 	}
 
 	// returns a list of status effects that reflects the ones that were applied against a particular target
-	List<StatusEffect> checkForStatusEffectsHit(List<StatusEffect> statusEffectsOfSkill, string atkElement, LoadedCharacter targetData, int ignoreRes, int attackerAccuracy) {
+	List<StatusEffect> checkForStatusEffectsHit(List<StatusEffect> statusEffectsOfSkill, string atkElement, LoadedCharacter targetData, int ignoreRes = 0, int attackerAccuracy = 100) {
 		Logger.Log("running checkForStatusEffectsHit()");
 		List<StatusEffect> fxHit = new List<StatusEffect>();
 

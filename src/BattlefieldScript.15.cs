@@ -13,7 +13,7 @@ public partial class BattlefieldScript : MonoBehaviour
 {
     #region checkFor
 
-    public bool checkForCombatBark(LoadedCharacter unitData, LoadedCharacter secondaryUnitData, string ofType, int barkChance)
+    public bool checkForCombatBark(LoadedCharacter unitData, LoadedCharacter secondaryUnitData, string ofType, int barkChance = 100)
     { // checks unit's Dialogue Ref Node for a Dialogue Ref w/ the right type + case, then queues the barked Dialogue in ControllerScript as a Dialogue Info. BARK will try before others.
         bool success = false;
         int randomRoll = Util.getRandomInt(0, 100);
@@ -941,7 +941,7 @@ public partial class BattlefieldScript : MonoBehaviour
         return success;
     }
 
-    public bool addStatus(int uniqueID, string ofType, int length, int power, int unitThatImpartedTheStatusEffect, bool alreadyAnnouncedStatus)
+    public bool addStatus(int uniqueID, string ofType, int length, int power, int unitThatImpartedTheStatusEffect = -1, bool alreadyAnnouncedStatus = false)
     {
         Logger.Log("running addStatus() " + ofType + " to char " + uniqueID + "! length = " + length + "; alreadyAnnouncedStatus = " + alreadyAnnouncedStatus);
         bool success = false;

@@ -210,7 +210,7 @@ public partial class BattlefieldScript : MonoBehaviour
     /// Counts down status effects for a whole army by amount. With includeRemovedUnits set, units
     /// taken off the field also tick, each added only once by its uniqueID.
     /// </summary>
-    public void removeStatusEffectsFromArmy(int fromArmy, int amount, bool includeRemovedUnits)
+    public void removeStatusEffectsFromArmy(int fromArmy, int amount, bool includeRemovedUnits = false)
     {
         Logger.Log("running removeStatusEffects() in BattlefieldScript; fromArmy = " + fromArmy.ToString() + ", amount = " + amount.ToString() + ", includeRemovedUnits = " + includeRemovedUnits.ToString());
         // The deaths queue is flushed first, so the army list reflects units that have just died

@@ -446,7 +446,7 @@ public partial class BattlefieldScript : MonoBehaviour
                 {
                     // Repeats collapse into one popup with a count; for example, three Burn hits
                     // show "Burn x3!".
-                    int instances = Util.countInstancesOfStringInList(allHitEffectNames, uniqueHitEffectNames[i]);
+                    int instances = Util.timesStringAppearsInList(allHitEffectNames, uniqueHitEffectNames[i]);
                     if (instances > 1)
                     {
                         uniqueHitEffectNames[i] = uniqueHitEffectNames[i] + " x" + instances.ToString();

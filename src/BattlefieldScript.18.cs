@@ -407,7 +407,7 @@ public partial class BattlefieldScript : MonoBehaviour
     /// Takes the unit's object and its data off the battlefield. attackerID is passed on to any
     /// units that fall because of the removal.
     /// </summary>
-    public void removeUnit(int uniqueID, int attackerID)
+    public void removeUnit(int uniqueID, int attackerID = -1)
     {
         Logger.Log("running removeUnit( " + uniqueID + " ) in BattlefieldScript; currArmyNum = " + currArmyNum);
 

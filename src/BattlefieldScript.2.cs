@@ -331,7 +331,7 @@ public partial class BattlefieldScript : MonoBehaviour
 	/// its effective army. The else-if means a unit is never added twice. Results follow space
 	/// order, so callers cycling through the army get a stable order.
 	/// </summary>
-	public List<LoadedCharacter> getPlayerArmy(int armyNum, bool charactersOnly, bool includeEnthralledEnemies)
+	public List<LoadedCharacter> getPlayerArmy(int armyNum, bool charactersOnly = true, bool includeEnthralledEnemies = false)
     {
 		List<LoadedCharacter> foundUnits = new List<LoadedCharacter>();
 		for (int i=0; i<units.Count; i++)
@@ -856,7 +856,7 @@ public partial class BattlefieldScript : MonoBehaviour
 	}
     //if associatedWithUnit is -1, the popups will be treated as exactly how the previous code worked and accept any new popup spawners even when the unit hasn't changed
     //delayIncrement tells the popupSpawner how far to space out the delay of all of its popups (used when calls to createPopups() occur frequently (like when a barrage of attacks is occuring); if passed in a list of popups, the first is shown with a delay = delayIncrement, the second with a delay = the last one +delayIncrement*2, the third with delayIncrement*2 + 2*delayIncrement, etc.
-	public void createPopups(List<List<string>> popups, Transform atLocation, int associatedWithUnit, int delayIncrement)
+	public void createPopups(List<List<string>> popups, Transform atLocation, int associatedWithUnit, int delayIncrement = 30)
     {
 		Logger.Log(">> running createPopups() in BattlefieldScript; " + popups.Count + " popups associated with unit " + associatedWithUnit + " at " + atLocation.position.x + " , " + atLocation.position.y + " , " + atLocation.position.z + "; delayIncrement = " + delayIncrement);
 		PopupSpawnerScript popupSpawner = null;
@@ -943,7 +943,7 @@ public partial class BattlefieldScript : MonoBehaviour
 	}
 
 	//publicly visible function that any code can call to create popups for a specific unit; this is used by UnitScript for its own death popup and when it has to call createPopups as part of its walk sequence
-	public void createPopupsFor(List<List<string>> popups, int uniqueID, int delayIncrement)
+	public void createPopupsFor(List<List<string>> popups, int uniqueID, int delayIncrement = 30)
     {
 		Logger.Log("running createPopupsFor() in BattlefieldScript; " + popups.Count + " popups for unit " + uniqueID + "; delayIncrement = " + delayIncrement);
 		createPopups(popups, getUnitTransform(uniqueID), uniqueID, delayIncrement);

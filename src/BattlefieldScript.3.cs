@@ -368,7 +368,7 @@ public partial class BattlefieldScript : MonoBehaviour {
 		return newID;
 	}
 
-	public int createUnitOfType(int atCoordY, int atCoordX, int forPlayer, string facing, string loadID, string forceInv, string tags, string triggers, bool spawnSmoke) {
+	public int createUnitOfType(int atCoordY, int atCoordX, int forPlayer, string facing, string loadID, string forceInv = null, string tags = null, string triggers = null, bool spawnSmoke = false) {
 		
 		//Check if coords actually passed (Hybrid spawns but doesn't know where to until right now)
 		if (atCoordX == -1 || atCoordY == -1) {

@@ -990,7 +990,7 @@ public partial class BattlefieldScript : MonoBehaviour
         // selectorCoords is read after overCoords, which is expected to move the selector through
         // positionSelector.
         selectorOverSpace(selectorCoords[0], selectorCoords[1]);
-        panCamToCoords(selectorCoords);
+        panCamToCoords(selectorCoords, getElevAtCoords(selectorCoords[0], selectorCoords[1]));
         playSound("menuTick");
     }
     

@@ -256,7 +256,7 @@ public partial class BattlefieldScript : MonoBehaviour {
   /// Returns true only when a unit became selected; attacks, moves, deploys and dummy move ranges
   /// return false even though they act.
   /// </summary>
-  public bool selectNewUnit(int newUnitUniqueID, bool selectingViaScriptAction, bool suppressPopups,
+  public bool selectNewUnit(int newUnitUniqueID, bool selectingViaScriptAction = false, bool suppressPopups = false,
                             bool suppressDragPanInitiation = false, bool treatAsShiftClick = false) {
     bool selectedSomething = false;
     bool tempMove = false;

@@ -1068,7 +1068,7 @@ public partial class BattlefieldScript : MonoBehaviour
                         // coordsCheckedStrict, so danger tiles may be placed on them later.
                         if (fogOfWarOn)
                         {
-                            SpaceData thisSpaceData = getSpaceDataFromCoords(i, j);
+                            BattleSpace thisSpaceData = getSpaceDataFromCoords(i, j);
                             skipTile = thisSpaceData.fogCovered;
                         }
 

@@ -620,7 +620,7 @@ public partial class BattlefieldScript : MonoBehaviour {
         placeHoldTile(coords[0], coords[1]);
     }
 
-    public void clearHolds(int forArmy, int forUnit) {
+    public void clearHolds(int forArmy, int forUnit = -1) {
         // forArmy and forUnit can be -1 to ignore; otherwise only holds matching them are cleared
         Logger.Log("running clearHolds() in BattlefieldScript");
         for (int spaceI = terrain.Count - 1; spaceI > -1; spaceI--) {

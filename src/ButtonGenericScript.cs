@@ -45,7 +45,7 @@ public class ButtonGenericScript : MonoBehaviour
     /// A second call goes to updateData, which also clears hasSetText so the next hover rebuilds
     /// the tooltip text.
     /// </summary>
-    public void passData(string _buttonName, string _buttonInfo)
+    public void passData(string _buttonName, string _buttonInfo = null)
     {
         if (passedData == true)
         {

@@ -34,7 +34,7 @@ public class ButtonSkillScript : MonoBehaviour
         thisButton.SetActive(false);
     }
 
-    public void passData(BattlefieldScript _battlefieldScript, CreateCharacterScript _charCreatorScript, SubMenuScript _subMenuScript, LoadedCharacter _unitData, string _skillName, int uniqueID, bool inCharacterScreen, Attack _skillData, List<SpaceStatMod> _spaceStatMods)
+    public void passData(BattlefieldScript _battlefieldScript, CreateCharacterScript _charCreatorScript, SubMenuScript _subMenuScript, LoadedCharacter _unitData, string _skillName, int uniqueID, bool inCharacterScreen = false, Attack _skillData = null, List<SpaceStatMod> _spaceStatMods = null)
     {
         // A null skill name keeps the previous name, user, unit data and stat mods, and skips
         // reloading the icon; the three script references are always replaced.

@@ -193,7 +193,7 @@ public class ChannelInfoManager : MonoBehaviour {
 	/// Replaces the whole list, dropping all earlier names, volumes and timers. A null lockChannels
 	/// means no channel is locked.
 	/// </summary>
-	public void rebuildChannels(int numberOfChannels, intRng lockChannels) {
+	public void rebuildChannels(int numberOfChannels, intRng lockChannels = null) {
 		channelInfo = new List<ChannelInfo>();
 		for (int i = 0; i < numberOfChannels; i++) {
 			ChannelInfo currChannel = new ChannelInfo();

@@ -1040,7 +1040,7 @@ public class CharGen : MonoBehaviour
 	/// Lists item names only, without making Item objects. "a/b" entries are rolled and "Nothing"
 	/// is skipped, as in generateInventory.
 	/// </summary>
-	public List<string> getRawGeneratedInv(List<string> raceAndGender, CharClass charClassInfo, Dictionary<string, string> _lifeSkill)
+	public List<string> getRawGeneratedInv(List<string> raceAndGender, CharClass charClassInfo, Dictionary<string, string> _lifeSkill = null)
 	{
 		List<string> generatedInventoryItems = new List<string>();
 		string startItem = null;

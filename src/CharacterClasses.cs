@@ -363,7 +363,7 @@ public class AttackInfo
     /// source, so mutating them affects both; only statusEffects goes through a clone helper. A
     /// null source leaves all defaults.
     /// </summary>
-    public AttackInfo(AttackInfo otherAttackInfo)
+    public AttackInfo(AttackInfo otherAttackInfo = null)
     {
         if (otherAttackInfo != null)
         {

@@ -84,7 +84,7 @@ public class CharacterScreenScript : MonoBehaviour
     /// Full setup for a newly shown unit. The populate calls run before their configure calls
     /// because configuring loops over lists those calls fill.
     /// </summary>
-    public void newCharacter(LoadedCharacter _unitData, BattlefieldScript _battlefieldScript, CutSceneScript _cutSceneScript, ReserveInventoryScript _reserveInvScipt, string color, bool isUnderPlayersControl)
+    public void newCharacter(LoadedCharacter _unitData, BattlefieldScript _battlefieldScript, CutSceneScript _cutSceneScript, ReserveInventoryScript _reserveInvScipt, string color, bool isUnderPlayersControl = true)
     {
         unitData = _unitData;
         battlefieldScript = _battlefieldScript;

@@ -259,7 +259,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge { // attach
     /// non-repeatable ones go into dialogueToRemove. Several entries can match and queue in one
     /// call.
     /// </summary>
-    public bool checkForDialogue(string triggerToCheckFor, LoadedCharacter triggererData, LoadedCharacter secondaryCharData, List<int> triggeredAtCoords, bool queueIfFound){
+    public bool checkForDialogue(string triggerToCheckFor, LoadedCharacter triggererData = null, LoadedCharacter secondaryCharData = null, List<int> triggeredAtCoords = null, bool queueIfFound = true){
 
         // returns true if a match is found; if false, there's no cutscene to be played
 

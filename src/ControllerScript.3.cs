@@ -113,7 +113,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
                         battlefieldScript.fogOfWarOn = loadedCondition.boolData;
 
                         // run updateFogOfWar to reflect this
-                        battlefieldScript.updateFogOfWar(doInstantly: true);
+                        battlefieldScript.updateFogOfWar(humanTurn: true);
                     }
 
                 } else if (loadedCondition.name == "Global Lighting") {
@@ -203,12 +203,12 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
         // if the resulting change rounds to zero, a change of one point is applied in the direction of the float arg
 
         // I. gather units
-        List<LoadedCharacter> allLiveUnits = battlefieldScript.getPlayerArmy(forArmy, getAll:true, justGetCamelotUnits:false);
+        List<LoadedCharacter> allLiveUnits = battlefieldScript.getPlayerArmy(forArmy, charactersOnly:true, includeEnthralledEnemies:false);
         // if we're in a deployment map, get adjusted list of units
         if (isArmyInDeploymentConditions(forArmy)) {
             // In deployment conditions, roster units are merged into the battlefield list so that
             // units not yet placed also get the recovery.
-            allLiveUnits = Util.entwineUnitLists(allLiveUnits, getUnitsFromRoster(getUsingRosterForArmy(forArmy), loadedCharacters, false), doStatsUpdate:false);
+            allLiveUnits = Util.entwineUnitLists(allLiveUnits, getUnitsFromRoster(getUsingRosterForArmy(forArmy), loadedCharacters, false), allowDuplicates:false);
         }
         Logger.Log("   running recover() in ControllerScript; recovering "+allLiveUnits.Count+" units in army "+forArmy+"; healthRecovery = "+healthRecovery+", energyRecovery = "+energyRecovery);
 
@@ -284,7 +284,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
         Logger.Log("   running adjustFatigue(); setting army "+forArmy+"'s fatigue level to "+fatiguelevel+"!");
 
         // gather units
-        List<LoadedCharacter> allLiveUnits = battlefieldScript.getPlayerArmy(forArmy, getAll:true, justGetCamelotUnits:false);
+        List<LoadedCharacter> allLiveUnits = battlefieldScript.getPlayerArmy(forArmy, charactersOnly:true, includeEnthralledEnemies:false);
 
         // loop through units and apply drainage accordingly
         for (int i=0;i<allLiveUnits.Count;i++) {
@@ -315,19 +315,19 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
             weatherType = weatherType.ToLowerInvariant();
 
             if (weatherType == "rain") {
-                weatherScript.initiatePropertyChange("precipitation", "rain", emissionRate:8f, perBoundaryEmissionRate:0.010f, perBoundaryEmissionCap:0.05f, dampenSpeed:150f, windZoneRotationY:-45f, windZoneRotationTarget:0f, artificialEmissionEnabled:true);
+                weatherScript.initiatePropertyChange("precipitation", "rain", 8f, 0.010f, 0.05f, 150f, -45f, 0f, true);
             } else if (weatherType == "heavy rain") {
-                weatherScript.initiatePropertyChange("precipitation", "rain", emissionRate:8f, perBoundaryEmissionRate:0.030f, perBoundaryEmissionCap:0.05f, dampenSpeed:500f, windZoneRotationY:-45f, windZoneRotationTarget:0f, artificialEmissionEnabled:true);
+                weatherScript.initiatePropertyChange("precipitation", "rain", 8f, 0.030f, 0.05f, 500f, -45f, 0f, true);
             } else if (weatherType == "storm") {
-                weatherScript.initiatePropertyChange("precipitation", "rain", emissionRate:9f, perBoundaryEmissionRate:0.030f, perBoundaryEmissionCap:0.05f, dampenSpeed:1400f, windZoneRotationY:-45f, windZoneRotationTarget:0f, artificialEmissionEnabled:true);
+                weatherScript.initiatePropertyChange("precipitation", "rain", 9f, 0.030f, 0.05f, 1400f, -45f, 0f, true);
             } else if (weatherType == "snow") {
-                weatherScript.initiatePropertyChange("precipitation", "snow", emissionRate:1f, perBoundaryEmissionRate:0.003f, perBoundaryEmissionCap:0.0045f, dampenSpeed:300f, windZoneRotationY:-70f, windZoneRotationTarget:0f, artificialEmissionEnabled:true);
+                weatherScript.initiatePropertyChange("precipitation", "snow", 1f, 0.003f, 0.0045f, 300f, -70f, 0f, true);
             } else if (weatherType == "heavy snow") {
-                weatherScript.initiatePropertyChange("precipitation", "snow", emissionRate:2f, perBoundaryEmissionRate:0.003f, perBoundaryEmissionCap:0.005f, dampenSpeed:800f, windZoneRotationY:-70f, windZoneRotationTarget:0f, artificialEmissionEnabled:true);
+                weatherScript.initiatePropertyChange("precipitation", "snow", 2f, 0.003f, 0.005f, 800f, -70f, 0f, true);
             } else if (weatherType == "blizzard") {
-                weatherScript.initiatePropertyChange("precipitation", "snow", emissionRate:3f, perBoundaryEmissionRate:0.005f, perBoundaryEmissionCap:0.0065f, dampenSpeed:2400f, windZoneRotationY:-70f, windZoneRotationTarget:-0.100f, artificialEmissionEnabled:true);
+                weatherScript.initiatePropertyChange("precipitation", "snow", 3f, 0.005f, 0.0065f, 2400f, -70f, -0.100f, true);
             } else if (weatherType == "ash") {
-                weatherScript.initiatePropertyChange("precipitation", "lava", emissionRate:0.3f, perBoundaryEmissionRate:0.0025f, perBoundaryEmissionCap:0.004f, dampenSpeed:35f, windZoneRotationY:-70f, windZoneRotationTarget:0f, artificialEmissionEnabled:true);
+                weatherScript.initiatePropertyChange("precipitation", "lava", 0.3f, 0.0025f, 0.004f, 35f, -70f, 0f, true);
             } else if (weatherType == "none") {
                 // "none" stops every particle system rather than switching to a calm preset.
                 weatherScript.stopSystem("all");
@@ -642,7 +642,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
         dialogueTriggered = new List<DialogueInfo>();
 
         Logger.Log("   checking for OnVictory dialogue");
-        checkForDialogue("OnVictory", doInstantly:true);
+        checkForDialogue("OnVictory", queueIfFound:true);
 
         // finally, start the conversation
         endConv();
@@ -702,7 +702,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
                     if (loadedUnit.stats["Damage"] >= 0.5f*loadedUnit.stats["Health"]) {
 
                         // get a list of the character's remaining allies; if there are no allies left, they cannot receive aid, so there's nothing else to do but capture them
-                        if (battlefieldScript.getPlayerArmy(loadedUnit.unitArmy, getAll:true, justGetCamelotUnits:false).Count == 1) {
+                        if (battlefieldScript.getPlayerArmy(loadedUnit.unitArmy, charactersOnly:true, includeEnthralledEnemies:false).Count == 1) {
                             Logger.Log("   "+loadedUnit.getName()+" at half health or less, and no allies remaining!");
                             battlefieldScript.announceStatus(loadedUnit.uniqueID,"Captured");
                             winningArmy = armyNum;
@@ -764,7 +764,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
                 }
 
                 // also call removeArmy on all lost armies, so that there aren't remaining ghost units running around on the map
-                removeArmy(hasLost[i], doStatsUpdate:false);
+                removeArmy(hasLost[i], killUnits:false);
             }
             
         }
@@ -796,7 +796,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
                             if (eVi.num != aI.num && !isAnAlly(eVi.num, aI.num)) {
                                 Logger.Log("        army "+eVi.num+" and army "+aI.num+" are not allies");
                                 // get a list of units on the battlefield from the army
-                                List<LoadedCharacter> armyListMs = battlefieldScript.getPlayerArmy(eVi.num, getAll:true, justGetCamelotUnits:false);
+                                List<LoadedCharacter> armyListMs = battlefieldScript.getPlayerArmy(eVi.num, charactersOnly:true, includeEnthralledEnemies:false);
 
                                 // ask the battlefieldScript how many units haven't been spawned yet -- if they haven't been spawned yet, then they haven't been defeated, no Victory can be gotten!
                                 int mUnitsLeft = battlefieldScript.unitsLeftToSpawn(eVi.num, absoluteTurn);
@@ -843,7 +843,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
 
             // once there is a winner, run checkForDialogue to see if there are OnVictory triggers in effect, and add to the dialogueQueue if so
             Logger.Log("   checking for OnVictory dialogue");
-            checkForDialogue("OnVictory", doInstantly:true);
+            checkForDialogue("OnVictory", queueIfFound:true);
 
             // only continue once no level up screen is open and no level ups are queued
             if (!inLevelUpScreen && battlefieldScript.numOfLevelUpsQueued() == 0) {
@@ -860,7 +860,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
     private bool isArmyDefeated(int armyNum) {
         // little helper function checks to see if an army has any units left and any units left to spawn -- if not, it's officially defeated
         bool isDefeated = false;
-        if (battlefieldScript.getPlayerArmy(armyNum, getAll:true, justGetCamelotUnits:false).Count == 0) {
+        if (battlefieldScript.getPlayerArmy(armyNum, charactersOnly:true, includeEnthralledEnemies:false).Count == 0) {
 
             // need to also see if it's waiting on units to spawn if a defeat has been detected
             if (battlefieldScript.unitsLeftToSpawn(armyNum, absoluteTurn) == 0) {

@@ -71,7 +71,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge {
 		hideTextOverlayForMenu();
 		crossFadeMusic(1.2f, "Awakening Power");
 		moveCamera (-1, -1, unitData.getName(), 1.0f, 0f);
-		promotionScreenScript.newPromotion (unitData, getUnitColor(unitData), promotionClasses, (IActionBridge)this);
+		promotionScreenScript.newPromotion (unitData, getUnitColor(unitData), promotionClasses, this, null);
 
 		if (usingGamepad()) {
 			switchToMenu ("Promotion Menu", "");
@@ -82,7 +82,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge {
 		// Class stats are applied before the particles start, so the sprite swap requested by the
 		// particle effect uses the new sprite set.
 		unitData = Util.adjustUnitDataForNewClass(unitData, chosenClass.name);
-		spawnParticlesAtCoords ("Promotion", unitData.coords [0], unitData.coords [1]).passPromotionData((IActionBridge)this, unitData.uniqueID, unitData.spriteSet);
+		spawnParticlesAtCoords ("Promotion", unitData.coords [0], unitData.coords [1]).passPromotionData(this, unitData.uniqueID, unitData.spriteSet);
 		playSound("Promotion");
 		promotionScreenScript.hide();
 		inPromotionScreen = false;

@@ -315,7 +315,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge {
             }
         }
     }
-    public void showTextOverlay( string text, float killAfter ) {
+    public void showTextOverlay( string text, float killAfter = 0f ) {
         textOverlay.SetActive( true );
         textOverlay.GetComponent<TextOverlayScript>().setText( Util.processText( text, new DialogueInfo(), false, Util.combineUnitLists( battlefieldScript.getAllUnits(), loadedCharacters ) ), killAfter );
     }

@@ -12,7 +12,7 @@ using Steamworks;
 public partial class ControllerScript : MonoBehaviour, IActionBridge
 {
     #region post-battle
-    public void showVictoryBox(string customMsg, string customColor, bool showingDefeatMsg)
+    public void showVictoryBox(string customMsg = null, string customColor = null, bool showingDefeatMsg = false)
     {
         Logger.Log("running showVictoryBox() in ControllerScript; winningArmy = " + winningArmy + "; showingDefeatMsg = " + showingDefeatMsg);
         if (!victoryBox.active)

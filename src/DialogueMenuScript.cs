@@ -1002,7 +1002,7 @@ public class DialogueMenuScript : MonoBehaviour
 	}
 
 
-	public void newBranch(int branchNum, bool allowSameBranch)
+	public void newBranch(int branchNum, bool allowSameBranch = false)
 	{
 		// allowSameBranch lets replies re-enter the current branch. forceNextBranch and stepping
 		// back refuse to.

@@ -40,7 +40,7 @@ public class DialogueReplyScript : MonoBehaviour
         canvasGroup.interactable = false;
     }
 
-    public void fadeIn(float atRate)
+    public void fadeIn(float atRate = 0.0f)
     {
         // A zero rate keeps the previous rate, since zero would never finish the fade.
         if (atRate != 0.0f)

@@ -103,7 +103,7 @@ public class DownloadCampaignScreenScript : MonoBehaviour
 	/// </summary>
 	private List<TextMeshProUGUI> campaignButtons = new List<TextMeshProUGUI>();
 
-	private List<Item> campaigns = new List<Item>();
+	private List<Steamworks.Ugc.Item> campaigns = new List<Steamworks.Ugc.Item>();
 
 	/// <summary>
 	/// -1 means nothing is selected; clickedDownloadButton rejects any value outside
@@ -275,7 +275,7 @@ public class DownloadCampaignScreenScript : MonoBehaviour
 
 		// The list is replaced before awaiting, so a click during the query sees an empty list and
 		// clickedCampaignButton ignores it.
-		campaigns = new List<Item>();
+		campaigns = new List<Steamworks.Ugc.Item>();
 		Logger.Log("checking campaigns in uploaded workshop items, searchPageNum " + searchPageNum + "...");
 		bool foundAnything = false;
 
@@ -415,7 +415,7 @@ public class DownloadCampaignScreenScript : MonoBehaviour
 	}
 	// END METHOD clickDownloadButton
 
-	private IEnumerator WaitForDownloadCompletion(Item campaignItem)
+	private IEnumerator WaitForDownloadCompletion(Steamworks.Ugc.Item campaignItem)
 	{
 		bool foundDir = false;
 		
@@ -517,7 +517,7 @@ public class DownloadCampaignScreenScript : MonoBehaviour
 
 	// ========== USING DESCRIBER ==========
 
-	private void showDescriber(Item entry)
+	private void showDescriber(Steamworks.Ugc.Item entry)
 	{
 		Logger.Log("now describing " + entry.Title + ", fileID " + entry.Id);
 		titleText.text = entry.Title + " (" + entry.Id + ")";

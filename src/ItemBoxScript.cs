@@ -53,7 +53,7 @@ public class ItemBoxScript : MonoBehaviour
     
     public void passData(BattlefieldScript _battlefieldScript, CharacterScreenScript _charScreenScript, ReserveInventoryScript _reserveInvScript, ShopScript _shopScript,
                          CreateCharacterScript _charCreatorScript, MapEditorScript _mapEditorScript, CutSceneEditorScript _cutSceneEditorScript, Item _theItem,
-                         bool equipped, bool itemUsed, bool turnOver, bool enthralled, string _unitCategory, int uniqueID, int price)
+                         bool equipped = false, bool itemUsed = false, bool turnOver = false, bool enthralled = false, string _unitCategory = null, int uniqueID = -1, int price = -1)
     {
         item = _theItem;
         isEquipped = equipped;

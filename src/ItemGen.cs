@@ -14,7 +14,7 @@ public static class ItemGen
 
     /// GENERAL FUNCTIONS ///
 
-    public static void getAllItems(List<Dictionary<string, string>> _allItems, bool forceRebuild)
+    public static void getAllItems(List<Dictionary<string, string>> _allItems, bool forceRebuild = false)
     {
         if (areAllItemParametersNull() || forceRebuild)
         {
@@ -448,7 +448,7 @@ public static class ItemGen
         return newItem;
     }
 
-    public static Item generateItem(string ofType, string fromMaterials, int qualityLevel, Dictionary<string, string> customTemplate)
+    public static Item generateItem(string ofType, string fromMaterials = "", int qualityLevel = 0, Dictionary<string, string> customTemplate = null)
     {
         Logger.Log("---------------------------------");
         Logger.Log("running generateItem() in ItemGen; ofType = " + ofType + ", fromMaterials = " + fromMaterials + ", qualityLevel = " + qualityLevel.ToString());

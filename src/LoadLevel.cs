@@ -252,7 +252,7 @@ public static class LoadLevel{
     /// <summary>
     /// A level that fails to load leaves every static list from the previous parse untouched.
     /// </summary>
-    public static void newLevel(string campaign, string levelName, bool isInMapEditor){
+    public static void newLevel(string campaign, string levelName, bool isInMapEditor = false){
         string currFilePath = Util.getPathForCampaignXML(campaign, levelName, "Maps");
 		TextAsset xmlAsset = (TextAsset)Resources.Load(currFilePath); //Read main Map file from Resources
 

@@ -289,7 +289,7 @@ public class LoadedCharacter
 	/// With ofType "" every mood is considered. The &gt;= check means that among equal powers the
 	/// last one wins. Moods with negative power are never returned.
 	/// </summary>
-	public Mood getStrongestMood(string ofType)
+	public Mood getStrongestMood(string ofType = "")
 	{
 		Mood strongestMood = null;
 		int strongestMoodActivation = 0; //for data's purposes, strongest mood = highest activation
@@ -2337,7 +2337,7 @@ public class LoadedCharacter
 	/// Picks at random among matching lines that pass the duplicate and interpersonal checks. When
 	/// none fit, it builds a generic line. Returns null when dialogueSentences is null.
 	/// </summary>
-	public Dictionary<string, string> getDialogue(List<string> dialogueTypes, LoadedCharacter withUnit, bool excludeDuplicates, bool createSubstitutes=true)
+	public Dictionary<string, string> getDialogue(List<string> dialogueTypes, LoadedCharacter withUnit, bool excludeDuplicates = false, bool createSubstitutes=true)
 	{
 		List<Dictionary<string, string>> dialogueCandidates = new List<Dictionary<string, string>>();
 		Dictionary<string, string> dialogue = null;
@@ -3082,7 +3082,7 @@ public class LoadedCharacter
 		return statusList;
 	}
 
-	public List<StatusEffect> getStatus(string ofType, int requireLength)
+	public List<StatusEffect> getStatus(string ofType, int requireLength = -1)
 	{
 		List<StatusEffect> thisList = new List<StatusEffect>();
 		if (statusEffects != null)
@@ -3301,7 +3301,7 @@ public class LoadedCharacter
 	/// "Add," prefixes are stripped. Locked and Open change door state. "Trigger," entries become
 	/// triggers with ':' turned into ','. "ID," sets scriptID. Anything else becomes a UnitTag.
 	/// </summary>
-	public List<string> addTags(string tagsToAdd, int fromSource)
+	public List<string> addTags(string tagsToAdd, int fromSource = -1)
 	{
 		string[] newTagsArray = tagsToAdd.Split('/');
 		List<string> tagsAdded = new List<string>();
@@ -3368,7 +3368,7 @@ public class LoadedCharacter
 		return tagsAdded;
 	}
 
-	public bool hasSkill(string skillName, bool forActionsMenu)
+	public bool hasSkill(string skillName, bool forActionsMenu = false)
 	{
 		bool hasSkill = false;
 		List<string> mySkills = getSkills(forActionsMenu);
@@ -3383,7 +3383,7 @@ public class LoadedCharacter
 		return hasSkill;
 	}
 
-	public bool hasTag(string tagName, string affectingSkillOrCharacter, string affectingOther, bool aiTagsOnly=false)
+	public bool hasTag(string tagName, string affectingSkillOrCharacter = "", string affectingOther = "", bool aiTagsOnly=false)
 	{
 		bool hasTag = false;
 		if (tags != null)
@@ -3415,7 +3415,7 @@ public class LoadedCharacter
 		return hasTag;
 	}
 
-	public List<UnitTag> getTags(string tagName, string affectingSkillOrCharacter, string affectingOther, bool aiTagsOnly=false)
+	public List<UnitTag> getTags(string tagName, string affectingSkillOrCharacter = "", string affectingOther = "", bool aiTagsOnly=false)
 	{
 		List<UnitTag> foundTags = new List<UnitTag>();
 		if (tags != null)
@@ -3454,7 +3454,7 @@ public class LoadedCharacter
 		}
 	}
 
-	public void removeTags(string tagName, string affectingSkillOrCharacter, string affectingOther, int fromSource)
+	public void removeTags(string tagName, string affectingSkillOrCharacter = "", string affectingOther = "", int fromSource = -999)
 	{
 		if (tagName == "TargetValue")
 		{

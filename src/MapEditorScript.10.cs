@@ -6,7 +6,9 @@ using UnityEngine.UI;
 using TMPro;
 
 public partial class MapEditorScript : MonoBehaviour {
+#if false // left out: MapEditorScript.cs declares spaceOffset and its copy is built (README: duplicates)
 	private float spaceOffset;
+#endif
 
 	public Vector3 getVectorFromCoordinate(int x, int y) {
 		// Arguments go in row-then-column order, so a square at column 2, row 3 is looked up as

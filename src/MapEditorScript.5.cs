@@ -841,7 +841,7 @@ public partial class MapEditorScript: MonoBehaviour {
   /// removed from the old one, so when both spaces are the same, the index being removed still
   /// points at the original entry.
   /// </summary>
-  private void updateUnitProperties (LoadedCharacter unitData, int newArmy, int newX, int newY, int newSpawnTurn, string newFacing, string newTags, string newTriggers, string newInv) {
+  private void updateUnitProperties (LoadedCharacter unitData, int newArmy, int newX, int newY, int newSpawnTurn, string newFacing, string newTags = null, string newTriggers = null, string newInv = null) {
     Logger.Log("running updateUnitProperties() for " + unitData.getName() + "; newArmy = " + newArmy + ", newX = " + newX + ", newY = " + newY + ", newSpawnTurn = " + newSpawnTurn);
     // unit army
     if (unitData.unitArmy != newArmy) {

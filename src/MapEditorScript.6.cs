@@ -431,7 +431,7 @@ public partial class MapEditorScript : MonoBehaviour
         }
     }
 
-    void addUndoInfo(string undoType, int tileNum, List<BattleSpace> tileData, LoadedCharacter unitData, ExtraUnitData extraUnitData, LightInfo lightData)
+    void addUndoInfo(string undoType, int tileNum, List<BattleSpace> tileData, LoadedCharacter unitData = null, ExtraUnitData extraUnitData = null, LightInfo lightData = null)
     {
         Logger.Log("   adding undo info! undoType = " + undoType + ", tileNum = " + tileNum.ToString());
         if (tileData != null)

@@ -43,7 +43,7 @@ public partial class MapEditorScript : MonoBehaviour {
                 // equipped once it is added. For example "A[E]/B" adds A and B and equips A.
                 // Empty, null and "None" all mean no items.
                 if (addToInv != null && addToInv != "" && addToInv != "None") {
-                    string[] items = Util.splitString(addToInv, '/');
+                    List<string> items = Util.splitString(addToInv, '/');
                     foreach (string item in items) {
                         string tempItem = item;
                         bool eqIt = false;

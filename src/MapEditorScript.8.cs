@@ -132,7 +132,7 @@ public partial class MapEditorScript : MonoBehaviour
     /// Repaints every tile with one tile type. A null argument falls back to the current paint set
     /// or ID.
     /// </summary>
-    void fillMap( string tileSet, string tileID )
+    void fillMap( string tileSet = null, string tileID = null )
     {
         // The status message always shows paintID, even when a different tileID is passed in.
         mainText.text = "Filled map with " + paintID + ".";

@@ -100,7 +100,7 @@ public partial class MapEditorScript: MonoBehaviour {
         }
     }
 
-    public void playMusic(string trackName) {
+    public void playMusic(string trackName = null) {
         if (SoundManager.player != null) {
             SoundManager.player.playMusic(trackName);
         }

@@ -60,7 +60,7 @@ public class NumberPickerScript : MonoBehaviour
 
 	}
 
-	public void passData(int currNumber, string numberRangeStr, int shiftCoeff, string nextBtnName, string prevBtnName)
+	public void passData(int currNumber, string numberRangeStr, int shiftCoeff, string nextBtnName = null, string prevBtnName = null)
 	{
 		number = currNumber;
 

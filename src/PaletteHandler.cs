@@ -1088,7 +1088,7 @@ public static class PaletteHandler
     /// 15th are never written, and uniforms for indices beyond a palette's length keep whatever the
     /// material held before.
     /// </summary>
-    public static Material paletteSwap(Material material, int paletteNum, string paletteType, string species, float glowAmt)
+    public static Material paletteSwap(Material material, int paletteNum, string paletteType, string species = "", float glowAmt = 1f)
     {
         // getPalette can return null when paletteNum has no entry, because TryGetValue sets its
         // out value to null on a miss. The newPalette.Count check further down would then throw.

@@ -289,7 +289,7 @@ public class PortraitScript : MonoBehaviour {
     /// or empty element ids hide layers again, then recolouring runs only on the layers still
     /// enabled, and finally positions and scales are applied.
     /// </summary>
-    public void newPortrait(PortraitValues portraitValues, string facialExpressionStr, string armyColor, string refName, bool inDialogue = false) {
+    public void newPortrait(PortraitValues portraitValues, string facialExpressionStr, string armyColor, string refName = "", bool inDialogue = false) {
 
         Logger.Log("running newPortrait() in PortraitScript w/ refName " + refName + "; armyColor = " + armyColor);
 

@@ -29,7 +29,7 @@ public class PredictiveTextResultsScript : MonoBehaviour {
 	/// </summary>
 	private bool temporarilyIgnoreChanges = false;
 
-	public void passData(List<string> _allPossibleMatches, List<Dictionary<string, string>> _matchGuides) {
+	public void passData(List<string> _allPossibleMatches, List<Dictionary<string, string>> _matchGuides = null) {
 		allPossibleMatches = _allPossibleMatches;
 		matchGuides = _matchGuides;
 		populateButtonsList();

@@ -8,7 +8,7 @@ public static class SaveLoad
 	public static int lastUsedSaveSlot = 0;
 	public static int maxSaveSlot = 99;
 	
-	public static void saveGame(SavedGame gameSaveInstance, int inSaveSlot, bool isMidBattle, string addPrefix = "")
+	public static void saveGame(SavedGame gameSaveInstance, int inSaveSlot, bool isMidBattle = false, string addPrefix = "")
 	{
 		Logger.Log("running saveGame() in SaveLoad class; inSaveSlot = "+inSaveSlot+"; Util.currScene = "+Util.currScene);
 		if (gameSaveInstance.commonInventories != null)
@@ -121,7 +121,7 @@ public static class SaveLoad
 		return retVal;
 	}
 	
-	public static SavedGame loadGame(int fromSaveSlot, bool overwriteGlobalValues, string addPrefix = "")
+	public static SavedGame loadGame(int fromSaveSlot, bool overwriteGlobalValues = true, string addPrefix = "")
 	{
 		if (Util.testing)
 		{ fromSaveSlot = 100;}	//now that in testing we save/load RNG seed and other common testing stuff when appropriate, we can let savegames be loaded in main slots anytime during testing (meant for balance testing flows)

@@ -60,7 +60,7 @@ public class SaveXML
     /// children, then parents with one level of children, then grandparents with two levels. The
     /// tabs and newlines are added as text nodes so the layout is kept on disk.
     /// </summary>
-    public bool saveNewXML(string saveInDirectory, string fileName, nodeData rootData, List<nodeData> children, List<parentNode> nestedChildren, List<grandParentNode> nestedParentsAndChildren = null)
+    public bool saveNewXML(string saveInDirectory, string fileName, nodeData rootData, List<nodeData> children, List<parentNode> nestedChildren = null, List<grandParentNode> nestedParentsAndChildren = null)
     {
         Logger.Log("running saveNewXML() in SaveXML" );
         bool didSucceed = false;

@@ -802,7 +802,7 @@ public class SavedGame
                             newItem.personalItem = Util.stringToBool(itemAttributes[18]);
                             // When index 18 exists, index 19 is read as well, so an entry with
                             // exactly 19 fields throws here.
-                            newItem.sellable = Util.stringToBool(itemAttributes[19], defaultValue: true);
+                            newItem.sellable = Util.stringToBool(itemAttributes[19], defaultToValue: true);
                         }
                         commonInventory.Add(newItem);
                     }

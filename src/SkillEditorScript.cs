@@ -646,7 +646,7 @@ public class SkillEditorScript : MonoBehaviour {
 		}
 
 		if (!shouldExit) {	//line
-			string[] strList = Util.splitStringInTwo(aoeField.text, '/');	//line
+			List<string> strList = Util.splitStringInTwo(aoeField.text, '/');	//line
 			string firstNum = strList[0];	//line
 			Logger.Log("   firstNum = "+firstNum);	//line
 			int number;	//line

@@ -200,7 +200,7 @@ public class SoundManager : MonoBehaviour {
     }
 
     //this function is for playing individual sfx
-    public int playSound(string sfxName, AudioClip clipObj) {
+    public int playSound(string sfxName, AudioClip clipObj = null) {
         // A repeat request counts as a duplicate only while the earlier copy has played 0.01 s or
         // less, which in practice means the same frame.
         int duplicateChannel = isSFXAlreadyPlaying(sfxName, 0.01f); // if the same sound was already requested to play this cycle, mute the sound
@@ -235,7 +235,7 @@ public class SoundManager : MonoBehaviour {
     }
 
     //this one is for dialogue, which also includes pitch settings
-    public void playDialogue(string diaName, AudioClip clipObj, floatRng pitchVariability = null, float fadeOtherDialogue = 8f) {
+    public void playDialogue(string diaName, AudioClip clipObj = null, floatRng pitchVariability = null, float fadeOtherDialogue = 8f) {
         //ensure the dialogue file exists
         if (clipObj == null) {
             clipObj = loadAudioObject(diaName, "Dialogue");
@@ -310,7 +310,7 @@ public class SoundManager : MonoBehaviour {
     /// activeLoops gets the name on every call, so playing the same loop twice lists it twice until
     /// cleared.
     /// </summary>
-    public void playLoop(string sfxName, AudioClip clipObj, bool playInLockedChannel) {
+    public void playLoop(string sfxName, AudioClip clipObj = null, bool playInLockedChannel = false) {
         //ensure the sound exists
         if (clipObj == null) {
             clipObj = loadAudioObject(sfxName, "Loop");
@@ -379,7 +379,7 @@ public class SoundManager : MonoBehaviour {
 
 
     //this function is for playing music
-    public void playMusic(string trackName, AudioClip clipObj) {
+    public void playMusic(string trackName, AudioClip clipObj = null) {
         // A null name stops the current channel at once, while "" or "None" does so only if that
         // differs from the current track.
         if (trackName != null) {
@@ -472,7 +472,7 @@ public class SoundManager : MonoBehaviour {
         }
     }
 
-    public void stopLoop(string sfxName, bool overrideLocks) {
+    public void stopLoop(string sfxName, bool overrideLocks = false) {
         Logger.Log("playing stopLoop() in SoundManager; sfxName = " + sfxName + "; overrideLocks = " + overrideLocks.ToString());
         int channelIndex;
         // "" clears every loop channel, skipping locked ones unless overrideLocks. activeLoops is

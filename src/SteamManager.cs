@@ -194,7 +194,7 @@ public class SteamManager : MonoBehaviour
     /// Subscribe to and download an item from the Steam Workshop.
     /// </summary>
     /// <param name="steamItem"></param>
-    public bool downloadWorkshopItem(Item steamItem)
+    public bool downloadWorkshopItem(Steamworks.Ugc.Item steamItem)
     {
         // Subscribing first ties the item to the user's subscriptions. The return value reports
         // only whether the download started.

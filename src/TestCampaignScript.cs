@@ -169,7 +169,7 @@ public class TestCampaignScript : MonoBehaviour {
 	//==========================================================================================
 
 	// calledBy is the window that called this window - and which window this window will return to.
-	public void openTestingWindow(string calledBy, string campaignName, List<Dictionary<string, string>> currCharacterLibrary, List<string> globalScriptNames, string preselectScene) {
+	public void openTestingWindow(string calledBy, string campaignName, List<Dictionary<string, string>> currCharacterLibrary, List<string> globalScriptNames, string preselectScene = "") {
 		// Later handed to Util.returnToPostTest, which decides the window shown after the test
 		// battle.
 		testingFrom = calledBy;

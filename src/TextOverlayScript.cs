@@ -60,7 +60,7 @@ public class TextOverlayScript : MonoBehaviour {
 
 	
 
-	public void playFadeAnim(bool fadeIn) {
+	public void playFadeAnim(bool fadeIn = false) {
 		
 		// when fadeIn is true, play fade in. else, play fade out.
 		if (!fadeIn) {

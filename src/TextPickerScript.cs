@@ -62,7 +62,7 @@ public class TextPickerScript : MonoBehaviour {
 		updateText();
 	}
 
-	public void passData(List<string> newOptions, string startWithOptionSelected, string nextBtnName, string prevBtnName, List<string> _optionTooltips = null) {
+	public void passData(List<string> newOptions, string startWithOptionSelected, string nextBtnName = null, string prevBtnName = null, List<string> _optionTooltips = null) {
 		if (nextBtnName == null) {
 			nextButton.GetComponent<ButtonGenericScript>().passData("Next");
 		} else {

@@ -541,7 +541,7 @@ public class UnitScript : MonoBehaviour {
         return Resources.Load("Units/Anims/" + spriteSet + "-" + animName) as AnimationClip;
     }
 
-    public void newAnim(string animType, bool newFacing, bool isSkillAnim, string dependsUpon) {
+    public void newAnim(string animType, bool newFacing, bool isSkillAnim, string dependsUpon = "") {
         if (isSkillAnim)
             Logger.Log("running newAnim() in unit " + uniqueID + " UnitScript; animType = " + animType + ", facing = " + facing + ", isSkillAnim = " + isSkillAnim);
         if (unitCategory != "object") {

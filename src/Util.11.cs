@@ -955,7 +955,7 @@ public static partial class Util
     /// Returns a list of clones, so changing the result leaves the inputs untouched. If either list
     /// is null the result is empty, even when the other list has units.
     /// </summary>
-    public static List<LoadedCharacter> combineUnitLists(List<LoadedCharacter> unitList1, List<LoadedCharacter> unitList2, bool allowDuplicates)
+    public static List<LoadedCharacter> combineUnitLists(List<LoadedCharacter> unitList1, List<LoadedCharacter> unitList2, bool allowDuplicates = false)
     {
         List<LoadedCharacter> theList = new List<LoadedCharacter>();
 

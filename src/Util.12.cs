@@ -192,7 +192,7 @@ public static partial class Util {
     /// charName must hold at least two entries when it is not null. An empty second entry yields
     /// the first entry alone. A null name falls back to the class, and both null give "None".
     /// </summary>
-    public static string joinName(List<string> charName, string charClass) {
+    public static string joinName(List<string> charName, string charClass = null) {
         string charSub = "None";
         if (charName != null) {
             if (charName[1] == "") {

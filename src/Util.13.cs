@@ -29,7 +29,9 @@ public static partial class Util
     public static string loadingPrefix = "";
 
     public static string controllerSetting = "Mouse and Keyboard";
+#if false // left out: Util.cs's usingGamepad (false) is the copy built (README: duplicates)
     public static bool usingGamepad = true;
+#endif
     public static bool hitGamepadButton = false;
     public static GamepadControls gamepadControls = new GamepadControls();
 

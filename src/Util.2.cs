@@ -741,7 +741,7 @@ public static partial class Util {
 		retval += unitData.getStatusEffectPower("Clarity"); // check clarity statusEffect
 		return retval;
 	}
-	public static int modifyIntegerFromTag( int amount, string tagName, string usingSkill, string dependsUpon, LoadedCharacter unitData, LoadedCharacter targetData ){
+	public static int modifyIntegerFromTag( int amount, string tagName, string usingSkill, string dependsUpon, LoadedCharacter unitData, LoadedCharacter targetData = null ){
 		// for tags that modify an integer, such as a skillRange or damage amount
 		// uses a generic UnitTag on unitData, applying each of the tag's operations to amount
 		bool useSkillName = unitData.hasTag( tagName, usingSkill );

@@ -67,7 +67,7 @@ public static partial class Util
     /// a step changes results, because the multipliers compound and the tag operations act on the
     /// rounded int.
     /// </summary>
-    public static int calculateDamage(int baseDmg, int distPastMin, int elevBonus, Attack skillData, LoadedCharacter attackerData, LoadedCharacter targetData, List<SpaceStatMod> targetSpaceStatMods, string atkFacing, bool causesHeavy, bool ignoreTags)
+    public static int calculateDamage(int baseDmg, int distPastMin, int elevBonus, Attack skillData, LoadedCharacter attackerData, LoadedCharacter targetData, List<SpaceStatMod> targetSpaceStatMods, string atkFacing = "", bool causesHeavy = false, bool ignoreTags = false)
     {
         //Calculate damage based on essential variables
         float floatDmgAmt = (float)baseDmg;
@@ -901,7 +901,7 @@ public static partial class Util
     /// Picks the dominant axis of the offset. Up means the target has a lower y. Equal coords
     /// return "None".
     /// </summary>
-    public static string getFacingDirectionFromCoords(int origY, int origX, int faceY, int faceX, bool allowDiagonals)
+    public static string getFacingDirectionFromCoords(int origY, int origX, int faceY, int faceX, bool allowDiagonals = false)
     {
         string curFacing = "None";
 

@@ -10,7 +10,7 @@ public static partial class Util
     // replace any relevant tags according to data in the dialogueInfo--typically the caller will be a dialogue
     // box, but it's also called in a handful of places to form coherent strings out of strings culled from possible 
     // construction tokens
-    public static string processText( string rawText, DialogueInfo dialogueInfo, bool swapUnits, List<LoadedCharacter> loadedCharacters, bool textIsAnAction )
+    public static string processText( string rawText, DialogueInfo dialogueInfo, bool swapUnits, List<LoadedCharacter> loadedCharacters = null, bool textIsAnAction = false )
     {
         // This is written only by the PICKFROMLIST pass, where it holds the last random index
         // chosen.

@@ -655,7 +655,7 @@ public static partial class Util
     /// The opening random pick from all classes stays as the result for any species not listed
     /// below whose allowed list comes out empty. A null species also picks from all classes.
     /// </summary>
-    public static string pickClassAtRandom(string species, List<string> excludedClasses) {
+    public static string pickClassAtRandom(string species, List<string> excludedClasses = null) {
         string result = pickFromAmongStrings(allClasses);
         if (species != null) {
             Logger.Log("running pickClassAtRandom(); species = " + species);
@@ -816,7 +816,7 @@ public static partial class Util
     /// "true"/"false" match in any case. A numeric string is true only when greater than 0, so "0"
     /// and negatives give false. Null or other text returns defaultToValue.
     /// </summary>
-    public static bool stringToBool(string theString, bool defaultToValue) {
+    public static bool stringToBool(string theString, bool defaultToValue = false) {
         bool result = defaultToValue;
         if (theString != null) {
             if (stringToAllLowerCase(theString) == "true") {

@@ -691,7 +691,7 @@ public static partial class Util
         int outputExp = roundToInt(baseExp * (scalingPercent) / 100);
         return outputExp;
     }
-    public static Dialogue convertDictionaryToDialogue(LoadedCharacter unitData, Dictionary<string, string> lineDictionary, LoadedCharacter unit2Data, string leftOrRight, string specificPortrait, bool endConvAtConclusion, bool startsWithNarration)
+    public static Dialogue convertDictionaryToDialogue(LoadedCharacter unitData, Dictionary<string, string> lineDictionary, LoadedCharacter unit2Data, string leftOrRight, string specificPortrait, bool endConvAtConclusion = false, bool startsWithNarration = true)
     {
         Logger.Log("running convertDictionaryToDialogue() in Util! lineDictionary = " + lineDictionary);
         Dialogue returnValue = new Dialogue();

@@ -9,7 +9,7 @@ public static partial class Util {
     //Converts a dictionary of a single DialogueBranch's properties from a CSV into a DialogueBranch Object
     //Optionally takes in a second unit to be used for replies
     public static DialogueBranch convertDictionaryToDialogueBranch(LoadedCharacter unitData, Dictionary<string,string> lineDictionary,
-        LoadedCharacter unit2Data, string leftOrRight, bool lastBranch, bool unit1PortraitPresent, bool unit2PortraitPresent) {
+        LoadedCharacter unit2Data, string leftOrRight, bool lastBranch, bool unit1PortraitPresent, bool unit2PortraitPresent = false) {
 
         Logger.Log("running convertDictionaryToDialogueBranch() in Util! unit1PortraitPresent = "
             + unit1PortraitPresent + ", unit2PortraitPresent = " + unit2PortraitPresent);
@@ -633,7 +633,7 @@ public static partial class Util {
 
     //modifies stats
     public static LoadedCharacter applyStatus(LoadedCharacter unitData, string ofType, int length, int power,
-        int unitThatImpartedTheStatusEffect, int currArmyNum, bool addToStatusEffects) {
+        int unitThatImpartedTheStatusEffect, int currArmyNum, bool addToStatusEffects = true) {
 
         Logger.Log(">>>>>>>>> running applyStatus() on " + unitData.getName() + "! ofType = "
             + ofType + ", power = " + power + ", length = " + length);

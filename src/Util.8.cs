@@ -163,7 +163,7 @@ public static partial class Util
 	/// requireLength have their stats reversed, but removeStatusesOfType deletes every status of
 	/// that name.
 	/// </summary>
-	public static LoadedCharacter removeStatus(LoadedCharacter unitData, string statusName, int requireLength) {
+	public static LoadedCharacter removeStatus(LoadedCharacter unitData, string statusName, int requireLength = -1) {
 		List<StatusEffect> foundEffects = unitData.getStatus(statusName, requireLength);
 		Logger.Log("running removeStatus() in Util; " + foundEffects.Count.ToString() + " instances of " + statusName + " to remove from " + unitData.getName());
 		foreach(StatusEffect statFX in foundEffects) {

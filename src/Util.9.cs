@@ -109,7 +109,7 @@ public static partial class Util
 			{
 				statsChanging.Add("" + targetClass.baseStatModifiers[n][0]);
 			}
-			Logger.Log("  statsChanging: " + concatenateStringList(statsChanging, ", ", includeQuotes: false));
+			Logger.Log("  statsChanging: " + concatenateStringList(statsChanging, ", ", andFlank: false));
 			Dictionary<string, int> startingStats = cloneDictionaryStringInt(unitData.startingStats);
 			// Read before any starting stat changes below, so the counter-attack check can tell
 			// whether the unit had no Counter Limit before this class change.
@@ -228,7 +228,7 @@ public static partial class Util
 			}
 			// Equipment and status effects are put back after the stat changes so their bonuses
 			// rest on the new base values.
-			unitData.applyEqEffects(reApply: false);
+			unitData.applyEqEffects(grantSkillsOnly: false);
 			if (unitData.statusEffects != null && unitData.statusEffects.Count > 0)
 			{
 				for (int effect = 0; effect < unitData.statusEffects.Count; effect++)
@@ -302,11 +302,11 @@ public static partial class Util
 					// regenerated with an empty id.
 					if (!unitData.dialogueSentences[sentence].ContainsKey("char1Class"))
 					{
-						unitData.dialogueSentences[sentence] = charGen.regenerateDialogue(unitData.dialogueSentences[sentence]["id"], dialogueType, unitData, setRandomSpeakers: true);
+						unitData.dialogueSentences[sentence] = charGen.regenerateDialogue(unitData.dialogueSentences[sentence]["id"], dialogueType, unitData, skipLogs: true);
 					}
 					else
 					{
-						unitData.dialogueSentences[sentence] = charGen.regenerateDialogue("", dialogueType, unitData, setRandomSpeakers: true);
+						unitData.dialogueSentences[sentence] = charGen.regenerateDialogue("", dialogueType, unitData, skipLogs: true);
 					}
 				}
 			}
@@ -324,10 +324,10 @@ public static partial class Util
 	/// Copies position, scale and image from the head's position data onto the matching portrait
 	/// parts. Each stored element fills at most one slot, checked in the order shown.
 	/// </summary>
-	public static PortraitValues assignPositionDataToPortrait(PortraitValues portrait, string charClass, bool varyNoseSize)
+	public static PortraitValues assignPositionDataToPortrait(PortraitValues portrait, string charClass, bool varyNoseSize = false)
 	{
 		Logger.Log("running assignPositionDataToPortrait() in Util; portrait.head.elementID = " + portrait.head.elementID);
-		HeadElementPositions headElementPositions = findPortraitDataPos(createData: false, portrait.race, portrait.gender, portrait.head.elementID);
+		HeadElementPositions headElementPositions = findPortraitDataPos(isUnique: false, portrait.race, portrait.gender, portrait.head.elementID);
 		if (headElementPositions != null)
 		{
 			// Unique portraits take their race from the position data; all other portraits keep
@@ -541,7 +541,7 @@ public static partial class Util
 			}
 			else if (condition.name == "Post-Battle Looting")
 			{
-				condition.boolData = stringToBool(parts[1], fallback: true);
+				condition.boolData = stringToBool(parts[1], defaultToValue: true);
 			}
 			else if (condition.name == "Attack Bridges")
 			{
@@ -587,7 +587,7 @@ public static partial class Util
 			else if (condition.name == "Kill-All Victory")
 			{
 				int.TryParse(parts[1], out condition.forArmy);
-				condition.boolData = stringToBool(parts[2], fallback: true);
+				condition.boolData = stringToBool(parts[2], defaultToValue: true);
 			}
 			else if (condition.name == "Defeat Army")
 			{

@@ -8,6 +8,7 @@ using System.Globalization;
 
 public static partial class Util{
 
+#if false // left out: Util.13.cs declares these fields again and its copy is built (README: duplicates)
 	public static string currCulture; // "en-US" is American English; "en-GB" is English for Great Britain or United Kingdom
 
     public static string gameName;
@@ -15,10 +16,13 @@ public static partial class Util{
     public static string bugForum;
     private static string appDataPath;
     public static List<string> nativeCampaignList = new List<string>();
+#endif
 
     // one-time achievements  --------
     // NOTE: these are NOT savable in the save/load system, and are NEVER reset (except for testing)
+#if false // left out: Util.13.cs declares these fields again and its copy is built (README: duplicates)
     public static  Dictionary<string, bool> achievements;
+#endif
     public static void resetAchievements(){
         // Every achievement method reads this dictionary, so this reset must run before any of
         // them.
@@ -50,8 +54,10 @@ public static partial class Util{
 
     // temporary saveable on/off unlocks --------
     // these are durable across saves and loads, but can also be RE-LOCKED LATER
+#if false // left out: Util.13.cs declares these fields again and its copy is built (README: duplicates)
     public static List<string> startsLocked;
     public static List<string> unlocked = new List<string>();
+#endif
     public static bool isLocked(string thingName){
         bool toReturn = false;
         // A name is locked only if it is in startsLocked and has not yet been unlocked. Names that
@@ -80,12 +86,15 @@ public static partial class Util{
         Logger.Log("   wasLocked = "+wasLocked.ToString()+"; new unlocked.Count =  "+unlocked.Count.ToString());
         return wasLocked;
     }
+#if false // left out: Util.13.cs declares these fields again and its copy is built (README: duplicates)
     public static List<CampaignInfo> campaignLibrary = null;
     // --------------
     public static bool playedIntroMovie = false; // set this to false ONLY when player clicks NEW CAMPAIGN, or NEW GAME while in a running campaign
 
 	public static List<Resolution> supportedResolutions;
+#endif
 	public static Resolution currResolution;
+#if false // left out: Util.13.cs declares these fields again and its copy is built (README: duplicates)
     public static string displayRatio; // NOT serializable
     public static string visualQuality; // NOT serializable
 	public static bool fullscreen;
@@ -93,14 +102,18 @@ public static partial class Util{
     public static bool testing = false;
     public static string returnToPostTest;
     public static string testScripts; // stores scripts for the testing routine
+#endif
     public static Dictionary<int, string> testRosters;
 
+#if false // left out: Util.13.cs declares these fields again and its copy is built (README: duplicates)
     public static string loadingPrefix = "";
 
     public static bool allowPathClearingBehavior = false;
 
     public static string controllerSetting;
+#endif
     public static bool usingGamepad = false;
+#if false // left out: Util.13.cs declares these fields again and its copy is built (README: duplicates)
     public static bool hitGamepadButton = false;
     public static GamepadControls gamepadControls;
 
@@ -196,6 +209,7 @@ public static partial class Util{
     public static Color grayedOutOpaque = new Color(0.5294f,0.5294f,0.5294f,0.602f);
     public static Color reddedOut = new Color(0.99f, 0.2f, 0.2f, 1f);
     public static Color alphaZero = new Color(1f,1f,1f,0f);
+#endif
 
     public static VisualQualitySettings getVisualQualitySettings(){
         VisualQualitySettings vqs = new VisualQualitySettings(visualQuality);
@@ -582,7 +596,7 @@ public static partial class Util{
         return sceneName;
     }
 
-    public static string getPathForCampaignXML(string campaignName, string fileName, string inSubFolder){
+    public static string getPathForCampaignXML(string campaignName, string fileName, string inSubFolder = ""){
         string fileAddress = "";
         // Campaigns in nativeCampaignList resolve to a relative "XML/..." path with no extension
         // added. Any other name is treated as custom and resolves under Documents with backslashes

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ProcGenPlus;
+using static PGP.ProcGenPlus;
 using UnityEngine;
 using Algorithms;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ProcGenPlus;
+using static PGP.ProcGenPlus;
 using UnityEngine;
 
 namespace PGP
