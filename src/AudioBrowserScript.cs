@@ -75,7 +75,7 @@ public class AudioBrowserScript : MonoBehaviour
 		}
 
 		//next, I get custom file names and append them (if any exist)
-		string testPath = Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign + "\\" + soundType + "\\");
+		string testPath = Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign + "/" + soundType + "/");
 		Logger.Log("      dir = " + testPath);
 		if (Directory.Exists(testPath)) {
 			string[] fileNames = Directory.GetFiles(testPath);

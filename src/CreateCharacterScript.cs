@@ -3443,9 +3443,9 @@ public class CreateCharacterScript : MonoBehaviour {
 			unitNode.attributes.Add( "bioDetails", getBioDetailsAsString( unitData.bioDetails ) );
 			unitNode.attributes.Add( "campActivities", Util.concatenateStringList( unitData.campActivities, "/" ) );
 			campChildrenToAdd[ 0 ].children.Add( unitNode );
-			bool exportWasSuccessful = saveXML.addToExistingXML( Util.getCustomContentPath( "Custom Campaigns\\" + Util.currCampaign ) + "\\", "PremadeUnits.xml", null, campChildrenToAdd, "loadID", "u", true );
+			bool exportWasSuccessful = saveXML.addToExistingXML( Util.getCustomContentPath( "Custom Campaigns/" + Util.currCampaign ) + "/", "PremadeUnits.xml", null, campChildrenToAdd, "loadID", "u", true );
 			if ( !exportWasSuccessful ) {
-				exportWasSuccessful = saveXML.saveNewXML( Util.getCustomContentPath( "Custom Campaigns\\" + Util.currCampaign ) + "\\", "PremadeUnits.xml", campAttributes, null, campChildrenToAdd );
+				exportWasSuccessful = saveXML.saveNewXML( Util.getCustomContentPath( "Custom Campaigns/" + Util.currCampaign ) + "/", "PremadeUnits.xml", campAttributes, null, campChildrenToAdd );
 			}
 			if ( exportWasSuccessful ) {
 				playSound( "menuSelect" );

@@ -708,7 +708,7 @@ public class CutSceneEditorScript : MonoBehaviour
 	{
 		Logger.Log("   finding all xml files in current campaign's Maps directory!");
 		allSceneNames = new List<string>();
-		string targetDir = Util.getCustomContentPath("Custom Campaigns\\"+Util.currCampaign+"\\Maps\\");
+		string targetDir = Util.getCustomContentPath("Custom Campaigns/"+Util.currCampaign+"/Maps/");
 		Logger.Log("      dir = "+targetDir);
 		if (Directory.Exists(targetDir))
 		{
@@ -2012,7 +2012,7 @@ public class CutSceneEditorScript : MonoBehaviour
 	{
 		Logger.Log("   getting all default background image files from Resources/Backgrounds!");
 		backgroundNames = Util.getAssetNames("Background");
-		string targetDir = Util.getCustomContentPath("Custom Campaigns\\"+Util.currCampaign)+"\\Backgrounds\\";
+		string targetDir = Util.getCustomContentPath("Custom Campaigns/"+Util.currCampaign)+"/Backgrounds/";
 		// The path is converted to forward slashes before the Replace, so the Replace strips the
 		// directory only if Directory.GetFiles returns paths written the same way.
 		targetDir = targetDir.Replace("\\", "/");
@@ -2490,7 +2490,7 @@ public class CutSceneEditorScript : MonoBehaviour
         for (int i=0 ; i < scriptNodes.Count ; i++) { parentNodes.Add(scriptNodes[i]); }
 
         //call saveXML method
-        if (savedLevelXML.saveNewXML(Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign) + "\\Maps\\", (mapName + ".xml"), levelInfo, nodes, parentNodes, grandParentNodes))
+        if (savedLevelXML.saveNewXML(Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/Maps/", (mapName + ".xml"), levelInfo, nodes, parentNodes, grandParentNodes))
         {
         	unsavedChanges = false;
         	dialogueEditorScript.unsavedChanges = false;

@@ -3470,7 +3470,7 @@ public class CutSceneScript : MonoBehaviour, IActionBridge
             string customBGName = bgName.Replace( "Custom/", "" );
             // Custom backgrounds are read as PNG files from the campaign's Backgrounds folder. All
             // backslashes become forward slashes so the path works the same on every platform.
-            string filePath = Util.getCustomContentPath( "Custom Campaigns\\" + Util.currCampaign ) + "\\Backgrounds/" + customBGName + ".png";
+            string filePath = Util.getCustomContentPath( "Custom Campaigns/" + Util.currCampaign ) + "/Backgrounds/" + customBGName + ".png";
             filePath = filePath.Replace("\\", "/");
             Logger.Log("   searching for custom background graphic at " + filePath);
             if (System.IO.File.Exists(filePath))

@@ -453,7 +453,7 @@ public class DownloadCampaignScreenScript : MonoBehaviour
 		string campaignsDir = Util.getCustomContentPath("Custom Campaigns");
 		// The title comes from the workshop, so it may contain path segments; isInsideFolder
 		// decides whether the move is allowed.
-		string newDirToMoveTo = Util.getCustomContentPath("Custom Campaigns\\" + campaigns[campaignSelected].Title);
+		string newDirToMoveTo = Util.getCustomContentPath("Custom Campaigns/" + campaigns[campaignSelected].Title);
 		bool insideCampaignsDir = isInsideFolder(campaignsDir, newDirToMoveTo);
 		// An existing folder of the same name is deleted recursively before the move, since
 		// Directory.Move fails if the target exists.

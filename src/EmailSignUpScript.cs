@@ -172,7 +172,7 @@ public class EmailSignUpScript : MonoBehaviour
 		}
 
 		// One file per system date, so entries from different days go to separate files.
-		string fullFileName = fullFolderName + "\\Emails " + Util.getSystemDate() + ".txt";
+		string fullFileName = fullFolderName + "/Emails " + Util.getSystemDate() + ".txt";
 		return fullFileName;
 	}
 

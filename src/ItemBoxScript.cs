@@ -96,7 +96,7 @@ public class ItemBoxScript : MonoBehaviour
             if (item.image.Contains("Custom/")) // custom item
             {
                 string itemName = item.image.Replace("Custom/", "");
-                string customItemImagePath = Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign) + "\\Item Images\\" + itemName + ".png";
+                string customItemImagePath = Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/Item Images/" + itemName + ".png";
                 // Backslashes are turned into forward slashes so one path form is used for
                 // File.Exists and for the logged path.
                 customItemImagePath = customItemImagePath.Replace("\\", "/");

@@ -714,11 +714,11 @@ public class ItemEditorScript : MonoBehaviour {
 				rootChildrenList[0].children.Add(itemChildParameters);
 				// The item is first merged into the existing Items.xml, matching Item nodes on
 				// "name".
-				bool didSave = saver.addToExistingXML(Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign) + "\\", "Items.xml", null, rootChildrenList, "name", "Item", true);
+				bool didSave = saver.addToExistingXML(Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/", "Items.xml", null, rootChildrenList, "name", "Item", true);
 				if (!didSave) {
 					// If merging fails, for example because the file does not exist yet, a new
 					// Items.xml is created with the Items root and Custom section.
-					didSave = saver.saveNewXML(Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign) + "\\", "Items.xml", rootNode, null, rootChildrenList, null);
+					didSave = saver.saveNewXML(Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/", "Items.xml", rootNode, null, rootChildrenList, null);
 				}
 				// unsavedChanges is cleared and the confirm sound plays only when one of the two
 				// writes succeeded; on failure nothing is shown.

@@ -85,7 +85,7 @@ public class LoadSceneWindowScript : MonoBehaviour
         loadAllowedForScene = new List<bool>();
         // If the Maps directory is missing, both lists stay empty and no Introduction entry is
         // added, so every button is hidden.
-        string dir = Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign + "\\Maps\\");
+        string dir = Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign + "/Maps/");
         Logger.Log("      dir = " + dir);
         if (Directory.Exists(dir)) {
             foreach (string file in Directory.GetFiles(dir)) {

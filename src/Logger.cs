@@ -43,7 +43,7 @@ public static class Logger
         }
 
         // this was basically the only way around an "access to the path is denied" error on Unity 2018.3's profile version:
-        string pathNoExt = path + "\\Log ";
+        string pathNoExt = path + "/Log ";
         // set an iterator because trying to use ..."count" fails
         int i = 0;
         // set the path initially to 'Log 0.txt'

@@ -620,7 +620,7 @@ public partial class MapEditorScript : MonoBehaviour
 
         // The unsaved-changes flags are cleared only when the write succeeds. If it fails they
         // stay set.
-        if (saveXML.saveNewXML(Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign) + "\\Maps\\", mapName + ".xml", node1, nodeList1, nodeParentList1, nodeGrandparentList1) == true)
+        if (saveXML.saveNewXML(Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/Maps/", mapName + ".xml", node1, nodeList1, nodeParentList1, nodeGrandparentList1) == true)
         {
             unsavedChanges = false;
             dialogueEditorScript.unsavedChanges = false;

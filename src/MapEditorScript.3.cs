@@ -187,7 +187,7 @@ public partial class MapEditorScript : MonoBehaviour {
     private void getScenes() {
         Logger.Log("   finding all xml files in current campaign's Maps directory!");
         allSceneNames = new List<string>();
-        string path = Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign + "\\Maps\\");
+        string path = Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign + "/Maps/");
         Logger.Log("      dir = " + path);
         if (Directory.Exists(path)) {
             // GetFiles returns full paths that start with path. Stripping path and ".xml" leaves

@@ -390,7 +390,7 @@ public partial class MapEditorScript: MonoBehaviour {
     if (curObjSpriteSet.Contains("Custom/")) {
       curObjSpriteSet = curObjSpriteSet.Replace("Custom/", "");
       // https://forum.unity.com/threads/sprite-from-png-files.1136494/
-      string picPath = Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign) + "\\Object Images\\" + curObjSpriteSet + ".png";
+      string picPath = Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/Object Images/" + curObjSpriteSet + ".png";
       // Backslashes are swapped for forward slashes to keep a single path format.
       picPath = picPath.Replace(@"\", "/");  // put it in generic format.
       Logger.Log("searching for custom object graphic at " + picPath);

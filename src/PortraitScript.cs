@@ -244,7 +244,7 @@ public class PortraitScript : MonoBehaviour {
 
             // The custom path is assembled with backslashes and then normalised to forward slashes
             // before the existence check.
-            string path = Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign) + "\\Portraits\\" + currFolder + imgName + ".png";
+            string path = Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/Portraits/" + currFolder + imgName + ".png";
             path = path.Replace("\\", "/");
             Logger.Log("   searching for custom portrait graphic at " + path);
             if (System.IO.File.Exists(path)) {

@@ -901,9 +901,9 @@ public class SkillEditorScript : MonoBehaviour {
 				// The skill is merged into the existing file under its element node, keyed by its
 				// "name" on Atk nodes. Only if that fails is a new file written, with a root node
 				// recording the campaign and edit time.
-				bool isSuccess = saveXML.addToExistingXML(Util.getCustomContentPath("Custom Campaigns\\"+Util.currCampaign)+"\\", "Attacks.xml", null, parentNodes, "name", "Atk", true);	//line
+				bool isSuccess = saveXML.addToExistingXML(Util.getCustomContentPath("Custom Campaigns/"+Util.currCampaign)+"/", "Attacks.xml", null, parentNodes, "name", "Atk", true);	//line
 				if (!isSuccess) {	//line
-					isSuccess = saveXML.saveNewXML(Util.getCustomContentPath("Custom Campaigns\\"+Util.currCampaign)+"\\", "Attacks.xml", rootNodeData, null, parentNodes, null);	//line
+					isSuccess = saveXML.saveNewXML(Util.getCustomContentPath("Custom Campaigns/"+Util.currCampaign)+"/", "Attacks.xml", rootNodeData, null, parentNodes, null);	//line
 				}
 				// A failed save leaves unsavedChanges set and plays no sound.
 				if (isSuccess) {	//line

@@ -144,8 +144,8 @@ public class SoundManager : MonoBehaviour {
             string fileExt = ".ogg";
             AudioType fileType = AudioType.OGGVORBIS;
             string justSoundName = soundName.Replace("Custom/", "");
-            string soundPath = Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign) + "\\"
-                + lookInType + "\\" + justSoundName + fileExt;
+            string soundPath = Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/"
+                + lookInType + "/" + justSoundName + fileExt;
             // Backslashes are converted to forward slashes so the same path works with File.Exists
             // and as a request URL.
             soundPath = soundPath.Replace("\\", "/");

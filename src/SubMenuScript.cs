@@ -160,7 +160,7 @@ public class SubMenuScript : MonoBehaviour
 
                 // Backslashes are converted to forward slashes so that the prefix string-replaced
                 // below matches the paths that Directory.GetFiles returns for this directory.
-                string customContentPath = Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign) + "\\" + buttonType.Replace(" Img", " Images") + "\\";
+                string customContentPath = Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/" + buttonType.Replace(" Img", " Images") + "/";
                 customContentPath = customContentPath.Replace("\\","/");
 
                 if (Directory.Exists(customContentPath))
@@ -255,7 +255,7 @@ public class SubMenuScript : MonoBehaviour
                         string itemGraphicName2 = itemGraphicName.Replace("Custom/", "");
 
                         
-                        string customItemGraphicFolderPath = Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign) + "\\Item Images\\" + itemGraphicName2 + ".png";
+                        string customItemGraphicFolderPath = Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/Item Images/" + itemGraphicName2 + ".png";
                         customItemGraphicFolderPath = customItemGraphicFolderPath.Replace("\\","/");
 
                         Logger.Log("searching for custom item graphic at " + customItemGraphicFolderPath);
@@ -305,7 +305,7 @@ public class SubMenuScript : MonoBehaviour
                         string img2 = img.Replace("Custom/", "");
 
                         
-                        string customItemGraphicFolderPath = Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign) + "\\Skill Images\\" + img2 + ".png";
+                        string customItemGraphicFolderPath = Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/Skill Images/" + img2 + ".png";
                         customItemGraphicFolderPath = customItemGraphicFolderPath.Replace("\\","/");
 
                         Logger.Log("searching for custom item graphic at " + customItemGraphicFolderPath);

@@ -688,7 +688,7 @@ public class TitleScreenScript : MonoBehaviour
 
 
         // SEARCH FOLDER FOR OTHER CUSTOM CAMPAIGNS
-        string path = Util.getCustomContentPath("Custom Campaigns\\");
+        string path = Util.getCustomContentPath("Custom Campaigns/");
         if (Directory.Exists(path))
         {
             string[] campList = Directory.GetDirectories(path);
@@ -763,7 +763,7 @@ public class TitleScreenScript : MonoBehaviour
     // CUSTOM CAMPAIGNS
     private void createCustomCampaignDirectories()
     {
-        string path = Util.getCustomContentPath("Custom Campaigns\\");
+        string path = Util.getCustomContentPath("Custom Campaigns/");
         if (!Directory.Exists(path))
         {
             Logger.Log("   custom campaigns folder does not yet exist! creating it.");
@@ -773,16 +773,16 @@ public class TitleScreenScript : MonoBehaviour
     }
     private void createMultiplayer()
     {
-        string path = Util.getCustomContentPath("Custom Campaigns\\Multiplayer");
+        string path = Util.getCustomContentPath("Custom Campaigns/Multiplayer");
         if (!Directory.Exists(path))
         {
             Logger.Log("   multiplayer custom campaign directory does not yet exist! creating the directory.");
             Directory.CreateDirectory(path);
-            Directory.CreateDirectory(path + "\\Maps");
-            Directory.CreateDirectory(path + "\\Item Images");
-            Directory.CreateDirectory(path + "\\Skill Images");
-            Directory.CreateDirectory(path + "\\Sound");
-            Directory.CreateDirectory(path + "\\Music");
+            Directory.CreateDirectory(path + "/Maps");
+            Directory.CreateDirectory(path + "/Item Images");
+            Directory.CreateDirectory(path + "/Skill Images");
+            Directory.CreateDirectory(path + "/Sound");
+            Directory.CreateDirectory(path + "/Music");
 
 
             SaveXML saver = new SaveXML();
@@ -802,11 +802,11 @@ public class TitleScreenScript : MonoBehaviour
             saver.saveCopyOfXML("Multiplayer/PremadeUnits", path, "PremadeUnits.xml");
 
             // MAPS
-            saver.saveCopyOfXML("Multiplayer/Maps/Introduction", path + "\\Maps", "Introduction.xml");
-            saver.saveCopyOfXML("Multiplayer/Maps/Cone of Cold", path + "\\Maps", "Cone of Cold.xml");
-            saver.saveCopyOfXML("Multiplayer/Maps/Doublebridge", path + "\\Maps", "Doublebridge.xml");
-            saver.saveCopyOfXML("Multiplayer/Maps/Little Lava Cave", path + "\\Maps", "Little Lava Cave.xml");
-            saver.saveCopyOfXML("Multiplayer/Maps/River of Fire", path + "\\Maps", "River of Fire.xml");
+            saver.saveCopyOfXML("Multiplayer/Maps/Introduction", path + "/Maps", "Introduction.xml");
+            saver.saveCopyOfXML("Multiplayer/Maps/Cone of Cold", path + "/Maps", "Cone of Cold.xml");
+            saver.saveCopyOfXML("Multiplayer/Maps/Doublebridge", path + "/Maps", "Doublebridge.xml");
+            saver.saveCopyOfXML("Multiplayer/Maps/Little Lava Cave", path + "/Maps", "Little Lava Cave.xml");
+            saver.saveCopyOfXML("Multiplayer/Maps/River of Fire", path + "/Maps", "River of Fire.xml");
         }
     }
 

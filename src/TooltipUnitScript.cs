@@ -85,7 +85,7 @@ public class TooltipUnitScript : MonoBehaviour
                             if (items[i].image.Contains("Custom/"))
                             {
                                 string pngName = items[i].image.Replace("Custom/", "");
-                                string filePath = Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign) + "\\Item Images\\" + pngName + ".png";
+                                string filePath = Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/Item Images/" + pngName + ".png";
 
                                 // fork for non-Windows OS
                                 filePath = filePath.Replace("\\", "/");

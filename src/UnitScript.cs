@@ -196,7 +196,7 @@ public class UnitScript : MonoBehaviour {
         if (loadSpriteName.Contains("Custom/")) {
             customSpriteFound = true;
             string theFilename = loadSpriteName.Replace("Custom/", "");
-            string loadPath = Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign) + "\\" + "Object Images" + "\\" + theFilename + ".png";
+            string loadPath = Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/" + "Object Images" + "/" + theFilename + ".png";
             loadPath = loadPath.Replace("\\", "/");	// windows fix
             Logger.Log("searching for custom object graphic at " + loadPath);
             if (File.Exists(loadPath)) {
@@ -243,7 +243,7 @@ public class UnitScript : MonoBehaviour {
 			Logger.Log("   new object path = " + loadPath + "/" + newSpriteSet + " exists = " + exists);
 		} else if (usingCustomSprite) {
 			loadPath = "Object Images";
-            string filePath = Util.getCustomContentPath("Custom Campaigns\\" + Util.currCampaign) + "\\" + loadPath + "\\" + newSpriteSet + ".png";
+            string filePath = Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/" + loadPath + "/" + newSpriteSet + ".png";
             filePath = filePath.Replace("\\", "/");	// windows fix
             Logger.Log("searching for custom object graphic at " + filePath);
             if (File.Exists(filePath))

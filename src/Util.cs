@@ -609,9 +609,9 @@ public static partial class Util{
             }
         } else{
             if(inSubFolder == ""){
-                fileAddress = getCustomContentPath("Custom Campaigns\\"+campaignName)+"\\"+fileName+".xml";
+                fileAddress = getCustomContentPath("Custom Campaigns/"+campaignName)+"/"+fileName+".xml";
             } else{
-                fileAddress = getCustomContentPath("Custom Campaigns\\"+campaignName)+"\\"+inSubFolder+"\\"+fileName+".xml";
+                fileAddress = getCustomContentPath("Custom Campaigns/"+campaignName)+"/"+inSubFolder+"/"+fileName+".xml";
             }
         }
         return fileAddress;
@@ -667,7 +667,7 @@ public static partial class Util{
         // Removing " Demo" here too makes the demo and the full game share one custom-content
         // folder.
         string exeName = gameName.Replace(" Demo", "");
-        string customContentPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\My Games\\" + exeName + "\\" + subFolder;
+        string customContentPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "/My Games/" + exeName + "/" + subFolder;
 			
         return customContentPath;
     }

@@ -13,7 +13,7 @@ namespace PGP
         /// Every template is read and written as "&lt;fileName&gt;.xml" inside this folder, so
         /// callers pass a bare name with no extension.
         /// </summary>
-        string directoryFullPath = Util.getCustomContentPath("Battle Templates\\");
+        string directoryFullPath = Util.getCustomContentPath("Battle Templates/");
 
         /// <summary>
         /// Writes the template to disk, overwriting any file of the same name.

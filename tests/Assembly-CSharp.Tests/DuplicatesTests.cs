@@ -15,7 +15,7 @@ public class DuplicatesTests
         Assert.Equal("XML/The Vengeance of Emma Strider/Maps/Introduction", Util.getPathForCampaignXML("The Vengeance of Emma Strider", "Introduction", "Maps"));
 
         Assert.True(Util.isCampaignACustomCampaign("My Campaign"));
-        Assert.EndsWith("\\Custom Campaigns\\My Campaign\\CampaignInfo.xml", Util.getPathForCampaignXML("My Campaign", "CampaignInfo", ""));
+        Assert.EndsWith("/Custom Campaigns/My Campaign/CampaignInfo.xml", Util.getPathForCampaignXML("My Campaign", "CampaignInfo", ""));
     }
 
     [Fact]
