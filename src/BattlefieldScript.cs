@@ -16,19 +16,19 @@ public partial class BattlefieldScript : MonoBehaviour
 	private ControllerScript controllerScript; //we need these to store a handy copy of their respective components
 	private ComputerBrain_Battle computerBrainScript;
 	
-	private List<Coroutine> moveExecutors; //a list that stores current move execution coroutines; clear when they finish, then poll and call conclude attack when empty
+	private List<Coroutine> moveExecutors = new List<Coroutine>(); //a list that stores current move execution coroutines; clear when they finish, then poll and call conclude attack when empty
 	
 	private bool waitingToEndCombatSequence; //an extra wait for animations, etc. that may take effect after moves have completed
 	private CharLeveler charLeveler;
 	private Color lightingTint;
-	private List<GameObject> particleFountains; //for ambient particle effects, like snow, rain, etc.
+	private List<GameObject> particleFountains = new List<GameObject>(); //for ambient particle effects, like snow, rain, etc.
 	
 	//cursor/targeting object setup
 	private GameObject selector;
 	private float selectorHeight;
 	private int lastSelectorPos;
-	private List<int> selectorCoords;
-	private List<List<int>> selectorConstrainedTo; //if not empty, the current range of movement permitted by the zone of control
+	private List<int> selectorCoords = new List<int>();
+	private List<List<int>> selectorConstrainedTo = new List<List<int>>(); //if not empty, the current range of movement permitted by the zone of control
 	
 	//mode variables
 	public bool gamePaused;
@@ -37,7 +37,7 @@ public partial class BattlefieldScript : MonoBehaviour
 	public bool combatZoomTriggered;
 	public bool concludedAttack;
 	public bool queuedCombatBark;
-	private List<int> queuedDeathMonologue; //outer list represents the player and inner list represents the unit(s) for that player
+	private List<int> queuedDeathMonologue = new List<int>(); //outer list represents the player and inner list represents the unit(s) for that player
 	private bool peopleDied; // if anyone died in the combat calculations, don't forget to check for death messages
 	private float counterAttackCheckWaitTimer;
 	
@@ -53,17 +53,17 @@ public partial class BattlefieldScript : MonoBehaviour
 	
 	//for unit go-to mode and controlled movement
 	private PausedMoveFinishData pausedMove;
-	public List<int> scriptedMovers;
+	public List<int> scriptedMovers = new List<int>();
 	private string selectSkillAfterMove;
-	private int talkToAfterMove;
-	private int useAfterMove;
-	private int doorAfterMove;
+	private int talkToAfterMove = -1;
+	private int useAfterMove = -1;
+	private int doorAfterMove = -1;
 	private int displayReticleOnSpace;
 	
 	//mode and variables for prebattle setup
 	public bool inDeployment;
 	private LoadedCharacter deployingUnit; 
-	private List<int> generatedDeploymentSpots; //procedural deployment; list of vector positions
+	private List<int> generatedDeploymentSpots = new List<int>(); //procedural deployment; list of vector positions
 	private int generatedDeploymentArmy;
 	
 	//stats of the battlefield itself to save recalculating it over and over
@@ -88,11 +88,11 @@ public partial class BattlefieldScript : MonoBehaviour
 	public string selectedSkill; //the skill the player has selected for attack (deployed skills are outside of combat)
 	public int selectSkillBtn; //which button is it? (default is "Attack")
 	
-	private List<Coroutine> waitToConcludeAttackRoutines; //when > 0, concluding the turn should wait until the list is empty
+	private List<Coroutine> waitToConcludeAttackRoutines = new List<Coroutine>(); //when > 0, concluding the turn should wait until the list is empty
 	
 	//keeping track of who moved/needs to move (for computer and player logic)
-	private List<int> unitsBeingMoved;
-	private List<int> unitsBeingKnockedBack;
+	private List<int> unitsBeingMoved = new List<int>();
+	private List<int> unitsBeingKnockedBack = new List<int>();
 	
 	//phase and turn tracker
 	public int moveTurn;
@@ -101,54 +101,54 @@ public partial class BattlefieldScript : MonoBehaviour
 	public bool startedFirstTurn; //flag for ComputerBrain_Battle
 	public string phaseName;
 	
-	private List<AttackInfo> attacksQueued;
-	private List<DamageInfo> damageQueued;
-	private List<VFXSFX> fxQueued;
-	private List<int> deathsQueued;
-	private List<LevelUpInfo> levelUpsQueued;
+	private List<AttackInfo> attacksQueued = new List<AttackInfo>();
+	private List<DamageInfo> damageQueued = new List<DamageInfo>();
+	private List<VFXSFX> fxQueued = new List<VFXSFX>();
+	private List<int> deathsQueued = new List<int>();
+	private List<LevelUpInfo> levelUpsQueued = new List<LevelUpInfo>();
 	
 	private int atkCheckCountdown;
-	private int atkCheckCountdownLength; //extra time to double check everything, just in case
+	private int atkCheckCountdownLength = 5; //extra time to double check everything, just in case
 	
 	//space info
-	private List<BattleSpace> terrain;
-	private List<List<LoadedCharacter>> units; //the 2D list that stores where units are on the map
-	private List<List<int>> spawnPoints; //each list in this list holds the integer VectorPos for each space that's valid for a team with that index+1 to start
+	private List<BattleSpace> terrain = new List<BattleSpace>();
+	private List<List<LoadedCharacter>> units = new List<List<LoadedCharacter>>(); //the 2D list that stores where units are on the map
+	private List<List<int>> spawnPoints = new List<List<int>>(); //each list in this list holds the integer VectorPos for each space that's valid for a team with that index+1 to start
 	
-	private List<ExpInfo> expToDistribute;
-	private List<TerrainTileScript> tileHolders;
-	private List<int> toGrayOut; //all the spaces in move range or selected tile's attack range and not in mouse icon range
-	public List<LoadedCharacter> removedUnits;
+	private List<ExpInfo> expToDistribute = new List<ExpInfo>();
+	private List<TerrainTileScript> tileHolders = new List<TerrainTileScript>();
+	private List<int> toGrayOut = new List<int>(); //all the spaces in move range or selected tile's attack range and not in mouse icon range
+	public List<LoadedCharacter> removedUnits = new List<LoadedCharacter>();
 	
 	//moving back and undo
-	private List<UndoInfo> undoStack;
+	private List<UndoInfo> undoStack = new List<UndoInfo>();
 
 	//list of unit/misc objects
-	private List<GameObject> unitObjects; //for the top-level unit holder object
-	private List<GameObject> vfxObjects; //for holding any and all current VFX
+	private List<GameObject> unitObjects = new List<GameObject>(); //for the top-level unit holder object
+	private List<GameObject> vfxObjects = new List<GameObject>(); //for holding any and all current VFX
 	
 	//tile objects
-	private List<GameObject> moveTileObjects; //we have to hold on to a list of tile objects, so we can toggle them on and off individually
-	private List<GameObject> deploymentTileObjects;
-	private List<GameObject> placerTileObjects;
-	private List<GameObject> dummyMoveTileObjects;
-	private List<GameObject> attackTileObjects;
-	private List<GameObject> dummyAttackTileObjects;
-	private List<GameObject> giveTileObjects;
-	private List<GameObject> talkTileObjects;
-	private List<GameObject> useTileObjects; //displays when the unit can use their skill or a map prop
-	private List<GameObject> doorTileObjects; //displays when the unit can open or close a door
-	private List<GameObject> objectiveTileObjects;
-	private List<GameObject> holdTileObjects;
+	private List<GameObject> moveTileObjects = new List<GameObject>(); //we have to hold on to a list of tile objects, so we can toggle them on and off individually
+	private List<GameObject> deploymentTileObjects = new List<GameObject>();
+	private List<GameObject> placerTileObjects = new List<GameObject>();
+	private List<GameObject> dummyMoveTileObjects = new List<GameObject>();
+	private List<GameObject> attackTileObjects = new List<GameObject>();
+	private List<GameObject> dummyAttackTileObjects = new List<GameObject>();
+	private List<GameObject> giveTileObjects = new List<GameObject>();
+	private List<GameObject> talkTileObjects = new List<GameObject>();
+	private List<GameObject> useTileObjects = new List<GameObject>(); //displays when the unit can use their skill or a map prop
+	private List<GameObject> doorTileObjects = new List<GameObject>(); //displays when the unit can open or close a door
+	private List<GameObject> objectiveTileObjects = new List<GameObject>();
+	private List<GameObject> holdTileObjects = new List<GameObject>();
 	
-	private List<GameObject> reticleObjects; //underneath a unit's feet, indicating whether they are active
+	private List<GameObject> reticleObjects = new List<GameObject>(); //underneath a unit's feet, indicating whether they are active
 
-	private List<FogTileScript> fogTileObjects;
+	private List<FogTileScript> fogTileObjects = new List<FogTileScript>();
 
 	//health bars; lists are parallel, because healthbars need to know which unit they belong to
-	private List<GameObject> staticHealthBars;
-	private List<GameObject> popupSpawners;
-	private List<GameObject> animBars;
+	private List<GameObject> staticHealthBars = new List<GameObject>();
+	private List<GameObject> popupSpawners = new List<GameObject>();
+	private List<GameObject> animBars = new List<GameObject>();
 
 
 	//Pass all necessary data to the Battlefield

@@ -1018,7 +1018,7 @@ public class CampaignEditor : MonoBehaviour
 		mapNames = new List<string>();
 		sceneTypes = new List<string>();
 		nextScenes = new Dictionary<string, string>();
-		string currCampaignPath = Util.getCustomContentPath(@"Custom Campaigns\" + Util.currCampaign + @"\Maps\");
+		string currCampaignPath = Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign + "/Maps/");
 		if (Directory.Exists(currCampaignPath))
 		{
 			string[] filePaths = Directory.GetFiles(currCampaignPath);
@@ -1026,7 +1026,7 @@ public class CampaignEditor : MonoBehaviour
 			{
 				// Names come from stripping the folder prefix and ".xml" from each full path. Any
 				// other file in Maps also becomes a scene name.
-				mapNames.Add(filePaths[i].Replace(Util.getCustomContentPath(@"Custom Campaigns\" + Util.currCampaign + @"\Maps\"), "").Replace(".xml", ""));
+				mapNames.Add(filePaths[i].Replace(Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign + "/Maps/"), "").Replace(".xml", ""));
 			}
 			// Introduction is removed and reinserted at 0. If the Maps folder has no
 			// Introduction.xml, the list still gains an Introduction entry whose type comes back
@@ -1310,7 +1310,7 @@ public class CampaignEditor : MonoBehaviour
 				// The clone is appended into the campaign's PremadeUnits.xml. The lists are
 				// rebuilt only when that write reports success, so a failed write leaves the
 				// screen unchanged.
-				if (cloneXML.addToExistingXML(Util.getCustomContentPath(@"Custom Campaigns\" + Util.currCampaign) + @"\", "PremadeUnits.xml", null, children, "loadID", "u", true)) 
+				if (cloneXML.addToExistingXML(Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/", "PremadeUnits.xml", null, children, "loadID", "u", true)) 
 				{
 					Logger.Log("  successfully cloned unit! rebuilding lists...");
 					playSound("menuSelect");
@@ -1473,17 +1473,17 @@ public class CampaignEditor : MonoBehaviour
 			{
 				// Characters are removed by loadID, items and skills by name, each with its own
 				// element tag in its file.
-				saveXML.removeFromExistingXML(Util.getCustomContentPath(@"Custom Campaigns\" + Util.currCampaign) + @"\", "PremadeUnits.xml", "loadID", characterLibrary[selectedCharNum]["loadID"], "u");
+				saveXML.removeFromExistingXML(Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/", "PremadeUnits.xml", "loadID", characterLibrary[selectedCharNum]["loadID"], "u");
 				buildUnitLibrary();
 			}
 			else if (deletingContentType == "Item") 
 			{
-				saveXML.removeFromExistingXML(Util.getCustomContentPath(@"Custom Campaigns\" + Util.currCampaign) + @"\", "Items.xml", "name", itemNames[selectedItemNum], "Item");
+				saveXML.removeFromExistingXML(Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/", "Items.xml", "name", itemNames[selectedItemNum], "Item");
 				buildItemLibrary();
 			}
 			else if (deletingContentType == "Skill") 
 			{
-				saveXML.removeFromExistingXML(Util.getCustomContentPath(@"Custom Campaigns\" + Util.currCampaign) + @"\", "Attacks.xml", "name", skillNames[selectedSkillNum], "Atk");
+				saveXML.removeFromExistingXML(Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/", "Attacks.xml", "name", skillNames[selectedSkillNum], "Atk");
 				buildSkillLibrary();
 			}
 			updateCharacterAndMapsText();
@@ -1732,7 +1732,7 @@ public class CampaignEditor : MonoBehaviour
 
 		// Persistent dialogue is rewritten as a whole file each save. verySeparateNodes stays
 		// empty.
-		if (saveXml.saveNewXML(Util.getCustomContentPath(@"Custom Campaigns\" + Util.currCampaign) + @"\", "PersistentDialogue.xml", parent, verySeparateNodes, scriptNodes, dialogueNodes))
+		if (saveXml.saveNewXML(Util.getCustomContentPath("Custom Campaigns/" + Util.currCampaign) + "/", "PersistentDialogue.xml", parent, verySeparateNodes, scriptNodes, dialogueNodes))
 		{
 			playSound("menuSelect");
 		}
@@ -1954,7 +1954,7 @@ public class CampaignEditor : MonoBehaviour
 
 	public async Task updateCampaign(Steamworks.Data.PublishedFileId fileID) 
 	{
-		string campaignPath = Util.getCustomContentPath(@"Custom Campaigns\" + selectedCampaign);
+		string campaignPath = Util.getCustomContentPath("Custom Campaigns/" + selectedCampaign);
 		Logger.Log("running updateCampaign() in CampaignEditor; selectedCampaign = " + selectedCampaign + ", campaignPath = " + campaignPath + ", currCampaignDesc = " + currCampaignDesc);
 		uploadingText.text = "Updating...";
 		bool success = await SteamManager.manager.updateCampaignAsync(fileID, campaignPath, selectedCampaign, currCampaignDesc, campaignPath + "/Thumbnail.jpg");
@@ -1968,7 +1968,7 @@ public class CampaignEditor : MonoBehaviour
 
 	public async Task uploadCampaign()
 	{
-		string campaignPath = Util.getCustomContentPath(@"Custom Campaigns\" + selectedCampaign);
+		string campaignPath = Util.getCustomContentPath("Custom Campaigns/" + selectedCampaign);
 		Logger.Log("running uploadCampaign() in CampaignEditor; selectedCampaign = " + selectedCampaign + ", campaignPath = " + campaignPath + ", currCampaignDesc = " + currCampaignDesc);
 		uploadingText.text = "Uploading...";
 		bool success = await SteamManager.manager.uploadCampaignAsync(campaignPath, selectedCampaign, currCampaignDesc, campaignPath + "/Thumbnail.jpg");
@@ -1989,7 +1989,7 @@ public class CampaignEditor : MonoBehaviour
 		{
 			if (newDesc.Length > 0)
 			{
-				string newPath = Util.getCustomContentPath(@"Custom Campaigns\" + chosenName);
+				string newPath = Util.getCustomContentPath("Custom Campaigns/" + chosenName);
 				if (!Directory.Exists(newPath))
 				{
 					// Names with any of : \ | / ? . ; , * are rejected because the name becomes a
@@ -2000,13 +2000,13 @@ public class CampaignEditor : MonoBehaviour
 						// Subfolders must exist before the default files and placeholder images
 						// are copied or written into them.
 						Directory.CreateDirectory(newPath);
-						Directory.CreateDirectory(newPath + @"\Maps");
-						Directory.CreateDirectory(newPath + @"\Item Images");
-						Directory.CreateDirectory(newPath + @"\Object Images");
-						Directory.CreateDirectory(newPath + @"\Skill Images");
-						Directory.CreateDirectory(newPath + @"\Backgrounds");
-						Directory.CreateDirectory(newPath + @"\Sound");
-						Directory.CreateDirectory(newPath + @"\Music");
+						Directory.CreateDirectory(newPath + "/Maps");
+						Directory.CreateDirectory(newPath + "/Item Images");
+						Directory.CreateDirectory(newPath + "/Object Images");
+						Directory.CreateDirectory(newPath + "/Skill Images");
+						Directory.CreateDirectory(newPath + "/Backgrounds");
+						Directory.CreateDirectory(newPath + "/Sound");
+						Directory.CreateDirectory(newPath + "/Music");
 
 						SaveXML saveXML = new SaveXML();
 
@@ -2015,14 +2015,14 @@ public class CampaignEditor : MonoBehaviour
 						saveXML.saveCopyOfXML("_Defaults/Attacks", newPath, "Attacks.xml");
 						saveXML.saveCopyOfXML("_Defaults/PortraitData", newPath, "PortraitData.xml");
 						saveXML.saveCopyOfXML("_Defaults/PremadeUnits", newPath, "PremadeUnits.xml");
-						saveXML.saveCopyOfXML("_Defaults/Maps/Introduction", newPath + @"\Maps", "Introduction.xml");
+						saveXML.saveCopyOfXML("_Defaults/Maps/Introduction", newPath + "/Maps", "Introduction.xml");
 						saveXML.saveCopyOfXML("_Defaults/CustomAssetInfo", newPath, "CustomAssetInfo.xml");
-						saveXML.saveCopyOfXML("_Defaults/Backgrounds/CustomAssetInfo", newPath + @"\Backgrounds", "CustomAssetInfo.xml");
-						saveXML.saveCopyOfXML("_Defaults/Sound/CustomAssetInfo", newPath + @"\Sound", "CustomAssetInfo.xml");
-						saveXML.saveCopyOfXML("_Defaults/Music/CustomAssetInfo", newPath + @"\Music", "CustomAssetInfo.xml");
-						saveXML.saveCopyOfXML("_Defaults/Item Images/CustomAssetInfo", newPath + @"\Item Images", "CustomAssetInfo.xml");
-						saveXML.saveCopyOfXML("_Defaults/Skill Images/CustomAssetInfo", newPath + @"\Skill Images", "CustomAssetInfo.xml");
-						saveXML.saveCopyOfXML("_Defaults/Object Images/CustomAssetInfo", newPath + @"\Object Images", "CustomAssetInfo.xml");
+						saveXML.saveCopyOfXML("_Defaults/Backgrounds/CustomAssetInfo", newPath + "/Backgrounds", "CustomAssetInfo.xml");
+						saveXML.saveCopyOfXML("_Defaults/Sound/CustomAssetInfo", newPath + "/Sound", "CustomAssetInfo.xml");
+						saveXML.saveCopyOfXML("_Defaults/Music/CustomAssetInfo", newPath + "/Music", "CustomAssetInfo.xml");
+						saveXML.saveCopyOfXML("_Defaults/Item Images/CustomAssetInfo", newPath + "/Item Images", "CustomAssetInfo.xml");
+						saveXML.saveCopyOfXML("_Defaults/Skill Images/CustomAssetInfo", newPath + "/Skill Images", "CustomAssetInfo.xml");
+						saveXML.saveCopyOfXML("_Defaults/Object Images/CustomAssetInfo", newPath + "/Object Images", "CustomAssetInfo.xml");
 
 						// Runs after the default CampaignInfo.xml is copied, so it replaces that
 						// copy with the chosen name and description.
@@ -2132,7 +2132,7 @@ public class CampaignEditor : MonoBehaviour
 		children.Add(name);
 		children.Add(desc);
 		children.Add(firstSceneNode);
-		bool savedSuccessfully = saveXML.saveNewXML(Util.getCustomContentPath(@"Custom Campaigns\" + newName) + @"\", "CampaignInfo.xml", parent, children);
+		bool savedSuccessfully = saveXML.saveNewXML(Util.getCustomContentPath("Custom Campaigns/" + newName) + "/", "CampaignInfo.xml", parent, children);
 		Logger.Log("   savedSuccessfully = " + savedSuccessfully);
 	}
 
@@ -2177,8 +2177,8 @@ public class CampaignEditor : MonoBehaviour
 			{
 				if (chosenName != selectedCampaign)
 				{
-					string oldPath = Util.getCustomContentPath(@"Custom Campaigns\" + selectedCampaign);
-					string newPath = Util.getCustomContentPath(@"Custom Campaigns\" + chosenName);
+					string oldPath = Util.getCustomContentPath("Custom Campaigns/" + selectedCampaign);
+					string newPath = Util.getCustomContentPath("Custom Campaigns/" + chosenName);
 					if (!Directory.Exists(newPath))
 					{
 						if (!chosenName.Contains(":") && !chosenName.Contains(@"\") && !chosenName.Contains("|") && !chosenName.Contains("/") && !chosenName.Contains("?") && !chosenName.Contains(".") && !chosenName.Contains(";") && !chosenName.Contains(",") && !chosenName.Contains("*"))
@@ -2247,11 +2247,11 @@ public class CampaignEditor : MonoBehaviour
 	private void getCampaigns()
 	{
 		Logger.Log("   finding subdirectories in Custom Campaigns!");
-		string[] campaignPathNames = Directory.GetDirectories(Util.getCustomContentPath(@"Custom Campaigns\"));
+		string[] campaignPathNames = Directory.GetDirectories(Util.getCustomContentPath("Custom Campaigns/"));
 		campaignNames = new List<string>();
 		foreach (string campaignPath in campaignPathNames)
 		{
-			campaignNames.Add(campaignPath.Replace(Util.getCustomContentPath(@"Custom Campaigns\"), ""));
+			campaignNames.Add(campaignPath.Replace(Util.getCustomContentPath("Custom Campaigns/"), ""));
 		}
 		List<CampaignInfo> campaignInfos = new List<CampaignInfo>();
 		for (int i = 0; i < campaignNames.Count; i++) 

@@ -16,26 +16,26 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge{
 		Color defaultLightingColor;
 		float defaultLightingIntensity;
 		public WeatherScript weatherScript;
-		List<Condition> deploymentConditions;
-		int nowDeploying;
+		List<Condition> deploymentConditions = new List<Condition>();
+		int nowDeploying = -1;
 
 		bool timesOut;
 		float timeOutTimer;
 		float timeOutMax;
 
 		int mainPlayerArmy;
-		List<int> armiesToSave;
+		List<int> armiesToSave = new List<int>();
 
 		public BattleGen battleGenerator;
 		int currMapSeed;
 		int battleStartSlot; //keep track of slot number for start of battle (for resetting to battle start)
 
-		List<LoadedCharacter> loadedCharacters;
-		List<LoadedCharacter> saveCharacters;
-		public Dictionary<int,List<Item>> commonInventories;
-		List<List<string>> removedUnitSpawns;
-		List<string> loadedHolds;
-		List<List<int>> loadedObjectiveReticles;
+		List<LoadedCharacter> loadedCharacters = new List<LoadedCharacter>();
+		List<LoadedCharacter> saveCharacters = new List<LoadedCharacter>();
+		public Dictionary<int,List<Item>> commonInventories = new Dictionary<int,List<Item>>();
+		List<List<string>> removedUnitSpawns = new List<List<string>>();
+		List<string> loadedHolds = new List<string>();
+		List<List<int>> loadedObjectiveReticles = new List<List<int>>();
 		bool forcedStartData;
 		
 		public bool inBattle;
@@ -43,7 +43,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge{
 		
 		bool finishedLoading;
 		bool autolooting;
-		List<string> autoLooted;
+		List<string> autoLooted = new List<string>();
 
 	//cursor stuff
 		bool lastShowGridValue;
@@ -119,7 +119,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge{
 		public CanvasGroup autoEquipYesNoWindowCG;
 		public TextMeshProUGUI autoEquipYesNoWindowText;
 		bool barSkills;
-		List<string> barSkillsExceptions;
+		List<string> barSkillsExceptions = new List<string>();
 		LoadedCharacter concerningUnit;
 		Item concerningItem;
 		MoveData concerningMove;
@@ -157,7 +157,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge{
 		public Button useButton;
 		public Button doorButton;
 		public Button terrainInspectorButton;
-		List<string> buttonSkillsList;
+		List<string> buttonSkillsList = new List<string>();
 		public GameObject actionsMenuPortrait;
 		public Button skillButton1;
 		public Button skillButton2;
@@ -180,18 +180,18 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge{
 		public Button prevSkillsBtn;
 		public Button nextSkillsBtn;
 		int skillsPerPage;
-		List<Button> skillButtons;
-		List<Image> buttonNumbers;
-		List<GameObject> tooltips;
+		List<Button> skillButtons = new List<Button>();
+		List<Image> buttonNumbers = new List<Image>();
+		List<GameObject> tooltips = new List<GameObject>();
 		
 		string nextSceneName;
-		string defeatSceneName;
+		string defeatSceneName = "";
 		string levelMusic;
 		string resumeMusic;
-		List<string> resumeLoops;
+		List<string> resumeLoops = new List<string>();
 
 		public GamepadMenuNavigator menuNavigator;
-		List<UnityEngine.Coroutine> padNavExecutors;
+		List<UnityEngine.Coroutine> padNavExecutors = new List<UnityEngine.Coroutine>();
 		bool movedSelector;
 		public float updateAxisTiming;
 		float updateAxisTimer;
@@ -288,7 +288,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge{
 	//battle stuff
 		int currArmyNum;
 		int previousArmyNum;
-		int moveTurn;
+		int moveTurn = -1;
 		int previousMoveTurn;
 		int absoluteTurn;
 		int roundsPassed;
@@ -310,21 +310,21 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge{
 		int totalToPlace;
 		
 		//used to get combat prediction for multiple possible attack targets at once for AI's tracking
-		List<int> attackTargetingOrder; //indexes of armyInfo, to determine the order of attack calcs for each army
+		List<int> attackTargetingOrder = new List<int>(); //indexes of armyInfo, to determine the order of attack calcs for each army
 		
 		//level info contains conditions, victory, and defeat subclasses
 		bool appliedStartingConditions;
-		List<ArmyInfo> armyInfo;
-		List<Condition> conditions;
-		List<Condition> onLoadedConditions;
-		List<string> objectives;
+		List<ArmyInfo> armyInfo = new List<ArmyInfo>();
+		List<Condition> conditions = new List<Condition>();
+		List<Condition> onLoadedConditions = new List<Condition>();
+		List<string> objectives = new List<string>();
 		bool explorationMode; //only relevant for objectives derived from `Rout` conditions
 		public string deathRules;
-		Dictionary<int,bool> killAllVictory; //track which armies have been defeated
-		List<List<int>> armiesToDefeat;
-		List<List<int>> unitsToProtect;
-		List<List<int>> unitsToCapture;
-		List<List<int>> delayManeuvers;
+		Dictionary<int,bool> killAllVictory = new Dictionary<int,bool>(); //track which armies have been defeated
+		List<List<int>> armiesToDefeat = new List<List<int>>();
+		List<List<int>> unitsToProtect = new List<List<int>>();
+		List<List<int>> unitsToCapture = new List<List<int>>();
+		List<List<int>> delayManeuvers = new List<List<int>>();
 		bool saveable;
 		int auraForVictory;
 		int moraleForVictory;
@@ -332,23 +332,23 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge{
 		float defeatFraction;
 		
 		//for dialogue and scripts
-		List<Dialogue> loadedDialogue;
-		List<Script> loadedScripts;
-		List<string> removedDialogue; //when a Dialogue gets removed from the available ones
+		List<Dialogue> loadedDialogue = new List<Dialogue>();
+		List<Script> loadedScripts = new List<Script>();
+		List<string> removedDialogue = new List<string>(); //when a Dialogue gets removed from the available ones
 		bool runComputerBrainBattleAfterDialogue;
 		bool showTurnBoxAfterDialogue;
 		
-		List<List<string>> talkers; //just the names of talkers
-		List<List<LoadedCharacter>> pairsOfViableTalkers; //talkers (outer index) and their viable targets with the Talk skills (inner index)
+		List<List<string>> talkers = new List<List<string>>(); //just the names of talkers
+		List<List<LoadedCharacter>> pairsOfViableTalkers = new List<List<LoadedCharacter>>(); //talkers (outer index) and their viable targets with the Talk skills (inner index)
 		bool canTalk;
 		bool recompileTalkers;
-		List<LoadedCharacter> useTriggerUnits; //for activating a Script from a dialogue trigger box with Use
+		List<LoadedCharacter> useTriggerUnits = new List<LoadedCharacter>(); //for activating a Script from a dialogue trigger box with Use
 		bool canUse;
-		List<LoadedCharacter> doorUnits;
+		List<LoadedCharacter> doorUnits = new List<LoadedCharacter>();
 
-		List<DialogueInfo> dialogueTriggered;
-		List<int> dialogueToIgnoreThisTurn;
-		List<int> dialogueToRemove;
+		List<DialogueInfo> dialogueTriggered = new List<DialogueInfo>();
+		List<int> dialogueToIgnoreThisTurn = new List<int>();
+		List<int> dialogueToRemove = new List<int>();
 
 		bool pausedExecution;
 		float waitTimer;

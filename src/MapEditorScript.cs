@@ -57,8 +57,8 @@ public partial class MapEditorScript : MonoBehaviour
 	int lastDraggedOver;
 
 	//tileset data
-	List<string> baseHazardTiles;
-	List<string> hazardTilesets;
+	List<string> baseHazardTiles = new List<string>() { "chasm", "lava", "water" };
+	List<string> hazardTilesets = new List<string>() { "Chasm", "Lava", "Water" };
 	string paintSet;
 	string paintID;
 	string swatchName;
@@ -79,7 +79,7 @@ public partial class MapEditorScript : MonoBehaviour
 	/// These lists collect spaces waiting for a later pass rather than handling them on each edit.
 	/// </summary>
 	List<int> flaggedForBakeCheck;
-	List<int> flaggedForFillCliffCheck;
+	List<int> flaggedForFillCliffCheck = new List<int>();
 	Dictionary<string, int> tilesetCount;
 	[SerializeField] List<BattleSpace> terrain;
 	List<List<LoadedCharacter>> units;
@@ -87,9 +87,9 @@ public partial class MapEditorScript : MonoBehaviour
 	/// Keyed by id, so two units sharing an id would share one entry.
 	/// </summary>
 	Dictionary<int, ExtraUnitData> unitExtraData; //deals with army, inventory, etc, indexed by id
-	List<LightInfo> lightData;
-	List<GameObject> lights;
-	List<GameObject> particleFountains;
+	List<LightInfo> lightData = new List<LightInfo>();
+	List<GameObject> lights = new List<GameObject>();
+	List<GameObject> particleFountains = new List<GameObject>();
 
 	Color whiteBase;
 	Color reddedOut;
@@ -133,7 +133,7 @@ public partial class MapEditorScript : MonoBehaviour
 
 	//tooltips
 	public Canvas tooltipsCanvas;
-	List<GameObject> tooltips;
+	List<GameObject> tooltips = new List<GameObject>();
 	bool typingWindowOpen;
 
 	//new map window
@@ -149,7 +149,7 @@ public partial class MapEditorScript : MonoBehaviour
 	public NumberPickerScript genMaxHeightPicker;
 	public NumberPickerScript genSmoothingPicker;
 	public TextPickerScript genLogicPicker;
-	List<string> genLogicTypes;
+	List<string> genLogicTypes = new List<string>() { "Open", "Dungeon" };
 
 	public TMP_InputField genObjs1NumField;
 	public TMP_InputField genObjs1TypesField;
@@ -188,8 +188,8 @@ public partial class MapEditorScript : MonoBehaviour
 	/// Filled from the generation fields each time and only read while the generation window's data
 	/// is handed over.
 	/// </summary>
-	List<ProcGenObjGroup> objectsToGenerate; //only needed temporarily to pass data to procGenWindow
-	List<ProcGenArmyGroup> armiesToGenerate; //only needed temporarily to pass data to procGenWindow
+	List<ProcGenObjGroup> objectsToGenerate = new List<ProcGenObjGroup>(); //only needed temporarily to pass data to procGenWindow
+	List<ProcGenArmyGroup> armiesToGenerate = new List<ProcGenArmyGroup>(); //only needed temporarily to pass data to procGenWindow
 
 	public CheckBoxScript genGrassCheckBox;
 	public CheckBoxScript genDirtCheckBox;
@@ -247,8 +247,8 @@ public partial class MapEditorScript : MonoBehaviour
 	public PredictiveTextResultsScript predictiveConditions8;
 	public PredictiveTextResultsScript predictiveConditions9;
 	public PredictiveTextResultsScript predictiveConditions10;
-	List<string> conditionTypes;
-	List<Dictionary<string, string>> conditionGuides;
+	List<string> conditionTypes = new List<string>();
+	List<Dictionary<string, string>> conditionGuides = new List<Dictionary<string, string>>();
 	public TextMeshProUGUI conditionsDescText;
 
 	public LoadSceneWindowScript loadSceneWindowScript;
@@ -295,10 +295,10 @@ public partial class MapEditorScript : MonoBehaviour
 	/// <summary>
 	/// Holds the 31 unit buttons declared above, so at most that many entries fit on one page.
 	/// </summary>
-	List<ButtonGenericScript> unitButtons;
+	List<ButtonGenericScript> unitButtons = new List<ButtonGenericScript>();
 	int newUnitPage;
 	int newUnitTotalPages;
-	int newUnitsPerPage;
+	int newUnitsPerPage = 31;
 	public NumberPickerScript unitPagePicker;
 
 	//generated unit window
@@ -355,10 +355,10 @@ public partial class MapEditorScript : MonoBehaviour
 	/// Holds the 31 object buttons declared above, with the same per-page limit as the unit
 	/// buttons.
 	/// </summary>
-	List<ButtonGenericScript> objButtons;
+	List<ButtonGenericScript> objButtons = new List<ButtonGenericScript>();
 	int newObjPage;
 	int newObjTotalPages;
-	int newObjsPerPage;
+	int newObjsPerPage = 31;
 	public NumberPickerScript objPagePicker;
 
 	//unit properties window
@@ -387,11 +387,11 @@ public partial class MapEditorScript : MonoBehaviour
 	public TMP_InputField lightBPropertyField;
 	public Image lightColorSwatch;
 	public TextPickerScript lightAnimPicker;
-	List<string> lightAnimChoices;
+	List<string> lightAnimChoices = new List<string>() { "Static", "Flicker", "Pulse" };
 
 	//items window
 	public CanvasGroup itemsBoxWindowCG;
-	List<Item> nonGeneratedItems;
+	List<Item> nonGeneratedItems = new List<Item>();
 	public ItemMenuScript itemsMenuUnit;
 
 	//delete menu
@@ -427,8 +427,8 @@ public partial class MapEditorScript : MonoBehaviour
 	/// Serialized so it shows in the inspector. It is still rebuilt by the editor's own map code.
 	/// </summary>
 	[SerializeField] List<GameObject> tileObjects;
-	List<CliffFill> cliffFillObjects;
-	List<GameObject> unitObjects;
+	List<CliffFill> cliffFillObjects = new List<CliffFill>();
+	List<GameObject> unitObjects = new List<GameObject>();
 
 	List<MapEditorUndoInfo> undoStack;
 
@@ -489,8 +489,8 @@ public partial class MapEditorScript : MonoBehaviour
 	float rotationPanCoeff;
 	float rotationPanMag;
 
-	float spaceSize; //landscape size
-	float elevHeightUnit; //landscape height increment
+	float spaceSize = 2f; //landscape size
+	float elevHeightUnit = 0.5f; //landscape height increment
 	float spaceOffset; //tilted and ortho camera position offset
 	float heightOffset; //topdown camera position offset
 

@@ -1,6 +1,7 @@
 // Stands in for Unity's player: loads a scene by name and runs its scripts frame by frame.
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 /// <summary>
@@ -86,13 +87,18 @@ public static class Player
         if (!string.IsNullOrEmpty(path)) Directory.CreateDirectory(path);
     }
 
-    /// <summary>The repo's Resources folder: beside Assembly-CSharp.csproj, above the working folder or the Player.</summary>
+    /// <summary>The repo's Resources folder: beside Assembly-CSharp.csproj, above the working folder, the Player or (built elsewhere, --artifacts-path) its source.</summary>
     public static string FindResources()
     {
-        foreach (string start in new string[] { Environment.CurrentDirectory, AppContext.BaseDirectory })
+        foreach (string start in new string[] { Environment.CurrentDirectory, AppContext.BaseDirectory, SourceFolder() })
             for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                 if (File.Exists(Path.Combine(dir.FullName, "Assembly-CSharp.csproj")))
                     return Path.Combine(dir.FullName, "Resources");
         return Path.Combine(Environment.CurrentDirectory, "Resources");
+    }
+
+    static string SourceFolder([CallerFilePath] string sourceFile = "")
+    {
+        return Path.GetDirectoryName(sourceFile);
     }
 }

@@ -65,7 +65,7 @@ public class LibraryStandInTests : IDisposable
         Host.LogToConsole = false;
         Player.Load("Title Screen");
         string campaign = "Sky Keep";
-        string campaignPath = Util.getCustomContentPath(@"Custom Campaigns\" + campaign);
+        string campaignPath = Util.getCustomContentPath("Custom Campaigns/" + campaign);
         Directory.CreateDirectory(campaignPath);
         File.WriteAllText(Path.Combine(campaignPath, "Items.xml"), "<Items/>");
         File.WriteAllBytes(campaignPath + "/Thumbnail.jpg", new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
@@ -89,9 +89,11 @@ public class LibraryStandInTests : IDisposable
         screen.clickedDownloadButton();
         for (int f = 0; f < 120; f++) Player.Frame();
 
-        Assert.StartsWith("<b>Success!</b> Downloaded to ", screen.selectedText.text);
+        // moved out of the Workshop's folder into the custom campaigns
+        Assert.Equal("<b>Success!</b> Downloaded to Documents > My Games > " + Util.getGameName() + " > Custom Campaigns.", screen.selectedText.text);
         string workshopStore = Path.Combine("Workshop", "items");
         string downloaded = Directory.GetFiles(temp, "Items.xml", SearchOption.AllDirectories).Single(f => !f.Contains(workshopStore));
+        Assert.Equal(campaignPath + "/Items.xml", downloaded);
         Assert.Equal("<Items/>", File.ReadAllText(downloaded));
     }
 }

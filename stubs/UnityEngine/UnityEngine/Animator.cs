@@ -17,6 +17,8 @@ namespace UnityEngine
         public void SetTrigger(string name) { triggers.Add(name); }
         public void ResetTrigger(string name) { triggers.Remove(name); }
         public void SetBool(string name, bool value) { bools[name] = value; }
+        // A trigger reads as true until a transition consumes it (or ResetTrigger).
+        public bool GetBool(string name) { bool value; return triggers.Contains(name) || (bools.TryGetValue(name, out value) && value); }
 
         public void Play(string stateName, int layer, float normalizedTime)
         {

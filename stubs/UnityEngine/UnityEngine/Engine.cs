@@ -21,6 +21,13 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            // The objects of the run before are gone, as when a process ends: what the scripts'
+            // static fields still hold of them compares equal to null.
+            foreach (GameObject go in objects)
+            {
+                foreach (Component c in go.components) c.destroyed = true;
+                go.destroyed = true;
+            }
             objects.Clear();
             coroutines.Clear();
             pendingDestroy.Clear();
@@ -483,10 +490,11 @@ namespace UnityEngine
             return go;
         }
 
-        // A placeholder asked for a component it lacks answers a new one, set up like its serialized fields.
+        // A placeholder asked for a component it lacks answers a new one, set up like its serialized fields;
+        // a prefab's placeholder never answers a root script of another scene (see IsRootOfOtherScene).
         internal static Component AddForPlaceholder(GameObject go, Type type)
         {
-            if (!CanAdd(type)) return null;
+            if (!CanAdd(type) || (go.loadedIn == 0 && IsRootOfOtherScene(type))) return null;
             return AddComponent(go, type, true);
         }
 
@@ -501,8 +509,8 @@ namespace UnityEngine
         // object named after the field); a script field gets the scene's root object with that
         // script (in a prefab: that script in the prefab), else that script on a new placeholder
         // child -- on the scene's root objects and the two levels below them (in a prefab likewise),
-        // not deeper, so a scene does not pull in every script the game has; and never in a prefab when the scene has
-        // that script, since a prefab cannot refer to scene objects. Arrays and lists stay empty,
+        // not deeper, so a scene does not pull in every script the game has; never in a prefab when the scene has
+        // that script, since a prefab cannot refer to scene objects; and never a root script of another scene. Arrays and lists stay empty,
         // strings empty, serializable classes new, as the engine deserializes them.
         internal static void Fill(Component c)
         {
@@ -535,7 +543,7 @@ namespace UnityEngine
                 {
                     Component existing = FindScript(c.owner, ft);
                     if (existing != null) return existing;
-                    if (depth >= 2 || (c.owner.loadedIn == 0 && FindInScene(ft, 0) != null)) return null;
+                    if (depth >= 2 || (c.owner.loadedIn == 0 && FindWholeInScene(ft) != null) || IsRootOfOtherScene(ft)) return null;
                 }
                 GameObject child = Child(c, fieldName);
                 return typeof(Transform).IsAssignableFrom(ft) ? ReplaceTransform(child, ft) : AddComponent(child, ft, true);
@@ -545,6 +553,17 @@ namespace UnityEngine
             Object blank = (Object)Activator.CreateInstance(ft, true);
             blank.name = fieldName;
             return blank;
+        }
+
+        // A script that is a root of another scene (Host.Scenes) and not of the loaded one: that
+        // scene's own object, which does not exist in this scene.
+        static bool IsRootOfOtherScene(Type type)
+        {
+            Type[] own;
+            if (Host.Scenes.TryGetValue(SceneManagement.SceneManager.activeScene, out own) && Array.IndexOf(own, type) >= 0) return false;
+            foreach (Type[] roots in Host.Scenes.Values)
+                if (Array.IndexOf(roots, type) >= 0) return true;
+            return false;
         }
 
         static GameObject Child(Component c, string fieldName)
@@ -573,12 +592,14 @@ namespace UnityEngine
             return null;
         }
 
-        // A live component of the type on a scene object (of the given scene load, or any when 0).
-        static Component FindInScene(Type type, int loadedIn)
+        // A live component of the type on an object of its own (depth 0: a scene's root object, an
+        // instantiated prefab, an object a script made); a part placeholder made for another script's
+        // field belongs to that script, and a prefab has its own parts of the same kind.
+        static Component FindWholeInScene(Type type)
         {
             foreach (GameObject go in objects)
             {
-                if (go.destroyed || (loadedIn != 0 && go.loadedIn != loadedIn)) continue;
+                if (go.destroyed || go.depth != 0) continue;
                 foreach (Component c in go.components)
                     if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             }

@@ -120,6 +120,34 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Every live component of type T on an object of the scene (kept objects too).</summary>
+        public static List<T> FindAll<T>() where T : Component
+        {
+            List<T> found = new List<T>();
+            foreach (GameObject go in Engine.objects)
+            {
+                if (go.destroyed) continue;
+                foreach (Component c in go.components)
+                    if (c is T && !c.destroyed) found.Add((T)c);
+            }
+            return found;
+        }
+
+        /// <summary>
+        /// A placeholder child of a scene object, for the scene content that loading does not reach
+        /// (the script fields of objects below the first levels stay empty): it stands for a child
+        /// object of the scene and answers the components asked of it, as the loaded placeholders do.
+        /// </summary>
+        public static GameObject NewPlaceholderChild(GameObject parent, string name)
+        {
+            GameObject child = Engine.NewPlaceholder(name, parent.inScene);
+            child.loadedIn = parent.loadedIn;
+            child.depth = parent.depth + 1;
+            child.transformComponent.parentTransform = parent.transformComponent;
+            parent.transformComponent.children.Add(child.transformComponent);
+            return child;
+        }
+
         /// <summary>Seeds UnityEngine.Random for a repeatable run.</summary>
         public static void Seed(int seed)
         {

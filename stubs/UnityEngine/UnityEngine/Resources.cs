@@ -25,6 +25,8 @@ namespace UnityEngine
                 if (Array.IndexOf(imageExtensions, ext) >= 0) return LoadTexture(path, file);
                 if (Array.IndexOf(audioExtensions, ext) >= 0) return Cached(path, typeof(AudioClip), () => new AudioClip());
             }
+            // a path on the disk (the game's custom-content files) is no asset: null, as the engine answers
+            if (Path.IsPathRooted(path)) return null;
             int slash = path.IndexOf('/');
             if (slash > 0 && Host.ResourcesPath != null && Directory.Exists(Path.Combine(Host.ResourcesPath, path.Substring(0, slash))))
                 return null;

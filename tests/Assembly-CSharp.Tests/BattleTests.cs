@@ -1,0 +1,268 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Job 8: a battle, started as TitleScreenScript.newGame starts a campaign whose first scene is a
+// battle (Util.resetGameValues, the starter save, the scene type that LoadLevel.getSceneType reads),
+// on a custom campaign made here: a one-row map, the premade units "Hero" (army 0, human) and
+// "Brute" (army 1, computer) of Resources/XML/PremadeUnits.xml and the skill "Strike" of
+// Resources/XML/Attacks.xml. The player's part goes through the handlers the game gives it: the turn
+// box's click, the hovered tile and the Submit of the selector (overTile, selectCurrSpace: a unit
+// is selected, a move tile or an attack tile clicked), the skill button's click and End Turn.
+public class BattleTests : IDisposable
+{
+    readonly string root = Path.Combine(Path.GetTempPath(), "battle-" + Guid.NewGuid().ToString("N"));
+    readonly string home = Environment.GetEnvironmentVariable("HOME");
+    ControllerScript controller;
+    BattlefieldScript field;
+
+    public void Dispose()
+    {
+        Host.Reset();
+        Environment.SetEnvironmentVariable("HOME", home);
+        if (Directory.Exists(root)) Directory.Delete(root, true);
+    }
+
+    [Fact]
+    public void MoveAttackEndTurnComputerTurnVictoryAndExperience()
+    {
+        StartBattle(4, "0,0,Hero,0,0,Right,None", "0,1,Brute,0,3,Left,None");
+        LoadedCharacter hero = At(0, 0);
+        Assert.Equal("Ada Hale", hero.getName());
+
+        Click(0, 0);                        // select her
+        Click(0, 2);                        // her move tile beside the enemy
+        Frames(200);
+        Assert.Equal(hero.uniqueID, At(0, 2).uniqueID);
+
+        UseSkillOn(0, 3);                   // Strike: Strength 8 x strDmgFactor 1
+        Assert.Equal(8, At(0, 3).stats["Damage"]);
+        Assert.Equal(12, Unit(hero).stats["Experience"]);
+
+        controller.endTurnButtonClicked();  // the computer's turn: the enemy strikes, its turn ends
+        Frames(1500);
+        Assert.Equal(4, Unit(hero).stats["Damage"]);
+        Assert.Equal(-1, controller.winningArmy);
+
+        controller.turnBox.boxClicked();    // the player's second turn
+        Frames(10);
+        Click(0, 2);
+        UseSkillOn(0, 3);                   // the enemy falls: army 0 wins
+        Assert.Null(At(0, 3));
+        Assert.Equal(0, controller.winningArmy);
+        Assert.Equal(51, Unit(hero).stats["Experience"]);
+
+        // "Continue" (twice: the first click ends the tally) goes to the level's nextbattle and
+        // saves the player's army with what it gained
+        controller.victoryBox.boxClicked();
+        controller.victoryBox.boxClicked();
+        Assert.Equal("After", Util.currScene);
+        SavedGame saved = SaveLoad.loadGame(0, false);
+        LoadedCharacter kept = new LoadedCharacter();
+        kept.convert(saved.savedCharacters.Find(c => c.uniqueID == hero.uniqueID));
+        Assert.Equal(51, kept.stats["Experience"]);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AUnitMovesOnlyWithinItsSpeed()
+    {
+        StartBattle(6, "0,0,Hero,0,0,Right,None", "0,1,Brute,0,5,Left,None");
+        int hero = At(0, 0).uniqueID;
+        Click(0, 0);
+        Click(0, 4);                        // four spaces: beyond her Speed 3, no move tile there
+        Frames(100);
+        Assert.Equal(hero, At(0, 0).uniqueID);
+        Click(0, 3);                        // three spaces
+        Frames(200);
+        Assert.Equal(hero, At(0, 3).uniqueID);
+        Assert.Null(At(0, 0));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AStrikeInTheBackDealsHalfAgainAsMuch()
+    {
+        // the enemy faces away (Right): Strike's backstab multiplier, 1.5 x 8, fells its 12 Health
+        StartBattle(4, "0,0,Hero,0,1,Right,None", "0,1,Brute,0,2,Right,None");
+        int brute = At(0, 2).uniqueID;
+        Click(0, 1);
+        UseSkillOn(0, 2);
+        Assert.Null(At(0, 2));
+        Assert.Contains("    unit " + brute + " Damage is now 12, with endHealth of 0/12 from startHealth of 12/12; wasCharacterHurt = True", Logger.consoleLog);
+        Assert.Equal(0, controller.winningArmy);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void SurrenderIsADefeatThatGoesBackToTheLastSave()
+    {
+        StartBattle(4, "0,0,Hero,0,0,Right,None", "0,1,Brute,0,3,Left,None");
+        controller.surrender();             // the actions menu's Surrender
+        Frames(60);
+        controller.victoryBox.boxClicked();
+        controller.victoryBox.boxClicked();
+        Assert.Contains("   no defeatSceneName detected; goToSceneInsteadOfLoading = False", Logger.consoleLog);
+        Frames(120);                        // the fade out, then the saved game's scene
+        Assert.Equal("Battle", Host.ActiveScene);
+        Assert.NotSame(controller, Host.Find<ControllerScript>());
+        Assert.Equal("Ada Hale", Host.Find<BattlefieldScript>().getTopTargetDataAtCoords(0, 0).getName());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AHundredExperienceRaisesALevelWithItsStatGrowths()
+    {
+        // the scripts' giveExperience action (IActionBridge), as a level's script gives it
+        StartBattle(4, "0,0,Hero,0,0,Right,None", "0,1,Brute,0,3,Left,None");
+        LoadedCharacter hero = At(0, 0);
+        controller.giveExperience("Ada Hale", 99, -1);
+        Assert.Equal(1, Unit(hero).stats["Level"]);
+        controller.giveExperience("Ada Hale", 1, -1);
+        Frames(100);
+        Assert.Equal(2, Unit(hero).stats["Level"]);
+        Assert.True(Unit(hero).stats["Health"] > 20 || Unit(hero).stats["Strength"] > 8);
+        Assert.Empty(Host.Errors);
+    }
+
+    // Job 9: a generated battle ("procgen" level with its ProcGenRules): BattlefieldScript.randomizeMap
+    // makes the map with BattleGen and an army group with CharGen (Resources/XML/Classes.xml,
+    // Species.xml) from the level's map seed; the same level gives the same battle.
+    [Fact]
+    public void AGeneratedBattleComesOutTheSameEachTime()
+    {
+        string first = GeneratedBattle();
+        Assert.Contains("Grub the Fighter of army 1", first);
+        Assert.Equal(first, GeneratedBattle());
+        Assert.Empty(Host.Errors);
+
+        // the map seed alone decides the map (randomizeMap keeps the game's own seed aside)
+        int gameSeed = Util.getSeed();
+        List<string> maps = new List<string>();
+        for (int seed = 1; seed <= 4; seed++)
+        {
+            maps.Add(Describe(Generate(seed)));
+            Assert.Equal(maps[maps.Count - 1], Describe(Generate(seed)));
+        }
+        Assert.Equal(gameSeed, Util.getSeed());
+        Assert.True(new HashSet<string>(maps).Count > 1);
+    }
+
+    string GeneratedBattle()
+    {
+        StartLevel("<Level mapname=\"Generated\" maptype=\"Battle\" procgen=\"true\">" + Armies
+            + "<ProcGenRules><Dimensions width=\"6\" height=\"5\"/><Logic>Open</Logic><Tilesets>Grass</Tilesets>"
+            + "<HazardSets>Water</HazardSets><Hazards frequency=\"1\" area=\"1\"/><Elevation maximum=\"2\" smoothing=\"1\"/>"
+            + "<Deployment numOfSpots=\"1\" army=\"0\"/>"
+            + "<Armies army=\"1\" numOfUnits=\"1\" group=\"0\" levelRange=\"1\" classes=\"Fighter\" forceName=\"Grub\" forceSpecies=\"Human\" itemChance=\"0\" itemCommonalityRange=\"0\"/>"
+            + "</ProcGenRules></Level>");
+        string battle = "";
+        for (int y = 0; y < 5; y++)
+            for (int x = 0; x < 6; x++)
+            {
+                BattleSpace space = field.getSpaceData(y * 6 + x);
+                LoadedCharacter unit = At(y, x);
+                battle += y + "," + x + ": " + space.tileset + "/" + space.tileID + "@" + space.elevation
+                    + (unit == null ? "" : " " + unit.getName() + " the " + unit.charClass + " of army " + unit.unitArmy) + "\n";
+            }
+        return battle;
+    }
+
+    List<BattleSpace> Generate(int seed)
+    {
+        List<string> grass = new List<string> { "Grass" };
+        return field.randomizeMap(controller.battleGenerator, LoadLevel.armies, seed, 8, 6, "Open", grass, new List<string>(),
+            1, 1, 2, 1, 0, 0, new List<ProcGenObjGroup>(), new List<ProcGenArmyGroup>(), true);
+    }
+
+    static string Describe(List<BattleSpace> map)
+    {
+        string s = "";
+        foreach (BattleSpace space in map) s += space.tileID + "@" + space.elevation + " ";
+        return s;
+    }
+
+    const string Armies = "<Army num=\"0\" AI=\"false\" name=\"Blue Army\" color=\"Blue\" alliedWith=\"0\"/>"
+        + "<Army num=\"1\" AI=\"true\" name=\"Red Army\" color=\"Red\" alliedWith=\"1\"/>";
+
+    // A one-row battle map of the given width with these units, its nextbattle a cut scene.
+    void StartBattle(int width, params string[] units)
+    {
+        string row = string.Join(",", new List<string>(Repeat("g.a", width)));
+        string elev = string.Join(",", new List<string>(Repeat("0", width)));
+        string map = "<Level mapname=\"Tiny Battle\" maptype=\"Battle\" nextbattle=\"After\">" + Armies
+            + "<Tileset>g,app:/Tiles/Grass</Tileset><Row>" + row + "</Row><RowElev>" + elev + "</RowElev>";
+        foreach (string unit in units) map += "<Unit>" + unit + "</Unit>";
+        StartLevel(map + "</Level>");
+        field.overTile(width);              // the mouse comes onto the board off the first space
+    }
+
+    // A new game of a custom campaign whose first scene ("Introduction") is this level, then the
+    // "Battle" scene as the game loads it, up to the first turn, which waits for the turn box's click.
+    void StartLevel(string level)
+    {
+        Player.Setup(Player.FindResources(), root);
+        Host.LogToConsole = false;
+        Logger.clearLog();
+        LoadLevel.procGenLevel = false;     // as a new process has it: parseLevel only sets it for a "procgen" level
+        Util.setAppDataPath();              // as the title screen's Start does before a new game
+        Directory.CreateDirectory(Util.getAppDataPath());
+        string campaign = Util.getCustomContentPath("Custom Campaigns/Tiny Battle");
+        Directory.CreateDirectory(campaign + "/Maps");
+        File.WriteAllText(campaign + "/Maps/Introduction.xml", level);
+        File.WriteAllText(campaign + "/Maps/After.xml", "<Level mapname=\"After\" maptype=\"Cut Scene\"/>");
+
+        Util.resetGameValues("Tiny Battle", 0, true);
+        Util.setSeed(7);
+        Host.Seed(7);
+        SavedGame starter = new SavedGame();
+        starter.unityScene = LoadLevel.getSceneType(Util.currCampaign, Util.currScene);
+        Assert.Equal("Battle", starter.unityScene);
+        SaveLoad.saveGame(starter, 0, false, "");
+        Player.Load(starter.unityScene);
+        Frames(30);
+        controller = Host.Find<ControllerScript>();
+        field = Host.Find<BattlefieldScript>();
+        controller.turnBox.boxClicked();
+        Frames(10);
+    }
+
+    static IEnumerable<string> Repeat(string s, int n)
+    {
+        for (int i = 0; i < n; i++) yield return s;
+    }
+
+    // The mouse over the space, then Submit on the selector there.
+    void Click(int y, int x)
+    {
+        field.overTile(y * LoadLevel.levelWidth + x);
+        field.selectCurrSpace();
+        Frames(5);
+    }
+
+    // The selected unit's first skill button, then its attack tile, and the combat played out.
+    void UseSkillOn(int y, int x)
+    {
+        controller.skillButton1.GetComponent<ButtonSkillScript>().buttonClicked();
+        Frames(5);
+        Click(y, x);
+        Frames(600);
+    }
+
+    LoadedCharacter At(int y, int x)
+    {
+        return field.getTopTargetDataAtCoords(y, x);
+    }
+
+    LoadedCharacter Unit(LoadedCharacter unit)
+    {
+        return field.getUnitDataFromUniqueID(unit.uniqueID);
+    }
+
+    static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++) Player.Frame();
+    }
+}

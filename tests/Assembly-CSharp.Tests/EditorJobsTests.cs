@@ -1,0 +1,274 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using UnityEngine;
+using Xunit;
+
+// Jobs 15 and 16: the campaign editor and the map editor, reached as a user reaches them: the
+// title screen's Campaign Editor button (TitleScreenScript.goToCampaignEditor), then the handlers
+// that the editors' buttons hold. Each test runs on its own temp folders.
+public class EditorJobsTests : IDisposable
+{
+    readonly string root = Path.Combine(Path.GetTempPath(), "editor-jobs-" + Guid.NewGuid().ToString("N"));
+    readonly string home = Environment.GetEnvironmentVariable("HOME");
+
+    public void Dispose()
+    {
+        // the game's own static state that a test run leaves behind (a campaign being tested, an editor's scene)
+        Util.testing = false;
+        Util.returnToPostTest = "";
+        Util.sceneSetting = "";
+        Util.setCampaign("Telepath Tourney");
+        Host.Reset();
+        Environment.SetEnvironmentVariable("HOME", home);
+        if (Directory.Exists(root)) Directory.Delete(root, true);
+    }
+
+    CampaignEditor OpenEditor()
+    {
+        SoundManager.player = null;
+        SteamManager.manager = null;
+        Player.Setup(Player.FindResources(), root);
+        Host.LogToConsole = false;
+        Logger.clearLog();
+        Util.setCampaign("Telepath Tourney");      // a native campaign: the editor opens on its browser
+        Player.Load("Title Screen");
+        for (int i = 0; i < 600 && !Logger.consoleLog.Contains("   ...currMenu: Main Menu"); i++) Player.Frame();
+        Host.Find<TitleScreenScript>().goToCampaignEditor();
+        Frames(2);
+        Assert.Equal("Campaign Editor", Host.ActiveScene);
+        return Host.Find<CampaignEditor>();
+    }
+
+    static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++) Player.Frame();
+    }
+
+    static void MakeCampaign(CampaignEditor ed, string name, string desc)
+    {
+        ed.newCampaign();
+        ed.campaignNameField.text = name;
+        ed.campaignDescField.text = desc;
+        ed.validateCampaignName();
+    }
+
+    static string CampaignPath(string name)
+    {
+        return Util.getCustomContentPath("Custom Campaigns/" + name);
+    }
+
+    // A drag on the map as the tiles report it: the mouse comes in from the invisible quad,
+    // presses on the first tile, passes over each, and is released (Update then bakes or checks).
+    static void Drag(MapEditorScript me, params int[] tiles)
+    {
+        me.overInvisiQuad();
+        me.clickTile(tiles[0]);
+        foreach (int t in tiles) me.overTile(t);
+        Host.QueueMouseButton(0);
+        Frames(3);
+    }
+
+    static XmlElement ReadLevel(string file)
+    {
+        XmlDocument doc = new XmlDocument();
+        doc.Load(file);
+        return doc.DocumentElement;
+    }
+
+    static List<string> Texts(XmlElement level, string tag)
+    {
+        return level.GetElementsByTagName(tag).Cast<XmlNode>().Select(n => n.InnerText).ToList();
+    }
+
+    MapEditorScript NewMap(CampaignEditor ed, string name, int width, int height)
+    {
+        ed.newMap();
+        Frames(2);
+        Assert.Equal("MapEditor", Host.ActiveScene);
+        MapEditorScript me = Host.Find<MapEditorScript>();
+        me.mapNameField.text = name;
+        me.mapWidthField.text = width.ToString();
+        me.mapHeightField.text = height.ToString();
+        me.validateNewMapFields();
+        return me;
+    }
+
+    [Fact]
+    public void CampaignIsMadeOpenedFromTheEditorsListAndTested()
+    {
+        CampaignEditor ed = OpenEditor();
+        MakeCampaign(ed, "Sky Keep", "A keep in the sky");
+
+        string path = CampaignPath("Sky Keep");
+        Assert.True(ed.xmlLoader.loadXMLFrom(Util.getPathForCampaignXML("Sky Keep", "CampaignInfo", "")));
+        Assert.Equal("Sky Keep", ed.xmlLoader.parsedCampaignInfo.campaignName);
+        Assert.Equal("A keep in the sky", ed.xmlLoader.parsedCampaignInfo.description);
+        Assert.Equal("Introduction", ed.xmlLoader.parsedCampaignInfo.firstScene);
+        Assert.True(File.Exists(path + "/Maps/Introduction.xml"));
+        Assert.Equal("Introduction (Cut Scene)", ed.sceneButton1.nameText.text);
+
+        // A second campaign is opened at once; the first is opened again from the list.
+        MakeCampaign(ed, "Moor", "A wet moor");
+        Assert.Equal("Current campaign: Moor", ed.campaignDisplayText.text);
+        ed.showOpenCampaignWindow();
+        List<string> listed = new List<string> { ed.campaignButtonText1.text, ed.campaignButtonText2.text, ed.campaignButtonText3.text };
+        Assert.Contains("Sky Keep", listed);
+        ed.selectCampaign(listed.IndexOf("Sky Keep"));
+        ed.confirmCampaign();
+        Assert.Equal("Current campaign: Sky Keep", ed.campaignDisplayText.text);
+        Assert.Equal("Sky Keep", Util.currCampaign);
+
+        // Test it: the test window's scene list starts with the Introduction, a cut scene.
+        ed.testCampaign();
+        ed.testCampaignScript.scenesWindow.selectScene(0);
+        ed.testCampaignScript.loadTestScene();
+        Frames(3);
+        Assert.Equal("Cut Scene", Host.ActiveScene);
+        Assert.True(Util.testing);
+        Assert.Equal("Campaign Editor", Util.returnToPostTest);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void CampaignNamesAreCheckedAndARenameMovesTheFolder()
+    {
+        CampaignEditor ed = OpenEditor();
+        MakeCampaign(ed, "Sky Keep", "A keep in the sky");
+
+        MakeCampaign(ed, "Sky/Keep", "x");
+        Assert.Equal("Error: your campaign name contains a forbidden character! Please fix to continue.", ed.newCampaignErrorText.text);
+        MakeCampaign(ed, "Sky Keep", "again");
+        Assert.Equal("Error: this campaign already exists! Please choose a different name.", ed.newCampaignErrorText.text);
+        MakeCampaign(ed, "Moor", "");
+        Assert.Equal("Please enter a description for your campaign.", ed.newCampaignErrorText.text);
+        Assert.False(Directory.Exists(CampaignPath("Moor")));
+        Assert.Equal("Current campaign: Sky Keep", ed.campaignDisplayText.text);
+
+        ed.clickedRenameCampaign();
+        ed.renameCampaignField.text = "High Keep";
+        ed.renameDescField.text = "Higher now";
+        ed.validateRenaming();
+        Assert.False(Directory.Exists(CampaignPath("Sky Keep")));
+        Assert.True(File.Exists(CampaignPath("High Keep") + "/Maps/Introduction.xml"));
+        Assert.Equal("Current campaign: High Keep", ed.campaignDisplayText.text);
+        Assert.True(ed.xmlLoader.loadXMLFrom(Util.getPathForCampaignXML("High Keep", "CampaignInfo", "")));
+        Assert.Equal("Higher now", ed.xmlLoader.parsedCampaignInfo.description);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void MapIsMadePaintedPopulatedSavedAndOpenedAgain()
+    {
+        CampaignEditor ed = OpenEditor();
+        MakeCampaign(ed, "Sky Keep", "A keep in the sky");
+        MapEditorScript me = NewMap(ed, "Ridge", 4, 3);
+        me.mapSettingsNextSceneField.text = "Introduction";
+        me.validateMapSettingsFields();
+
+        me.selectPalette("Dirt");
+        Drag(me, 1);                 // Dirt at row 0, column 1
+        me.enterElevationUpMode();
+        Drag(me, 5);                 // row 1, column 1 raised
+        me.showNewUnitWindow();
+        me.selectNewUnit(0);         // the first unit button: "Hero"
+        Drag(me, 6);
+        me.showNewObjWindow();
+        me.selectNewUnit(0);         // the first object button: "Crate"
+        Drag(me, 9);
+        me.enterNewLightMode();
+        Drag(me, 7);
+        me.clickSave();
+        Assert.Equal("Ridge.xml successfully saved!", me.mainText.text);
+
+        string file = CampaignPath("Sky Keep") + "/Maps/Ridge.xml";
+        XmlElement level = ReadLevel(file);
+        Assert.Equal("Introduction", level.GetAttribute("nextbattle"));
+        Assert.Equal("1", level.GetAttribute("maxplayers"));
+        Assert.Equal(new[] { "A,Grass", "B,Dirt" }, Texts(level, "Tileset"));
+        Assert.Equal(new[] { "A.g,B.e,A.g,A.g", "A.g,A.h,A.g,A.g", "A.g,A.g,A.g,A.g" }, Texts(level, "Row"));
+        Assert.Equal(new[] { "1,1,1,1", "1,2,1,1", "1,1,1,1" }, Texts(level, "RowElev"));
+        Assert.Equal(new[] { "0,99,Crate,2,1,None,None", "0,0,Hero,1,2,,None" }, Texts(level, "Unit"));
+        XmlElement light = (XmlElement)level.GetElementsByTagName("Light")[0];
+        Assert.Equal("1", light.GetAttribute("y"));
+        Assert.Equal("3", light.GetAttribute("x"));
+
+        // Back in the campaign editor the map is a battle scene; its slot opens it again.
+        me.goToCampaignEditor();
+        Frames(2);
+        ed = Host.Find<CampaignEditor>();
+        Assert.Equal("Ridge (Battle)", ed.sceneButton2.nameText.text);
+        ed.sceneButton2.slotType = "Scene";
+        ed.sceneButton2.num = 1;
+        ed.sceneButton2.clickedOpen();
+        Frames(2);
+        me = Host.Find<MapEditorScript>();
+        Assert.Equal("Ridge successfully loaded!", me.mainText.text);
+        File.Delete(file);
+        me.clickSave();
+        XmlElement again = ReadLevel(file);
+        foreach (string tag in new[] { "Tileset", "Row", "RowElev", "Unit", "Army" })
+            Assert.Equal(Texts(level, tag), Texts(again, tag));
+        Assert.Equal(light.OuterXml, again.GetElementsByTagName("Light")[0].OuterXml);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void GeneratedMapIsSavedWithItsDeploymentSpots()
+    {
+        CampaignEditor ed = OpenEditor();
+        MakeCampaign(ed, "Sky Keep", "A keep in the sky");
+        MapEditorScript me = NewMap(ed, "Wilds", 5, 4);
+        me.hideMapSettingsWindow();
+        Host.Seed(7);
+        me.showGenMapWindow();
+        // no object or army groups: only the terrain and the player's deployment spots
+        foreach (var field in new[] { me.genObjs1NumField, me.genObjs2NumField, me.genObjs3NumField, me.genGroup1NumField, me.genGroup2NumField, me.genGroup3NumField })
+            field.text = "";
+        me.validateGenerateMapFields();
+        Assert.Equal("New terrain generated! Now edit terrain and place units.", me.mainText.text);
+        me.clickSave();
+
+        XmlElement level = ReadLevel(CampaignPath("Sky Keep") + "/Maps/Wilds.xml");
+        Assert.Equal(4, Texts(level, "Row").Count);
+        Assert.All(Texts(level, "RowElev"), row => Assert.Equal(5, row.Split(',').Length));
+        List<string> units = Texts(level, "Unit");
+        Assert.Equal(me.deploySpawnsPicker.getValue(), units.Count);
+        Assert.All(units, u => Assert.StartsWith("0,0,FromPlayerRoster,", u));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void MapEditorRefusesBadInputAndKeepsElevationInRange()
+    {
+        CampaignEditor ed = OpenEditor();
+        MakeCampaign(ed, "Sky Keep", "A keep in the sky");
+        MapEditorScript me = NewMap(ed, "", 4, 3);
+        Assert.Equal("Your map needs a name!", me.mainText.text);
+        me.mapNameField.text = "Flat";
+        me.mapWidthField.text = "0";
+        me.validateNewMapFields();
+        Assert.Equal("Your map needs both a width and a height greater than 0!", me.mainText.text);
+        me.mapWidthField.text = "2";
+        me.mapHeightField.text = "2";
+        me.validateNewMapFields();
+        me.hideMapSettingsWindow();
+
+        // the generated army may not be the player's army
+        me.showGenMapWindow();
+        me.deployArmyPicker.passData(1, "0-1", 1);
+        me.validateGenerateMapFields();
+        Assert.Equal("Generate Army # cannot be the same as Player Army #!", me.mainText.text);
+        me.hideGenMapWindow();
+
+        // elevation goes no lower than 0: a second lowering is skipped
+        me.enterElevationDownMode();
+        Drag(me, 0);
+        Drag(me, 0);
+        me.clickSave();
+        Assert.Equal(new[] { "0,1", "1,1" }, Texts(ReadLevel(CampaignPath("Sky Keep") + "/Maps/Flat.xml"), "RowElev"));
+        Assert.Empty(Host.Errors);
+    }
+}
