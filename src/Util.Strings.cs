@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 // String helpers for the game's data text: splitting and joining the separated fields that the
@@ -175,13 +176,17 @@ public static partial class Util
         return result.ToString();
     }
 
+    /// <summary>
+    /// Removes the line breaks of a text read from an XML file, with the indentation around them
+    /// that the file's layout adds, so that the text reads back as it was written.
+    /// </summary>
     public static string stripLineBreaks(string theString)
     {
         if (theString == null)
         {
             return theString;
         }
-        return theString.Replace("\r", "").Replace("\n", "");
+        return Regex.Replace(theString, "[ \t]*\r?\n[ \t]*", "");
     }
 
     /// <summary>

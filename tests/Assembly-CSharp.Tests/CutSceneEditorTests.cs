@@ -85,7 +85,7 @@ public class CutSceneEditorTests : IDisposable
         Dialogue greeting = Assert.Single(LoadLevel.dialogue);
         Assert.Equal("Greeting", greeting.convID);
         Assert.Equal("Ana", greeting.branches[0].speakerName);
-        Assert.StartsWith("Well met.", greeting.branches[0].text);   // the file's indentation follows it
+        Assert.Equal("Well met.", greeting.branches[0].text);
         Script reward = Assert.Single(LoadLevel.scripts);
         Assert.Equal("Reward", reward.scriptName);
         Assert.Equal(new List<string> { "SetVal/Gold,+,5" }, reward.actions);

@@ -223,6 +223,7 @@ public class EditorJobsTests : IDisposable
         MapEditorScript me = NewMap(ed, "Wilds", 5, 4);
         me.hideMapSettingsWindow();
         Host.Seed(7);
+        Util.setSeed(7);
         me.showGenMapWindow();
         // no object or army groups: only the terrain and the player's deployment spots
         foreach (var field in new[] { me.genObjs1NumField, me.genObjs2NumField, me.genObjs3NumField, me.genGroup1NumField, me.genGroup2NumField, me.genGroup3NumField })
