@@ -211,6 +211,9 @@ public class BattleSceneContent : MonoBehaviour
         controllerScript.winningArmy = -1;   // no winner yet: victoryCheck's "no victor", which hideDialogueMenu and newTurn test for
         controllerScript.combatZoomSpeedFactor = 2f;   // a combat zoom takes half a second ("zooms of any size take about the same time")
         controllerScript.faderScript.GetComponent<FaderAnimation>();     // the placeholder fader answers it, as set up in the scene
+        // the character screen's item buttons, with their options panel ("character screen in battles -
+        // item button, options panel showing use/equip, give, drop, cancel", ItemBoxScript)
+        CutSceneContent.ItemBoxes(controllerScript.charScreenScript, true);
         foreach (string menuName in battleMenus)
         {
             GamepadMenu menu = new GameObject(menuName, typeof(GamepadMenu)).GetComponent<GamepadMenu>();
@@ -225,6 +228,15 @@ public class BattleSceneContent : MonoBehaviour
     const float popupSeconds = 1f;
     readonly Dictionary<PopupTextScript, float> popupEnds = new Dictionary<PopupTextScript, float>();
 
+    // The bars' clips (prefab "UI Objects/Bars/MultiBarHolder3D" and its Animator, engine assets):
+    // AnimBarScript.passData sets the trigger "Appear" (an animated bar) or "Static"; the clip ends in
+    // the animation event that calls the bar's selfDestruct (private, called by no script), which lets
+    // the bar go and, for an experience bar that levels its unit up (callDisplayLevelUpAfter), shows
+    // the level-up. A bar's clip takes two seconds here; a paused bar's clip waits.
+    const float barSeconds = 2f;
+    readonly Dictionary<AnimBarScript, float> barEnds = new Dictionary<AnimBarScript, float>();
+    static readonly System.Reflection.MethodInfo barClipEvent = typeof(AnimBarScript).GetMethod("selfDestruct", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
     void Update()
     {
         foreach (PopupTextScript popup in Host.FindAll<PopupTextScript>())
@@ -233,6 +245,20 @@ public class BattleSceneContent : MonoBehaviour
             float endsAt;
             if (!popupEnds.TryGetValue(popup, out endsAt)) popupEnds[popup] = Time.time + popupSeconds;
             else if (Time.time >= endsAt) popup.doneAnimating();
+        }
+        foreach (AnimBarScript bar in Host.FindAll<AnimBarScript>())
+        {
+            if (bar.animator == null) continue;
+            foreach (string trigger in new string[] { "Appear", "Static" })
+            {
+                if (!bar.animator.GetBool(trigger)) continue;
+                bar.animator.ResetTrigger(trigger);     // the transition to the clip consumes the trigger
+                barEnds[bar] = Time.time + barSeconds;
+            }
+            float barEndsAt;
+            if (bar.paused || !barEnds.TryGetValue(bar, out barEndsAt) || Time.time < barEndsAt) continue;
+            barEnds.Remove(bar);
+            barClipEvent.Invoke(bar, null);
         }
     }
 }
@@ -262,6 +288,7 @@ public class CutSceneContent : MonoBehaviour
         ShopScript shop = cutSceneScript.shopScript;
         shop.menusNavigator = cutSceneScript.cutSceneMenusNavigator;
         shop.infoBarScript = cutSceneScript.infoBarScript;      // the scene's one info bar of aura and food
+        if (cutSceneScript.recruitmentScript != null) cutSceneScript.recruitmentScript.infoBarScript = cutSceneScript.infoBarScript;     // hiring pays from it too
         // The shop's item boxes have no options panel (ItemBoxScript.buttonClicked: an options
         // panel is "either in battle (not enemy turn) or looking at inv in reserve inv screen").
         ItemBoxes(shop, false);
@@ -305,6 +332,18 @@ public class CutSceneContent : MonoBehaviour
                 element.associatedButton = typeof(ShopScript).GetField("invButton" + i).GetValue(shop) as Button;
                 menu.addElement(element);
             }
+            // the recruitment screen's buttons that RecruitmentScript turns off and on: "Portrait 0" to
+            // "Portrait 5" (pBtn0..5, turnOffButton), "Item Box 1" to "Item Box 12" (invButton1..12) and
+            // "Skill 1" to "Skill 18" (skillButton1..18, displayRecruitInfo)
+            for (int i = 0; menuName == "Recruitment Menu" && i < 36; i++)
+            {
+                string name = i < 6 ? "Portrait " + i : i < 18 ? "Item Box " + (i - 5) : "Skill " + (i - 17);
+                string field = i < 6 ? "pBtn" + i : i < 18 ? "invButton" + (i - 5) : "skillButton" + (i - 17);
+                GamepadMenuElement element = new GameObject(name, typeof(GamepadMenuElement)).GetComponent<GamepadMenuElement>();
+                element.elementName = name;
+                element.associatedButton = typeof(RecruitmentScript).GetField(field).GetValue(cutSceneScript.recruitmentScript) as Button;
+                menu.addElement(element);
+            }
             cutSceneScript.cutSceneMenusNavigator.addMenu(menu);
         }
         OptionsScreenScript options = cutSceneScript.optionsScreenScript;
@@ -319,7 +358,7 @@ public class CutSceneContent : MonoBehaviour
 
     // A screen's item buttons (its invButton* fields) carry item boxes, each showing the item's
     // tooltip (ItemBoxScript.clearTooltip and hideOptions read it), with or without an options panel.
-    static void ItemBoxes(MonoBehaviour screen, bool optionsPanel)
+    internal static void ItemBoxes(MonoBehaviour screen, bool optionsPanel)
     {
         if (screen == null) return;
         foreach (System.Reflection.FieldInfo f in screen.GetType().GetFields())

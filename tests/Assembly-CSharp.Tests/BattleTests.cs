@@ -11,6 +11,9 @@ using Xunit;
 // Resources/XML/Attacks.xml. The player's part goes through the handlers the game gives it: the turn
 // box's click, the hovered tile and the Submit of the selector (overTile, selectCurrSpace: a unit
 // is selected, a move tile or an attack tile clicked), the skill button's click and End Turn.
+// Items come from Resources/XML/Items.xml (the level's unit inventory, ItemGen) and are used from the
+// character screen's item box; deployment runs from a roster that a cut scene fills; promotion
+// follows the level-up screen to the promotion screen (Classes.xml: Squire, Knight; premade "Page").
 public class BattleTests : IDisposable
 {
     readonly string root = Path.Combine(Path.GetTempPath(), "battle-" + Guid.NewGuid().ToString("N"));
@@ -127,6 +130,90 @@ public class BattleTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    [Fact]
+    public void ATonicFromTheInventoryHealsItsUserOnceATurn()
+    {
+        // the level gives her two Tonics of Resources/XML/Items.xml (ItemGen); they trade blows first
+        StartBattle(4, "0,0,Hero,0,0,Right,Tonic/Tonic", "0,1,Brute,0,1,Left,None");
+        LoadedCharacter hero = At(0, 0);
+        Assert.Equal("Tonic", hero.inventory[0].itemName);
+        Click(0, 0);
+        UseSkillOn(0, 1);
+        controller.endTurnButtonClicked();
+        Frames(1500);
+        controller.turnBox.boxClicked();
+        Frames(10);
+        Assert.Equal(4, Unit(hero).stats["Damage"]);
+
+        UseFirstItem(hero);                 // 4 - 5 Damage stops at 0, and the Tonic is spent
+        Assert.Equal(0, Unit(hero).stats["Damage"]);
+        Assert.Single(Unit(hero).inventory);
+        UseFirstItem(hero);                 // one item a turn: the second stays
+        Assert.Single(Unit(hero).inventory);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void DeploymentPutsARosterUnitOnItsTileBeforeTheFirstTurn()
+    {
+        // a cut scene puts Hero in roster 0 (NewRoster); the battle's army 0 deploys from it
+        // (its Deployment condition) onto the spot of its FromPlayerRoster unit
+        StartLevel("<Level mapname=\"Field\" maptype=\"Battle\" nextbattle=\"After\">" + Armies
+            + "<Tileset>g,app:/Tiles/Grass</Tileset><Row>g.a,g.a,g.a,g.a</Row><RowElev>0,0,0,0</RowElev>"
+            + "<Condition>Deployment,0,1</Condition><Unit>0,0,FromPlayerRoster,0,1,Right,None</Unit>"
+            + "<Unit>0,1,Brute,0,3,Left,None</Unit></Level>", "Hero");
+        Assert.Null(At(0, 1));
+        Assert.Equal("Blue Army Deployment", controller.deploymentScript.mainText.text);
+
+        controller.deploymentScript.unitButton1.buttonClicked();       // Ada Hale
+        Host.Find<TileDeploymentScript>().tileClicked();                // the yellow space
+        controller.finishDeployment(true);                               // Done
+        Frames(30);
+        Assert.Equal("Ada Hale", At(0, 1).getName());
+        controller.turnBox.boxClicked();
+        Frames(10);
+        Click(0, 1);
+        Click(0, 2);                        // she moves in the first turn
+        Frames(200);
+        Assert.Equal("Ada Hale", At(0, 2).getName());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void ASquireReachingLevelTwoIsPromotedToKnight()
+    {
+        // Resources/XML/Classes.xml: a Squire (premade "Page") may become a Knight from level 2,
+        // whose base Strength is 3 more
+        StartBattle(4, "0,0,Page,0,0,Right,None", "0,1,Brute,0,3,Left,None");
+        LoadedCharacter page = At(0, 0);
+        controller.giveExperience("Tom Reed", 100, -1);
+        Frames(200);                        // the experience bar fills, then the level-up screen
+        Assert.Equal(2, Unit(page).stats["Level"]);
+        int strength = Unit(page).baseStats["Strength"];
+        Frames(60);
+        controller.levelUpScreenScript.clickLevelScreen();     // a click on it: the promotion screen
+        Frames(10);
+        PromotionScreenScript promotion = controller.promotionScreenScript;
+        promotion.clickedClass(0);          // Knight
+        promotion.choosePromotion();        // the confirm button
+        Frames(300);
+        Assert.Equal("Knight", Unit(page).charClass);
+        Assert.Equal(1, Unit(page).stats["Level"]);
+        Assert.Equal(2, Unit(page).stats["PromotionLevels"]);
+        Assert.Equal(strength + 3, Unit(page).baseStats["Strength"]);
+        Assert.Empty(Host.Errors);
+    }
+
+    // Her character screen (a right click on her), its first item box, and Use in its options.
+    void UseFirstItem(LoadedCharacter unit)
+    {
+        field.rightClickUnit(unit.uniqueID, "character");
+        ItemBoxScript box = Host.Find<CharacterScreenScript>().invButton1.GetComponent<ItemBoxScript>();
+        box.buttonClicked();
+        box.optionsUseEquipClicked();
+        Frames(100);
+    }
+
     // Job 9: a generated battle ("procgen" level with its ProcGenRules): BattlefieldScript.randomizeMap
     // makes the map with BattleGen and an army group with CharGen (Resources/XML/Classes.xml,
     // Species.xml) from the level's map seed; the same level gives the same battle.
@@ -201,16 +288,26 @@ public class BattleTests : IDisposable
 
     // A new game of a custom campaign whose first scene ("Introduction") is this level, then the
     // "Battle" scene as the game loads it, up to the first turn, which waits for the turn box's click.
-    void StartLevel(string level)
+    // With introRoster, the first scene is a cut scene that makes roster 0 of these units and goes on
+    // to this level ("Field"), up to its deployment screen.
+    void StartLevel(string level, string introRoster = null)
     {
         Player.Setup(Player.FindResources(), root);
         Host.LogToConsole = false;
         Logger.clearLog();
         LoadLevel.procGenLevel = false;     // as a new process has it: parseLevel only sets it for a "procgen" level
+        ItemGen.nullifyItemParameters();    // as a new process has it: the battle loads Resources/XML/Items.xml only then
         Util.setAppDataPath();              // as the title screen's Start does before a new game
+        Util.getResolutions();              // the same (the cut scene's options screen lists them)
         Directory.CreateDirectory(Util.getAppDataPath());
         string campaign = Util.getCustomContentPath("Custom Campaigns/Tiny Battle");
         Directory.CreateDirectory(campaign + "/Maps");
+        if (introRoster != null)            // a cut scene first, whose roster 0 is these units, then the battle
+        {
+            File.WriteAllText(campaign + "/Maps/Field.xml", level);
+            level = "<Level mapname=\"Introduction\" maptype=\"Cut Scene\" nextbattle=\"Field\"><NewRoster num=\"0\">"
+                + introRoster + "</NewRoster><Narration>Onward.</Narration></Level>";
+        }
         File.WriteAllText(campaign + "/Maps/Introduction.xml", level);
         File.WriteAllText(campaign + "/Maps/After.xml", "<Level mapname=\"After\" maptype=\"Cut Scene\"/>");
 
@@ -219,12 +316,18 @@ public class BattleTests : IDisposable
         Host.Seed(7);
         SavedGame starter = new SavedGame();
         starter.unityScene = LoadLevel.getSceneType(Util.currCampaign, Util.currScene);
-        Assert.Equal("Battle", starter.unityScene);
+        Assert.Equal(introRoster == null ? "Battle" : "Cut Scene", starter.unityScene);
         SaveLoad.saveGame(starter, 0, false, "");
         Player.Load(starter.unityScene);
         Frames(30);
+        if (introRoster != null)
+        {
+            CampaignTestRun.NextScene(Host.Find<CutSceneScript>());
+            Frames(30);
+        }
         controller = Host.Find<ControllerScript>();
         field = Host.Find<BattlefieldScript>();
+        if (introRoster != null) return;    // the deployment screen waits
         controller.turnBox.boxClicked();
         Frames(10);
     }

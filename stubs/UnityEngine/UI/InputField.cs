@@ -1,52 +1,10 @@
 // Stand-in for Unity's legacy InputField (UnityEngine.UI): focus and caret, the base of InputFieldPlus.
-using System;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public partial class InputField : Selectable
+    public partial class InputField : TextEntryField
     {
-        private string fieldText = "";
-        [NonSerialized] private bool allowInput;
-        [NonSerialized] private bool shouldActivateNextUpdate;
-        // The selection runs from the anchor to the caret (the focus); equal when nothing is selected.
-        [NonSerialized] private int selectionAnchor;
-        [NonSerialized] private int selectionFocus;
-
-        public string text
-        {
-            get { return fieldText; }
-            set
-            {
-                fieldText = value == null ? "" : value;
-                selectionAnchor = Mathf.Min(selectionAnchor, fieldText.Length);
-                selectionFocus = Mathf.Min(selectionFocus, fieldText.Length);
-            }
-        }
-
-        public bool isFocused
-        {
-            get { return allowInput; }
-        }
-
-        /// <summary>
-        /// Asks for focus; the field takes it at its next LateUpdate, selecting it and all its text.
-        /// </summary>
-        public void ActivateInputField()
-        {
-            if (!isActiveAndEnabled || !interactable)
-                return;
-            shouldActivateNextUpdate = true;
-        }
-
-        public void DeactivateInputField()
-        {
-            if (!allowInput)
-                return;
-            allowInput = false;
-            selectionAnchor = selectionFocus;
-        }
-
         /// <summary>
         /// Puts the caret at the end of the text; with shift the selection is stretched there.
         /// </summary>
@@ -57,38 +15,9 @@ namespace UnityEngine.UI
                 selectionAnchor = selectionFocus;
         }
 
-        public override void OnSelect(BaseEventData eventData)
-        {
-            base.OnSelect(eventData);
-            ActivateInputField();
-        }
-
-        public override void OnDeselect(BaseEventData eventData)
-        {
-            DeactivateInputField();
-            base.OnDeselect(eventData);
-        }
-
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             ActivateInputField();
-        }
-
-        protected virtual void LateUpdate()
-        {
-            if (shouldActivateNextUpdate)
-            {
-                if (!isFocused && EventSystem.current != null)
-                {
-                    // Selecting the field calls OnSelect, which asks again; that ask is spent here.
-                    if (EventSystem.current.currentSelectedGameObject != gameObject)
-                        EventSystem.current.SetSelectedGameObject(gameObject);
-                    allowInput = true;
-                    selectionAnchor = 0;
-                    selectionFocus = fieldText.Length;
-                }
-                shouldActivateNextUpdate = false;
-            }
         }
     }
 }
