@@ -7,17 +7,8 @@ using Xunit;
 // Job 18: the character creator, reached from the campaign editor's New Character button
 // (CampaignEditor.newCharacter loads "Character Creator"): a unit built step by step, saved to
 // the campaign's PremadeUnits.xml, listed in the campaign editor and opened again from there.
-public class CharacterCreatorTests : IDisposable
+public class CharacterCreatorTests : EditorTest
 {
-    readonly string root = Path.Combine(Path.GetTempPath(), "char-creator-" + Guid.NewGuid().ToString("N"));
-    readonly string home = Environment.GetEnvironmentVariable("HOME");
-
-    public void Dispose()
-    {
-        EditorRun.Reset();
-        Environment.SetEnvironmentVariable("HOME", home);
-        if (Directory.Exists(root)) Directory.Delete(root, true);
-    }
 
     [Fact]
     public void UnitBuiltInTheCreatorIsSavedToTheCampaign()

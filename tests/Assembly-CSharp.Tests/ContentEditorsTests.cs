@@ -7,17 +7,8 @@ using Xunit;
 // writes Items.xml / Attacks.xml in the campaign folder; the item's and skill's buttons in the
 // campaign editor open them again from those files), the map editor's armies editor and the
 // audio browser.
-public class ContentEditorsTests : IDisposable
+public class ContentEditorsTests : EditorTest
 {
-    readonly string root = Path.Combine(Path.GetTempPath(), "content-editors-" + Guid.NewGuid().ToString("N"));
-    readonly string home = Environment.GetEnvironmentVariable("HOME");
-
-    public void Dispose()
-    {
-        EditorRun.Reset();
-        Environment.SetEnvironmentVariable("HOME", home);
-        if (Directory.Exists(root)) Directory.Delete(root, true);
-    }
 
     [Fact]
     public void ItemAndSkillMadeInTheEditorsAreSavedAndOpenedAgain()

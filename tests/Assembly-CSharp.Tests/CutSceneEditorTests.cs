@@ -9,17 +9,8 @@ using Xunit;
 // narration, a conversation and a script written in the dialogue/script editor, saved into the
 // campaign's Maps folder; back in the campaign editor the scene's button opens it again, read
 // back through CutSceneScript.newScene and LoadLevel as the editor loads it.
-public class CutSceneEditorTests : IDisposable
+public class CutSceneEditorTests : EditorTest
 {
-    readonly string root = Path.Combine(Path.GetTempPath(), "cutscene-editor-" + Guid.NewGuid().ToString("N"));
-    readonly string home = Environment.GetEnvironmentVariable("HOME");
-
-    public void Dispose()
-    {
-        EditorRun.Reset();
-        Environment.SetEnvironmentVariable("HOME", home);
-        if (Directory.Exists(root)) Directory.Delete(root, true);
-    }
 
     [Fact]
     public void SceneWrittenInTheEditorIsSavedAndLoadedBack()
@@ -175,6 +166,20 @@ public class CutSceneEditorTests : IDisposable
 }
 
 /// <summary>Starts the editors as the Player does, on a campaign of the test's own.</summary>
+// A test of an editor: its own temp folder for the game's data and home, cleared afterwards.
+public abstract class EditorTest : IDisposable
+{
+    protected readonly string root = Path.Combine(Path.GetTempPath(), "editor-test-" + Guid.NewGuid().ToString("N"));
+    readonly string home = Environment.GetEnvironmentVariable("HOME");
+
+    public void Dispose()
+    {
+        EditorRun.Reset();
+        Environment.SetEnvironmentVariable("HOME", home);
+        if (Directory.Exists(root)) Directory.Delete(root, true);
+    }
+}
+
 static class EditorRun
 {
     public static string CampaignPath(string name)
