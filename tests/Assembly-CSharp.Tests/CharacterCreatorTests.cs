@@ -9,7 +9,6 @@ using Xunit;
 // the campaign's PremadeUnits.xml, listed in the campaign editor and opened again from there.
 public class CharacterCreatorTests : EditorTest
 {
-
     [Fact]
     public void UnitBuiltInTheCreatorIsSavedToTheCampaign()
     {

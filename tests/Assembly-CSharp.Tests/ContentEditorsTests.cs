@@ -9,7 +9,6 @@ using Xunit;
 // audio browser.
 public class ContentEditorsTests : EditorTest
 {
-
     [Fact]
     public void ItemAndSkillMadeInTheEditorsAreSavedAndOpenedAgain()
     {

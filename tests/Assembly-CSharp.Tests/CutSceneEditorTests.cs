@@ -11,7 +11,6 @@ using Xunit;
 // back through CutSceneScript.newScene and LoadLevel as the editor loads it.
 public class CutSceneEditorTests : EditorTest
 {
-
     [Fact]
     public void SceneWrittenInTheEditorIsSavedAndLoadedBack()
     {
