@@ -579,6 +579,7 @@ public partial class MapEditorScript : MonoBehaviour {
         terrain = new List<BattleSpace>();
         units = new List<List<LoadedCharacter>>();
         unitExtraData = new Dictionary<int, ExtraUnitData>();
+        lightData = new List<LightInfo>();
         clearTiles();
         // Iterates in reverse over the old lists. The lists are then replaced, so no destroyed
         // objects stay referenced.

@@ -170,6 +170,7 @@ public class EditorJobsTests : IDisposable
 
         me.selectPalette("Dirt");
         Drag(me, 1);                 // Dirt at row 0, column 1
+        Drag(me, 11);                // and in the corner: it bakes to dirt-grassOuterTL
         me.enterElevationUpMode();
         Drag(me, 5);                 // row 1, column 1 raised
         me.showNewUnitWindow();
@@ -188,7 +189,7 @@ public class EditorJobsTests : IDisposable
         Assert.Equal("Introduction", level.GetAttribute("nextbattle"));
         Assert.Equal("1", level.GetAttribute("maxplayers"));
         Assert.Equal(new[] { "A,Grass", "B,Dirt" }, Texts(level, "Tileset"));
-        Assert.Equal(new[] { "A.g,B.e,A.g,A.g", "A.g,A.h,A.g,A.g", "A.g,A.g,A.g,A.g" }, Texts(level, "Row"));
+        Assert.Equal(new[] { "A.g,B.e,A.g,A.g", "A.g,A.h,A.g,A.g", "A.g,A.g,A.g,B.ak" }, Texts(level, "Row"));
         Assert.Equal(new[] { "1,1,1,1", "1,2,1,1", "1,1,1,1" }, Texts(level, "RowElev"));
         Assert.Equal(new[] { "0,99,Crate,2,1,None,None", "0,0,Hero,1,2,,None" }, Texts(level, "Unit"));
         XmlElement light = (XmlElement)level.GetElementsByTagName("Light")[0];
@@ -212,6 +213,27 @@ public class EditorJobsTests : IDisposable
         foreach (string tag in new[] { "Tileset", "Row", "RowElev", "Unit", "Army" })
             Assert.Equal(Texts(level, tag), Texts(again, tag));
         Assert.Equal(light.OuterXml, again.GetElementsByTagName("Light")[0].OuterXml);
+
+        // A new map made next in the editor starts without the light.
+        me.showNewMapWindow();
+        me.mapNameField.text = "Pass";
+        me.validateNewMapFields();
+        me.hideMapSettingsWindow();
+        me.clickSave();
+        Assert.Empty(ReadLevel(CampaignPath("Sky Keep") + "/Maps/Pass.xml").GetElementsByTagName("Light"));
+
+        // Played from the campaign editor's test window, the map's units are on the field.
+        me.goToCampaignEditor();
+        Frames(2);
+        ed = Host.Find<CampaignEditor>();
+        ed.testCampaign();
+        ed.testCampaignScript.scenesWindow.selectScene(1);
+        ed.testCampaignScript.loadTestScene();
+        Frames(60);
+        Assert.Equal("Battle", Host.ActiveScene);
+        BattlefieldScript field = Host.Find<BattlefieldScript>();
+        Assert.Equal("Hero", field.getTopTargetDataAtCoords(1, 2)?.loadID);
+        Assert.Equal("Crate", field.getTopTargetDataAtCoords(2, 1)?.loadID);
         Assert.Empty(Host.Errors);
     }
 
@@ -225,19 +247,27 @@ public class EditorJobsTests : IDisposable
         Host.Seed(7);
         Util.setSeed(7);
         me.showGenMapWindow();
-        // no object or army groups: only the terrain and the player's deployment spots
-        foreach (var field in new[] { me.genObjs1NumField, me.genObjs2NumField, me.genObjs3NumField, me.genGroup1NumField, me.genGroup2NumField, me.genGroup3NumField })
+        // no object groups and one army group of Squires and Knights beside the player's deployment spots
+        foreach (var field in new[] { me.genObjs1NumField, me.genObjs2NumField, me.genObjs3NumField, me.genGroup2NumField, me.genGroup3NumField })
             field.text = "";
+        me.genGroup1NumField.text = "4";
+        me.genGroup1LvlField.text = "1";
+        me.genGroup1ClassesField.text = "Squire/Knight";
+        me.genGroup1SpeciesField.text = "Human";
         me.validateGenerateMapFields();
         Assert.Equal("New terrain generated! Now edit terrain and place units.", me.mainText.text);
         me.clickSave();
 
         XmlElement level = ReadLevel(CampaignPath("Sky Keep") + "/Maps/Wilds.xml");
         Assert.Equal(4, Texts(level, "Row").Count);
+        Assert.All(Texts(level, "Row"), row => Assert.DoesNotContain(".,", row + ","));     // every tile with its character
         Assert.All(Texts(level, "RowElev"), row => Assert.Equal(5, row.Split(',').Length));
         List<string> units = Texts(level, "Unit");
-        Assert.Equal(me.deploySpawnsPicker.getValue(), units.Count);
-        Assert.All(units, u => Assert.StartsWith("0,0,FromPlayerRoster,", u));
+        int spots = me.deploySpawnsPicker.getValue();
+        Assert.Equal(spots + 4, units.Count);
+        Assert.All(units.Take(spots), u => Assert.StartsWith("0,0,FromPlayerRoster,", u));
+        Assert.Contains(units, u => u.StartsWith("0,1,Generate:Squire/"));
+        Assert.Contains(units, u => u.StartsWith("0,1,Generate:Knight/"));
         Assert.Empty(Host.Errors);
     }
 
