@@ -704,6 +704,7 @@ public static class ActionRunner
                     charName = actionParams[2];
                 }
                 actionBridge.loadConv(actionParams[0], sceneName, charName);
+                jumpingToNewBranch = true;
             }
             else if (actionType == "RemoveConv")
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -91,6 +92,26 @@ public class CutSceneJobsTests
             for (int i = 0; i < 300 && Host.Find<CutSceneScript>() == cut; i++) Player.Frame();
             Assert.Equal("Arrival", Util.currScene);
             Assert.Equal("The arena gates open.", Host.Find<CutSceneScript>().narrationText.text);
+            Assert.Empty(Host.Errors);
+        });
+    }
+
+    // A conversation that loads another (LoadConv): the loaded one's actions all run, including
+    // those after its Wait.
+    [Fact]
+    public void LoadedConversationRunsAllItsActionsAfterAWait()
+    {
+        const string talk = "<Level mapname=\"Talk\" maptype=\"Cut Scene\" nextbattle=\"\"><Narration>-DIA:a-</Narration>"
+            + "<Dialogue trigger=\"none\" convID=\"a\"><Branch num=\"0\">/Hello.<Action>LoadConv/b</Action></Branch></Dialogue>"
+            + "<Dialogue trigger=\"none\" convID=\"b\"><Branch num=\"0\">/Wait here.<Action>Wait/0.1</Action>"
+            + "<Action>SetVal/x,=,1</Action><Action>SetVal/y,=,1</Action><Reply>Done./NextScene</Reply></Branch></Dialogue></Level>";
+        CampaignTestRun.Run(new Dictionary<string, string> { { "Maps/Introduction", CampaignTestRun.Intro("Talk") }, { "Maps/Talk", talk } }, cut =>
+        {
+            cut = CampaignTestRun.NextScene(cut);        // Introduction -> Talk, which opens "a" and so "b"
+            Frames(60);
+            Assert.Equal("b", cut.dialogueMenuScript.getCurrConvID());
+            Assert.Equal(1, ActionRunner.getIntValue("x"));
+            Assert.Equal(1, ActionRunner.getIntValue("y"));
             Assert.Empty(Host.Errors);
         });
     }
