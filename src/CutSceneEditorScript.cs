@@ -2554,10 +2554,10 @@ public class CutSceneEditorScript : MonoBehaviour
 	            parentNode shopNode = new parentNode(); shopNode.set("Shop", shops[i].name);
 	            // A stored "-VAL:" expression takes priority over the parsed number. An empty
 	            // string means the plain integer is written instead.
-	            if (shops[i].costPercentStr != "") { shopNode.attributes.Add("costMultiplier", shops[i].costPercentStr); }
-                else { shopNode.attributes.Add("costMultiplier", shops[i].costPercent.ToString()); }
-                if (shops[i].salePricePercentStr != "") { shopNode.attributes.Add("baseSalePrice", shops[i].salePricePercentStr); }
-                else { shopNode.attributes.Add("baseSalePrice", shops[i].baseSalePricePercent.ToString()); }
+	            if (shops[i].costPercentStr != "") { shopNode.attributes.Add("costPercent", shops[i].costPercentStr); }
+                else { shopNode.attributes.Add("costPercent", shops[i].costPercent.ToString()); }
+                if (shops[i].salePricePercentStr != "") { shopNode.attributes.Add("salePricePercent", shops[i].salePricePercentStr); }
+                else { shopNode.attributes.Add("salePricePercent", shops[i].baseSalePricePercent.ToString()); }
                 shopNode.attributes.Add("itemQuality", shops[i].itemQuality.ToString());
                 shopNode.attributes.Add("qualityVariance", shops[i].qualityVariance.ToString());
                 if (shops[i].foodCostPercentStr != "") { shopNode.attributes.Add("foodCostPercent", shops[i].foodCostPercentStr); }

@@ -6,9 +6,10 @@ using Xunit;
 
 // Job 17: the cut scene editor, reached from the campaign editor's New Scene button
 // (CampaignEditor.newCutScene loads "Cut Scene Editor"). A scene is named, given frames and
-// narration, a conversation and a script written in the dialogue/script editor, saved into the
-// campaign's Maps folder; back in the campaign editor the scene's button opens it again, read
-// back through CutSceneScript.newScene and LoadLevel as the editor loads it.
+// narration, a conversation and a script written in the dialogue/script editor, and a shop with
+// its prices, saved into the campaign's Maps folder; back in the campaign editor the scene's
+// button opens it again, read back through CutSceneScript.newScene and LoadLevel as the editor
+// loads it.
 public class CutSceneEditorTests : EditorTest
 {
     [Fact]
@@ -52,6 +53,13 @@ public class CutSceneEditorTests : EditorTest
         dialogues.editActionParamsField.text = "Gold,+,5";
         dialogues.validateEditActionFields();
         editor.hideDialogueEditor();
+        // and a shop with its prices
+        editor.showEditShopsWindow();
+        editor.createNewShop();
+        editor.shopNameInputField.text = "Stall";
+        editor.costMultInputField.text = "150";
+        editor.sellingPriceInputField.text = "40";
+        editor.validateEditShopWindow();
         editor.clickSave();
         EditorRun.Frames(1);
 
@@ -79,6 +87,8 @@ public class CutSceneEditorTests : EditorTest
         Script reward = Assert.Single(LoadLevel.scripts);
         Assert.Equal("Reward", reward.scriptName);
         Assert.Equal(new List<string> { "SetVal/Gold,+,5" }, reward.actions);
+        ShopData stall = Assert.Single(LoadLevel.shops);
+        Assert.Equal(("Stall", 150, 40), (stall.name, stall.costPercent, stall.baseSalePricePercent));
         Assert.Empty(Host.Errors);
     }
 
