@@ -110,11 +110,10 @@ public class OptionsScreenScript : MonoBehaviour
 			Util.screenEdgePanningOn = screenEdgePanningCheckBox.getState();
 			Util.setCombatZoom(combatZoomPicker.getText());
 
+			Util.setFullscreen(!windowedModeCheckBox.getState());
 			Util.setResolution(Util.getResolutionFromString(resolutionPicker.getText()));
 
 			Util.setVSync(vsyncCheckBox.getState());
-
-			Screen.fullScreen = !windowedModeCheckBox.getState();
 
 			Util.setVisualQuality(visualQualityPicker.getText());
 

@@ -345,6 +345,7 @@ public static partial class Util{
 	
     public static void setFullscreen(bool shouldBeOn){
         fullscreen = shouldBeOn;
+        Screen.fullScreen = shouldBeOn;
 	}
 	
     public static void setResolution(Resolution newResolution){

@@ -89,8 +89,8 @@ public class TitleScreenJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
-    // Job 4: the options screen changes audio, speeds, grid, combat zoom, display size and quality;
-    // its close keeps them in the settings, which the next start finds.
+    // Job 4: the options screen changes audio, speeds, grid, combat zoom, display size, windowed mode
+    // and quality; its close keeps them in the settings, which the next start finds.
     [Fact]
     public void OptionsAreKeptInTheSettingsAndFoundAtTheNextStart()
     {
@@ -112,6 +112,7 @@ public class TitleScreenJobsTests : IDisposable
             options.combatZoomPicker.increment(1);
             options.visualQualityPicker.increment(-1);
             options.resolutionPicker.increment(-1);                 // 1920 x 1080 to 1280 x 720
+            options.windowedModeCheckBox.click();
             for (int i = 0; i < 10; i++) Player.Frame();       // the screen applies the pickers as it checks them
             Assert.Equal(0.6f, SoundManager.player.globalMusicVolume, 3);
             options.close();
@@ -129,11 +130,26 @@ public class TitleScreenJobsTests : IDisposable
             Assert.True(Util.battlefieldGridOn);
             Assert.Equal("Attacks Only", Util.getCombatZoom());
             Assert.Equal("Medium", Util.visualQuality);
+            Assert.False(Screen.fullScreen);
+
+            // windowed at the display's own size: the next start keeps the size and is windowed
+            options = Host.Find<OptionsScreenScript>();
+            options.open();
+            Assert.True(options.windowedModeCheckBox.getState());
+            options.resolutionPicker.increment(1);
+            options.musicVolumePicker.increment(40);
+            for (int i = 0; i < 10; i++) Player.Frame();
+            options.close();
+            Screen.SetResolution(display.width, display.height, true);
+            Start();
+            Assert.Equal(1920, Screen.width);
+            Assert.False(Screen.fullScreen);
             Assert.Empty(Host.Errors);
         }
         finally
         {
             SetSettings(grid, zoom, quality, moveSpeed, dialogueSpeed);
+            Util.setFullscreen(true);
             Screen.SetResolution(display.width, display.height, true);
             Util.getResolutions();
         }
