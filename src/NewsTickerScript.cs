@@ -18,6 +18,7 @@ public class NewsTickerScript : MonoBehaviour
 	public float animationDelay = 3;
 	public float tickerSpeed = 3;
 	public float fadeRate = .025f;
+	public string newsFeedURL = "https://www.newsfeed.example/_OnlineGameInfo/_GameOnlineInfo.xml";
 	string newsURL = "";
 	
 	Vector3 startPos;
@@ -33,7 +34,7 @@ public class NewsTickerScript : MonoBehaviour
 	{
 		startPos = newsTickerText.rectTransform.position;
 		// Loads synchronously; totalNewsItems is fixed here and used for wrapping the item index.
-		newsItems = xmlLoader.loadNewsFrom("https://www.newsfeed.example/_OnlineGameInfo/_GameOnlineInfo.xml");
+		newsItems = xmlLoader.loadNewsFrom(newsFeedURL);
 		totalNewsItems = newsItems.Count;
 		Logger.Log("loaded " + newsItems.Count + " news items in NewsTickerScript!");
 	}

@@ -82,7 +82,8 @@ public static class Scenes
 /// The scene's fader plays its fades (FaderAnimation). The options screen is in the scene, though
 /// no script refers to it (the Options button's onClick holds OptionsScreenScript.open); its text
 /// pickers hold lists like the ones that configureNumPickers passes them (TextPickerScript.Start
-/// shows textOptions[currPos]).
+/// shows textOptions[currPos]). The news ticker's address (newsFeedURL) is a setting of the scene:
+/// the PLAYER_NEWS_URL variable, when given, points it at a news file of this machine.
 /// </summary>
 public class TitleScreenMenus : MonoBehaviour
 {
@@ -119,6 +120,8 @@ public class TitleScreenMenus : MonoBehaviour
         // the display's size: the list of sizes (Util.getDisplayOptions) is made in TitleScreenScript.Start
         optionsScreenScript.resolutionPicker.textOptions = new List<string> { Util.getStringFromResolution(Screen.currentResolution) };
         optionsScreenScript.combatZoomPicker.textOptions = Util.getCombatZoomOptions();
+        string newsFeedURL = Environment.GetEnvironmentVariable("PLAYER_NEWS_URL");
+        if (!string.IsNullOrEmpty(newsFeedURL)) titleScreenScript.newsTicker.newsFeedURL = newsFeedURL;
     }
 }
 

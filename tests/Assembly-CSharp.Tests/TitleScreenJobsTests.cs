@@ -164,30 +164,43 @@ public class TitleScreenJobsTests : IDisposable
         Util.setDialogueSpeed(dialogueSpeed);
     }
 
-    // Job 6, the full game: the news ticker reads the news address (no network here: no news, a
-    // blank ticker and a click that opens nothing); quit is refused during the intro, then quits.
+    // Job 6, the full game: the news ticker reads the news file that the scene's setting names
+    // (PLAYER_NEWS_URL) and shows its first item, whose link a click opens; quit is refused during
+    // the intro, then quits.
     [Fact]
-    public void NewsTickerWithoutNetworkAndQuit()
+    public void NewsTickerShowsTheNewsOfTheSettingAndQuit()
     {
-        NewProcess();
-        Logger.clearLog();
-        Player.Load("Title Screen");
-        Player.Frame();
-        TitleScreenScript title = Host.Find<TitleScreenScript>();
-        title.quitGame();
-        Player.Frame();
-        Assert.False(Host.QuitRequested);
-        Assert.Contains("loaded 0 news items in NewsTickerScript!", Logger.consoleLog);
+        string news = Path.Combine(root, "news.xml");
+        Directory.CreateDirectory(root);
+        File.WriteAllText(news, "<NewsFeed><News txt=\"Patch 2 is out\" url=\"file:///patch2.html\"/><News txt=\"Sale\"/></NewsFeed>");
+        string setting = Environment.GetEnvironmentVariable("PLAYER_NEWS_URL");
+        Environment.SetEnvironmentVariable("PLAYER_NEWS_URL", new Uri(news).AbsoluteUri);
+        try
+        {
+            NewProcess();
+            Logger.clearLog();
+            Player.Load("Title Screen");
+            Player.Frame();
+            TitleScreenScript title = Host.Find<TitleScreenScript>();
+            title.quitGame();
+            Player.Frame();
+            Assert.False(Host.QuitRequested);
+            Assert.Contains("loaded 2 news items in NewsTickerScript!", Logger.consoleLog);
 
-        for (int i = 0; i < 600 && !Logger.consoleLog.Contains(MainMenuReached); i++) Player.Frame();
-        Assert.Equal("", title.newsTicker.newsTickerText.text);
-        title.newsTicker.clickTicker();
-        Assert.Contains("   ...but no newsURL is loaded.", Logger.consoleLog);
+            for (int i = 0; i < 600 && !Logger.consoleLog.Contains(MainMenuReached); i++) Player.Frame();
+            Assert.Equal("Patch 2 is out  ", title.newsTicker.newsTickerText.text);
+            title.newsTicker.clickTicker();
+            Assert.Contains("   opening newsURL file:///patch2.html!", Logger.consoleLog);
 
-        title.quitGame();
-        Player.Frame();
-        Assert.True(Host.QuitRequested);
-        Assert.Empty(Host.Errors);
+            title.quitGame();
+            Player.Frame();
+            Assert.True(Host.QuitRequested);
+            Assert.Empty(Host.Errors);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PLAYER_NEWS_URL", setting);
+        }
     }
 
     // Job 6, the offline demo: it times out, asks for an e-mail at once and cannot quit; Tab and
