@@ -464,3 +464,31 @@ public class CharacterCreatorContent : MonoBehaviour
         }
     }
 }
+
+/// <summary>
+/// The game's other builds: the same "Title Screen" with a build flag of its TitleScreenScript set in
+/// the scene. A build's title screen is the scene table's roots and its flag's script
+/// (Host.Scenes["Title Screen"] with DemoBuild or TelepathTacticsBuild added). The offline demo
+/// (isDemo) times out, asks for an e-mail and starts its one campaign, "Together in Battle Demo",
+/// from New Game (startDemo); the Telepath Tactics build (isTelepathTactics) lists "The Vengeance of
+/// Emma Strider" and "The Randomizer of Emma Strider", locked until the "Liberator" achievement.
+/// </summary>
+public class DemoBuild : MonoBehaviour
+{
+    public TitleScreenScript titleScreenScript;
+
+    void Awake()
+    {
+        titleScreenScript.isDemo = true;
+    }
+}
+
+public class TelepathTacticsBuild : MonoBehaviour
+{
+    public TitleScreenScript titleScreenScript;
+
+    void Awake()
+    {
+        titleScreenScript.isTelepathTactics = true;
+    }
+}

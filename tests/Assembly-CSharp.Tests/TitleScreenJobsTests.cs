@@ -50,6 +50,59 @@ public class TitleScreenJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // Job 2 in the game's other builds: the demo's New Game starts its one campaign (startDemo) with
+    // the demo's time-out in force; the Telepath Tactics build's second campaign is refused until the
+    // "Liberator" achievement unlocks it. Each native campaign's first scene loads from Resources/XML.
+    [Fact]
+    public void NewGameOfTheOtherBuildsLoadsTheirNativeCampaigns()
+    {
+        string gameName = Util.getGameName();
+        bool timesOut = Util.timesOut;
+        try
+        {
+            Start(typeof(DemoBuild)).showNewGameWindow();
+            FirstSceneLoads("Together in Battle Demo");
+            Assert.True(Util.timesOut);
+
+            TitleScreenScript title = Start(typeof(TelepathTacticsBuild));
+            title.showNewGameWindow();
+            Assert.Equal("The Vengeance of Emma Strider", title.campaignButtonText1.text);
+            title.selectCampaign(1);
+            Assert.Equal("This campaign has not been unlocked yet!", title.newGameSelectedText.text);
+            title.selectCampaign(0);
+            title.confirmCampaign();
+            title.selectNewGameSlot(1);
+            title.newGame();
+            FirstSceneLoads("The Vengeance of Emma Strider");
+
+            Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Steam"));     // the player's Steam account
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "Steam", "achievements.txt"), "Liberator=1");
+            title = Start(typeof(TelepathTacticsBuild));
+            title.showNewGameWindow();
+            title.selectCampaign(1);
+            title.confirmCampaign();
+            title.selectNewGameSlot(2);
+            title.newGame();
+            FirstSceneLoads("The Randomizer of Emma Strider");
+        }
+        finally
+        {
+            Util.changeGameName(gameName);
+            Util.timesOut = timesOut;
+            Util.unlocked = new System.Collections.Generic.List<string>();
+        }
+    }
+
+    static void FirstSceneLoads(string campaign)
+    {
+        RunUntilSceneChanges();
+        Assert.Equal("Cut Scene", Host.ActiveScene);
+        Assert.Equal(campaign, Util.currCampaign);
+        Assert.Equal("Introduction", Util.currScene);
+        Assert.Equal("Cut Scene", SaveLoad.listSaveFiles(SaveLoad.lastUsedSaveSlot, SaveLoad.lastUsedSaveSlot)[0].unityScene);
+        Assert.Empty(Host.Errors);
+    }
+
     // Job 3: games saved by the game's own save (SaveLoad.saveGame), listed in the load window; one
     // deleted (both its parts), an emptied slot refused, the other loaded into its scene.
     [Fact]
@@ -349,17 +402,6 @@ public class TitleScreenJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
-    // The demo build's "Title Screen": its TitleScreenScript has isDemo set in the scene.
-    class DemoBuild : MonoBehaviour
-    {
-        public TitleScreenScript titleScreenScript;
-
-        void Awake()
-        {
-            titleScreenScript.isDemo = true;
-        }
-    }
-
     static void Keys(string text)
     {
         Host.QueueText(text);
@@ -378,9 +420,10 @@ public class TitleScreenJobsTests : IDisposable
         Host.LogToConsole = false;
     }
 
-    TitleScreenScript Start()
+    TitleScreenScript Start(Type build = null)
     {
         NewProcess();
+        if (build != null) Host.Scenes["Title Screen"] = Host.Scenes["Title Screen"].Append(build).ToArray();
         Logger.clearLog();
         Player.Load("Title Screen");
         for (int i = 0; i < 600 && !Logger.consoleLog.Contains(MainMenuReached); i++) Player.Frame();
