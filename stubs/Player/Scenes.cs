@@ -82,7 +82,8 @@ public static class Scenes
 /// The scene's fader plays its fades (FaderAnimation). The options screen is in the scene, though
 /// no script refers to it (the Options button's onClick holds OptionsScreenScript.open); its text
 /// pickers hold lists like the ones that configureNumPickers passes them (TextPickerScript.Start
-/// shows textOptions[currPos]).
+/// shows textOptions[currPos]). The news ticker's address (newsFeedURL) is a setting of the scene:
+/// the PLAYER_NEWS_URL variable, when given, points it at a news file of this machine.
 /// </summary>
 public class TitleScreenMenus : MonoBehaviour
 {
@@ -119,6 +120,8 @@ public class TitleScreenMenus : MonoBehaviour
         // the display's size: the list of sizes (Util.getDisplayOptions) is made in TitleScreenScript.Start
         optionsScreenScript.resolutionPicker.textOptions = new List<string> { Util.getStringFromResolution(Screen.currentResolution) };
         optionsScreenScript.combatZoomPicker.textOptions = Util.getCombatZoomOptions();
+        string newsFeedURL = Environment.GetEnvironmentVariable("PLAYER_NEWS_URL");
+        if (!string.IsNullOrEmpty(newsFeedURL)) titleScreenScript.newsTicker.newsFeedURL = newsFeedURL;
     }
 }
 
@@ -459,5 +462,33 @@ public class CharacterCreatorContent : MonoBehaviour
             prompt.interactable = false;
             prompt.blocksRaycasts = false;
         }
+    }
+}
+
+/// <summary>
+/// The game's other builds: the same "Title Screen" with a build flag of its TitleScreenScript set in
+/// the scene. A build's title screen is the scene table's roots and its flag's script
+/// (Host.Scenes["Title Screen"] with DemoBuild or TelepathTacticsBuild added). The offline demo
+/// (isDemo) times out, asks for an e-mail and starts its one campaign, "Together in Battle Demo",
+/// from New Game (startDemo); the Telepath Tactics build (isTelepathTactics) lists "The Vengeance of
+/// Emma Strider" and "The Randomizer of Emma Strider", locked until the "Liberator" achievement.
+/// </summary>
+public class DemoBuild : MonoBehaviour
+{
+    public TitleScreenScript titleScreenScript;
+
+    void Awake()
+    {
+        titleScreenScript.isDemo = true;
+    }
+}
+
+public class TelepathTacticsBuild : MonoBehaviour
+{
+    public TitleScreenScript titleScreenScript;
+
+    void Awake()
+    {
+        titleScreenScript.isTelepathTactics = true;
     }
 }

@@ -50,6 +50,59 @@ public class TitleScreenJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // Job 2 in the game's other builds: the demo's New Game starts its one campaign (startDemo) with
+    // the demo's time-out in force; the Telepath Tactics build's second campaign is refused until the
+    // "Liberator" achievement unlocks it. Each native campaign's first scene loads from Resources/XML.
+    [Fact]
+    public void NewGameOfTheOtherBuildsLoadsTheirNativeCampaigns()
+    {
+        string gameName = Util.getGameName();
+        bool timesOut = Util.timesOut;
+        try
+        {
+            Start(typeof(DemoBuild)).showNewGameWindow();
+            FirstSceneLoads("Together in Battle Demo");
+            Assert.True(Util.timesOut);
+
+            TitleScreenScript title = Start(typeof(TelepathTacticsBuild));
+            title.showNewGameWindow();
+            Assert.Equal("The Vengeance of Emma Strider", title.campaignButtonText1.text);
+            title.selectCampaign(1);
+            Assert.Equal("This campaign has not been unlocked yet!", title.newGameSelectedText.text);
+            title.selectCampaign(0);
+            title.confirmCampaign();
+            title.selectNewGameSlot(1);
+            title.newGame();
+            FirstSceneLoads("The Vengeance of Emma Strider");
+
+            Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Steam"));     // the player's Steam account
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "Steam", "achievements.txt"), "Liberator=1");
+            title = Start(typeof(TelepathTacticsBuild));
+            title.showNewGameWindow();
+            title.selectCampaign(1);
+            title.confirmCampaign();
+            title.selectNewGameSlot(2);
+            title.newGame();
+            FirstSceneLoads("The Randomizer of Emma Strider");
+        }
+        finally
+        {
+            Util.changeGameName(gameName);
+            Util.timesOut = timesOut;
+            Util.unlocked = new System.Collections.Generic.List<string>();
+        }
+    }
+
+    static void FirstSceneLoads(string campaign)
+    {
+        RunUntilSceneChanges();
+        Assert.Equal("Cut Scene", Host.ActiveScene);
+        Assert.Equal(campaign, Util.currCampaign);
+        Assert.Equal("Introduction", Util.currScene);
+        Assert.Equal("Cut Scene", SaveLoad.listSaveFiles(SaveLoad.lastUsedSaveSlot, SaveLoad.lastUsedSaveSlot)[0].unityScene);
+        Assert.Empty(Host.Errors);
+    }
+
     // Job 3: games saved by the game's own save (SaveLoad.saveGame), listed in the load window; one
     // deleted (both its parts), an emptied slot refused, the other loaded into its scene.
     [Fact]
@@ -89,8 +142,8 @@ public class TitleScreenJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
-    // Job 4: the options screen changes audio, speeds, grid, combat zoom, display size and quality;
-    // its close keeps them in the settings, which the next start finds.
+    // Job 4: the options screen changes audio, speeds, grid, combat zoom, display size, windowed mode
+    // and quality; its close keeps them in the settings, which the next start finds.
     [Fact]
     public void OptionsAreKeptInTheSettingsAndFoundAtTheNextStart()
     {
@@ -112,6 +165,7 @@ public class TitleScreenJobsTests : IDisposable
             options.combatZoomPicker.increment(1);
             options.visualQualityPicker.increment(-1);
             options.resolutionPicker.increment(-1);                 // 1920 x 1080 to 1280 x 720
+            options.windowedModeCheckBox.click();
             for (int i = 0; i < 10; i++) Player.Frame();       // the screen applies the pickers as it checks them
             Assert.Equal(0.6f, SoundManager.player.globalMusicVolume, 3);
             options.close();
@@ -129,11 +183,26 @@ public class TitleScreenJobsTests : IDisposable
             Assert.True(Util.battlefieldGridOn);
             Assert.Equal("Attacks Only", Util.getCombatZoom());
             Assert.Equal("Medium", Util.visualQuality);
+            Assert.False(Screen.fullScreen);
+
+            // windowed at the display's own size: the next start keeps the size and is windowed
+            options = Host.Find<OptionsScreenScript>();
+            options.open();
+            Assert.True(options.windowedModeCheckBox.getState());
+            options.resolutionPicker.increment(1);
+            options.musicVolumePicker.increment(40);
+            for (int i = 0; i < 10; i++) Player.Frame();
+            options.close();
+            Screen.SetResolution(display.width, display.height, true);
+            Start();
+            Assert.Equal(1920, Screen.width);
+            Assert.False(Screen.fullScreen);
             Assert.Empty(Host.Errors);
         }
         finally
         {
             SetSettings(grid, zoom, quality, moveSpeed, dialogueSpeed);
+            Util.setFullscreen(true);
             Screen.SetResolution(display.width, display.height, true);
             Util.getResolutions();
         }
@@ -148,30 +217,43 @@ public class TitleScreenJobsTests : IDisposable
         Util.setDialogueSpeed(dialogueSpeed);
     }
 
-    // Job 6, the full game: the news ticker reads the news address (no network here: no news, a
-    // blank ticker and a click that opens nothing); quit is refused during the intro, then quits.
+    // Job 6, the full game: the news ticker reads the news file that the scene's setting names
+    // (PLAYER_NEWS_URL) and shows its first item, whose link a click opens; quit is refused during
+    // the intro, then quits.
     [Fact]
-    public void NewsTickerWithoutNetworkAndQuit()
+    public void NewsTickerShowsTheNewsOfTheSettingAndQuit()
     {
-        NewProcess();
-        Logger.clearLog();
-        Player.Load("Title Screen");
-        Player.Frame();
-        TitleScreenScript title = Host.Find<TitleScreenScript>();
-        title.quitGame();
-        Player.Frame();
-        Assert.False(Host.QuitRequested);
-        Assert.Contains("loaded 0 news items in NewsTickerScript!", Logger.consoleLog);
+        string news = Path.Combine(root, "news.xml");
+        Directory.CreateDirectory(root);
+        File.WriteAllText(news, "<NewsFeed><News txt=\"Patch 2 is out\" url=\"file:///patch2.html\"/><News txt=\"Sale\"/></NewsFeed>");
+        string setting = Environment.GetEnvironmentVariable("PLAYER_NEWS_URL");
+        Environment.SetEnvironmentVariable("PLAYER_NEWS_URL", new Uri(news).AbsoluteUri);
+        try
+        {
+            NewProcess();
+            Logger.clearLog();
+            Player.Load("Title Screen");
+            Player.Frame();
+            TitleScreenScript title = Host.Find<TitleScreenScript>();
+            title.quitGame();
+            Player.Frame();
+            Assert.False(Host.QuitRequested);
+            Assert.Contains("loaded 2 news items in NewsTickerScript!", Logger.consoleLog);
 
-        for (int i = 0; i < 600 && !Logger.consoleLog.Contains(MainMenuReached); i++) Player.Frame();
-        Assert.Equal("", title.newsTicker.newsTickerText.text);
-        title.newsTicker.clickTicker();
-        Assert.Contains("   ...but no newsURL is loaded.", Logger.consoleLog);
+            for (int i = 0; i < 600 && !Logger.consoleLog.Contains(MainMenuReached); i++) Player.Frame();
+            Assert.Equal("Patch 2 is out  ", title.newsTicker.newsTickerText.text);
+            title.newsTicker.clickTicker();
+            Assert.Contains("   opening newsURL file:///patch2.html!", Logger.consoleLog);
 
-        title.quitGame();
-        Player.Frame();
-        Assert.True(Host.QuitRequested);
-        Assert.Empty(Host.Errors);
+            title.quitGame();
+            Player.Frame();
+            Assert.True(Host.QuitRequested);
+            Assert.Empty(Host.Errors);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PLAYER_NEWS_URL", setting);
+        }
     }
 
     // Job 6, the offline demo: it times out, asks for an e-mail at once and cannot quit; Tab and
@@ -320,17 +402,6 @@ public class TitleScreenJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
-    // The demo build's "Title Screen": its TitleScreenScript has isDemo set in the scene.
-    class DemoBuild : MonoBehaviour
-    {
-        public TitleScreenScript titleScreenScript;
-
-        void Awake()
-        {
-            titleScreenScript.isDemo = true;
-        }
-    }
-
     static void Keys(string text)
     {
         Host.QueueText(text);
@@ -349,9 +420,10 @@ public class TitleScreenJobsTests : IDisposable
         Host.LogToConsole = false;
     }
 
-    TitleScreenScript Start()
+    TitleScreenScript Start(Type build = null)
     {
         NewProcess();
+        if (build != null) Host.Scenes["Title Screen"] = Host.Scenes["Title Screen"].Append(build).ToArray();
         Logger.clearLog();
         Player.Load("Title Screen");
         for (int i = 0; i < 600 && !Logger.consoleLog.Contains(MainMenuReached); i++) Player.Frame();
