@@ -459,5 +459,9 @@ public class CharacterCreatorContent : MonoBehaviour
             prompt.interactable = false;
             prompt.blocksRaycasts = false;
         }
+        // The review's character screen shows the unit's items in item boxes with their tooltips;
+        // it has no options panel (one is "either in battle (not enemy turn) or looking at inv in
+        // reserve inv screen", ItemBoxScript.buttonClicked).
+        CutSceneContent.ItemBoxes(createCharacterScript.characterScreenScript, false);
     }
 }

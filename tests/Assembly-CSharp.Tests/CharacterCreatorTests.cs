@@ -81,6 +81,59 @@ public class CharacterCreatorTests : EditorTest
         Assert.True(Host.Errors.Count == 0, EditorRun.Log());
     }
 
+    // A unique Fighter carrying an item goes through her portrait and barks to the review, whose
+    // character screen shows the item; a generic Squire (a class without forced growth stats)
+    // follows. Both are saved and opened again from the creator's load window.
+    [Fact]
+    public void UniqueUnitWithAnItemAndAGenericSquireAreSavedAndOpenedAgain()
+    {
+        EditorRun.OpenCampaignEditor(root, "Test");
+        EditorRun.Editor<CampaignEditor>().newCharacter();
+        EditorRun.Frames(2);
+        CreateCharacterScript creator = EditorRun.Editor<CreateCharacterScript>();
+        Build(creator, "Unique", 0, "Ada", "Tonic");
+        creator.validateDeploymentBarks();
+        creator.validateAttackBarks();
+        creator.validateHealBarks();
+        creator.validateBuildBarks();
+        creator.validateVictoryBarks();
+        creator.validateDefeatBarks();
+        creator.validateCampActivities();
+        creator.saveCharacter();
+        creator.newCharacter();
+        Build(creator, "Generic", 1, "Tom", "");
+        creator.saveCharacter();
+        string saved = File.ReadAllText(Path.Combine(EditorRun.CampaignPath("Test"), "PremadeUnits.xml"));
+        Assert.Matches("isGeneric=\"false\"[^>]*loadID=\"Ada/\"[^>]*charClass=\"Fighter\"[^>]*inventory=\"Tonic\"", saved);
+        Assert.Matches("isGeneric=\"true\"[^>]*loadID=\"Tom/\"[^>]*charClass=\"Squire\"", saved);
+
+        creator.showLoadCharWindow();
+        creator.selectNewUnit(LoadButton(creator, "Ada/"));
+        Assert.Equal("Tonic", creator.invField.text);
+        creator.selectNewUnit(LoadButton(creator, "Tom/"));
+        Assert.Equal("Tom", creator.firstNameField.text);
+        Assert.True(Host.Errors.Count == 0, EditorRun.Log());
+    }
+
+    // The wizard's steps from unique or generic to the inventory, a human female of the class on the given button.
+    static void Build(CreateCharacterScript creator, string uniqueOrGeneric, int classButton, string firstName, string inventory)
+    {
+        creator.chooseUniqueVsGeneric(uniqueOrGeneric);
+        creator.chooseSpecies("Human");
+        creator.chooseClass(classButton);
+        creator.chooseGender("Female");
+        if (uniqueOrGeneric == "Unique") creator.confirmPortrait();
+        creator.firstNameField.text = firstName;
+        creator.lastNameField.text = "";
+        creator.validateCharNameField();
+        creator.confirmStatGrowths();
+        creator.confirmStats();
+        creator.skillsField.text = "Strike";
+        creator.validateSkills();
+        creator.invField.text = inventory;
+        creator.validateInvCounterattacks();
+    }
+
     static int LoadButton(CreateCharacterScript creator, string loadID)
     {
         Button[] buttons = { creator.charBtn0, creator.charBtn1, creator.charBtn2, creator.charBtn3, creator.charBtn4, creator.charBtn5, creator.charBtn6, creator.charBtn7 };
