@@ -18,7 +18,7 @@ public class ContentEditorsTests : EditorTest
         campaignEditor.newItem();
         ItemEditorScript items = campaignEditor.itemEditorScript;
         items.newItemNameField.text = "Tonic";
-        items.newItemUsabilityField.text = "Consumable";
+        items.newItemUsabilityField.text = "Head";     // a usability type of the editor's prompt
         items.validateNewItemFields();
         items.valueField.text = "30";
         items.descriptionField.text = "Restores vigour.";
@@ -28,7 +28,7 @@ public class ContentEditorsTests : EditorTest
         campaignEditor.newSkill();
         SkillEditorScript skills = campaignEditor.skillEditorScript;
         skills.newSkillNameField.text = "Fire Bolt";
-        skills.newSkillElementField.text = "Heat";
+        skills.newSkillElementField.text = "Shadow";     // an element of the editor's prompt
         skills.validateNewSkillFields();
         skills.maxRangeField.text = "3";
         skills.saveSkill();
@@ -36,7 +36,7 @@ public class ContentEditorsTests : EditorTest
 
         string campaign = EditorRun.CampaignPath("Test");
         string itemsXml = File.ReadAllText(Path.Combine(campaign, "Items.xml"));
-        Assert.Contains("name=\"Tonic\"", itemsXml);
+        Assert.Contains("name=\"Tonic\" useableWith=\"Head\"", itemsXml);
         Assert.Contains("itemValue=\"30\"", itemsXml);
         string attacksXml = File.ReadAllText(Path.Combine(campaign, "Attacks.xml"));
         Assert.Contains("name=\"Fire Bolt\"", attacksXml);
