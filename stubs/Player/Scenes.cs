@@ -167,8 +167,9 @@ public class FaderAnimation : MonoBehaviour
 /// it is the editor's copy (isWithinEditor: "The editor is exempt because it reloads scenes in
 /// place") with no fader ("Save data is loaded only in play, when faderScript is set. The editor
 /// starts without loaded characters"). Set in Awake, before CutSceneScript.Start reads them.
-/// The scene has one audio browser window, which the cut scene editor (showAudioBrowser) and its
-/// dialogue editor (showAudioBrowser(soundType)) both open.
+/// The cut scene editor's audio browser (showAudioBrowser) lists music for its scene settings'
+/// music field; its dialogue editor has a browser of its own (showAudioBrowser(soundType)) for
+/// the parameters of the action it edits.
 /// </summary>
 public class CutSceneEditorPreview : MonoBehaviour
 {
@@ -179,11 +180,9 @@ public class CutSceneEditorPreview : MonoBehaviour
     {
         cutSceneScript.isWithinEditor = true;
         cutSceneScript.faderScript = null;
+        MapEditorSceneContent.AudioBrowser(cutSceneEditorScript.audioBrowserScript, "Music", cutSceneEditorScript.sceneSettingsMusicField);
         DialogueScriptEditorScript dialogues = cutSceneEditorScript.dialogueEditorScript;
-        AudioBrowserScript audio = cutSceneEditorScript.audioBrowserScript;
-        if (dialogues == null || audio == null || dialogues.audioBrowserScript == audio) return;
-        if (dialogues.audioBrowserScript != null) DestroyImmediate(dialogues.audioBrowserScript.gameObject);
-        dialogues.audioBrowserScript = audio;
+        if (dialogues != null) MapEditorSceneContent.AudioBrowser(dialogues.audioBrowserScript, null, dialogues.editActionParamsField);
     }
 }
 
@@ -376,7 +375,8 @@ public class CutSceneContent : MonoBehaviour
 /// The part of the "MapEditor" scene that placeholders cannot play: the light properties window's
 /// animation picker holds its options in the scene (TextPickerScript.Start shows
 /// textOptions[currPos]); they are the animations that PointLightScript plays: "Static" (the
-/// default, fixed), "Flicker" and "Pulse".
+/// default, fixed), "Flicker" and "Pulse". Its audio browser (showAudioBrowser) lists music for
+/// the map settings' music field.
 /// </summary>
 public class MapEditorSceneContent : MonoBehaviour
 {
@@ -385,6 +385,27 @@ public class MapEditorSceneContent : MonoBehaviour
     void Awake()
     {
         mapEditorScript.lightAnimPicker.textOptions = new List<string> { "Static", "Flicker", "Pulse" };
+        AudioBrowser(mapEditorScript.audioBrowserScript, "Music", mapEditorScript.mapSettingsMusicField);
+    }
+
+    // An editor's audio browser as the scene sets it up: the kind of sound it lists where its
+    // editor never swaps it (swapSoundType), the field its choice is written to (attachedField),
+    // its page picker, and its slots btn0 to btn14, each joined to it and numbered by its place on
+    // the page (AudioBrowserSlotScript.clickedOpen: clickedSlot(slotType, num)).
+    internal static void AudioBrowser(AudioBrowserScript browser, string soundType, TMPro.TMP_InputField field)
+    {
+        if (browser == null) return;
+        if (soundType != null) browser.soundType = soundType;
+        browser.attachedField = field;
+        if (browser.pagePicker == null) browser.pagePicker = Host.NewPlaceholderChild(browser.gameObject, "pagePicker").GetComponent<NumberPickerScript>();
+        for (int i = 0; i < 15; i++)
+        {
+            System.Reflection.FieldInfo f = typeof(AudioBrowserScript).GetField("btn" + i);
+            if (f.GetValue(browser) == null) f.SetValue(browser, Host.NewPlaceholderChild(browser.gameObject, f.Name).GetComponent<AudioBrowserSlotScript>());
+            AudioBrowserSlotScript slot = (AudioBrowserSlotScript)f.GetValue(browser);
+            slot.audioBrowserScript = browser;
+            slot.num = i;
+        }
     }
 }
 

@@ -6,7 +6,7 @@ using Xunit;
 // Job 19: the campaign editor's item and skill editors (New Item / New Skill open them; Save
 // writes Items.xml / Attacks.xml in the campaign folder; the item's and skill's buttons in the
 // campaign editor open them again from those files), the map editor's armies editor and the
-// audio browser.
+// audio browsers.
 public class ContentEditorsTests : EditorTest
 {
     [Fact]
@@ -59,13 +59,7 @@ public class ContentEditorsTests : EditorTest
     public void ArmiesEditedForAMapAreSavedWithIt()
     {
         EditorRun.OpenCampaignEditor(root, "Test");
-        EditorRun.Editor<CampaignEditor>().newMap();
-        EditorRun.Frames(2);
-        MapEditorScript map = EditorRun.Editor<MapEditorScript>();
-        map.mapNameField.text = "Field";
-        map.mapWidthField.text = "4";
-        map.mapHeightField.text = "3";
-        map.validateNewMapFields();
+        MapEditorScript map = NewMap();
 
         map.showArmiesWindow();
         ArmiesEditorScript armies = map.armiesEditorScript;
@@ -93,17 +87,41 @@ public class ContentEditorsTests : EditorTest
         Assert.True(Host.Errors.Count == 0, EditorRun.Log());
     }
 
-    // The audio browser as the cut scene editor's dialogue editor opens it for music: the
-    // campaign's own .ogg files are listed and chosen into the action's field; a file of another
-    // kind is listed but refused.
+    // The map editor's audio browser lists music: the game's own tracks (XML/AssetNames) and the
+    // campaign's .ogg files. A slot's Choose writes its track into the map settings' music field,
+    // which the map saves as its music track; a file of another kind is listed but refused.
     [Fact]
-    public void AudioBrowserListsTheCampaignsMusicAndRefusesOtherFiles()
+    public void MusicChosenInTheMapEditorsBrowserIsTheMapsTrack()
     {
         EditorRun.OpenCampaignEditor(root, "Test");
         string music = Path.Combine(EditorRun.CampaignPath("Test"), "Music");
         Directory.CreateDirectory(music);
         File.WriteAllBytes(Path.Combine(music, "Campfire.ogg"), new byte[0]);
         File.WriteAllBytes(Path.Combine(music, "Draft.wav"), new byte[0]);
+        MapEditorScript map = NewMap();
+
+        map.showMapSettingsWindow();
+        map.showAudioBrowser();
+        AudioBrowserScript audio = map.audioBrowserScript;
+        Slot(audio, "Humorous Interlude");     // a track of the game's own is listed
+        Slot(audio, "[X] Custom/Draft").clickedOpen();
+        Assert.StartsWith("Invalid content type!", audio.editorText.text);
+        Assert.Equal("", map.mapSettingsMusicField.text);
+        Slot(audio, "Custom/Campfire").clickedOpen();
+        map.validateMapSettingsFields();
+        map.clickSave();
+        System.Xml.XmlDocument level = new System.Xml.XmlDocument();
+        level.Load(Path.Combine(EditorRun.CampaignPath("Test"), "Maps", "Field.xml"));
+        Assert.Equal("Custom/Campfire", level.DocumentElement.GetAttribute("musictrack"));
+        Assert.True(Host.Errors.Count == 0, EditorRun.Log());
+    }
+
+    // The cut scene editor's dialogue editor opens its own browser for a PlaySound action; the
+    // sound chosen there is the action's parameter.
+    [Fact]
+    public void SoundChosenInTheDialogueEditorsBrowserGoesIntoItsAction()
+    {
+        EditorRun.OpenCampaignEditor(root, "Test");
         EditorRun.Editor<CampaignEditor>().newCutScene();
         EditorRun.Frames(2);
         CutSceneEditorScript editor = EditorRun.Editor<CutSceneEditorScript>();
@@ -111,20 +129,44 @@ public class ContentEditorsTests : EditorTest
         editor.validateNewSceneFields();
         editor.showDialogueEditor();
         DialogueScriptEditorScript dialogues = editor.dialogueEditorScript;
-
-        dialogues.showAudioBrowser("Music");
-        AudioBrowserScript audio = dialogues.audioBrowserScript;
-        Assert.Equal("Browse Music", audio.titleText.text);
-        // the folder's files in the order the disk lists them
-        string[] listed = { audio.btn0.nameText.text, audio.btn1.nameText.text };
-        int ogg = Array.IndexOf(listed, "Custom/Campfire"), wav = Array.IndexOf(listed, "[X] Custom/Draft");
-        Assert.True(ogg >= 0 && wav >= 0, string.Join(", ", listed));
-        audio.clickedSlot("Choose", ogg);
-        Assert.Equal("Custom/Campfire", audio.attachedField.text);
-        audio.clickedSlot("Choose", wav);
-        Assert.Equal("Custom/Campfire", audio.attachedField.text);
-        Assert.StartsWith("Invalid content type!", audio.editorText.text);
+        dialogues.showNewScriptWindow();
+        dialogues.newScriptNameField.text = "Knock";
+        dialogues.validateNewScriptFields();
+        dialogues.addNewClicked("Script", 0, 0);
+        dialogues.showEditActionWindow(0, -1, -1, 0, 0);
+        dialogues.editActionTypeField.text = "PlaySound";
+        dialogues.predictActionType();      // the type field's onValueChanged
+        Assert.Equal("Browse Sound Effects", dialogues.audioBrowserScript.titleText.text);
+        Slot(dialogues.audioBrowserScript, "woodKnock").clickedOpen();
+        dialogues.validateEditActionFields();
+        editor.hideDialogueEditor();
+        editor.clickSave();
+        EditorRun.Frames(1);
+        Assert.Contains("PlaySound/woodKnock", File.ReadAllText(Path.Combine(EditorRun.CampaignPath("Test"), "Maps", "Camp.xml")));
         Assert.True(Host.Errors.Count == 0, EditorRun.Log());
+    }
+
+    // The campaign editor's New Map: a map "Field" of 4 by 3 in the map editor.
+    static MapEditorScript NewMap()
+    {
+        EditorRun.Editor<CampaignEditor>().newMap();
+        EditorRun.Frames(2);
+        MapEditorScript map = EditorRun.Editor<MapEditorScript>();
+        map.mapNameField.text = "Field";
+        map.mapWidthField.text = "4";
+        map.mapHeightField.text = "3";
+        map.validateNewMapFields();
+        return map;
+    }
+
+    // The browser's slot (of the first page) that shows the name.
+    static AudioBrowserSlotScript Slot(AudioBrowserScript audio, string name)
+    {
+        AudioBrowserSlotScript[] slots = { audio.btn0, audio.btn1, audio.btn2, audio.btn3, audio.btn4, audio.btn5, audio.btn6, audio.btn7,
+            audio.btn8, audio.btn9, audio.btn10, audio.btn11, audio.btn12, audio.btn13, audio.btn14 };
+        AudioBrowserSlotScript slot = Array.Find(slots, b => b.cg.alpha == 1f && b.nameText.text == name);
+        Assert.True(slot != null, name + " is not listed");
+        return slot;
     }
 
     // Only the usability types and elements of the game's guides (XML/ActionsReplies) make a new

@@ -221,6 +221,7 @@ static class EditorRun
         Util.sceneSetting = "";
         Util.playedIntroMovie = false;
         Util.currScene = "";
+        Util.lastClasses = new List<string>();      // the classes generated last, which the creator's class list leaves out
         SoundManager.player = null;
         SteamManager.manager = null;
         // the level last parsed (a level that fails to load leaves LoadLevel's lists as they were)
