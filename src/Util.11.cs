@@ -934,7 +934,7 @@ public static partial class Util
             theClone.portraitBody = classInstance.portraitBody;
             theClone.defaultSkillAnim = classInstance.defaultSkillAnim;
             theClone.growthPoints = classInstance.growthPoints;
-            theClone.forceGrowthStats = classInstance.forceGrowthStats == null ? null : cloneStringList(classInstance.forceGrowthStats);
+            theClone.forceGrowthStats = cloneStringList(classInstance.forceGrowthStats);
             theClone.startingSkillNum = classInstance.startingSkillNum;
             theClone.skillProgressionInitial = cloneStringList(classInstance.skillProgressionInitial);
             theClone.skillProgressionEarly = cloneStringList(classInstance.skillProgressionEarly);
