@@ -134,7 +134,7 @@ public class BabbleScript : MonoBehaviour {
 			//choose from the right list
 			int clipPos = 0, rngAttempts = 0;
 			do {
-				clipPos = Util.getRandomInt(0, syllPool.Count-1);
+				clipPos = Util.getRandomInt(0, syllPool.Count);
 				rngAttempts++;
 			} while (clipPos == lastClipPos && rngAttempts < 20);
 			lastClipPos = clipPos;

@@ -454,7 +454,7 @@ public partial class BattlefieldScript : MonoBehaviour {
 
             if (moveTileObjects.Count > 0) {
               // When several spaces work, one is picked at random rather than the closest.
-              int randTile = Util.getRandomInt(0, moveTileObjects.Count - 1);
+              int randTile = Util.getRandomInt(0, moveTileObjects.Count);
               TileMoverScript tile = moveTileObjects[randTile].GetComponent<TileMoverScript>();
               displayReticleOnSpace = getVectorPosFromCoords(tile.assocCoordY, tile.assocCoordX);
               

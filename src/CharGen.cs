@@ -1244,11 +1244,11 @@ public class CharGen : MonoBehaviour
 				// before it, so only 0 or +1 is allowed then.
 				if (lvlSpacing > 1)
 				{
-					randomOffset = Util.getRandomInt(-1, 1);
+					randomOffset = Util.getRandomInt(-1, 2);
 				}
 				else
 				{
-					randomOffset = Util.getRandomInt(0, 1);
+					randomOffset = Util.getRandomInt(0, 2);
 				}
 				// Example: runningTab 2, spacing 3, offset -1 gives level 4; runningTab then
 				// becomes 5 whatever the offset was.

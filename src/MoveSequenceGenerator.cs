@@ -114,7 +114,7 @@ public class MoveSequenceGenerator
 			{
 				// Only one of the two preferences is culled, so at least one option always remains
 				// in each list.
-				if(Util.getRandomInt(0, 1) == 0)
+				if(Util.getRandomInt(0, 2) == 0)
 					modOpts = Util.cullIntFromList(modOpts, lastModifierAndOrderSequence[lmosIterator][0]);
 				else
 					orderOpts = Util.cullIntFromList(orderOpts, lastModifierAndOrderSequence[lmosIterator][1]);

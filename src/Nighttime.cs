@@ -469,7 +469,7 @@ public class Nighttime : MonoBehaviour
                                         // The attributes ending in 2 and the paired relationship
                                         // attributes use both units. A narration that sets them
                                         // must only be picked for an activity that has a partner.
-                                        cutSceneScript.setStatFromAction(curr.unitData.getName(), "Friendship", curr.unit2Data.getName() + "|+:" + amount);
+                                        cutSceneScript.setStatFromAction(curr.unitData.getName(), "Friendship " + curr.unit2Data.getName(), "+:" + amount);
                                         // Each positive change plays sparkles and a yellow popup,
                                         // and each negative one plays hearts dropping and a red
                                         // popup. Only the kind is recorded, for the sounds below.
@@ -480,21 +480,21 @@ public class Nighttime : MonoBehaviour
                                     if (_frnd2 != null)
                                     {
                                         int amount = Util.getIntFromString(_frnd2);
-                                        cutSceneScript.setStatFromAction(curr.unit2Data.getName(), "Friendship", curr.unitData.getName() + "|+:" + amount);
+                                        cutSceneScript.setStatFromAction(curr.unit2Data.getName(), "Friendship " + curr.unitData.getName(), "+:" + amount);
                                         if (amount > 0) { cutSceneScript.spawnPortraitParticles(curr.unit2Data.getName(), "Sparkles", 0); cutSceneScript.spawnPopUpByName("+ Friendship", curr.unit2Data.getName(), "yellow", 0); popUpsToShow.Add("Hearts");  }
                                         else if (amount < 0) { cutSceneScript.spawnPortraitParticles(curr.unit2Data.getName(), "HeartsDrop", 0); cutSceneScript.spawnPopUpByName("- Friendship", curr.unit2Data.getName(), "red", 0); popUpsToShow.Add("HeartsDrop"); }
                                     }
                                     if (_rom1 != null)
                                     {
                                         int amount = Util.getIntFromString(_rom1);
-                                        cutSceneScript.setStatFromAction(curr.unitData.getName(), "Romance", curr.unit2Data.getName() + "|+:" + amount);
+                                        cutSceneScript.setStatFromAction(curr.unitData.getName(), "Romance " + curr.unit2Data.getName(), "+:" + amount);
                                         if (amount > 0) { cutSceneScript.spawnPortraitParticles(curr.unitData.getName(), "Hearts", 0); cutSceneScript.spawnPopUpByName("+ Romance", curr.unitData.getName(), "pink", 0); popUpsToShow.Add("Hearts"); }
                                         else if (amount < 0) { cutSceneScript.spawnPortraitParticles(curr.unitData.getName(), "HeartsDrop", 0); cutSceneScript.spawnPopUpByName("- Romance", curr.unitData.getName(), "red", 0); popUpsToShow.Add("HeartsDrop"); }
                                     }
                                     if (_rom2 != null)
                                     {
                                         int amount = Util.getIntFromString(_rom2);
-                                        cutSceneScript.setStatFromAction(curr.unit2Data.getName(), "Romance", curr.unitData.getName() + "|+:" + amount);
+                                        cutSceneScript.setStatFromAction(curr.unit2Data.getName(), "Romance " + curr.unitData.getName(), "+:" + amount);
                                         // A single positive romance change on the partner adds
                                         // "Heart". When nothing added "Hearts" or "Exclamations",
                                         // this leads to the single "Pop" sound.
@@ -504,7 +504,7 @@ public class Nighttime : MonoBehaviour
                                     if (_fam1 != null)
                                     {
                                         int amount = Util.getIntFromString(_fam1);
-                                        cutSceneScript.setStatFromAction(curr.unitData.getName(), "Familiarity", curr.unit2Data.getName() + "|+:" + amount);
+                                        cutSceneScript.setStatFromAction(curr.unitData.getName(), "Familiarity " + curr.unit2Data.getName(), "+:" + amount);
                                         // Familiarity only gives feedback when it rises. A drop
                                         // still changes the stat but shows nothing.
                                         if (amount > 0) { cutSceneScript.spawnPortraitParticles(curr.unitData.getName(), "Exclamations", 0); cutSceneScript.spawnPopUpByName("+ Familiarity", curr.unitData.getName(), "white", 0); popUpsToShow.Add("Exclamations"); }
@@ -512,7 +512,7 @@ public class Nighttime : MonoBehaviour
                                     if (_fam2 != null)
                                     {
                                         int amount = Util.getIntFromString(_fam2);
-                                        cutSceneScript.setStatFromAction(curr.unit2Data.getName(), "Familiarity", curr.unitData.getName() + "|+:" + amount);
+                                        cutSceneScript.setStatFromAction(curr.unit2Data.getName(), "Familiarity " + curr.unitData.getName(), "+:" + amount);
                                         if (amount > 0) { cutSceneScript.spawnPortraitParticles(curr.unit2Data.getName(), "Exclamations", 0); cutSceneScript.spawnPopUpByName("+ Familiarity", curr.unit2Data.getName(), "white", 0); popUpsToShow.Add("Exclamations"); }
                                     }
 
@@ -1440,7 +1440,7 @@ public class Nighttime : MonoBehaviour
                             }
                             else
                             {
-                                int num = Util.getRandomInt(0, possibleActivities.Count - 1);
+                                int num = Util.getRandomInt(0, possibleActivities.Count);
                                 chosenActivity = possibleActivities[num];
                             }
                             //remove the activity to avoid having more than two people of the same Type in a given evening
@@ -1479,7 +1479,7 @@ public class Nighttime : MonoBehaviour
 
                     if (moveConfirmed)
                     {
-                        if (activityPos == activityList.Count) { activityList.Add(newNight); }
+                        if (activityPos >= activityList.Count) { activityList.Add(newNight); }
                         else { activityList.Insert(activityPos, newNight); }
                         //check for and remove any ForceNextCampActivity tags, since these exist to say these two must do these things together
                         unitData.removeTags("ForceNextCampActivity", "", newNight.activity, -999);

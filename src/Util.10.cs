@@ -707,6 +707,9 @@ public static partial class Util
 		unit.onDeath = "";
 		unit.campActivities = new List<string>(new string[] { "Rest" });
 		unit.projects = new Dictionary<string, List<int>>();
+		unit.familiarity = new Dictionary<int, int>();
+		unit.friendship = new Dictionary<int, int>();
+		unit.romance = new Dictionary<int, int>();
 		unit.statFXImmunities = new List<string>();
 		unit.lifeSkill = new Dictionary<string, string>();
 		unit.bioDetails = new Dictionary<string, List<string>>();

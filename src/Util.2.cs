@@ -549,10 +549,11 @@ public static partial class Util {
 			}
 		}
 		if( indexToClone > -1 ){
-			// This is the library entry itself, not a copy if Mood is a class. In that case the
-			// replacements below would rewrite the stored narrPreface, and later calls would see
-			// the already substituted text.
-			retval = moodsLibrary[ indexToClone ];
+			// a copy of the library entry, so the replacements below leave the library's text as it is
+			Mood libraryMood = moodsLibrary[ indexToClone ];
+			retval.name = libraryMood.name; retval.type = libraryMood.type; retval.narrPreface = libraryMood.narrPreface; retval.power = libraryMood.power; retval.duration = libraryMood.duration;
+			retval.imposesStatusFX = cloneStringList( libraryMood.imposesStatusFX ); retval.allowsCampActivities = cloneStringList( libraryMood.allowsCampActivities ); retval.grantsCampActivities = cloneStringList( libraryMood.grantsCampActivities );
+			retval.tiedToMemory = libraryMood.tiedToMemory; retval.tiedToChar = libraryMood.tiedToChar;
 			// replace text with unit stuff
 			if( retval.narrPreface != null && retval.narrPreface.Length > 0 ){
 				retval.narrPreface = retval.narrPreface.Replace( "Char1", unitData.charName[ 0 ] ); // sub out Char1 with unit charName

@@ -297,8 +297,8 @@ public static partial class Util
                 if (theList.Count > 0)
                 {
                     // This call runs twice in a row, and only the second result is kept.
-                    listPos = getRandomInt(0, theList.Count-1);
-                    listPos = getRandomInt(0, theList.Count-1);
+                    listPos = getRandomInt(0, theList.Count);
+                    listPos = getRandomInt(0, theList.Count);
                     replaceValue = theList[listPos];
                     Logger.Log("        picked listPos " + listPos + "; choseValue = " + replaceValue);
                 }

@@ -845,9 +845,7 @@ namespace PGP
         {
             if(tiles.Count > 0)
             {
-                // Upper bound is Count-1. If getRandomInt excludes its upper bound, as the 0..4
-                // corner roll suggests, the last interior tile is never picked.
-                return tiles[Util.getRandomInt(0, tiles.Count-1)];
+                return tiles[Util.getRandomInt(0, tiles.Count)];
             }
             Debug.Log("ProcGenPlus: tried passing a sector without tiles to function 'identifyPOIfromSector()'");
             // For an empty sector this falls back to a default Point, and the caller still looks

@@ -319,6 +319,12 @@ public class CutSceneContent : MonoBehaviour
                     replies[i].skillBtnScript = Host.NewPlaceholderChild(replies[i].gameObject, "skillBtn").GetComponent<ButtonSkillScript>();
                     replies[i].itemBtnScript = Host.NewPlaceholderChild(replies[i].gameObject, "itemBtn").GetComponent<ItemBoxScript>();
                 }
+            // the portrait template's bars, which Nighttime animates on a unit's portrait (PortraitScript.activateBar)
+            PortraitScript portrait = dialogueMenu.portraitTemplate.GetComponent<PortraitScript>();
+            portrait.moraleBarScript = Host.NewPlaceholderChild(portrait.moraleBarCG.gameObject, "moraleBar").GetComponent<AnimBarScript>();
+            portrait.expBarScript = Host.NewPlaceholderChild(portrait.expBarCG.gameObject, "expBar").GetComponent<AnimBarScript>();
+            portrait.hpBarScript = Host.NewPlaceholderChild(portrait.hpBarCG.gameObject, "hpBar").GetComponent<AnimBarScript>();
+            portrait.enBarScript = Host.NewPlaceholderChild(portrait.enBarCG.gameObject, "enBar").GetComponent<AnimBarScript>();
         }
         foreach (string menuName in new string[] { "Narration Menu", "Dialogue Menu", "Cut Scene Menu", "Shop", "Recruitment Menu", "Army Overview", "Reserve Supplies", "Character Screen", "Level-Up Screen", "Promotion Screen", "Report Menu", "Confirm Buy YesNo Menu", "Warning YesNo Menu", "Leave YesNo Menu", "Shop Tutorial Menu" })
         {
@@ -356,14 +362,14 @@ public class CutSceneContent : MonoBehaviour
         if (options.combatZoomPicker != null) options.combatZoomPicker.textOptions = Util.getCombatZoomOptions();
     }
 
-    // A screen's item buttons (its invButton* fields) carry item boxes, each showing the item's
+    // A screen's item buttons (its invButton* and invPopupButton* fields) carry item boxes, each showing the item's
     // tooltip (ItemBoxScript.clearTooltip and hideOptions read it), with or without an options panel.
     internal static void ItemBoxes(MonoBehaviour screen, bool optionsPanel)
     {
         if (screen == null) return;
         foreach (System.Reflection.FieldInfo f in screen.GetType().GetFields())
         {
-            Button button = f.Name.StartsWith("invButton") ? f.GetValue(screen) as Button : null;
+            Button button = f.Name.StartsWith("invButton") || f.Name.StartsWith("invPopupButton") ? f.GetValue(screen) as Button : null;
             if (button == null) continue;
             ItemBoxScript box = button.GetComponent<ItemBoxScript>();
             if (!optionsPanel) box.itemOptionsCG = null;
