@@ -319,8 +319,10 @@ public class CutSceneContent : MonoBehaviour
                     replies[i].skillBtnScript = Host.NewPlaceholderChild(replies[i].gameObject, "skillBtn").GetComponent<ButtonSkillScript>();
                     replies[i].itemBtnScript = Host.NewPlaceholderChild(replies[i].gameObject, "itemBtn").GetComponent<ItemBoxScript>();
                 }
-            // the portrait template's bars, which Nighttime animates on a unit's portrait (PortraitScript.activateBar)
+            // the portrait template's bars and popup spawner, which Nighttime animates and fills on a
+            // unit's portrait (PortraitScript.activateBar, spawnPopUp)
             PortraitScript portrait = dialogueMenu.portraitTemplate.GetComponent<PortraitScript>();
+            portrait.popupSpawner = Host.NewPlaceholderChild(portrait.gameObject, "popupSpawner").GetComponent<PopupSpawnerScript>();
             portrait.moraleBarScript = Host.NewPlaceholderChild(portrait.moraleBarCG.gameObject, "moraleBar").GetComponent<AnimBarScript>();
             portrait.expBarScript = Host.NewPlaceholderChild(portrait.expBarCG.gameObject, "expBar").GetComponent<AnimBarScript>();
             portrait.hpBarScript = Host.NewPlaceholderChild(portrait.hpBarCG.gameObject, "hpBar").GetComponent<AnimBarScript>();

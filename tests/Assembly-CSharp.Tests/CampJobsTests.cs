@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static CampaignTestRun;
@@ -12,37 +13,87 @@ using static CampaignTestRun;
 public class CampJobsTests
 {
 
-    // Camp: a conversation whose first branch makes camp; the night's end moves it to the next branch.
-    static string CampScene(string next) => "<Level mapname=\"Camp\" maptype=\"Cut Scene\" nextbattle=\"" + next + "\"><Narration>Night.-DIA:night-|Morning.</Narration>"
-        + "<Dialogue trigger=\"none\" convID=\"night\"><Branch num=\"0\">/We make camp.<Action>ShowCampActivities</Action><Reply>Sleep./NewBranch/1</Reply></Branch><Branch num=\"1\">/Dawn.</Branch></Dialogue></Level>";
-    static string Practice(string food) => "<CampActivities><Practice><N id=\"p1\" type=\"Practice\" txt=\"[Char1] practices.\" mor1=\"2\" food=\"" + food + "\" mood1=\"Content,1,1\"/></Practice></CampActivities>";
+    // Camp: a conversation whose first branch makes camp (the night's picks seeded); the night's end
+    // moves it to the next branch.
+    const string Night = "<Narration>Night.-DIA:night-|Morning.</Narration><Dialogue trigger=\"none\" convID=\"night\"><Branch num=\"0\">/We make camp."
+        + "<Action>SetSeed/2</Action><Action>ShowCampActivities</Action><Reply>Sleep./NewBranch/1</Reply></Branch><Branch num=\"1\">/Dawn.</Branch></Dialogue></Level>";
+    static string CampScene(string next) => "<Level mapname=\"Camp\" maptype=\"Cut Scene\" nextbattle=\"" + next + "\">" + Night;
+    static string Practice(string food) => "<CampActivities><Practice><N id=\"p1\" type=\"Practice\" txt=\"-NAME- practices.\" n=\"1\" mor1=\"2\" food=\"" + food + "\" mood1=\"Content,3,1\"/></Practice></CampActivities>";
     const string Day2 = "<Level mapname=\"Day 2\" maptype=\"Cut Scene\"><Condition>Calendar,+:1</Condition><Narration>A new day.</Narration></Level>";
+    // Ann (with the given camp activities, first in the seeded order) and Bo, who practises; the
+    // Introduction makes them from their templates and makes camp at once.
+    static Dictionary<string, string> AnnAndBo(string annActivities, string campActivities) => new Dictionary<string, string> {
+        { "PremadeUnits", "<PremadeUnits><Allies><Unit loadID=\"Ann\" name=\"Ann\" category=\"character\" campActivities=\"" + annActivities + "\" stats=\"Appetite,5\"/>"
+            + "<Unit loadID=\"Bo\" name=\"Bo\" category=\"character\" campActivities=\"Practice\" stats=\"Appetite,5\"/></Allies></PremadeUnits>" },
+        { "Maps/Introduction", "<Level mapname=\"Introduction\" maptype=\"Cut Scene\" nextbattle=\"Day 2\"><NewRoster num=\"0\">Ann,Bo</NewRoster>" + Night },
+        { "CampActivities", campActivities } };
 
+    // Two nights, a day apart: Ann and Bo each practise with a portrait and a morale bar; each
+    // one's mood preface names that unit.
     [Fact]
-    public void CampNightAppliesItsActivityAndTheNextDayComes()
+    public void CampNightsApplyEachUnitsActivityAndMood()
     {
-        Run(new Dictionary<string, string> { { "Maps/Camp", CampScene("Day 2") }, { "CampActivities", Practice("8") }, { "Maps/Day 2", Day2 } }, cut =>
+        Dictionary<string, string> files = AnnAndBo("Practice", Practice("8"));
+        files["Maps/Day 2"] = Day2.Replace("<Narration>A new day.</Narration></Level>", Night);
+        Run(files, cut =>
         {
-            cut = NextScene(cut);          // Introduction -> Camp; the conversation makes camp
-            Assert.Contains("executing night activity #0 out of 2: Practice", Logger.consoleLog);
-            LoadedCharacter ann = Ann(cut);
-            Assert.Equal(2, ann.stats["Morale"]);                       // mor1
-            Assert.Equal("Content", ann.getStrongestMood().name);        // mood1
-            Assert.Equal(8, Util.food);                                  // food
+            cut = NextScene(cut);          // the Introduction's conversation makes camp
+            Assert.Equal(new[] { "Ann practices.", "Bo practices." }, RunNight(cut).OrderBy(t => t));
+            Assert.Equal(6, Util.food);                                  // 8 from each practice, less the meal of 5 each
 
-            Nighttime night = cut.campActivitiesScript;
-            for (int i = 0; i < 5 && !Logger.consoleLog.Contains("running endCampActivities() in CutSceneScript"); i++) night.executeNextActivity();
-            Assert.Equal(3, Util.food);                                  // the night's meal: Ann's appetite of 5
-            Assert.DoesNotContain(Logger.consoleLog, l => l.Contains(": Hungry"));
-
-            cut = NextScene(cut);          // the conversation and the narration end: Day 2
-            Assert.Equal("Day 2", Util.currScene);
+            cut = NextScene(cut);          // a day later (Day 2), camp again
             Assert.Equal(1, Util.daysPassed);
-            ann = Ann(cut);
-            Assert.Equal(2, ann.stats["Morale"]);                        // kept through the save
-            Assert.Empty(ann.moods);                                     // a one-day mood is over
+            Assert.Equal(new[] { "Ann is content.\n \nAnn practices.", "Bo is content.\n \nBo practices." }, RunNight(cut).OrderBy(t => t));
+            foreach (string name in new[] { "Ann", "Bo" })
+            {
+                LoadedCharacter unit = Unit(cut, name);
+                Assert.Equal(4, unit.stats["Morale"]);                   // mor1, each night
+                Assert.Equal(name + " is content.", unit.getStrongestMood().narrPreface);
+            }
             Assert.Empty(Host.Errors);
         });
+    }
+
+    // Ann's only activity has no narration, so she has none tonight; Bo's activity still comes.
+    [Fact]
+    public void UnitWithNoActivityLeavesTheNightToTheOthers()
+    {
+        Run(AnnAndBo("Brood", Practice("8")), cut =>
+        {
+            cut = NextScene(cut);
+            Assert.Equal(new[] { "Bo practices." }, RunNight(cut));
+            Assert.Empty(Host.Errors);
+        });
+    }
+
+    // Ann spars, which takes two, with Bo: each one's friendship for the other grows.
+    [Fact]
+    public void SparringPartnersRecordTheirFriendship()
+    {
+        Run(AnnAndBo("Spar", "<CampActivities><Spar><N id=\"Spar1\" type=\"Spar\" txt=\"-FNAME- spars.\" n=\"2\" frnd1=\"1\" frnd2=\"1\"/></Spar></CampActivities>"), cut =>
+        {
+            cut = NextScene(cut);
+            Assert.Equal(new[] { "Ann spars." }, RunNight(cut));
+            LoadedCharacter ann = Unit(cut, "Ann"), bo = Unit(cut, "Bo");
+            Assert.Equal(1, ann.getFriendshipValue(bo.uniqueID));
+            Assert.Equal(1, bo.getFriendshipValue(ann.uniqueID));
+            Assert.Empty(Host.Errors);
+        });
+    }
+
+    // The activities' texts that the night shows, one per activity, until it ends (the meal's and
+    // the mess's left out).
+    static List<string> RunNight(CutSceneScript cut)
+    {
+        Nighttime night = cut.campActivitiesScript;
+        List<string> shown = new List<string>();
+        for (int i = 0; i < 8 && !Logger.consoleLog.Contains("running endCampActivities() in CutSceneScript"); i++)
+        {
+            shown.Add(night.activityText.text);
+            night.executeNextActivity();
+        }
+        Logger.clearLog();
+        return shown.FindAll(t => t.Contains("practices.") || t.Contains("spars."));
     }
 
     // The night's meal: too little food leaves none, and a Hungry activity follows.
@@ -93,6 +144,11 @@ public class CampJobsTests
             Assert.Equal(15, Util.aura);
             cut.showReserveSupplies("");
             Assert.Contains("   roster 0's commonInventory contains 1 items: Rope", Logger.consoleLog);
+            ItemBoxScript rope = cut.reserveInvScript.invButton1.GetComponent<ItemBoxScript>();
+            rope.buttonClicked();
+            rope.optionsGiveClicked();     // then Ann's button: the Rope goes to her
+            cut.reserveInvScript.unitButton1.GetComponent<UnitInvButtonScript>().buttonClicked();
+            Assert.Equal(new[] { "Rope" }, Ann(cut).inventory.ConvertAll(i => i.itemName));
             cut.showCharacterScreen("Ann");
             cut.armyOverviewButtonClicked();
             Assert.True(cut.armyOverviewScript.active);
@@ -186,5 +242,6 @@ public class CampJobsTests
         });
     }
 
-    static LoadedCharacter Ann(CutSceneScript cut) => cut.passLoadedCharacters().Find(u => u.getName() == "Ann");
+    static LoadedCharacter Ann(CutSceneScript cut) => Unit(cut, "Ann");
+    static LoadedCharacter Unit(CutSceneScript cut, string name) => cut.passLoadedCharacters().Find(u => u.getName() == name);
 }

@@ -54,15 +54,16 @@ internal static class CampaignTestRun
         return Host.Find<TitleScreenScript>();
     }
 
-    // The campaign of the given files with Introduction, PremadeUnits and Moods, started as the
-    // title screen starts a new game in slot 0 (the custom campaign follows Telepath Tourney).
+    // The campaign of the given files with Introduction and PremadeUnits (unless given) and Moods,
+    // started as the title screen starts a new game in slot 0 (the custom campaign follows
+    // Telepath Tourney).
     internal static CutSceneScript NewGame(string root, Dictionary<string, string> files)
     {
         Player.Setup(Player.FindResources(), root);
         string camp = Util.getCustomContentPath("Custom Campaigns/Camp Test");
         files["CampaignInfo"] = "<CampaignInfo><Name txt=\"Camp Test\"/><Description txt=\"\"/><FirstScene txt=\"Introduction\"/></CampaignInfo>";
         if (!files.ContainsKey("Maps/Introduction")) files["Maps/Introduction"] = Intro("Camp");
-        files["PremadeUnits"] = Units;
+        if (!files.ContainsKey("PremadeUnits")) files["PremadeUnits"] = Units;
         files["Moods"] = Moods;
         foreach (KeyValuePair<string, string> f in files)
         {

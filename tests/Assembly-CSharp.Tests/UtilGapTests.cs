@@ -120,6 +120,16 @@ public class UtilGapTests
             picked.Add(Util.pickFromString("Wink/Mean/Happy", '/'));
         }
         Assert.Equal(new HashSet<string> { "Wink", "Mean", "Happy" }, picked);
+
+        // a text's PICKFROMLIST{list} picks any entry of the list, the last one too
+        ActionRunner.customLists["Faces"] = new List<string> { "Wink", "Mean" };
+        picked.Clear();
+        for (int i = 0; i < 50; i++)
+        {
+            picked.Add(Util.processText("PICKFROMLIST{Faces}", new DialogueInfo(), false, null, false));
+        }
+        ActionRunner.customLists.Remove("Faces");
+        Assert.Equal(new HashSet<string> { "Wink", "Mean" }, picked);
     }
 
     // ---- data text: numbers, cases and separators as the parsers read them ----
