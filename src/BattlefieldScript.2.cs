@@ -64,6 +64,7 @@ public partial class BattlefieldScript : MonoBehaviour
 		if (!skipUnitGeneration)
         {
 			generatedDeploymentSpots = battleGenerator.generateDeploymentSpaces(deploymentSpawns, deploymentArmy);
+			generatedDeploymentArmy = deploymentArmy;
 
 			//generate units to place on the map that cannot randomly move
 			List<List<LoadedCharacter>> takenSpots = new List<List<LoadedCharacter>>(); //for keep track of spaces that have been taken; we'll generate the loadedCharacters along with their coords first, so we can easily check if we're generating something on top of a pre-existing unit or not

@@ -463,16 +463,23 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge {
         if (battlefieldScript != null) {
             battlefieldScript.passData(battlefieldInstance, controller, computerBrain, bFieldWidth, bFieldHeight, spaceSize, elevHeightUnit); 
 			List<BattleSpace> lvlTerrain = LoadLevel.terrain; 
-			// For procedurally generated levels, the map size and seed come from ProcGenInfo and
-			// replace the values set in loadLevel. Each ranged setting is picked with
-			// ChooseFromRange. The seed is stored so a mid-battle save can rebuild the same map.
+			// For procedurally generated levels, the map size comes from ProcGenInfo and replaces
+			// the values set in loadLevel. The map seed is the saved one on a mid-battle load, else
+			// ProcGenInfo's, and -1 draws a fresh one. Each ranged setting is picked with
+			// ChooseFromRange from the map seed. The seed is stored so a mid-battle save can rebuild
+			// the same map.
 			if (LoadLevel.procGenLevel) { // data from PGLevelDataScript objects... 
 				ProcGenInfo pgInfo = LoadLevel.procGenInfo; 
 				bFieldWidth = pgInfo.mapWidth;
 				bFieldHeight = pgInfo.mapHeight;  
-				currMapSeed = pgInfo.seed;  
+				currMapSeed = loadedMidBattle ? LoadLevel.nextMapSeed : pgInfo.seed;  
+				if (currMapSeed == -1) currMapSeed = Util.getRandomInt(0, int.MaxValue);
+				int gameSeed = Util.getSeed();
+				Util.setSeed(currMapSeed);
+				int hazardFreq = pgInfo.hazardFreq.ChooseFromRange(), hazardArea = pgInfo.hazardArea.ChooseFromRange(), maxElev = pgInfo.maxElev.ChooseFromRange(), elevSmoothing = pgInfo.elevSmoothing.ChooseFromRange(), deploymentSpawns = pgInfo.deploymentSpawns.ChooseFromRange();
+				Util.setSeed(gameSeed);
 				lvlTerrain = 
-					battlefieldScript.randomizeMap(battleGenerator, armyInfo, currMapSeed, pgInfo.mapWidth, pgInfo.mapHeight, pgInfo.genLogic, pgInfo.tilesets, pgInfo.hazardSets, pgInfo.hazardFreq.ChooseFromRange(), pgInfo.hazardArea.ChooseFromRange(), pgInfo.maxElev.ChooseFromRange(), pgInfo.elevSmoothing.ChooseFromRange(), pgInfo.deploymentSpawns.ChooseFromRange(), pgInfo.deploymentArmy, pgInfo.objectsToGenerate, pgInfo.armiesToGenerate, loadedMidBattle);  
+					battlefieldScript.randomizeMap(battleGenerator, armyInfo, currMapSeed, pgInfo.mapWidth, pgInfo.mapHeight, pgInfo.genLogic, pgInfo.tilesets, pgInfo.hazardSets, hazardFreq, hazardArea, maxElev, elevSmoothing, deploymentSpawns, pgInfo.deploymentArmy, pgInfo.objectsToGenerate, pgInfo.armiesToGenerate, loadedMidBattle);  
 			}
 			// build static battlefield tiles 
 			battlefieldScript.buildBattlefield(lvlTerrain); 

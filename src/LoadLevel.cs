@@ -301,8 +301,8 @@ public static class LoadLevel{
         // so both are required before parsing.
         Logger.Log("   running parseLevel() within LoadLevel; level name = " + levelInfo["mapname"] + ", type = " + levelInfo["maptype"]);
 
-		// procGenLevel is only written when the attribute is present. Being static, it keeps the
-		// previous level's value for a level without "procgen".
+		// A level without the "procgen" attribute is not procedurally generated.
+		procGenLevel = false;
 		if (levelInfo.ContainsKey("procgen")){ //then this is a procedurally generated level, and we should parse the terrain arrays differently
 			procGenLevel = Util.stringToBool(levelInfo["procgen"]);
 		}

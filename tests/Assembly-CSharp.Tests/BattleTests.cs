@@ -216,13 +216,30 @@ public class BattleTests : IDisposable
 
     // Job 9: a generated battle ("procgen" level with its ProcGenRules): BattlefieldScript.randomizeMap
     // makes the map with BattleGen and an army group with CharGen (Resources/XML/Classes.xml,
-    // Species.xml) from the level's map seed; the same level gives the same battle.
+    // Species.xml) from a map seed that each new game draws afresh, with the rules' ranged settings
+    // picked from that seed; a mid-battle save keeps the seed, so the battle loaded back from the
+    // title screen is built the same.
     [Fact]
-    public void AGeneratedBattleComesOutTheSameEachTime()
+    public void EachNewGameGeneratesItsOwnBattleAndAMidBattleSaveLoadsItBack()
     {
         string first = GeneratedBattle();
         Assert.Contains("Grub the Fighter of army 1", first);
-        Assert.Equal(first, GeneratedBattle());
+        Assert.Contains("Ada Hale the Fighter of army 0", first);
+        string second = GeneratedBattle();
+        Assert.NotEqual(first, second);
+        Assert.Empty(Host.Errors);
+
+        controller.showSaveGameMenu();
+        controller.saveMenuScript.selectSaveFile(1);
+        controller.saveMenuScript.saveGame();
+        TitleScreenScript title = CampaignTestRun.StartTitle(root);
+        title.showLoadGameWindow();
+        title.selectSaveFile(1);
+        title.loadGame();
+        for (int i = 0; i < 300 && Host.ActiveScene != "Battle"; i++) Player.Frame();
+        Frames(30);
+        field = Host.Find<BattlefieldScript>();
+        Assert.Equal(second, Battle());
         Assert.Empty(Host.Errors);
 
         // the map seed alone decides the map (randomizeMap keeps the game's own seed aside)
@@ -237,14 +254,53 @@ public class BattleTests : IDisposable
         Assert.True(new HashSet<string>(maps).Count > 1);
     }
 
+    // The rules' Deployment army 1 deploys from roster 0 onto the generated spot: its tile is army 1's.
+    [Fact]
+    public void AGeneratedBattleDeploysTheRulesArmyOnItsSpots()
+    {
+        StartLevel(Generated("1", "<Condition>Deployment,1,1</Condition>"), "Hero");
+        TileDeploymentScript tile = Host.Find<TileDeploymentScript>();
+        Assert.Equal(1, tile?.forArmy);
+        controller.deploymentScript.unitButton1.buttonClicked();       // Ada Hale
+        tile.tileClicked();
+        controller.finishDeployment(true);
+        Frames(30);
+        Assert.Equal(1, field.getAllUnits().Find(u => u.getName() == "Ada Hale").unitArmy);
+        Assert.Empty(Host.Errors);
+    }
+
+    // A hand-made battle after a generated one is built from its own map.
+    [Fact]
+    public void AHandMadeBattleAfterAGeneratedOneStarts()
+    {
+        GeneratedBattle();
+        StartBattle(4, "0,0,Hero,0,0,Right,None", "0,1,Brute,0,3,Left,None");
+        Assert.Equal("Ada Hale", At(0, 0).getName());
+        Assert.Empty(Host.Errors);
+    }
+
+    static string Generated(string deploymentArmy, string conditions = "")
+    {
+        return "<Level mapname=\"Generated\" maptype=\"Battle\" procgen=\"true\">" + Armies + conditions
+            + "<ProcGenRules><Dimensions width=\"6\" height=\"5\"/><Logic>Open</Logic><Tilesets>Grass</Tilesets>"
+            + "<HazardSets>Water</HazardSets><Hazards frequency=\"1-3\" area=\"1-2\"/><Elevation maximum=\"2-3\" smoothing=\"1-2\"/>"
+            + "<Deployment numOfSpots=\"1\" army=\"" + deploymentArmy + "\"/>"
+            + "<Armies army=\"1\" numOfUnits=\"1\" group=\"0\" levelRange=\"1\" classes=\"Fighter\" forceName=\"Grub\" forceSpecies=\"Human\" itemChance=\"0\" itemCommonalityRange=\"0\"/>"
+            + "</ProcGenRules></Level>";
+    }
+
+    // Roster 0's Hero spawns on the generated spot of army 0.
     string GeneratedBattle()
     {
-        StartLevel("<Level mapname=\"Generated\" maptype=\"Battle\" procgen=\"true\">" + Armies
-            + "<ProcGenRules><Dimensions width=\"6\" height=\"5\"/><Logic>Open</Logic><Tilesets>Grass</Tilesets>"
-            + "<HazardSets>Water</HazardSets><Hazards frequency=\"1\" area=\"1\"/><Elevation maximum=\"2\" smoothing=\"1\"/>"
-            + "<Deployment numOfSpots=\"1\" army=\"0\"/>"
-            + "<Armies army=\"1\" numOfUnits=\"1\" group=\"0\" levelRange=\"1\" classes=\"Fighter\" forceName=\"Grub\" forceSpecies=\"Human\" itemChance=\"0\" itemCommonalityRange=\"0\"/>"
-            + "</ProcGenRules></Level>");
+        StartLevel(Generated("0"), "Hero");
+        controller.turnBox.boxClicked();
+        Frames(10);
+        return Battle();
+    }
+
+    // Each space's tile and elevation, and the unit on it.
+    string Battle()
+    {
         string battle = "";
         for (int y = 0; y < 5; y++)
             for (int x = 0; x < 6; x++)
@@ -286,22 +342,17 @@ public class BattleTests : IDisposable
         field.overTile(width);              // the mouse comes onto the board off the first space
     }
 
-    // A new game of a custom campaign whose first scene ("Introduction") is this level, then the
-    // "Battle" scene as the game loads it, up to the first turn, which waits for the turn box's click.
-    // With introRoster, the first scene is a cut scene that makes roster 0 of these units and goes on
-    // to this level ("Field"), up to its deployment screen.
+    // A new game of a custom campaign whose first scene ("Introduction") is this level, started from
+    // the title screen's New Game, then the "Battle" scene as the game loads it, up to the first turn,
+    // which waits for the turn box's click. With introRoster, the first scene is a cut scene that makes
+    // roster 0 of these units and goes on to this level ("Field"), up to its deployment screen.
     void StartLevel(string level, string introRoster = null)
     {
         Player.Setup(Player.FindResources(), root);
-        Host.LogToConsole = false;
-        Logger.clearLog();
-        LoadLevel.procGenLevel = false;     // as a new process has it: parseLevel only sets it for a "procgen" level
         ItemGen.nullifyItemParameters();    // as a new process has it: the battle loads Resources/XML/Items.xml only then
-        Util.setAppDataPath();              // as the title screen's Start does before a new game
-        Util.getResolutions();              // the same (the cut scene's options screen lists them)
-        Directory.CreateDirectory(Util.getAppDataPath());
         string campaign = Util.getCustomContentPath("Custom Campaigns/Tiny Battle");
         Directory.CreateDirectory(campaign + "/Maps");
+        File.WriteAllText(campaign + "/CampaignInfo.xml", "<CampaignInfo><Name txt=\"Tiny Battle\"/><Description txt=\"\"/><FirstScene txt=\"Introduction\"/></CampaignInfo>");
         if (introRoster != null)            // a cut scene first, whose roster 0 is these units, then the battle
         {
             File.WriteAllText(campaign + "/Maps/Field.xml", level);
@@ -311,20 +362,22 @@ public class BattleTests : IDisposable
         File.WriteAllText(campaign + "/Maps/Introduction.xml", level);
         File.WriteAllText(campaign + "/Maps/After.xml", "<Level mapname=\"After\" maptype=\"Cut Scene\"/>");
 
-        Util.resetGameValues("Tiny Battle", 0, true);
-        Util.setSeed(7);
+        TitleScreenScript title = CampaignTestRun.StartTitle(root);
         Host.Seed(7);
-        SavedGame starter = new SavedGame();
-        starter.unityScene = LoadLevel.getSceneType(Util.currCampaign, Util.currScene);
-        Assert.Equal(introRoster == null ? "Battle" : "Cut Scene", starter.unityScene);
-        SaveLoad.saveGame(starter, 0, false, "");
-        Player.Load(starter.unityScene);
+        title.showNewGameWindow();
+        title.selectCampaign(1);            // the custom campaign follows Telepath Tourney
+        title.confirmCampaign();
+        title.selectNewGameSlot(0);
+        title.newGame();
+        for (int i = 0; i < 600 && Host.ActiveScene == "Title Screen"; i++) Player.Frame();
         Frames(30);
+        Assert.Equal(introRoster == null ? "Battle" : "Cut Scene", Host.ActiveScene);
         if (introRoster != null)
         {
             CampaignTestRun.NextScene(Host.Find<CutSceneScript>());
             Frames(30);
         }
+        Util.setSeed(7);                    // the game's draws from here on (a new game draws a fresh seed)
         controller = Host.Find<ControllerScript>();
         field = Host.Find<BattlefieldScript>();
         if (introRoster != null) return;    // the deployment screen waits

@@ -17,6 +17,7 @@ public class CharacterCreatorTests : EditorTest
         EditorRun.Frames(2);
         Assert.Equal("Character Creator", Host.ActiveScene);
         CreateCharacterScript creator = EditorRun.Editor<CreateCharacterScript>();
+        Util.setSeed(7);                    // the stat growths below are drawn from the game's randomizer
 
         // the wizard's steps, each confirmed by its window's button: a generic unit, its
         // species and class (the game's libraries: Resources/XML/Species, Classes), gender,
