@@ -4,8 +4,9 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 8: a battle, started as TitleScreenScript.newGame starts a campaign whose first scene is a
-// battle (Util.resetGameValues, the starter save, the scene type that LoadLevel.getSceneType reads),
+// Job 8: a battle, started by the title screen's New Game (TitleScreenScript.newGame) of a campaign
+// whose first scene is a battle (Util.resetGameValues, the starter save, the scene type that
+// LoadLevel.getSceneType reads),
 // on a custom campaign made here: a one-row map, the premade units "Hero" (army 0, human) and
 // "Brute" (army 1, computer) of Resources/XML/PremadeUnits.xml and the skill "Strike" of
 // Resources/XML/Attacks.xml. The player's part goes through the handlers the game gives it: the turn
