@@ -503,7 +503,7 @@ public class CharacterCreatorContent : MonoBehaviour
 /// the scene. A build's title screen is the scene table's roots and its flag's script
 /// (Host.Scenes["Title Screen"] with DemoBuild or TelepathTacticsBuild added). The offline demo
 /// (isDemo) times out, asks for an e-mail and starts its one campaign, "Together in Battle Demo",
-/// from New Game (startDemo); the Telepath Tactics build (isTelepathTactics) lists "The Vengeance of
+/// from New Game (startDemo); the isTelepathTactics build lists "The Vengeance of
 /// Emma Strider" and "The Randomizer of Emma Strider", locked until the "Liberator" achievement.
 /// </summary>
 public class DemoBuild : MonoBehaviour

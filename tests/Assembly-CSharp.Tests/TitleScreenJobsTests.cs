@@ -51,7 +51,7 @@ public class TitleScreenJobsTests : IDisposable
     }
 
     // Job 2 in the game's other builds: the demo's New Game starts its one campaign (startDemo) with
-    // the demo's time-out in force; the Telepath Tactics build's second campaign is refused until the
+    // the demo's time-out in force; the isTelepathTactics build's second campaign is refused until the
     // "Liberator" achievement unlocks it. Each native campaign's first scene loads from Resources/XML.
     [Fact]
     public void NewGameOfTheOtherBuildsLoadsTheirNativeCampaigns()
