@@ -2189,6 +2189,7 @@ public class CampaignEditor : MonoBehaviour
 							// folder that does not exist yet.
 							Directory.Move(oldPath, newPath);
 							saveCampaignInfo(chosenName, newDesc);
+							getCampaigns();
 							selectedCampaign = chosenName;
 							currCampaignDesc = newDesc;
 							openCampaign();
@@ -2209,6 +2210,7 @@ public class CampaignEditor : MonoBehaviour
 				else if (newDesc != currCampaignDesc)
 				{
 					saveCampaignInfo(chosenName, newDesc);
+					getCampaigns();
 					selectedCampaign = chosenName;
 					currCampaignDesc = newDesc;
 					openCampaign();

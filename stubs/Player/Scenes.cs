@@ -33,7 +33,10 @@ public static class Scenes
         // ReferenceScreenScript: no script refers to it, so it is a scene object of its own; its
         // topics (Action, Reply, Trigger, Condition, Usability Type, Element, AfterAttack...) are
         // those written in the campaign editor's dialogue, item and skill editors.
-        Host.Scenes["Campaign Editor"] = new Type[] { typeof(CampaignEditor), typeof(ItemEditorScript), typeof(SkillEditorScript), typeof(TestCampaignScript), typeof(ReferenceScreenScript), typeof(ReferenceScreenClosed) };
+        // CampaignEditorContent: the slot buttons' slotType and num (see there).
+        // EventSystem (here and in the three editors below): a UI scene's input; a focused input
+        // field takes the typing through it (campaignNameField.ActivateInputField, ...).
+        Host.Scenes["Campaign Editor"] = new Type[] { typeof(CampaignEditor), typeof(ItemEditorScript), typeof(SkillEditorScript), typeof(TestCampaignScript), typeof(ReferenceScreenScript), typeof(ReferenceScreenClosed), typeof(CampaignEditorContent), typeof(UnityEngine.EventSystems.EventSystem) };
 
         // TestCampaignScript (here, in "MapEditor" and in "Cut Scene Editor"): each editor's own
         // test window (testCampaignScript.openTestingWindow), a window of the scene with its scene
@@ -42,20 +45,22 @@ public static class Scenes
         // MapEditorScript.9 leaves it for "Campaign Editor".
         // MapEditorSceneContent: the light animation picker's options (see there).
         // ArmiesEditorContent: the armies window's six army modules (see there).
-        Host.Scenes["MapEditor"] = new Type[] { typeof(MapEditorScript), typeof(MapEditorSceneContent), typeof(TestCampaignScript), typeof(ArmiesEditorContent) };
+        Host.Scenes["MapEditor"] = new Type[] { typeof(MapEditorScript), typeof(MapEditorSceneContent), typeof(TestCampaignScript), typeof(ArmiesEditorContent), typeof(UnityEngine.EventSystems.EventSystem) };
 
         // CampaignEditor opens a "Cut Scene" scene and newCutScene() here; CutSceneEditorScript
         // leaves it for "Campaign Editor".
         // CutSceneScript: the editor previews and loads its scenes through cutSceneScript
         // (passData, newScene, shareData) unguarded; the preview is a cut scene with the cut
         // scene's content (CutSceneContent), which CutSceneEditorPreview sets up as the editor's
-        // copy (see there).
-        Host.Scenes["Cut Scene Editor"] = new Type[] { typeof(CutSceneEditorScript), typeof(TestCampaignScript), typeof(CutSceneScript), typeof(CutSceneContent), typeof(CutSceneEditorPreview) };
+        // copy (see there). CutSceneScript starts before the editor: the editor's Start opens
+        // its scene through cutSceneScript.newScene and shares its narration list (openScene), or
+        // hands it a new scene (passData), which CutSceneScript.Start would load over.
+        Host.Scenes["Cut Scene Editor"] = new Type[] { typeof(CutSceneScript), typeof(CutSceneEditorScript), typeof(TestCampaignScript), typeof(CutSceneContent), typeof(CutSceneEditorPreview), typeof(UnityEngine.EventSystems.EventSystem) };
 
         // CampaignEditor.newCharacter() and the character buttons load it; CreateCharacterScript
         // leaves it for "Campaign Editor".
         // CharacterCreatorContent: the creator's windows as the scene starts them (see there).
-        Host.Scenes["Character Creator"] = new Type[] { typeof(CreateCharacterScript), typeof(CharacterCreatorContent) };
+        Host.Scenes["Character Creator"] = new Type[] { typeof(CreateCharacterScript), typeof(CharacterCreatorContent), typeof(UnityEngine.EventSystems.EventSystem) };
 
         // LoadLevel.getSceneType answers "Battle" for maptype Battle, Single Player and
         // Multiplayer; FaderScript.newScene and TestCampaignScript load that name.
@@ -458,6 +463,30 @@ public class CharacterCreatorContent : MonoBehaviour
             prompt.alpha = 0f;
             prompt.interactable = false;
             prompt.blocksRaycasts = false;
+        }
+    }
+}
+
+/// <summary>
+/// The "Campaign Editor" scene's slot buttons carry their slotType and num, as the scene sets them:
+/// each button's clickedOpen, clickedClone and clickedDelete pass them to clickedSlot, which takes
+/// the slot's number on its page counting from 0 (sceneButton1 is 0: "Introduction" on page 0).
+/// </summary>
+public class CampaignEditorContent : MonoBehaviour
+{
+    public CampaignEditor campaignEditor;
+
+    void Awake()
+    {
+        string[] kinds = { "scene", "char", "item", "skill" };
+        string[] slotTypes = { "Scene", "Character", "Item", "Skill" };
+        foreach (System.Reflection.FieldInfo f in typeof(CampaignEditor).GetFields())
+        {
+            CampaignEditorSlotScript slot = f.GetValue(campaignEditor) as CampaignEditorSlotScript;
+            int kind = Array.FindIndex(kinds, k => f.Name.StartsWith(k + "Button"));
+            if (slot == null || kind < 0) continue;
+            slot.slotType = slotTypes[kind];
+            slot.num = int.Parse(f.Name.Substring(kinds[kind].Length + "Button".Length)) - 1;
         }
     }
 }

@@ -21,6 +21,7 @@ public class CharacterCreatorTests : EditorTest
         // the wizard's steps, each confirmed by its window's button: a generic unit, its
         // species and class (the game's libraries: Resources/XML/Species, Classes), gender,
         // name, stat growths, stats, skills and inventory, then the review and Save
+        Util.setSeed(1);             // the class buttons list the classes shuffled
         creator.chooseUniqueVsGeneric("Generic");
         creator.chooseSpecies("Human");
         creator.chooseClass(0);

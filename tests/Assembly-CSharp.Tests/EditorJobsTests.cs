@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
+using System.Threading;
 using System.Xml;
 using UnityEngine;
 using Xunit;
@@ -156,6 +158,56 @@ public class EditorJobsTests : IDisposable
         Assert.Equal("Current campaign: High Keep", ed.campaignDisplayText.text);
         Assert.True(ed.xmlLoader.loadXMLFrom(Util.getPathForCampaignXML("High Keep", "CampaignInfo", "")));
         Assert.Equal("Higher now", ed.xmlLoader.parsedCampaignInfo.description);
+
+        // Back from a sub-editor, the renamed campaign is published with its description; a
+        // changed description alone is published too.
+        ed.newMap();
+        Frames(2);
+        Host.Find<MapEditorScript>().goToCampaignEditor();
+        Frames(2);
+        ed = Host.Find<CampaignEditor>();
+        Assert.Equal("Higher now", Publish(ed));
+        ed.clickedRenameCampaign();
+        ed.renameDescField.text = "Highest";
+        ed.validateRenaming();
+        Assert.Equal("Highest", Publish(ed));
+        Assert.Empty(Host.Errors);
+    }
+
+    // The Publish button: the Workshop's answers come back within the frames that run meanwhile;
+    // answers the description of the campaign's one Workshop item.
+    static string Publish(CampaignEditor ed)
+    {
+        ed.commenceUpload();
+        Assert.True(SpinWait.SpinUntil(() => { Player.Frame(); return ed.uploadingText.text == "Success!"; }, 10000), ed.uploadingText.text);
+        string item = Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Workshop", "items"), "details.json", SearchOption.AllDirectories).Single();
+        return JsonDocument.Parse(File.ReadAllText(item)).RootElement.GetProperty("Description").GetString();
+    }
+
+    // A new campaign, its name typed into the focused name field, has its defaults; its
+    // Introduction opens from the first scene slot and takes narration.
+    [Fact]
+    public void NewCampaignsIntroductionOpensFromItsSlotAndTakesNarration()
+    {
+        CampaignEditor ed = OpenEditor();
+        ed.newCampaign();
+        Frames(1);                   // the name field takes the focus
+        Host.QueueText("Sky Keep");
+        Frames(1);
+        ed.campaignDescField.text = "A keep in the sky";
+        ed.validateCampaignName();
+        Assert.Equal("Current campaign: Sky Keep", ed.campaignDisplayText.text);
+        Assert.DoesNotContain(Logger.consoleLog, line => line.Contains("experienced error"));
+
+        ed.sceneButton1.clickedOpen();
+        Frames(2);
+        Assert.Equal("Cut Scene Editor", Host.ActiveScene);
+        CutSceneEditorScript cs = Host.Find<CutSceneEditorScript>();
+        cs.showEditNarrationWindow();
+        cs.editNarrationField.text = "Dawn breaks.";
+        cs.validateEditNarrationField();
+        cs.clickSave();
+        Assert.Contains("<Narration>Dawn breaks.</Narration>", File.ReadAllText(CampaignPath("Sky Keep") + "/Maps/Introduction.xml"));
         Assert.Empty(Host.Errors);
     }
 
@@ -200,8 +252,6 @@ public class EditorJobsTests : IDisposable
         Frames(2);
         ed = Host.Find<CampaignEditor>();
         Assert.Equal("Ridge (Battle)", ed.sceneButton2.nameText.text);
-        ed.sceneButton2.slotType = "Scene";
-        ed.sceneButton2.num = 1;
         ed.sceneButton2.clickedOpen();
         Frames(2);
         me = Host.Find<MapEditorScript>();

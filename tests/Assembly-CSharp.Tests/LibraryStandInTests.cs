@@ -58,8 +58,6 @@ public class LibraryStandInTests : IDisposable
     [Fact]
     public void CampaignPublishedFromTheEditorIsFoundAndDownloadedFromTheWorkshop()
     {
-        // The scripts' awaits resume on the thread pool: no frame loop takes them here.
-        SynchronizationContext.SetSynchronizationContext(null);
         SteamManager.manager = null;
         Player.Setup(Player.FindResources(), temp);
         Host.LogToConsole = false;
@@ -75,7 +73,8 @@ public class LibraryStandInTests : IDisposable
         Player.Load("Campaign Editor");
         CampaignEditor editor = Host.Find<CampaignEditor>();
         editor.commenceUpload();
-        Assert.True(SpinWait.SpinUntil(() => editor.uploadingText.text == "Success!" || editor.uploadingText.text == "Failure.", 10000));
+        // the scripts' awaits resume within the frames that run meanwhile
+        Assert.True(SpinWait.SpinUntil(() => { Player.Frame(); return editor.uploadingText.text == "Success!" || editor.uploadingText.text == "Failure."; }, 10000));
         Assert.Equal("Success!", editor.uploadingText.text);
         Directory.Delete(campaignPath, true);
 
@@ -83,7 +82,7 @@ public class LibraryStandInTests : IDisposable
         Player.Load("Title Screen");
         DownloadCampaignScreenScript screen = Host.Find<TitleScreenScript>().downloadCampaignScreen;
         screen.beginQueryingCampaigns();
-        Assert.True(SpinWait.SpinUntil(() => screen.campaignButtonText1.text != "" || screen.queryingText.text == "No results found.", 10000));
+        Assert.True(SpinWait.SpinUntil(() => { Player.Frame(); return screen.campaignButtonText1.text != "" || screen.queryingText.text == "No results found."; }, 10000));
         Assert.Equal(campaign, screen.campaignButtonText1.text);
         screen.clickedCampaignButton(0);
         screen.clickedDownloadButton();

@@ -299,7 +299,6 @@ public class TitleScreenJobsTests : IDisposable
     [Fact]
     public void DownloadNeedsASelectionAndKeepsOutsideTitlesInTheDownloadFolder()
     {
-        SynchronizationContext.SetSynchronizationContext(null);   // the query's await resumes on the pool
         Start();
         string item = Path.Combine(Application.persistentDataPath, "Workshop", "items", "7");
         Directory.CreateDirectory(Path.Combine(item, "content"));
@@ -308,7 +307,7 @@ public class TitleScreenJobsTests : IDisposable
 
         DownloadCampaignScreenScript screen = Host.Find<TitleScreenScript>().downloadCampaignScreen;
         screen.beginQueryingCampaigns();
-        Assert.True(SpinWait.SpinUntil(() => screen.campaignButtonText1.text == "..", 10000));
+        Assert.True(SpinWait.SpinUntil(() => { Player.Frame(); return screen.campaignButtonText1.text == ".."; }, 10000));   // the query's await resumes in a frame
         screen.clickedDownloadButton();
         Assert.Equal("You must select a valid campaign before you can download!", screen.selectedText.text);
         screen.clickedCampaignButton(0);

@@ -202,6 +202,7 @@ namespace UnityEngine
                 catch (Exception e) { Report(e); }
             }
             coroutines.RemoveAll(co => co.done || co.owner.destroyed);
+            Host.context.Run();
             foreach (MonoBehaviour b in Scripts())
                 if (Runs(b)) Send(b, "LateUpdate");
             DestroyPending();

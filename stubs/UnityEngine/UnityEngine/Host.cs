@@ -1,6 +1,8 @@
 // Stand-in for the engine's host side: what the Player (stubs/Player) and tests use to set up, load scenes and run frames.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -60,6 +62,12 @@ namespace UnityEngine
         static bool quitSent;
 
         /// <summary>
+        /// The main thread's synchronisation context, as Unity gives its own: what the scripts'
+        /// awaits post to it (from other threads too) runs within a frame, after the coroutines.
+        /// </summary>
+        internal static FrameContext context = new FrameContext();
+
+        /// <summary>
         /// Loads a scene: destroys the objects not kept by DontDestroyOnLoad, creates the root
         /// objects with their scripts, fills their serialized reference fields with placeholders,
         /// then Awake, OnEnable and Start.
@@ -67,6 +75,7 @@ namespace UnityEngine
         public static void LoadScene(string name)
         {
             Type[] roots = Scenes[name];
+            SynchronizationContext.SetSynchronizationContext(context);
             SceneManager.pendingScene = null;
             Engine.UnloadScene();
             SceneManager.activeScene = name;
@@ -97,6 +106,7 @@ namespace UnityEngine
         /// </summary>
         public static void Frame()
         {
+            SynchronizationContext.SetSynchronizationContext(context);
             Time.Advance();
             Input.NextFrame();
             Engine.Frame();
@@ -193,8 +203,36 @@ namespace UnityEngine
             Application.dataPath = null;
             ResourcesPath = null;
             quitSent = false;
+            context = new FrameContext();
             LogToConsole = true;
             Random.Seed(Environment.TickCount);
+        }
+    }
+
+    /// <summary>The work posted to the main thread's context, run once a frame (Host.context).</summary>
+    internal sealed class FrameContext : SynchronizationContext
+    {
+        readonly ConcurrentQueue<(SendOrPostCallback, object)> posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            posted.Enqueue((d, state));
+        }
+
+        public override SynchronizationContext CreateCopy()
+        {
+            return this;
+        }
+
+        // Runs what was posted before this frame's turn; what that posts runs in the next frame.
+        internal void Run()
+        {
+            (SendOrPostCallback d, object state) work;
+            for (int n = posted.Count; n > 0 && posted.TryDequeue(out work); n--)
+            {
+                try { work.d(work.state); }
+                catch (Exception e) { Engine.Report(e); }
+            }
         }
     }
 }
