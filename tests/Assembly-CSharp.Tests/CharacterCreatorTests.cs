@@ -17,12 +17,11 @@ public class CharacterCreatorTests : EditorTest
         EditorRun.Frames(2);
         Assert.Equal("Character Creator", Host.ActiveScene);
         CreateCharacterScript creator = EditorRun.Editor<CreateCharacterScript>();
-        Util.setSeed(7);                    // the stat growths below are drawn from the game's randomizer
 
         // the wizard's steps, each confirmed by its window's button: a generic unit, its
         // species and class (the game's libraries: Resources/XML/Species, Classes), gender,
         // name, stat growths, stats, skills and inventory, then the review and Save
-        Util.setSeed(1);             // the class buttons list the classes shuffled
+        Util.setSeed(1);             // the class buttons list the classes shuffled; the stat growths are drawn too
         creator.chooseUniqueVsGeneric("Generic");
         creator.chooseSpecies("Human");
         creator.chooseClass(0);
