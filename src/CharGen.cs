@@ -3035,8 +3035,8 @@ public class CharGen : MonoBehaviour
 			int totalAvailable = totalPoints;
 			if (!growOneByOne)
 			{
-				// Example: 6 points, 3 stats, first stat gives 6 + 2 = 8, so no chunk is culled.
-				totalAvailable += allStats.Count - 1 - currStat;
+				// Example: 6 points, 3 stats, first stat gives 6 - 2 = 4, leaving 1 for each of the other 2.
+				totalAvailable -= allStats.Count - 1 - currStat;
 				availablePoints = Util.cullInts(availablePoints, -9999, totalAvailable, -9999);
 				pointsToAdd = Util.pickFromAmongInts(availablePoints);
 			}
@@ -3239,7 +3239,7 @@ public class CharGen : MonoBehaviour
 			int totalAvailable = totalPoints;
 			if (!growOneByOne)
 			{
-				totalAvailable += statsNeedingGrowths.Count - 1 - currUnassignedStat;
+				totalAvailable -= statsNeedingGrowths.Count - 1 - currUnassignedStat;
 				availablePoints = Util.cullInts(availablePoints, -9999, totalAvailable, -9999);
 				pointsToAdd = Util.pickFromAmongInts(availablePoints);
 			}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 // Text that the character generator and the text tokens fill in: pronouns, articles, the total
 // battle score, and the generated dialogue lines fixed to the character they were made for.
@@ -91,7 +92,8 @@ public static partial class Util
     /// generated traits are filled: -TIC- and -LAUGH- with the given lines; -LIFESKILL-,
     /// -LIFESKILLING- and -LIFESKILLCLASS- from the life skill's name, activity and class;
     /// -HOBBY-/-HOBBYTXT- from thingsLiked[0] and -LIKE-/-LIKETXT- from thingsLiked[1]; and the
-    /// pronoun tokens from raceAndGender. A token whose source is missing stays in the text.
+    /// pronoun tokens from raceAndGender (a token followed by "2", "heshe2", stands for the second
+    /// character and is left for processText). A token whose source is missing stays in the text.
     /// Names, "Char1" and the tokens of the moment (turn, scene...) are left for processText.
     /// Text brought in by a tic, laugh or like can hold tokens itself, so a changed line is
     /// processed again, depth counting the passes (at most 3).
@@ -201,7 +203,7 @@ public static partial class Util
             List<string> pronounTokens = new List<string> { "himer", "hiser", "heshe", "Himer", "Hiser", "Heshe" };
             for (int p = 0; p < pronounTokens.Count; p++)
             {
-                text = text.Replace(pronounTokens[p], getPronoun(pronounTokens[p], raceAndGender));
+                text = Regex.Replace(text, pronounTokens[p] + "(?!2)", getPronoun(pronounTokens[p], raceAndGender));
             }
         }
         return text;

@@ -178,7 +178,9 @@ public static partial class Util
 
     /// <summary>
     /// Removes the line breaks of a text read from an XML file, with the indentation around them
-    /// that the file's layout adds, so that the text reads back as it was written.
+    /// that the file's layout adds, so that the text reads back as it was written: at the text's
+    /// start or end they go, and between two words they leave one space ("are\n   you" reads
+    /// "are you").
     /// </summary>
     public static string stripLineBreaks(string theString)
     {
@@ -186,7 +188,7 @@ public static partial class Util
         {
             return theString;
         }
-        return Regex.Replace(theString, "[ \t]*\r?\n[ \t]*", "");
+        return Regex.Replace(theString, "[ \t]*(\r?\n[ \t]*)+", m => (m.Index == 0 || m.Index + m.Length == theString.Length) ? "" : " ");
     }
 
     /// <summary>

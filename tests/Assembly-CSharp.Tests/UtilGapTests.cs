@@ -102,6 +102,25 @@ public class UtilGapTests
         Assert.Equal(draws, new List<int> { Util.getRandomInt(0, 1000), Util.getRandomInt(0, 1000) });
     }
 
+    // A Fighter's 4 growth points go over Health and Strength: each chunk leaves a point for the
+    // stat still waiting, so each gets 1 to 3.
+    [Fact]
+    public void EveryFighterGrowsBothItsStatsFromItsFourPoints()
+    {
+        CharGen charGen = new GameObject("CharGen", typeof(CharGen)).GetComponent<CharGen>();
+        CharClass fighter = new CharClass();
+        fighter.growthPoints = 4;
+        fighter.forceGrowthStats = new List<string> { "Health", "Strength" };
+        Util.setSeed(16);
+        for (int i = 0; i < 2000; i++)
+        {
+            Dictionary<string, int> growths = charGen.generateStatGrowthsForClass(fighter);
+            Assert.InRange(growths.GetValueOrDefault("Health"), 1, 3);
+            Assert.InRange(growths.GetValueOrDefault("Strength"), 1, 3);
+            Assert.Equal(4, growths["Health"] + growths["Strength"]);
+        }
+    }
+
     [Fact]
     public void ARandomRollStaysBelowItsMaximumAndReachesEveryValueUnderIt()
     {
@@ -160,6 +179,18 @@ public class UtilGapTests
         Assert.Equal(1280, Util.getResolutionFromString("big").width);   // unreadable: the current one
     }
 
+    // A branch wrapped by hand in the file reads as one line: the break and its indentation
+    // give one space, and the layout around the text is dropped.
+    [Fact]
+    public void AHandWrappedBranchKeepsASpaceBetweenItsWords()
+    {
+        System.Xml.XmlDocument level = new System.Xml.XmlDocument();
+        level.LoadXml("<Level mapname=\"Talk\" maptype=\"Cut Scene\">\n  <Dialogue trigger=\"none\" convID=\"Hi\">\n    <Branch num=\"0\">\n      Ana/How\n      are\n   you?\n    </Branch>\n  </Dialogue>\n</Level>");
+        LoadLevel.parseLevel(level, true);
+        Assert.Equal("Ana", LoadLevel.dialogue[0].branches[0].speakerName);
+        Assert.Equal("How are you?", LoadLevel.dialogue[0].branches[0].text);
+    }
+
     // ---- generated text: pronouns and a generated character's own lines ----
 
     [Fact]
@@ -206,5 +237,25 @@ public class UtilGapTests
             unit.dialogueSentences[0]["txt"]);
         Assert.Equal("hob_1", unit.dialogueSentences[0]["id"]);
         Assert.StartsWith("-TIC-Heshe", template["txt"]);
+    }
+
+    // The speaker's own generated line keeps the listener's tokens (heshe2, himer2) for
+    // processText, which fills them from the second character.
+    [Fact]
+    public void AGeneratedLineNamesTheListenerByTheListenersPronoun()
+    {
+        LoadedCharacter speaker = new LoadedCharacter();
+        speaker.charName = new List<string> { "Ann", "Smith" };
+        speaker.raceAndGender = new List<string> { "Human", "Male" };
+        speaker.tic = new List<string> { "" };
+        speaker.laugh = new List<string> { "" };
+        LoadedCharacter listener = new LoadedCharacter();
+        listener.charName = new List<string> { "Mira", "Vale" };
+        listener.raceAndGender = new List<string> { "Human", "Female" };
+        speaker.addDialogue(new List<Dictionary<string, string>> { new Dictionary<string, string> { { "type", "Chat" }, { "id", "chat_1" }, { "txt", "Heshe2 says heshe trusts himer2." } } });
+
+        string shown = Util.processText(speaker.dialogueSentences[0]["txt"], new DialogueInfo { triggererData = speaker, secondaryCharData = listener }, false);
+
+        Assert.Equal("She says he trusts her.", shown);
     }
 }
