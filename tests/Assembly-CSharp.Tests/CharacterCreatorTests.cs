@@ -13,6 +13,7 @@ public class CharacterCreatorTests : EditorTest
     public void UnitBuiltInTheCreatorIsSavedToTheCampaign()
     {
         EditorRun.OpenCampaignEditor(root, "Test");
+        Util.setSeed(18);
         EditorRun.Editor<CampaignEditor>().newCharacter();
         EditorRun.Frames(2);
         Assert.Equal("Character Creator", Host.ActiveScene);

@@ -221,6 +221,7 @@ static class EditorRun
         Util.sceneSetting = "";
         Util.playedIntroMovie = false;
         Util.currScene = "";
+        Util.lastClasses = new List<string>();   // the generator's class history (a recent class leaves the creator's list)
         SoundManager.player = null;
         SteamManager.manager = null;
         // the level last parsed (a level that fails to load leaves LoadLevel's lists as they were)
