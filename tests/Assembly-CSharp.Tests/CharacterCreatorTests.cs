@@ -22,18 +22,7 @@ public class CharacterCreatorTests : EditorTest
         // species and class (the game's libraries: Resources/XML/Species, Classes), gender,
         // name, stat growths, stats, skills and inventory, then the review and Save
         Util.setSeed(1);             // the class buttons list the classes shuffled; the stat growths are drawn too
-        creator.chooseUniqueVsGeneric("Generic");
-        creator.chooseSpecies("Human");
-        creator.chooseClass(0);
-        creator.chooseGender("Male");
-        creator.firstNameField.text = "Guard";
-        creator.lastNameField.text = "";
-        creator.validateCharNameField();
-        creator.confirmStatGrowths();
-        creator.confirmStats();
-        creator.skillsField.text = "Strike";
-        creator.validateSkills();
-        creator.validateInvCounterattacks();
+        Build(creator, "Generic", 0, "Male", "Guard", "");
         creator.saveCharacter();
         Assert.Equal("Saved!", creator.savedText.text);
         System.Xml.XmlDocument units = new System.Xml.XmlDocument();
@@ -92,7 +81,7 @@ public class CharacterCreatorTests : EditorTest
         EditorRun.Editor<CampaignEditor>().newCharacter();
         EditorRun.Frames(2);
         CreateCharacterScript creator = EditorRun.Editor<CreateCharacterScript>();
-        Build(creator, "Unique", 0, "Ada", "Tonic");
+        Build(creator, "Unique", 0, "Female", "Ada", "Tonic");
         creator.validateDeploymentBarks();
         creator.validateAttackBarks();
         creator.validateHealBarks();
@@ -102,7 +91,7 @@ public class CharacterCreatorTests : EditorTest
         creator.validateCampActivities();
         creator.saveCharacter();
         creator.newCharacter();
-        Build(creator, "Generic", 1, "Tom", "");
+        Build(creator, "Generic", 1, "Female", "Tom", "");
         creator.saveCharacter();
         string saved = File.ReadAllText(Path.Combine(EditorRun.CampaignPath("Test"), "PremadeUnits.xml"));
         Assert.Matches("isGeneric=\"false\"[^>]*loadID=\"Ada/\"[^>]*charClass=\"Fighter\"[^>]*inventory=\"Tonic\"", saved);
@@ -116,13 +105,13 @@ public class CharacterCreatorTests : EditorTest
         Assert.True(Host.Errors.Count == 0, EditorRun.Log());
     }
 
-    // The wizard's steps from unique or generic to the inventory, a human female of the class on the given button.
-    static void Build(CreateCharacterScript creator, string uniqueOrGeneric, int classButton, string firstName, string inventory)
+    // The wizard's steps from unique or generic to the inventory, a human of the class on the given button.
+    static void Build(CreateCharacterScript creator, string uniqueOrGeneric, int classButton, string gender, string firstName, string inventory)
     {
         creator.chooseUniqueVsGeneric(uniqueOrGeneric);
         creator.chooseSpecies("Human");
         creator.chooseClass(classButton);
-        creator.chooseGender("Female");
+        creator.chooseGender(gender);
         if (uniqueOrGeneric == "Unique") creator.confirmPortrait();
         creator.firstNameField.text = firstName;
         creator.lastNameField.text = "";
