@@ -476,7 +476,11 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge {
 				if (currMapSeed == -1) currMapSeed = Util.getRandomInt(0, int.MaxValue);
 				int gameSeed = Util.getSeed();
 				Util.setSeed(currMapSeed);
-				int hazardFreq = pgInfo.hazardFreq.ChooseFromRange(), hazardArea = pgInfo.hazardArea.ChooseFromRange(), maxElev = pgInfo.maxElev.ChooseFromRange(), elevSmoothing = pgInfo.elevSmoothing.ChooseFromRange(), deploymentSpawns = pgInfo.deploymentSpawns.ChooseFromRange();
+				int hazardFreq = pgInfo.hazardFreq.ChooseFromRange();
+				int hazardArea = pgInfo.hazardArea.ChooseFromRange();
+				int maxElev = pgInfo.maxElev.ChooseFromRange();
+				int elevSmoothing = pgInfo.elevSmoothing.ChooseFromRange();
+				int deploymentSpawns = pgInfo.deploymentSpawns.ChooseFromRange();
 				Util.setSeed(gameSeed);
 				lvlTerrain = 
 					battlefieldScript.randomizeMap(battleGenerator, armyInfo, currMapSeed, pgInfo.mapWidth, pgInfo.mapHeight, pgInfo.genLogic, pgInfo.tilesets, pgInfo.hazardSets, hazardFreq, hazardArea, maxElev, elevSmoothing, deploymentSpawns, pgInfo.deploymentArmy, pgInfo.objectsToGenerate, pgInfo.armiesToGenerate, loadedMidBattle);  

@@ -551,9 +551,16 @@ public static partial class Util {
 		if( indexToClone > -1 ){
 			// a copy of the library entry, so the replacements below leave the library's text as it is
 			Mood libraryMood = moodsLibrary[ indexToClone ];
-			retval.name = libraryMood.name; retval.type = libraryMood.type; retval.narrPreface = libraryMood.narrPreface; retval.power = libraryMood.power; retval.duration = libraryMood.duration;
-			retval.imposesStatusFX = cloneStringList( libraryMood.imposesStatusFX ); retval.allowsCampActivities = cloneStringList( libraryMood.allowsCampActivities ); retval.grantsCampActivities = cloneStringList( libraryMood.grantsCampActivities );
-			retval.tiedToMemory = libraryMood.tiedToMemory; retval.tiedToChar = libraryMood.tiedToChar;
+			retval.name = libraryMood.name;
+			retval.type = libraryMood.type;
+			retval.narrPreface = libraryMood.narrPreface;
+			retval.power = libraryMood.power;
+			retval.duration = libraryMood.duration;
+			retval.imposesStatusFX = cloneStringList( libraryMood.imposesStatusFX );
+			retval.allowsCampActivities = cloneStringList( libraryMood.allowsCampActivities );
+			retval.grantsCampActivities = cloneStringList( libraryMood.grantsCampActivities );
+			retval.tiedToMemory = libraryMood.tiedToMemory;
+			retval.tiedToChar = libraryMood.tiedToChar;
 			// replace text with unit stuff
 			if( retval.narrPreface != null && retval.narrPreface.Length > 0 ){
 				retval.narrPreface = retval.narrPreface.Replace( "Char1", unitData.charName[ 0 ] ); // sub out Char1 with unit charName
