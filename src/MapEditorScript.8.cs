@@ -206,11 +206,10 @@ public partial class MapEditorScript : MonoBehaviour
         string description = swatchName;
         string phase = "solid";
         string fillID = "cliffFill";
-        // As in fillMap, a missing key leaves null rather than the starting value. Note that this
-        // reads "fillID" where fillMap reads "fillType".
+        // As in fillMap, a missing key leaves null rather than the starting value.
         tileData.TryGetValue("desc", out description);
         tileData.TryGetValue("phase", out phase);
-        tileData.TryGetValue("fillID", out fillID);
+        tileData.TryGetValue("fillType", out fillID);
         terrain[tileNum].description = description;
         terrain[tileNum].phase = phase;
         terrain[tileNum].fillID = fillID;

@@ -404,14 +404,14 @@ public class MapEditorSceneContent : MonoBehaviour
         AudioBrowser(mapEditorScript.audioBrowserScript, "Music", mapEditorScript.mapSettingsMusicField);
     }
 
-    // An editor's audio browser as the scene sets it up: the kind of sound it lists where its
+    // An editor's audio browser as the scene sets it up: its kind of sound and its title where its
     // editor never swaps it (swapSoundType), the field its choice is written to (attachedField),
     // its page picker, and its slots btn0 to btn14, each joined to it and numbered by its place on
     // the page (AudioBrowserSlotScript.clickedOpen: clickedSlot(slotType, num)).
     internal static void AudioBrowser(AudioBrowserScript browser, string soundType, TMPro.TMP_InputField field)
     {
         if (browser == null) return;
-        if (soundType != null) browser.soundType = soundType;
+        if (soundType != null) browser.swapSoundType(soundType);
         browser.attachedField = field;
         if (browser.pagePicker == null) browser.pagePicker = Host.NewPlaceholderChild(browser.gameObject, "pagePicker").GetComponent<NumberPickerScript>();
         for (int i = 0; i < 15; i++)

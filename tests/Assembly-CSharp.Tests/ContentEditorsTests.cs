@@ -103,6 +103,7 @@ public class ContentEditorsTests : EditorTest
         map.showMapSettingsWindow();
         map.showAudioBrowser();
         AudioBrowserScript audio = map.audioBrowserScript;
+        Assert.Equal("Browse Music", audio.titleText.text);
         Slot(audio, "Humorous Interlude");     // a track of the game's own is listed
         Slot(audio, "[X] Custom/Draft").clickedOpen();
         Assert.StartsWith("Invalid content type!", audio.editorText.text);

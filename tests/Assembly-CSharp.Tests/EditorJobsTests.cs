@@ -223,6 +223,8 @@ public class EditorJobsTests : IDisposable
         me.selectPalette("Dirt");
         Drag(me, 1);                 // Dirt at row 0, column 1
         Drag(me, 11);                // and in the corner: it bakes to dirt-grassOuterTL
+        List<BattleSpace> terrain = (List<BattleSpace>)typeof(MapEditorScript).GetField("terrain", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(me);
+        Assert.Equal("cliffFill", terrain[11].fillID);   // its TileData row's fillType
         me.enterElevationUpMode();
         Drag(me, 5);                 // row 1, column 1 raised
         me.showNewUnitWindow();
