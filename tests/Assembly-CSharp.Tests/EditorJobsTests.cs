@@ -85,6 +85,13 @@ public class EditorJobsTests : IDisposable
         return level.GetElementsByTagName(tag).Cast<XmlNode>().Select(n => n.InnerText).ToList();
     }
 
+    // the class, first name, species and gender of the character that the map editor holds on a tile
+    static string[] Placed(MapEditorScript me, int tile)
+    {
+        LoadedCharacter unit = me.getUnitOfCategoryOnSpace(tile, "character", -1);
+        return new[] { unit.charClass, unit.charName[0], unit.raceAndGender[0], unit.raceAndGender[1] };
+    }
+
     MapEditorScript NewMap(CampaignEditor ed, string name, int width, int height)
     {
         ed.newMap();
@@ -350,6 +357,43 @@ public class EditorJobsTests : IDisposable
         Drag(me, 0);
         me.clickSave();
         Assert.Equal(new[] { "0,1", "1,1" }, Texts(ReadLevel(CampaignPath("Sky Keep") + "/Maps/Flat.xml"), "RowElev"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void GeneratedHumanFighterIsPlacedFromTheGeneratedUnitWindowAndSaved()
+    {
+        CampaignEditor ed = OpenEditor();
+        MakeCampaign(ed, "Sky Keep", "A keep in the sky");
+        MapEditorScript me = NewMap(ed, "Ridge", 4, 3);
+        me.hideMapSettingsWindow();
+        me.showNewUnitWindow();
+        me.showGeneratedUnitWindow();
+        me.generatedUnitClassField.text = "Fighter";
+        me.generatedUnitNameField.text = "Rook";
+        me.generatedUnitSpeciesField.text = "Human";
+        me.generatedUnitGenderField.text = "Male";
+        me.generatedUnitFactionField.text = "Bandits";
+        me.generatedUnitLevelRangeField.text = "1";
+        me.validateGeneratedUnit();
+        Assert.Equal("Click spaces to place the unit; click units to edit.", me.mainText.text);
+        Host.Seed(7);                // the unit is generated as it is placed
+        Util.setSeed(7);
+        Drag(me, 6);                 // row 1, column 2
+        string[] rook = { "Fighter", "Rook", "Human", "Male" };
+        Assert.Equal(rook, Placed(me, 6));
+        me.clickSave();
+
+        Assert.Equal(new[] { "0,0,Generate:Fighter/Rook/Human/Male/Bandits/1/true/0/0,1,2,,None" }, Texts(ReadLevel(CampaignPath("Sky Keep") + "/Maps/Ridge.xml"), "Unit"));
+
+        // opened again from its slot in the campaign editor, the map generates the unit anew
+        me.goToCampaignEditor();
+        Frames(2);
+        Host.Find<CampaignEditor>().sceneButton2.clickedOpen();
+        Frames(2);
+        me = Host.Find<MapEditorScript>();
+        Assert.Equal("Ridge successfully loaded!", me.mainText.text);
+        Assert.Equal(rook, Placed(me, 6));
         Assert.Empty(Host.Errors);
     }
 }
