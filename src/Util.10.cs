@@ -710,6 +710,8 @@ public static partial class Util
 		unit.familiarity = new Dictionary<int, int>();
 		unit.friendship = new Dictionary<int, int>();
 		unit.romance = new Dictionary<int, int>();
+		unit.nicknames = new Dictionary<int, string>();
+		unit.dialogueHad = new Dictionary<int, string>();
 		unit.statFXImmunities = new List<string>();
 		unit.lifeSkill = new Dictionary<string, string>();
 		unit.bioDetails = new Dictionary<string, List<string>>();

@@ -81,6 +81,30 @@ public class CampJobsTests
         });
     }
 
+    // Ann talks with Bo at the camp of the scene that made them from their templates (no save
+    // loaded between): her approach and greeting name them both, and the Greeting is recorded for
+    // each.
+    [Fact]
+    public void TalkAtTheFirstCampNamesThePairAndRecordsTheGreeting()
+    {
+        Dictionary<string, string> files = AnnAndBo("Talk", Practice("8"));
+        files["PremadeUnits"] = files["PremadeUnits"].Replace("\"Talk\"", "\"Talk\" approachLine=\"[-NAME- walks up to -CHAR2-.]\" greetingLines=\"Hello, -CHAR2-. I am -NAME-.\"");
+        Run(files, cut =>
+        {
+            cut = NextScene(cut);
+            DialogueMenuScript dialogue = cut.dialogueMenuScript;
+            Assert.Equal("[Ann walks up to Bo.]", dialogue.text.text);
+            dialogue.clickedMenu();
+            for (int f = 0; f < 150; f++) Player.Frame();
+            Assert.Equal("Ann", dialogue.speakerText.text);
+            Assert.Equal("Hello, Bo. I am Ann.", dialogue.text.text);
+            LoadedCharacter ann = Unit(cut, "Ann"), bo = Unit(cut, "Bo");
+            Assert.Equal(new List<string> { "Greeting" }, ann.getDialogueHadWith(bo.uniqueID));
+            Assert.Equal(new List<string> { "Greeting" }, bo.getDialogueHadWith(ann.uniqueID));
+            Assert.Empty(Host.Errors);
+        });
+    }
+
     // The activities' texts that the night shows, one per activity, until it ends (the meal's and
     // the mess's left out).
     static List<string> RunNight(CutSceneScript cut)
