@@ -98,6 +98,36 @@ public class EditorJobsTests : IDisposable
         return me;
     }
 
+    // A new map of a new campaign with the Generate Map window open, the randomizers seeded.
+    MapEditorScript GenerateWindow(string name, int width, int height)
+    {
+        CampaignEditor ed = OpenEditor();
+        MakeCampaign(ed, "Sky Keep", "A keep in the sky");
+        MapEditorScript me = NewMap(ed, name, width, height);
+        me.hideMapSettingsWindow();
+        Host.Seed(7);
+        Util.setSeed(7);
+        me.showGenMapWindow();
+        return me;
+    }
+
+    // Back in the campaign editor the map is a battle scene; its slot opens it again, and it is
+    // saved anew in place of its file.
+    static MapEditorScript OpenAgainAndSave(MapEditorScript me, string name, string file)
+    {
+        me.goToCampaignEditor();
+        Frames(2);
+        CampaignEditor ed = Host.Find<CampaignEditor>();
+        Assert.Equal(name + " (Battle)", ed.sceneButton2.nameText.text);
+        ed.sceneButton2.clickedOpen();
+        Frames(2);
+        me = Host.Find<MapEditorScript>();
+        Assert.Equal(name + " successfully loaded!", me.mainText.text);
+        File.Delete(file);
+        me.clickSave();
+        return me;
+    }
+
     [Fact]
     public void CampaignIsMadeOpenedFromTheEditorsListAndTested()
     {
@@ -248,17 +278,7 @@ public class EditorJobsTests : IDisposable
         Assert.Equal("1", light.GetAttribute("y"));
         Assert.Equal("3", light.GetAttribute("x"));
 
-        // Back in the campaign editor the map is a battle scene; its slot opens it again.
-        me.goToCampaignEditor();
-        Frames(2);
-        ed = Host.Find<CampaignEditor>();
-        Assert.Equal("Ridge (Battle)", ed.sceneButton2.nameText.text);
-        ed.sceneButton2.clickedOpen();
-        Frames(2);
-        me = Host.Find<MapEditorScript>();
-        Assert.Equal("Ridge successfully loaded!", me.mainText.text);
-        File.Delete(file);
-        me.clickSave();
+        me = OpenAgainAndSave(me, "Ridge", file);
         XmlElement again = ReadLevel(file);
         foreach (string tag in new[] { "Tileset", "Row", "RowElev", "Unit", "Army" })
             Assert.Equal(Texts(level, tag), Texts(again, tag));
@@ -290,13 +310,7 @@ public class EditorJobsTests : IDisposable
     [Fact]
     public void GeneratedMapIsSavedWithItsDeploymentSpots()
     {
-        CampaignEditor ed = OpenEditor();
-        MakeCampaign(ed, "Sky Keep", "A keep in the sky");
-        MapEditorScript me = NewMap(ed, "Wilds", 5, 4);
-        me.hideMapSettingsWindow();
-        Host.Seed(7);
-        Util.setSeed(7);
-        me.showGenMapWindow();
+        MapEditorScript me = GenerateWindow("Wilds", 5, 4);
         // no object groups and one army group of Squires and Knights beside the player's deployment spots
         foreach (var field in new[] { me.genObjs1NumField, me.genObjs2NumField, me.genObjs3NumField, me.genGroup2NumField, me.genGroup3NumField })
             field.text = "";
@@ -318,6 +332,30 @@ public class EditorJobsTests : IDisposable
         Assert.All(units.Take(spots), u => Assert.StartsWith("0,0,FromPlayerRoster,", u));
         Assert.Contains(units, u => u.StartsWith("0,1,Generate:Squire/"));
         Assert.Contains(units, u => u.StartsWith("0,1,Generate:Knight/"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void GeneratedSnowMapWithLavaIsSavedAndOpenedWithItsTiles()
+    {
+        MapEditorScript me = GenerateWindow("Frost", 8, 6);
+        // the window starts on Grass, Dirt and Water: Grass and Snow with Lava instead
+        foreach (CheckBoxScript box in new[] { me.genDirtCheckBox, me.genSnowCheckBox, me.genWaterCheckBox, me.genLavaCheckBox })
+            box.click();
+        me.validateGenerateMapFields();
+        Assert.Equal("New terrain generated! Now edit terrain and place units.", me.mainText.text);
+        me.clickSave();
+
+        string file = CampaignPath("Sky Keep") + "/Maps/Frost.xml";
+        XmlElement level = ReadLevel(file);
+        Assert.Equal(new[] { "A,Grass", "B,Snow", "C,Lava" }, Texts(level, "Tileset"));
+        Assert.All(Texts(level, "Row"), row => Assert.DoesNotContain(".,", row + ","));     // every tile with its character
+
+        // Opened again from its slot, the map is saved with the same tiles.
+        OpenAgainAndSave(me, "Frost", file);
+        XmlElement again = ReadLevel(file);
+        foreach (string tag in new[] { "Tileset", "Row", "RowElev" })
+            Assert.Equal(Texts(level, tag), Texts(again, tag));
         Assert.Empty(Host.Errors);
     }
 
