@@ -424,15 +424,11 @@ public class EditorJobsTests : IDisposable
         Assert.Equal(rook, Placed(me, 6));
         me.clickSave();
 
-        Assert.Equal(new[] { "0,0,Generate:Fighter/Rook/Human/Male/Bandits/1/true/0/0,1,2,,None" }, Texts(ReadLevel(CampaignPath("Sky Keep") + "/Maps/Ridge.xml"), "Unit"));
+        string file = CampaignPath("Sky Keep") + "/Maps/Ridge.xml";
+        Assert.Equal(new[] { "0,0,Generate:Fighter/Rook/Human/Male/Bandits/1/true/0/0,1,2,,None" }, Texts(ReadLevel(file), "Unit"));
 
         // opened again from its slot in the campaign editor, the map generates the unit anew
-        me.goToCampaignEditor();
-        Frames(2);
-        Host.Find<CampaignEditor>().sceneButton2.clickedOpen();
-        Frames(2);
-        me = Host.Find<MapEditorScript>();
-        Assert.Equal("Ridge successfully loaded!", me.mainText.text);
+        me = OpenAgainAndSave(me, "Ridge", file);
         Assert.Equal(rook, Placed(me, 6));
         Assert.Empty(Host.Errors);
     }
