@@ -92,8 +92,11 @@ public class EditorJobsTests : IDisposable
         return new[] { unit.charClass, unit.charName[0], unit.raceAndGender[0], unit.raceAndGender[1] };
     }
 
-    MapEditorScript NewMap(CampaignEditor ed, string name, int width, int height)
+    // A new map of a new campaign, "Sky Keep", with the new map window filled in and validated.
+    MapEditorScript NewMap(string name, int width, int height)
     {
+        CampaignEditor ed = OpenEditor();
+        MakeCampaign(ed, "Sky Keep", "A keep in the sky");
         ed.newMap();
         Frames(2);
         Assert.Equal("MapEditor", Host.ActiveScene);
@@ -108,9 +111,7 @@ public class EditorJobsTests : IDisposable
     // A new map of a new campaign with the Generate Map window open, the randomizers seeded.
     MapEditorScript GenerateWindow(string name, int width, int height)
     {
-        CampaignEditor ed = OpenEditor();
-        MakeCampaign(ed, "Sky Keep", "A keep in the sky");
-        MapEditorScript me = NewMap(ed, name, width, height);
+        MapEditorScript me = NewMap(name, width, height);
         me.hideMapSettingsWindow();
         Host.Seed(7);
         Util.setSeed(7);
@@ -251,9 +252,7 @@ public class EditorJobsTests : IDisposable
     [Fact]
     public void MapIsMadePaintedPopulatedSavedAndOpenedAgain()
     {
-        CampaignEditor ed = OpenEditor();
-        MakeCampaign(ed, "Sky Keep", "A keep in the sky");
-        MapEditorScript me = NewMap(ed, "Ridge", 4, 3);
+        MapEditorScript me = NewMap("Ridge", 4, 3);
         me.mapSettingsNextSceneField.text = "Introduction";
         me.validateMapSettingsFields();
 
@@ -304,7 +303,7 @@ public class EditorJobsTests : IDisposable
         // Played from the campaign editor's test window, the map's units are on the field.
         me.goToCampaignEditor();
         Frames(2);
-        ed = Host.Find<CampaignEditor>();
+        CampaignEditor ed = Host.Find<CampaignEditor>();
         ed.testCampaign();
         ed.testCampaignScript.scenesWindow.selectScene(1);
         ed.testCampaignScript.loadTestScene();
@@ -371,9 +370,7 @@ public class EditorJobsTests : IDisposable
     [Fact]
     public void MapEditorRefusesBadInputAndKeepsElevationInRange()
     {
-        CampaignEditor ed = OpenEditor();
-        MakeCampaign(ed, "Sky Keep", "A keep in the sky");
-        MapEditorScript me = NewMap(ed, "", 4, 3);
+        MapEditorScript me = NewMap("", 4, 3);
         Assert.Equal("Your map needs a name!", me.mainText.text);
         me.mapNameField.text = "Flat";
         me.mapWidthField.text = "0";
@@ -403,9 +400,7 @@ public class EditorJobsTests : IDisposable
     [Fact]
     public void GeneratedHumanFighterIsPlacedFromTheGeneratedUnitWindowAndSaved()
     {
-        CampaignEditor ed = OpenEditor();
-        MakeCampaign(ed, "Sky Keep", "A keep in the sky");
-        MapEditorScript me = NewMap(ed, "Ridge", 4, 3);
+        MapEditorScript me = NewMap("Ridge", 4, 3);
         me.hideMapSettingsWindow();
         me.showNewUnitWindow();
         me.showGeneratedUnitWindow();
