@@ -249,6 +249,17 @@ public class EditorJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    static List<BattleSpace> Terrain(MapEditorScript me) =>
+        (List<BattleSpace>)typeof(MapEditorScript).GetField("terrain", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(me);
+
+    // Lava is a hazard: every Lava tile of the map is liquid
+    static void AssertLavaIsLiquid(MapEditorScript me)
+    {
+        List<BattleSpace> lava = Terrain(me).Where(t => t.tileset == "Lava").ToList();
+        Assert.NotEmpty(lava);
+        Assert.All(lava, t => Assert.Equal("liquid", t.phase));
+    }
+
     [Fact]
     public void MapIsMadePaintedPopulatedSavedAndOpenedAgain()
     {
@@ -259,8 +270,7 @@ public class EditorJobsTests : IDisposable
         me.selectPalette("Dirt");
         Drag(me, 1);                 // Dirt at row 0, column 1
         Drag(me, 11);                // and in the corner: it bakes to dirt-grassOuterTL
-        List<BattleSpace> terrain = (List<BattleSpace>)typeof(MapEditorScript).GetField("terrain", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(me);
-        Assert.Equal("cliffFill", terrain[11].fillID);   // its TileData row's fillType
+        Assert.Equal("cliffFill", Terrain(me)[11].fillID);   // its TileData row's fillType
         me.enterElevationUpMode();
         Drag(me, 5);                 // row 1, column 1 raised
         me.showNewUnitWindow();
@@ -358,9 +368,11 @@ public class EditorJobsTests : IDisposable
         XmlElement level = ReadLevel(file);
         Assert.Equal(new[] { "A,Grass", "B,Snow", "C,Lava" }, Texts(level, "Tileset"));
         Assert.All(Texts(level, "Row"), row => Assert.DoesNotContain(".,", row + ","));     // every tile with its character
+        AssertLavaIsLiquid(me);
 
         // Opened again from its slot, the map is saved with the same tiles.
-        OpenAgainAndSave(me, "Frost", file);
+        me = OpenAgainAndSave(me, "Frost", file);
+        AssertLavaIsLiquid(me);
         XmlElement again = ReadLevel(file);
         foreach (string tag in new[] { "Tileset", "Row", "RowElev" })
             Assert.Equal(Texts(level, tag), Texts(again, tag));
