@@ -249,8 +249,7 @@ public class EditorJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
-    static List<BattleSpace> Terrain(MapEditorScript me) =>
-        (List<BattleSpace>)typeof(MapEditorScript).GetField("terrain", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(me);
+    static List<BattleSpace> Terrain(MapEditorScript me) => PathFindingTests.privateField<List<BattleSpace>>(me, "terrain");
 
     // Lava is a hazard: every Lava tile of the map is liquid
     static void AssertLavaIsLiquid(MapEditorScript me)

@@ -10,7 +10,7 @@ using Point = Algorithms.Point;
 // Algorithms.PathFinder and Point as PGP (ProcGenPlus, PGPPathCarver, PGPPath, PGPPod, SectorLink) use them.
 public class PathFindingTests
 {
-    private static T privateField<T>(object owner, string name)
+    internal static T privateField<T>(object owner, string name)
     {
         return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
     }
