@@ -676,9 +676,9 @@ public static class ActionRunner
             else if (actionType == "GoToLastBranch")
             {
                 int backFarness = 1;
-                // The step count is read from the first parameter, but only when at least two
-                // parameters are given; otherwise one step is used.
-                if (actionParams.Count > 1)
+                // The step count is read from the first parameter when it is a number; otherwise
+                // one step is used.
+                if (actionParams.Count > 0 && Util.isStringANumber(actionParams[0]))
                 {
                     backFarness = int.Parse(actionParams[0]);
                 }
@@ -1363,8 +1363,9 @@ public static class ActionRunner
                     }
                 }
 
-                // Each other list is combined with the first list, not with the running result, so
-                // only the last existing list in the set shows up in the output.
+                // The first existing other list is combined with the first list; each later one
+                // is combined with the running result.
+                string sourceList = originalList;
                 for (int i = 0; i < otherLists.Count; i++)
                 {
                     if (customLists.ContainsKey(otherLists[i]))
@@ -1374,7 +1375,8 @@ public static class ActionRunner
                             customLists.Add(newListName, new List<string>());
                         }
                         // customLists[originalList] must exist, or this throws.
-                        customLists[newListName] = Util.combineStringLists(customLists[originalList], customLists[otherLists[i]]);
+                        customLists[newListName] = Util.combineStringLists(customLists[sourceList], customLists[otherLists[i]]);
+                        sourceList = newListName;
                     }
                 }
                 Logger.Log("newly combined list: " + Util.concatenateStringList(customLists[newListName], ",", false, 0));
@@ -2141,7 +2143,7 @@ public static class ActionRunner
                                         customLists[list1].RemoveAt(i1);
                                     }
                                 }
-                                else if (reverseCull)
+                                else if (reverseCull && !customLists[list2].Contains(customLists[list1][i1]))
                                 {
                                     customLists[list1].RemoveAt(i1);
                                 }
