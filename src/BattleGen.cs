@@ -343,8 +343,8 @@ public class BattleGen : MonoBehaviour
         }
 
         //pick random unused player character start position
-        int spaceToSkipTo = weightedList[Util.getRandomInt(0, weightedList.Count)];
-        while (!tryAgain && iteration < tooManyIterations)
+        int spaceToSkipTo = weightedList.Count > 0 ? weightedList[Util.getRandomInt(0, weightedList.Count)] : -1;
+        while (!tryAgain && weightedList.Count > 0 && iteration < tooManyIterations)
         {
             Logger.Log(" iteration " + iteration + " -- picked spacePos " + spaceToSkipTo + " from a weighted list of " + weightedList.Count + " entries");
             int newCoordPosition = spaceToSkipTo;
@@ -628,7 +628,7 @@ public class BattleGen : MonoBehaviour
                                         adjacentSpacesWithDistWeights.Add(adjSpace);
                                     }
                                     Logger.Log("  confirmed that spacePos " + randomStartSpace + " is a valid spot for deployment space #" + deploymentIDs.Count);
-                                    foundValidSpace = true;
+                                    foundValidSpace = adjacentSpacesWithDistWeights.Count > 0;
                                 }
                             }
                         }
