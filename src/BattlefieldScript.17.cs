@@ -74,9 +74,12 @@ public partial class BattlefieldScript : MonoBehaviour
                 }
                 Logger.Log("    display dmg: " + scrambledAmt.ToString() + " " + allDmgInfo[d].element + ", affecting " + affectKey);
 
-                // When a stat already has a Shield entry and a non-Shield entry, a third entry of
-                // either kind finds the key, may not merge, and Add throws a duplicate-key
-                // exception.
+                // Shield entries are keyed apart from non-Shield entries on the same stat, so a
+                // found key holds an entry of the same kind.
+                if (allDmgInfo[d].element == "Shield")
+                {
+                    affectKey += "|Shield";
+                }
                 if (aggregateDmgInfo.ContainsKey(affectKey))
                 {
                     bool mergeStatuses = true;
@@ -115,6 +118,7 @@ public partial class BattlefieldScript : MonoBehaviour
                 string affectsSuffix = "";
 
                 DamageInfo thisInfo = kvp.Value;
+                string statKey = kvp.Key.Replace("|Shield", "");
                 // A net negative non-Shield sum is relabelled Shield so it takes the healing path
                 // below: a "+" prefix and an absolute value. For example, -5 Health is shown as
                 // green "+5".
@@ -130,12 +134,12 @@ public partial class BattlefieldScript : MonoBehaviour
                     // Health popups are green only when they heal. Positive Shield damage to
                     // Health turns back to white with "-". Energy and other stats keep their color
                     // either way.
-                    if (kvp.Key == "Health" || kvp.Key == "Max Health")
+                    if (statKey == "Health" || statKey == "Max Health")
                     {
                         dmgColor = "green";
                         turnWhiteIfDamaging = true;
                     }
-                    else if (kvp.Key == "Energy" || kvp.Key == "Max Energy")
+                    else if (statKey == "Energy" || statKey == "Max Energy")
                     {
                         dmgColor = "cyan";
                     }
@@ -161,9 +165,9 @@ public partial class BattlefieldScript : MonoBehaviour
 
                 // Health, Energy and None show a bare number. Any other stat gets a sprite icon,
                 // with "Max " stripped so that Max Health and Health share one sprite name.
-                if (kvp.Key != "Health" && kvp.Key != "Energy" && kvp.Key != "None")
+                if (statKey != "Health" && statKey != "Energy" && statKey != "None")
                 {
-                    string affectingSprite = kvp.Key;
+                    string affectingSprite = statKey;
                     affectingSprite = affectingSprite.Replace("Max ", "");
                     affectsSuffix = " <sprite name=\"" + affectingSprite + "\">";
                     Logger.Log("   affectingSprite = " + affectingSprite + "; affectsSuffix = " + affectsSuffix);
@@ -232,6 +236,7 @@ public partial class BattlefieldScript : MonoBehaviour
                     allDmgInfo[d].amount *= -1;
                 }
 
+                bool rolledOverIntoHealth = false;
                 if (allDmgInfo[d].affects == "Energy")
                 {
                     endEnergy -= allDmgInfo[d].amount;
@@ -258,6 +263,7 @@ public partial class BattlefieldScript : MonoBehaviour
                             Logger.Log("    " + units[unitPos][unitSubPos].stats["Drain"].ToString() + " Drain exceeds maxEnergy of " + startMaxEnergy + "; now rolling over into Health damage!");
                             allDmgInfo[d].affects = "Health";
                             allDmgInfo[d].amount = units[unitPos][unitSubPos].stats["Drain"] - startMaxEnergy;
+                            rolledOverIntoHealth = true;
 
                             LoadedCharacter attackerChar = getUnitDataFromUniqueID(allDmgInfo[d].attackerID);
                             if (allDmgInfo[d].amount > 0)
@@ -290,7 +296,7 @@ public partial class BattlefieldScript : MonoBehaviour
                     { // if damage would be healing and target HP is already below max, they are "healed" (shows healing popup)
                         results.healedTarget = true;
                     }
-                    if (units[unitPos][unitSubPos].category == "character")
+                    if (units[unitPos][unitSubPos].category == "character" && !rolledOverIntoHealth)
                     {
                         if (allDmgInfo[d].amount > 0)
                         { // damage was "real," incrementing metrics!
