@@ -882,8 +882,8 @@ public partial class BattlefieldScript : MonoBehaviour
 				}
 				else
 				{
-					// Destroyed spawners are pruned here. The next loop assumes no null entries
-					// remain, which only holds when popupSpot was found.
+					// Destroyed spawners are pruned here. The next loop skips any null entries
+					// that remain when popupSpot was not found.
 					popupSpawners.RemoveAt(i);
 				}
 			}
@@ -895,7 +895,7 @@ public partial class BattlefieldScript : MonoBehaviour
 		{
 			for (int i = popupSpawners.Count - 1; i > -1; i--)
 			{
-				if (popupSpawners[i].GetComponent<PopupSpawnerScript>().associatedWithUnit == associatedWithUnit)
+				if (popupSpawners[i] != null && popupSpawners[i].GetComponent<PopupSpawnerScript>().associatedWithUnit == associatedWithUnit)
 				{
 					Logger.Log("      found existing popupSpawner for unit " + associatedWithUnit + "! queueing in that one");
 					foundExisting = true;
