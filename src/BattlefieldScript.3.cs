@@ -451,7 +451,7 @@ public partial class BattlefieldScript : MonoBehaviour {
 				int currentCharLevel = unitData.getLevel();
 				for (int i = 0; i < levelToTags.Count; ++i) {
 					if (currentCharLevel < levelToTags[i].intProperty) {
-						levelsToGain = levelToTags[i].intProperty - currentCharLevel;
+						levelsToGain = levelToTags[i].intProperty - unitData.getLevel();
 						currentCharLevel = levelToTags[i].intProperty;
 					}
 				}
