@@ -29,10 +29,10 @@ public partial class BattlefieldScript : MonoBehaviour
             // are created below. All other entries count as spawns.
             if (armyNum != "99" || facing != "None")
             {
-                // Spawn coordinates are collected only for non-character drops, or when the army
-                // string is longer than forArmy. charSpawnsCount still counts every non-sack
+                // Spawn coordinates are collected only for non-character drops, or when the spawn
+                // belongs to an army other than forArmy. charSpawnsCount still counts every non-sack
                 // entry, so the distance threshold and the weights use the full count.
-                if (category != "character" || armyNum.Length > forArmy)
+                if (category != "character" || armyNum != forArmy.ToString())
                 {
                     string coordY = "";
                     LoadLevel.unitTypes[i].TryGetValue("Y Coord", out coordY);
