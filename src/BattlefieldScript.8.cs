@@ -799,9 +799,8 @@ public partial class BattlefieldScript : MonoBehaviour
                 }
                 else
                 {
-                    // A trigger on the starting space (seqIndex 0) is passed over without
-                    // advancing, so the loop keeps testing the same space and only stops a move
-                    // that has taken at least one step.
+                    // A trigger on the starting space (seqIndex 0) is stepped off without
+                    // stopping, so only a trigger reached after at least one step stops the move.
                     if (seqIndex > 0)
                     {
                         Logger.Log("   found a pressure trigger at " + currentY.ToString() + " , " + currentX.ToString() + "!");
@@ -809,6 +808,13 @@ public partial class BattlefieldScript : MonoBehaviour
                         // trigger was found, -1 means none.
                         triggerPos = 1;
                         break;
+                    }
+                    else
+                    {
+                        List<int> moveVector = Util.getValFromMove(movesSeq[i]);
+                        currentY += moveVector[0];
+                        currentX += moveVector[1];
+                        seqIndex++;
                     }
                 }
             }
