@@ -924,8 +924,8 @@ public partial class BattlefieldScript : MonoBehaviour
 	    						int.TryParse(forceLevel, out genLevel);
 	    					}
 
-	    					// Generic units start with carrying off. The carry field only sets
-	    					// items and chance here; it never switches carrying on.
+	    					// Generic units start with carrying off. The carry field sets items
+	    					// and chance here, and a true value switches carrying on.
 	    					bool willCarrySwitch = false;
 	    					string willCarryItems = ""; 
 	    					int willCarryChance = 0;
@@ -936,6 +936,7 @@ public partial class BattlefieldScript : MonoBehaviour
 	    					{	 
 	    						if(Util.decapitalizeString(generationInfo[6]).Contains("true"))
 	    						{
+	    							willCarrySwitch = true;
 	    							// The carry field reads true|items|chance. ':' in the items
 	    							// becomes '/'; for example, "true|a:b|10" gives items "a/b".
 	    							List<string> willCarryParams = Util.splitString(generationInfo[6], '|');
