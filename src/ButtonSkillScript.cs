@@ -47,9 +47,9 @@ public class ButtonSkillScript : MonoBehaviour
             withinCharacterScreen = inCharacterScreen;
         }
 
-        // A null attack keeps earlier attack data, so the icon and tooltip may still come from a
-        // previous skill.
-        if (_skillData != null)
+        // A null attack with a null skill name keeps earlier attack data; a new skill name
+        // replaces it, even with null.
+        if (_skillData != null || _skillName != null)
         {
             internalAttackData = _skillData;
         }
