@@ -655,9 +655,8 @@ public class CampaignEditor : MonoBehaviour
 						detailText = "None set.";
 						scenes[i].showIcon = false;
 					}
-					// After sortMapNames reorders mapNames, sceneTypes keeps the old order. The
-					// type shown here then belongs to whatever scene sat at that index when
-					// buildMapsList ran.
+					// sortMapNames reorders sceneTypes along with mapNames, so the type shown
+					// here belongs to the scene named at the same index.
 					scenes[i].passData(mapNames[mapNum] + " (" + sceneTypes[mapNum] + ")", descriptor, detailText);
 				}
 				else
@@ -695,6 +694,11 @@ public class CampaignEditor : MonoBehaviour
 	/// </summary>
 	private void sortMapNames(string sortMode) {
 		Logger.Log("running sortMapNames(); sorting " + mapNames.Count + " scenes; sortMode = " + sortMode);
+		Dictionary<string, string> typesByName = new Dictionary<string, string>();
+		for (int i = 0; i < mapNames.Count && i < sceneTypes.Count; i++)
+		{
+			typesByName[mapNames[i]] = sceneTypes[i];
+		}
 		if (sortMode == "Scene Order") {
 			List<string> newSceneOrder = new List<string>();
 			newSceneOrder.Add("Introduction");
@@ -785,6 +789,14 @@ public class CampaignEditor : MonoBehaviour
 			// this gives Introduction, Ambush, Battle.
 			mapNames = Util.cullStringList(mapNames, "Introduction"); // we remove the Introduction, then pop it back in at 0 to keep it first on the list
 			mapNames.Insert(0, "Introduction");
+		}
+
+		sceneTypes = new List<string>();
+		for (int i = 0; i < mapNames.Count; i++)
+		{
+			string sceneType;
+			typesByName.TryGetValue(mapNames[i], out sceneType);
+			sceneTypes.Add(sceneType ?? "");
 		}
 
 		for (int i = 0; i < mapNames.Count; i++) {
