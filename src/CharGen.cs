@@ -837,13 +837,23 @@ public class CharGen : MonoBehaviour
 		recruiteeData.defaultSkillAnim = this.getDefaultSkillAnim(recruiteeData.charClass);
 		recruiteeData.portrait = this.generatePortrait(recruiteeData.charName, classInfo, recruiteeData.raceAndGender, false);
 		// The recruit's expression comes from one of its two traits at random.
-		// pickPersonalityAttributes can return fewer than two, and then index 1 throws.
+		// pickPersonalityAttributes can return fewer than two; then the first trait is used alone.
 		if (recruiteeData.raceAndGender[0] != "Golem")
 		{
 			string firstPersonalityTrait = "";
 			string secondPersonalityTrait = "";
-			recruiteeData.personalityAttributes[0].TryGetValue("name", out firstPersonalityTrait);
-			recruiteeData.personalityAttributes[1].TryGetValue("name", out secondPersonalityTrait);
+			if (recruiteeData.personalityAttributes.Count > 0)
+			{
+				recruiteeData.personalityAttributes[0].TryGetValue("name", out firstPersonalityTrait);
+			}
+			if (recruiteeData.personalityAttributes.Count > 1)
+			{
+				recruiteeData.personalityAttributes[1].TryGetValue("name", out secondPersonalityTrait);
+			}
+			else
+			{
+				secondPersonalityTrait = firstPersonalityTrait;
+			}
 			recruiteeData.defaultFacialExpression = Util.getFacialExpressionFromPersonalityTrait(Util.pickFromAmongStrings(new List<string>
 			{
 				firstPersonalityTrait,
@@ -4951,9 +4961,9 @@ public class CharGen : MonoBehaviour
 				this.physAttributesNeg[pos2].TryGetValue("name", out negAttribute);
 				if (negAttribute != lifeSkillAttribute)
 				{
-					safetyVar = 0;
 					if (!this.isAttributeListed(excludedAttributes, negAttribute))
 					{
+						safetyVar = 0;
 						Dictionary<string, string> negAttributeClone = this.physAttributesNeg[pos2];
 						chosenAttributes.Add(negAttributeClone);
 						break;
