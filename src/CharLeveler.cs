@@ -237,11 +237,11 @@ public class CharLeveler : MonoBehaviour
                     for (int i = 0; i < newSkillsOrMasteries.Count; i++) {
                         Attack newSkillData = Util.getSkillData(newSkillsOrMasteries[i]);
 
-                        // addingEnergy carries earlier top-ups forward, so only the remaining
+                        // baseStats already includes earlier top-ups, so only the remaining
                         // shortfall is added. For example, with base 5 and costs 8 then 10, the
                         // top-ups are +3 and then +2.
-                        if (newSkillData.skillName != "NOT FOUND" && baseStats["Energy"] + addingEnergy < newSkillData.cost) {
-                            int energyGap = newSkillData.cost - (baseStats["Energy"] + addingEnergy);
+                        if (newSkillData.skillName != "NOT FOUND" && baseStats["Energy"] < newSkillData.cost) {
+                            int energyGap = newSkillData.cost - baseStats["Energy"];
                             Logger.Log("   learning skill " + newSkillData.skillName + " with cost " + newSkillData.cost + "; base energy is " + baseStats["Energy"] + ", addingEnergy = " + addingEnergy + "; remaining energyGap of " + energyGap + " detected!");
                             addingEnergy += energyGap;
 
@@ -297,8 +297,8 @@ public class CharLeveler : MonoBehaviour
                 for (int i = 0; i < newSkillsOrMasteries.Count; i++) {
                     Attack newSkillData = Util.getSkillData(newSkillsOrMasteries[i]);
 
-                    if (newSkillData.skillName != "NOT FOUND" && baseStats["Energy"] + addingEnergy < newSkillData.cost) {
-                        int energyGap = newSkillData.cost - (baseStats["Energy"] + addingEnergy);
+                    if (newSkillData.skillName != "NOT FOUND" && baseStats["Energy"] < newSkillData.cost) {
+                        int energyGap = newSkillData.cost - baseStats["Energy"];
                         Logger.Log("   learning skill " + newSkillData.skillName + " with cost " + newSkillData.cost + "; base energy is " + baseStats["Energy"] + ", addingEnergy = " + addingEnergy + "; remaining energyGap of " + energyGap + " detected!");
 
                         addingEnergy += energyGap;
