@@ -369,6 +369,7 @@ public class AttackInfo
         {
             attackerID = otherAttackInfo.attackerID;
             name = otherAttackInfo.name;
+            animName = otherAttackInfo.animName;
             dependsUpon = otherAttackInfo.dependsUpon;
             element = otherAttackInfo.element;
             affects = otherAttackInfo.affects;
@@ -394,6 +395,7 @@ public class AttackInfo
             attackerCoords = otherAttackInfo.attackerCoords;
             hittingSpaces = otherAttackInfo.hittingSpaces;
             impactTiming = otherAttackInfo.impactTiming;
+            knockbackTiming = otherAttackInfo.knockbackTiming;
             statusEffects = Util.cloneStatusEffectsList(otherAttackInfo.statusEffects);
             runsScripts = otherAttackInfo.runsScripts;
             fxList = otherAttackInfo.fxList;
