@@ -14,6 +14,7 @@ public class ColorPickerScript : MonoBehaviour {
 	public CanvasGroup prevButtonCG;
 	public intRng allowedRange = new intRng(0, 0);
 	private int shiftIncrementCoeff = 1;
+	private bool rangePassed = false;
 
 	public string tooltipMoreString = "";
 	public string tooltipLessString = "";
@@ -30,9 +31,11 @@ public class ColorPickerScript : MonoBehaviour {
 			this.prevButton.GetComponent<ButtonGenericScript>().passData(tooltipLessString);
 		}
 
-		// Runs after any passData() call made before Start, so it resets the range to 0-6 and
-		// overwrites a range already passed in.
-		this.allowedRange.Parse("0-6");
+		// Runs after any passData() call made before Start, so it sets the default range of 0-6
+		// only when no range has already been passed in.
+		if (!this.rangePassed) {
+			this.allowedRange.Parse("0-6");
+		}
 	}
 
 
@@ -46,6 +49,7 @@ public class ColorPickerScript : MonoBehaviour {
 	public void passData(int currNumber, string numberRangeStr, int shiftCoeff, string nextBtnName, string prevBtnName) {
 		this.paletteNum = currNumber;
 		this.allowedRange.Parse(numberRangeStr);
+		this.rangePassed = true;
 		this.shiftIncrementCoeff = shiftCoeff;
 
 		if (nextBtnName == null) {
