@@ -1449,6 +1449,7 @@ public class ComputerBrain_Battle : MonoBehaviour {
                                 // Counterattacks are only weighed for enemies, when the skill does
                                 // not stop counters, and when the army has more than one unit.
                                 if(Util.aiHandicap < 9 && !s.stopsCounters && potTarget.counterAttacks != null && computerArmy.Count > 1 && !isAnAlly){
+                                  counterDmgIndicators = 0f;
                                   AttackInfo baseAttackForCounter = new AttackInfo(null);
                                   baseAttackForCounter.element = s.element;
                                   baseAttackForCounter.statusEffects = Util.cloneStatusEffectsList(s.statusEffects);
@@ -1478,9 +1479,8 @@ public class ComputerBrain_Battle : MonoBehaviour {
                                       targetValForSkill += 0.25f * currAI.counterConstant; //player unit ignored AI unit facing and retaliated
                                     }
                                   }
-                                  // counterDmgIndicators is declared per skill, not per target. A
-                                  // penalty set on one target is subtracted again from later
-                                  // targets of the same skill.
+                                  // counterDmgIndicators is declared per skill but reset for each
+                                  // target, so only this target's counter penalty is subtracted.
                                   targetValForSkill -= counterDmgIndicators;
                                 }
 
@@ -1653,7 +1653,7 @@ public class ComputerBrain_Battle : MonoBehaviour {
                             //get accuracy
                             int finalAccuracy = Util.calculateFinalAccuracy(Util.getSkillAccuracy(s.skillName, unitData, terrain[destSpacePos].getStatModifiersForUnit(unitData.uniqueID)), s.element, potTarget);
                             if(unitData.hasStatus("Blinded", -1)){
-                              finalAccuracy += 100;
+                              finalAccuracy -= 100;
                             }
                             // Every missing accuracy point costs 1% of accuracyConstant. Example:
                             // accuracy 80, constant 2: penalty 0.4.
@@ -2337,7 +2337,7 @@ public class ComputerBrain_Battle : MonoBehaviour {
           break;
         }
         // getAdjacentCoords may return the same space. Only a real change counts as a step;
-        // otherwise distance is not reduced.
+        // otherwise the walk stops.
         if(nextCoords[0] != currCoords[0] || nextCoords[1] != currCoords[1]){
           List<int> beyondCoords = Util.getAdjacentCoords(nextCoords, direction, bFieldWidth, bFieldHeight);
           if(battlefieldScript.checkSpace(nextCoords, beyondCoords, unitMoveType, startElev, direction, distance, "Normal", true, false, false)){
@@ -2348,6 +2348,8 @@ public class ComputerBrain_Battle : MonoBehaviour {
             blocked = true;
             break;
           }
+        }else{
+          break;
         }
       }
       // A pulling skill must travel the full knockback distance, or the move is treated as
