@@ -805,7 +805,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge {
 
   public void endTurnButtonClicked () {
     Logger.Log("running endTurnButtonClicked() in ControllerScript");
-    Logger.Log("   manualCameraLock() = " + manualCameraLock() + "; battlefieldScript.isComputerBrainActive() = " + battlefieldScript.isComputerBrainActive());
+    Logger.Log("   manualCameraLock() = " + manualCameraLock() + "; battlefieldScript.isComputerBrainActive() = " + (battlefieldScript != null ? battlefieldScript.isComputerBrainActive().ToString() : "null"));
     if (!explorationMode) {
       if (!manualCameraLock() && nowDeploying == -1 && battlefieldScript != null && !battlefieldScript.isComputerBrainActive() && !inCharacterScreen && !inLevelUpScreen && !dialogueActive) {
         int idOfFirstCharWhoCanStillAct = battlefieldScript.unitsLeftToAct();
