@@ -533,7 +533,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
             if (skillForButton != "None Found")
             {
                 // When barSkills is set, only skills listed in barSkillsExceptions can be used.
-                if (barSkills == false || Util.isStringInList(barSkillsExceptions, skillForButton) == false)
+                if (barSkills == false || Util.isStringInList(barSkillsExceptions, skillForButton) == true)
                 {
                     battlefieldScript.skillButtonClicked(skillForButton);
                 }
