@@ -520,7 +520,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge {
 						// must differ. The flag is inverted relative to its name, so a false flag
 						// requires a match.
 						if (!Util.stringToBool (breakdown [1])) {
-							if (unitsToCheck [i].getStringStat (breakdown [0]) != breakdown [2]) { //passing this condition, so move on to the rest of the conditions
+							if (unitsToCheck [i].getStringStat (breakdown [0]) == breakdown [2]) { //passing this condition, so move on to the rest of the conditions
 								continue;
 							} else { //but if this condition is not passed
 								continueWithRestOfLoading = false;
@@ -746,7 +746,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge {
     /// </summary>
     public void endConv() {
 		Logger.Log("running endConv() in ControllerScript; dialogueTriggered.Count = " + dialogueTriggered.Count.ToString() + ", winningArmy = " + winningArmy.ToString() + ", endConvTriggered = " + dialogueMenuScript.endConvTriggered.ToString());
-		battlefieldScript.clearTalkingSymbols (false);
+		clearTalkingSymbols (false);
 		bool lastDialogue = true;
 		if (dialogueTriggered.Count > 0) {
 			lastDialogue = false;
@@ -770,7 +770,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge {
 					showVictoryBox ();
 					awardVictorySpoils ();
 				}
-			} else if (battlefieldScript.getLevelUpsQueued () > 0) {
+			} else if (battlefieldScript != null && battlefieldScript.getLevelUpsQueued () > 0) {
 				Logger.Log("   No more triggered dialogue is queued, but level-up(s) seem to be!");
 				levelUpResult = battlefieldScript.displayLevelUp ();
 			}
