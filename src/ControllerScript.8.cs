@@ -688,9 +688,9 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
 
         clearBattleMenu();
         // The objectives are joined with "-NL--NL-" between them, then run through processText
-        // with every battlefield unit and loaded character available. This dereferences
-        // battlefieldScript without a null check.
-        string objString = Util.processText(Util.concatenateStringList(objectives, "-NL--NL-", false, 0), formatDialogueInfo(new Dialogue(), null, null), false, Util.combineUnitLists(battlefieldScript.getAllUnits(), loadedCharacters, false), false);
+        // with every battlefield unit and loaded character available. Without a battlefield, only
+        // the loaded characters are available.
+        string objString = Util.processText(Util.concatenateStringList(objectives, "-NL--NL-", false, 0), formatDialogueInfo(new Dialogue(), null, null), false, Util.combineUnitLists(battlefieldScript != null ? battlefieldScript.getAllUnits() : new List<LoadedCharacter>(), loadedCharacters, false), false);
         showReport("Objectives", objString);
     }
 
