@@ -167,6 +167,8 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge {
                             int x = charToChange.coords[1];
                             int.TryParse(coordsSplit[0], out y);
                             int.TryParse(coordsSplit[1], out x);
+                            charToChange.coords[0] = y;
+                            charToChange.coords[1] = x;
                         }
                         else if (stat == "Facing")
                         {

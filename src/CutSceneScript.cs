@@ -2907,6 +2907,8 @@ public class CutSceneScript : MonoBehaviour, IActionBridge
                     int newX = unitData.coords[1];
                     if (newCoords.Count > 1) { int.TryParse(newCoords[0], out newY); int.TryParse(newCoords[1], out newX); }
                     else { Logger.Log("ERROR: misformatted coordinates! Make sure there are two, delimited with a :"); }
+                    unitData.coords[0] = newY;
+                    unitData.coords[1] = newX;
                 }
                 else if (stat == "Facing") { unitData.facing = operationOrString; }
                 else if (stat == "Name") { unitData.charName = Util.splitString(operationOrString, ':'); }
