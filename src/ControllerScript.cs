@@ -536,8 +536,8 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge{
 		else{
 			changeCursor("Hourglass");
 		}
-		// This stays false at the end of Start in both branches, whichever one ran.
-		finishedLoading = false;
+		// This is set true at the end of Start in both branches, whichever one ran.
+		finishedLoading = true;
 	}
 	
 	/// <summary>
