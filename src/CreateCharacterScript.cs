@@ -2693,7 +2693,7 @@ public class CreateCharacterScript : MonoBehaviour {
 							Logger.Log( "     detected [E]; shouldEquip = " + shouldEquip + ", shouldEquip = " + shouldEquip );
 						}
 						Item newItem = ItemGen.generateItem( itemName );
-						if ( newItem.itemName != null ) { //item generator no longer returns blanks for NOT FOUND
+						if ( newItem.itemName != null && newItem.itemName != "" ) { //item generator returns an item with an empty name for NOT FOUND
 							unitData.inventory.Add( newItem );
 							if ( unitData.canEquipItem( newItem, false ) ) {
 								shouldEquip = true;
