@@ -644,6 +644,7 @@ public class CutSceneEditorScript : MonoBehaviour
 		loadedDialogue = new List<Dialogue>();
 		loadedScripts = new List<Script>();
 		conditions = new List<string>();
+		newRosters = new Dictionary<int, string>();
 		shops = new List<ShopData>();
 		menus = new List<MenuData>();
 		dialogueEditorScript.clearDialogueAndScripts();
@@ -790,6 +791,7 @@ public class CutSceneEditorScript : MonoBehaviour
 			}
 			conditionsDescText.text = "Set global lighting, weather, calendar, and other cut scene conditions here. Start typing for suggestions!";
 			conditions1Field.ActivateInputField();
+			typingWindowOpen = true;
 		}
 	}
 	public void hideConditionsWindow()
@@ -797,6 +799,7 @@ public class CutSceneEditorScript : MonoBehaviour
 		conditionsWindowCG.alpha = 0f;
 		conditionsWindowCG.interactable = false;
 		conditionsWindowCG.blocksRaycasts = false;
+		typingWindowOpen = false;
 	}
 
 	/// <summary>
@@ -1269,11 +1272,12 @@ public class CutSceneEditorScript : MonoBehaviour
 		{
 			Logger.Log("   editing an existing shop; shop "+selectedShop);
 			shopNameInputField.text = shops[selectedShop].name;
-			costMultInputField.text = shops[selectedShop].costPercent.ToString();
-			sellingPriceInputField.text = shops[selectedShop].baseSalePricePercent.ToString();
+			// A "-VAL:" expression is shown as written, so confirming the window keeps it.
+			costMultInputField.text = shops[selectedShop].costPercentStr.Contains("-VAL:") ? shops[selectedShop].costPercentStr : shops[selectedShop].costPercent.ToString();
+			sellingPriceInputField.text = shops[selectedShop].salePricePercentStr.Contains("-VAL:") ? shops[selectedShop].salePricePercentStr : shops[selectedShop].baseSalePricePercent.ToString();
 			itemQualityInputField.text = shops[selectedShop].itemQuality.ToString();
 			qualityVarianceInputField.text = shops[selectedShop].qualityVariance.ToString();
-			foodCostInputField.text = shops[selectedShop].foodCostPercent.ToString();
+			foodCostInputField.text = shops[selectedShop].foodCostPercentStr.Contains("-VAL:") ? shops[selectedShop].foodCostPercentStr : shops[selectedShop].foodCostPercent.ToString();
 		}
 		configureStockSlots();
 		playSound("menuClick");
@@ -1361,6 +1365,7 @@ public class CutSceneEditorScript : MonoBehaviour
 			// The category is written before the number checks, so it changes even when a later
 			// parse fails.
 			shops[selectedShop].stock[selectedStockSlot].category = stockTypeInputField.text;
+			shops[selectedShop].stock[selectedStockSlot].materials = stockMaterialsInputField.text;
 			// The chance is parsed straight into the stock. A failed parse still writes 0 into it,
 			// because of the way int.TryParse works, even though the error branch is taken.
 			if (int.TryParse(stockChanceInputField.text, out shops[selectedShop].stock[selectedStockSlot].chance))
@@ -1513,10 +1518,14 @@ public class CutSceneEditorScript : MonoBehaviour
 			selectedShop = shops.Count-1;
 		}
 		shops[selectedShop].name = shopNameInputField.text;
-		// Text containing "-VAL:" is kept as a string for saving. The int.TryParse below then
-		// stores 0 for the same field.
+		// Text containing "-VAL:" is kept as a string for saving; other text clears the string, so
+		// the number is saved. The int.TryParse below stores 0 for an expression.
 		if (costMultInputField.text.Contains("-VAL:")) { shops[selectedShop].costPercentStr = costMultInputField.text; }
+		else { shops[selectedShop].costPercentStr = ""; }
 		if (sellingPriceInputField.text.Contains("-VAL:")) { shops[selectedShop].salePricePercentStr = sellingPriceInputField.text; }
+		else { shops[selectedShop].salePricePercentStr = ""; }
+		if (foodCostInputField.text.Contains("-VAL:")) { shops[selectedShop].foodCostPercentStr = foodCostInputField.text; }
+		else { shops[selectedShop].foodCostPercentStr = ""; }
 		int.TryParse(costMultInputField.text, out shops[selectedShop].costPercent);
 		int.TryParse(sellingPriceInputField.text, out shops[selectedShop].baseSalePricePercent);
 		int.TryParse(itemQualityInputField.text, out shops[selectedShop].itemQuality);
@@ -1749,7 +1758,7 @@ public class CutSceneEditorScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Warnings are appended to the existing list on every confirm, and both fields need at least
+	/// A confirmed warning replaces any earlier one of the same type, and both fields need at least
 	/// three "/"-separated parts to create one. For example, "gold/0-10/Too poor" gives basedOn
 	/// "gold", range "0-10" and text "Too poor".
 	/// </summary>
@@ -1774,6 +1783,7 @@ public class CutSceneEditorScript : MonoBehaviour
 						newWarning.basedOn = grayParams[0];
 						newWarning.withinRange.Parse(grayParams[1]);
 						newWarning.warningText = grayParams[2];
+						menus[selectedMenu].buttons[selectedMenuButton].warnings.RemoveAll(w => w.type == "grayOut");
 						menus[selectedMenu].buttons[selectedMenuButton].warnings.Add(newWarning);
 					}
 					List<string> warnParams = Util.splitString(warn, '/');
@@ -1783,6 +1793,7 @@ public class CutSceneEditorScript : MonoBehaviour
 						newWarning.basedOn = warnParams[0];
 						newWarning.withinRange.Parse(warnParams[1]);
 						newWarning.warningText = warnParams[2];
+						menus[selectedMenu].buttons[selectedMenuButton].warnings.RemoveAll(w => w.type == "yesNo");
 						menus[selectedMenu].buttons[selectedMenuButton].warnings.Add(newWarning);
 					}
 					hideEditMenuButtonWindow();
