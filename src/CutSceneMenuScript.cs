@@ -65,6 +65,7 @@ public class CutSceneMenuScript : MonoBehaviour
     {
         menuData = _menuData;
         loadedCharacters = _loadedCharacters;
+        page = 0;
         pagePicker.hide();
         populateButtonList();
         fullText = Util.processText(menuData.text, new DialogueInfo(), false, loadedCharacters, false);
