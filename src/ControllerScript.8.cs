@@ -1225,10 +1225,11 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
         Logger.Log("running getInventory() in ControllerScript; name = " + name);
         List<Item> returnList = new List<Item>();
         // The match is case-insensitive, so "Reserve Supplies" also reads the current roster's
-        // common inventory. That dictionary key must exist or this throws.
+        // common inventory. A roster with no stored common inventory gives an empty list.
         if (Util.decapitalizeString(name) == "reserve supplies")
         {
-            returnList = Util.cloneListOfItems(commonInventories[Util.currRoster]);
+            List<Item> reserveItems;
+            if (commonInventories.TryGetValue(Util.currRoster, out reserveItems)) { returnList = Util.cloneListOfItems(reserveItems); }
         }
         else {
             LoadedCharacter useChar = getUnitDataFromName(name);

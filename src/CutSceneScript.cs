@@ -984,9 +984,8 @@ public class CutSceneScript : MonoBehaviour, IActionBridge
                     }
                     foreach (KeyValuePair<int, string> rosterChangeEntry in LoadLevel.newRosters)
                     {
-                        // This flag is set per roster and never reset between IDs. After one unit
-                        // is created from a template, existing units later in the same list are
-                        // added to loadedCharacters again.
+                        // This flag marks a unit created from a template, and is reset for each ID
+                        // in the list.
                         bool missingLoadedCharAdded = false;
 
                         int rosterNum = rosterChangeEntry.Key;
@@ -995,6 +994,7 @@ public class CutSceneScript : MonoBehaviour, IActionBridge
                         Logger.Log(" adding " + unitLoadIDs.Count.ToString() + " units to roster " + rosterNum.ToString());
                         for (int i = 0; i < unitLoadIDs.Count; i++)
                         {
+                            missingLoadedCharAdded = false;
                             // Lookup goes by load ID first, then by name through
                             // getUniqueIDFromName. Only when both fail is a fresh unit built from
                             // its template.
@@ -1368,7 +1368,7 @@ public class CutSceneScript : MonoBehaviour, IActionBridge
                                 backgroundName = picNameList[1];
                             }
                         }
-                        if (loadedNarration[0].Contains("-VO:"))
+                        if (currText.Contains("-VO:"))
                         {
                             List<string> voListData = findPicOrDialogue("VO");
                             currText = voListData[0];
@@ -2515,7 +2515,8 @@ public class CutSceneScript : MonoBehaviour, IActionBridge
         {
             // This returns a clone of the reserve supplies, so changing the returned list does not
             // change the stored supplies.
-            returnList = Util.cloneListOfItems( commonInventories[Util.currRoster] );
+            List<Item> reserveItems;
+            if (commonInventories.TryGetValue(Util.currRoster, out reserveItems)) { returnList = Util.cloneListOfItems( reserveItems ); }
         }
         else
         {
@@ -3349,8 +3350,8 @@ public class CutSceneScript : MonoBehaviour, IActionBridge
     {
         Logger.Log("running markCharForSaving() in CutSceneScript; charName = " + charName);
         LoadedCharacter unitData = getUnitDataFromName(charName);
-        // This adds the found unit to loadedCharacters again, so it can appear in the list twice.
-        if (unitData.category != "Not Found") { loadedCharacters.Add( unitData ); }
+        // The found unit is added to loadedCharacters only if it is not already in the list.
+        if (unitData.category != "Not Found" && !loadedCharacters.Contains( unitData )) { loadedCharacters.Add( unitData ); }
     }
 
     public void removeFromRoster( string loadID, int fromRoster )
