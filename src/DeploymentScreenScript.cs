@@ -106,6 +106,7 @@ public class DeploymentScreenScript : MonoBehaviour{
         unitsAvailable = orderedUnits;
 
         //and configure this menu for the list of characters to deploy!
+        if(unitPage * unitsPerPage >= unitsAvailable.Count){ unitPage = 0; }
         populateUnitButtonList();
         configureUnitButtons();
 
