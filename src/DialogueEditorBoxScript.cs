@@ -77,9 +77,8 @@ public class DialogueEditorBoxScript : MonoBehaviour{
             if(numText != null){ numText.text = num.ToString(); }
             if(parentNum == -1){ //if this is a dialogue or a script and not a branch or action (which would have a parent convo or script)
                 for(int i = subBoxes.Count - 1; i >= 0; i--){
-                    // Children are told the current boxNum, which is assigned just below, so they
-                    // receive the old boxNum if it changes in the same call.
-                    subBoxes[i].GetComponent<DialogueEditorBoxScript>().changeParentNum(num, boxNum);
+                    // Children are told the boxNum passed in this call, which is assigned just below.
+                    subBoxes[i].GetComponent<DialogueEditorBoxScript>().changeParentNum(num, _boxNum);
                 }
             }
         }
