@@ -629,8 +629,8 @@ public class DialogueScriptEditorScript : MonoBehaviour
                     loadedDialogue[parentNum].branches[otherNum] = firstBranch;
                     // Both swapped positions are redrawn, because each box now shows the other
                     // branch's speaker and text.
-                    dialogueBoxes[parentNum].GetComponent<DialogueEditorBoxScript>().editSubBox(num, loadedDialogue[parentNum].branches[num].speakerName, loadedDialogue[parentNum].branches[num].text);
-                    dialogueBoxes[parentNum].GetComponent<DialogueEditorBoxScript>().editSubBox(otherNum, loadedDialogue[parentNum].branches[otherNum].speakerName, loadedDialogue[parentNum].branches[otherNum].text);
+                    dialogueBoxes[findBoxNum(dialogueBoxes, parentNum)].GetComponent<DialogueEditorBoxScript>().editSubBox(num, loadedDialogue[parentNum].branches[num].speakerName, loadedDialogue[parentNum].branches[num].text);
+                    dialogueBoxes[findBoxNum(dialogueBoxes, parentNum)].GetComponent<DialogueEditorBoxScript>().editSubBox(otherNum, loadedDialogue[parentNum].branches[otherNum].speakerName, loadedDialogue[parentNum].branches[otherNum].text);
                     mainText.text = "Moved branch " + num + " to " + otherNum + "!";
                     playSound("menuClick");
                 }
@@ -651,8 +651,8 @@ public class DialogueScriptEditorScript : MonoBehaviour
                     // labels.
                     List<string> firstActionSplits = Util.splitStringInTwo(loadedScripts[parentNum].actions[num], '/');
                     List<string> secondActionSplits = Util.splitStringInTwo(loadedScripts[parentNum].actions[otherNum], '/');
-                    scriptBoxes[parentNum].GetComponent<DialogueEditorBoxScript>().editSubBox(num, firstActionSplits[0], firstActionSplits[1]);
-                    scriptBoxes[parentNum].GetComponent<DialogueEditorBoxScript>().editSubBox(otherNum, secondActionSplits[0], secondActionSplits[1]);
+                    scriptBoxes[findBoxNum(scriptBoxes, parentNum)].GetComponent<DialogueEditorBoxScript>().editSubBox(num, firstActionSplits[0], firstActionSplits[1]);
+                    scriptBoxes[findBoxNum(scriptBoxes, parentNum)].GetComponent<DialogueEditorBoxScript>().editSubBox(otherNum, secondActionSplits[0], secondActionSplits[1]);
                     mainText.text = "Moved action " + num + " to " + otherNum + "!";
                     playSound("menuClick");
                 }
@@ -997,9 +997,9 @@ public class DialogueScriptEditorScript : MonoBehaviour
         editBranchActionsPicker.hide();
         totalActions = loadedDialogue[editingDialogue].branches[editingBranch].actions.Count;
         // Integer division happens before Floor, so the page index is exact. With 6 per page, 0 to
-        // 6 actions give 0, 7 to 12 give 1, and 13 give 2. With zero actions, (0 - 1) / 6
-        // truncates to 0, not -1.
-        totalPages = (int)Mathf.Floor((totalActions - 1) / actionsPerPage);
+        // 5 actions give 0, 6 to 11 give 1, and 12 give 2, so the empty add slot always has a
+        // page.
+        totalPages = (int)Mathf.Floor(totalActions / actionsPerPage);
         editBranchActionsPicker.passData(currActionsPage, "0-" + totalPages, 3, "Next", "Prev.");
         if (totalPages > 0)
         {
@@ -1039,7 +1039,7 @@ public class DialogueScriptEditorScript : MonoBehaviour
         Logger.Log("running removeActionReplySlot() in DialogueScriptEditorScript; slotType = " + slotType + ", slotNum = " + slotNum);
         if (slotType == "Action")
         {
-            loadedDialogue[editingDialogue].branches[editingBranch].actions.RemoveAt(slotNum);
+            loadedDialogue[editingDialogue].branches[editingBranch].actions.RemoveAt((currActionsPage * actionsPerPage) + slotNum);
         }
         else if (slotType == "Reply")
         {
@@ -1083,12 +1083,13 @@ public class DialogueScriptEditorScript : MonoBehaviour
             {
                 // ElementAtOrDefault returns null when otherNum is out of range, so no swap
                 // happens there.
-                if (loadedDialogue[parentDialogue].branches[parentBranch].actions.ElementAtOrDefault(otherNum) != null)
+                int pageOffset = currActionsPage * actionsPerPage;
+                if (loadedDialogue[parentDialogue].branches[parentBranch].actions.ElementAtOrDefault(pageOffset + otherNum) != null)
                 {
-                    string firstAction = loadedDialogue[parentDialogue].branches[parentBranch].actions[slotNum];
-                    string secondAction = loadedDialogue[parentDialogue].branches[parentBranch].actions[otherNum];
-                    loadedDialogue[parentDialogue].branches[parentBranch].actions[slotNum] = secondAction;
-                    loadedDialogue[parentDialogue].branches[parentBranch].actions[otherNum] = firstAction;
+                    string firstAction = loadedDialogue[parentDialogue].branches[parentBranch].actions[pageOffset + slotNum];
+                    string secondAction = loadedDialogue[parentDialogue].branches[parentBranch].actions[pageOffset + otherNum];
+                    loadedDialogue[parentDialogue].branches[parentBranch].actions[pageOffset + slotNum] = secondAction;
+                    loadedDialogue[parentDialogue].branches[parentBranch].actions[pageOffset + otherNum] = firstAction;
                     configureActionReplySlots();
                     playSound("menuClick");
                 }
@@ -1581,19 +1582,19 @@ public class DialogueScriptEditorScript : MonoBehaviour
         Logger.Log("running validateEditScriptFields() in DialogueScriptEditorScript; newScriptName = " + newScriptName);
         if (newScriptName.Length > 0)
         {
-            // Here scriptBoxes is indexed by the script index editingScript, while the box that
-            // gets renamed is boxNum. With a search filter active the two can point at different
-            // boxes.
-            if (editingScript > -1 && boxNum < scriptBoxes.Count)
+            // scriptBoxes is indexed by the box number editingScriptBox that the window was opened
+            // from, which can differ from the script index editingScript while a search filter is
+            // active.
+            if (editingScript > -1 && editingScriptBox < scriptBoxes.Count)
             {
                 if (editingScript < loadedScripts.Count)
                 {
-                    if (scriptBoxes[editingScript].GetComponent<DialogueEditorBoxScript>().numMatch(editingScript))
+                    if (scriptBoxes[editingScriptBox].GetComponent<DialogueEditorBoxScript>().numMatch(editingScript))
                     {
-                        if (scriptBoxes[editingScript].GetComponent<DialogueEditorBoxScript>().idMatch(loadedScripts[editingScript].scriptName))
+                        if (scriptBoxes[editingScriptBox].GetComponent<DialogueEditorBoxScript>().idMatch(loadedScripts[editingScript].scriptName))
                         {
                             loadedScripts[editingScript].scriptName = newScriptName;
-                            scriptBoxes[boxNum].GetComponent<DialogueEditorBoxScript>().passData(null, null, -1, boxNum, null, newScriptName, null, -1, -1);
+                            scriptBoxes[editingScriptBox].GetComponent<DialogueEditorBoxScript>().passData(null, null, -1, editingScriptBox, null, newScriptName, null, -1, -1);
                         }
                         else
                         {
@@ -1663,8 +1664,8 @@ public class DialogueScriptEditorScript : MonoBehaviour
             newBranch.replies = Util.cloneStringList(loadedDialogue[parentNum].branches[num].replies);
             newBranch.actions = Util.cloneStringList(loadedDialogue[parentNum].branches[num].actions);
             loadedDialogue[parentNum].branches.Add(newBranch);
-            dialogueBoxes[parentNum].GetComponent<DialogueEditorBoxScript>().addSubBox(newBranch.speakerName, newBranch.text);
-            dialogueBoxes[parentNum].GetComponent<DialogueEditorBoxScript>().passData(null, null, -1, -1, null, null, "Branches: " + loadedDialogue[parentNum].branches.Count, -1, -1);
+            dialogueBoxes[findBoxNum(dialogueBoxes, parentNum)].GetComponent<DialogueEditorBoxScript>().addSubBox(newBranch.speakerName, newBranch.text);
+            dialogueBoxes[findBoxNum(dialogueBoxes, parentNum)].GetComponent<DialogueEditorBoxScript>().passData(null, null, -1, -1, null, null, "Branches: " + loadedDialogue[parentNum].branches.Count, -1, -1);
             mainText.text = "Duplicated branch " + num + "!";
         }
         else if (type == "SubScript")
@@ -1673,8 +1674,8 @@ public class DialogueScriptEditorScript : MonoBehaviour
             // duplicate.
             loadedScripts[parentNum].actions.Add(loadedScripts[parentNum].actions[num]);
             List<string> actionSplits = Util.splitStringInTwo(loadedScripts[parentNum].actions[num], '/');
-            scriptBoxes[parentNum].GetComponent<DialogueEditorBoxScript>().addSubBox(actionSplits[0], actionSplits[1]);
-            scriptBoxes[parentNum].GetComponent<DialogueEditorBoxScript>().passData(null, null, -1, -1, null, null, "Actions: " + loadedScripts[parentNum].actions.Count, -1, -1);
+            scriptBoxes[findBoxNum(scriptBoxes, parentNum)].GetComponent<DialogueEditorBoxScript>().addSubBox(actionSplits[0], actionSplits[1]);
+            scriptBoxes[findBoxNum(scriptBoxes, parentNum)].GetComponent<DialogueEditorBoxScript>().passData(null, null, -1, -1, null, null, "Actions: " + loadedScripts[parentNum].actions.Count, -1, -1);
             mainText.text = "Duplicated action " + num + "!";
         }
     }
@@ -1777,6 +1778,18 @@ public class DialogueScriptEditorScript : MonoBehaviour
         }
         scriptBoxes = new List<GameObject>();
         dialogueBoxes = new List<GameObject>();
+    }
+
+    private int findBoxNum(List<GameObject> boxes, int loadedPos)
+    {
+        for (int i = 0; i < boxes.Count; i++)
+        {
+            if (boxes[i].GetComponent<DialogueEditorBoxScript>().numMatch(loadedPos))
+            {
+                return i;
+            }
+        }
+        return -1;
     }
 
     public void playSound(string sfxName)
