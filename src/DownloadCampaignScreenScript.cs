@@ -467,7 +467,14 @@ public class DownloadCampaignScreenScript : MonoBehaviour
 		{
 			Logger.Log("   moving folder from " + downloadDir + "...");
 			Logger.Log("   ...to " + newDirToMoveTo + "!");
-			Directory.Move(downloadDir, newDirToMoveTo);
+			try
+			{
+				Directory.Move(downloadDir, newDirToMoveTo);
+			}
+			catch(IOException e)
+			{
+				Logger.Log("   could not move folder: " + e.Message);
+			}
 		}
 		else
 		{
@@ -494,7 +501,7 @@ public class DownloadCampaignScreenScript : MonoBehaviour
 	private static bool isInsideFolder(string baseDir, string path)
 	{
 		string fullBase = Path.GetFullPath(baseDir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-		string fullPath = Path.GetFullPath(path);
+		string fullPath = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 		return fullPath.StartsWith(fullBase, StringComparison.OrdinalIgnoreCase);
 	}
 
