@@ -165,7 +165,7 @@ public class GamepadMenuElement : MonoBehaviour
 		{
 			this.position = this.rectTransform.anchoredPosition;
 			// This is the position used for 2D navigation scoring.
-			this.globalPosition = this.rectTransform.TransformPoint(this.rectTransform.position.x, this.rectTransform.position.y, 0.0f);
+			this.globalPosition = this.rectTransform.position;
 		}
 		else
 		{
