@@ -681,7 +681,7 @@ public class GamepadMenuNavigator : MonoBehaviour
 
 
                 // Panning stops only on the tick after all stick input is released.
-                if (inBattle) {
+                if (inBattle && controllerScript != null) {
                     if (clearedMovement && !moved && !panned) {
                         controllerScript.stopJoystickPanning();
                     }
