@@ -241,7 +241,10 @@ public class InfoBarScript : MonoBehaviour
                 if (currAppetite > newAppetite) { currAppetite = newAppetite; }
             }
 
-            foodText.text = currFood + " (" + currAppetite + "/day)";
+            if (showFood)
+            {
+                foodText.text = currFood + " (" + currAppetite + "/day)";
+            }
 
             if ((currFood == Util.food) && (currAppetite == newAppetite))
             {
