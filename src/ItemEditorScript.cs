@@ -568,10 +568,12 @@ public class ItemEditorScript : MonoBehaviour {
 			// A row counts only when both its name and amount are filled; half-filled rows are
 			// dropped without warning.
 			if (s < statAmtFields.Count && statNameFields[s].text != "" && statAmtFields[s].text != "") {
-				// int.Parse throws on non-numeric text such as "+5a", and Add throws if two rows
-				// use the same stat name; either error stops the save partway, after the earlier
-				// fields are already written to itemData.
-				itemData.statModifiers.Add(statNameFields[s].text, int.Parse(statAmtFields[s].text));
+				// Rows with non-numeric amounts such as "+5a" are skipped, and if two rows use the
+				// same stat name the later row's amount is kept.
+				int statAmt;
+				if (int.TryParse(statAmtFields[s].text, out statAmt)) {
+					itemData.statModifiers[statNameFields[s].text] = statAmt;
+				}
 			}
 		}
 		itemData.altersEquipment = ""; //we'll wipe this, then re-set it below
