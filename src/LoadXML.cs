@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Linq;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -38,6 +39,7 @@ public class LoadXML : MonoBehaviour
             // A null resolver keeps the reader from fetching external entities or DTDs named in
             // the outside file.
             reader.XmlResolver = null;
+            reader.DtdProcessing = DtdProcessing.Ignore;
             // loop through xml file
             while (reader.Read())
             {
@@ -324,6 +326,7 @@ public class LoadXML : MonoBehaviour
                     XmlNodeList uniqueNodes = unitNodes[i].ChildNodes;
                     for (int u = 0; u < uniqueNodes.Count; u++)
                     {
+                        if (uniqueNodes[u].NodeType == XmlNodeType.Comment) continue;
                         HeadElementPositions newportraitElement = new HeadElementPositions();
                         newportraitElement.race = "";
                         newportraitElement.gender = "";
@@ -339,9 +342,9 @@ public class LoadXML : MonoBehaviour
                         if (getValueOfAttribute(uniqueNodes[u].Attributes, "scale") != "Not Found")
                         {
                             string scale = getValueOfAttribute(uniqueNodes[u].Attributes, "scale");
-                            // float.Parse and int.Parse use the current culture and throw on bad
-                            // text, which fails the whole file.
-                            newportraitElement.baseScale = float.Parse(scale);
+                            // float.Parse and int.Parse throw on bad text, which fails the whole
+                            // file.
+                            newportraitElement.baseScale = float.Parse(scale, CultureInfo.InvariantCulture);
                         }
                         if (getValueOfAttribute(uniqueNodes[u].Attributes, "x") != "Not Found")
                         {
@@ -359,9 +362,9 @@ public class LoadXML : MonoBehaviour
                                 newElement.elementID = getValueOfAttribute(elementNodes[j].Attributes, "id");
                                 // x, y and scale are required on each part here; a missing one
                                 // gives "Not Found", which throws in float.Parse.
-                                newElement.elementX = float.Parse(getValueOfAttribute(elementNodes[j].Attributes, "x"));
-                                newElement.elementY = float.Parse(getValueOfAttribute(elementNodes[j].Attributes, "y"));
-                                newElement.elementScale = float.Parse(getValueOfAttribute(elementNodes[j].Attributes, "scale"));
+                                newElement.elementX = float.Parse(getValueOfAttribute(elementNodes[j].Attributes, "x"), CultureInfo.InvariantCulture);
+                                newElement.elementY = float.Parse(getValueOfAttribute(elementNodes[j].Attributes, "y"), CultureInfo.InvariantCulture);
+                                newElement.elementScale = float.Parse(getValueOfAttribute(elementNodes[j].Attributes, "scale"), CultureInfo.InvariantCulture);
 
                                 if (elementNodes[j].Attributes["accessoryType"] != null)
                                 {
@@ -419,13 +422,13 @@ public class LoadXML : MonoBehaviour
                                                 
                                                 // attributes may or may not be in the tags. if they aren't, don't assign any variables (and they will default to 0)
                                                 if (headPartsNodes[l].Attributes["x"] != null) {
-                                                    headElement.elementX = float.Parse(getValueOfAttribute(headPartsNodes[l].Attributes, "x"));
+                                                    headElement.elementX = float.Parse(getValueOfAttribute(headPartsNodes[l].Attributes, "x"), CultureInfo.InvariantCulture);
                                                 }
                                                 if (headPartsNodes[l].Attributes["y"] != null) {
-                                                    headElement.elementY = float.Parse(getValueOfAttribute(headPartsNodes[l].Attributes, "y"));
+                                                    headElement.elementY = float.Parse(getValueOfAttribute(headPartsNodes[l].Attributes, "y"), CultureInfo.InvariantCulture);
                                                 }
                                                 if (headPartsNodes[l].Attributes["scale"] != null) {
-                                                    headElement.elementScale = float.Parse(getValueOfAttribute(headPartsNodes[l].Attributes, "scale"));
+                                                    headElement.elementScale = float.Parse(getValueOfAttribute(headPartsNodes[l].Attributes, "scale"), CultureInfo.InvariantCulture);
                                                 }
                                                 if (headPartsNodes[l].Attributes["accessoryType"] != null) {
                                                     headElement.accessoryType = getValueOfAttribute(headPartsNodes[l].Attributes, "accessoryType");
@@ -447,9 +450,9 @@ public class LoadXML : MonoBehaviour
                                                     {
                                                         PortraitElement newElement = new PortraitElement();
                                                         newElement.elementID = getValueOfAttribute(headNodes[m].Attributes, "id");
-                                                        newElement.elementX = float.Parse(getValueOfAttribute(headNodes[m].Attributes, "x"));
-                                                        newElement.elementY = float.Parse(getValueOfAttribute(headNodes[m].Attributes, "y"));
-                                                        newElement.elementScale = float.Parse(getValueOfAttribute(headNodes[m].Attributes, "scale"));
+                                                        newElement.elementX = float.Parse(getValueOfAttribute(headNodes[m].Attributes, "x"), CultureInfo.InvariantCulture);
+                                                        newElement.elementY = float.Parse(getValueOfAttribute(headNodes[m].Attributes, "y"), CultureInfo.InvariantCulture);
+                                                        newElement.elementScale = float.Parse(getValueOfAttribute(headNodes[m].Attributes, "scale"), CultureInfo.InvariantCulture);
 
                                                         if (headNodes[m].Attributes["accessoryType"] != null)
                                                         {
