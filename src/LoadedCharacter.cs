@@ -455,13 +455,15 @@ public class LoadedCharacter
 	}
 
 	/// <summary>
-	/// Meant to find the unused skill with the lowest minRange.
+	/// Returns the unused skill with the lowest minRange, optionally only offensive ones. Returns
+	/// null if no skill has a minRange below 999.
 	/// </summary>
 	public Attack getMinRangeSkill(bool offensiveMovesOnly)
 	{
 		List<string> mySkills = getSkills(false);
 		int minRange = 999;
 		Attack minRangeSkill = null;
+		Attack usedRangeSkill = null;
 		for (int k=0; k<mySkills.Count; k++)
 		{
 			if (usedSkill(mySkills[k]) == false)
@@ -472,18 +474,20 @@ public class LoadedCharacter
 					if (offensiveMovesOnly == false)
 					{
 						minRange = minRangeSkill.minRange;
+						usedRangeSkill = minRangeSkill;
 					}
 					else
 					{
 						if (minRangeSkill.isOffensiveSkill == true)
 						{
 							minRange = minRangeSkill.minRange;
+							usedRangeSkill = minRangeSkill;
 						}
 					}
 				}
 			}
 		}
-		return minRangeSkill;
+		return usedRangeSkill;
 	}
 
 	/// <summary>
@@ -1918,14 +1922,14 @@ public class LoadedCharacter
 	}
 
 	/// <summary>
-	/// Throws on an empty slot (-1) because getItemByID returns null.
+	/// Empty slots (-1) are skipped, since getItemByID returns null for them.
 	/// </summary>
 	public bool isNamedItemEquipped(string itemName)
 	{
 		bool isEquipped = false;
 		foreach (KeyValuePair<string, int> entry in equipment)
 		{
-			if (getItemByID(entry.Value).itemName == itemName)
+			if (getItemByID(entry.Value) != null && getItemByID(entry.Value).itemName == itemName)
 			{
 				isEquipped = true;
 				break;
@@ -2116,7 +2120,7 @@ public class LoadedCharacter
 
 	public void checkEquipmentForReqs()
 	{
-		foreach (KeyValuePair<string, int> entry in equipment)
+		foreach (KeyValuePair<string, int> entry in equipment.ToList())
 		{
 			Item thisItem = getItemInEquipmentSlot(entry.Key);
 			if (thisItem != null)
@@ -3985,7 +3989,7 @@ public class LoadedCharacter
 					}
 					if (splitIt.Length > 24)
 					{
-						newItem.bookContents = Util.splitString(splitIt[24], '|');
+						newItem.bookContents = Util.splitString(string.Join("|", splitIt, 24, splitIt.Length - 24), '|');
 					}
 				}
 				// maxUses is raised to match usesRemaining, so that usesRemaining never exceeds
