@@ -190,7 +190,7 @@ public partial class MapEditorScript : MonoBehaviour
 
     /// <summary>
     /// Orders units for saving: pass 0 takes every non-character unit, then pass i takes characters
-    /// of army i - 1. Eight passes cover only armies 0 to 6, so characters in any higher army are
+    /// of army i - 1. Nine passes cover armies 0 to 7, so characters in any higher army are
     /// not saved.
     /// </summary>
     private List<nodeData> createUnitNodes()
@@ -198,7 +198,7 @@ public partial class MapEditorScript : MonoBehaviour
         Logger.Log("running createUnitNodes() in MapEditorScript");
         List<nodeData> nodes = new List<nodeData>();
         List<LoadedCharacter> unitsToSave = new List<LoadedCharacter>();
-        for ( int i = 0; i < 8; i++ )
+        for ( int i = 0; i < 9; i++ )
         {
             //go through each army index: 0....7.
             for (int j = 0; j < units.Count; j++)
