@@ -115,12 +115,17 @@ public partial class MapEditorScript : MonoBehaviour
 
             genLogicPicker.passData(genLogicTypes, pgi.genLogic);
             // The values shown in the pickers and the values passed to randomizeMap come from
-            // separate ChooseFromRange calls, so they may differ.
-            genHazardFreqPicker.passData(pgi.hazardFreq.ChooseFromRange(), "0-10", 1);
-            genHazardAreaPicker.passData(pgi.hazardArea.ChooseFromRange(), "1-10", 1);
-            genMaxHeightPicker.passData(pgi.maxElev.ChooseFromRange(), "1-4", 1);
-            genSmoothingPicker.passData(pgi.elevSmoothing.ChooseFromRange(), "1-10", 1);
-            deploySpawnsPicker.passData(pgi.deploymentSpawns.ChooseFromRange(), "0-18", 5);
+            // a single ChooseFromRange call each, so they match.
+            int hazardFreq = pgi.hazardFreq.ChooseFromRange();
+            int hazardArea = pgi.hazardArea.ChooseFromRange();
+            int maxElev = pgi.maxElev.ChooseFromRange();
+            int elevSmoothing = pgi.elevSmoothing.ChooseFromRange();
+            int deploymentSpawns = pgi.deploymentSpawns.ChooseFromRange();
+            genHazardFreqPicker.passData(hazardFreq, "0-10", 1);
+            genHazardAreaPicker.passData(hazardArea, "1-10", 1);
+            genMaxHeightPicker.passData(maxElev, "1-4", 1);
+            genSmoothingPicker.passData(elevSmoothing, "1-10", 1);
+            deploySpawnsPicker.passData(deploymentSpawns, "0-18", 5);
             deployArmyPicker.passData(pgi.deploymentArmy, "0-1", 1);
             
             objectsToGenerate = pgi.objectsToGenerate;
@@ -132,7 +137,7 @@ public partial class MapEditorScript : MonoBehaviour
             mapWidth = pgi.mapWidth;
             mapHeight = pgi.mapHeight;
 
-            randomizeMap(pgi.genLogic, pgi.tilesets, pgi.hazardSets, pgi.hazardFreq.ChooseFromRange(), pgi.hazardArea.ChooseFromRange(), pgi.maxElev.ChooseFromRange(), pgi.elevSmoothing.ChooseFromRange(), pgi.deploymentSpawns.ChooseFromRange(), pgi.deploymentArmy);
+            randomizeMap(pgi.genLogic, pgi.tilesets, pgi.hazardSets, hazardFreq, hazardArea, maxElev, elevSmoothing, deploymentSpawns, pgi.deploymentArmy);
             autoZoom();
         } 
         else
