@@ -98,9 +98,9 @@ public partial class MapEditorScript: MonoBehaviour {
 
 
   /// <summary>
-  /// Incremental cliff fill for flagged spaces. It fills the layers from lowestNeighborElev+1 up to
-  /// elev-1, skipping the layer at the neighbor's own height. Example: elev 4 with lowest neighbor
-  /// 1 places fills at layers 2 and 3. Spaces at elevation 0 or below are skipped.
+  /// Incremental cliff fill for flagged spaces. It fills the layers from lowestNeighborElev up to
+  /// elev-1, starting at the neighbor's own height. Example: elev 4 with lowest neighbor
+  /// 1 places fills at layers 1, 2 and 3. Spaces at elevation 0 or below are skipped.
   /// </summary>
   private void checkFlaggedForCliffs () {
     for (int i=0; i<flaggedForFillCliffCheck.Count; i++) {
@@ -118,9 +118,9 @@ public partial class MapEditorScript: MonoBehaviour {
           edgeOfMap = true;
           lowestNeighborElev = -1;
         }
-        // With elev 1 the neighbor scan is skipped and lowestNeighborElev stays 99, so the
-        // difference is negative and nothing is placed.
-        if (!edgeOfMap && elev > 1) {
+        // Every space above elevation 0 that is not on the edge scans its neighbors for the
+        // lowest one.
+        if (!edgeOfMap && elev > 0) {
           List<List<int>> neighborCoords = Util.getAllAdjacentCoords(curCoords, mapWidth, mapHeight);
           for (int n=0; n<neighborCoords.Count; n++) {
             int neighborPos = getVectorPosFromCoords(neighborCoords[n][0], neighborCoords[n][1]);
@@ -130,8 +130,8 @@ public partial class MapEditorScript: MonoBehaviour {
           }
         }
         // making fills:
-        if (elev - lowestNeighborElev > 1 | edgeOfMap) {
-          for (int a=lowestNeighborElev+1; a<elev; a++) {
+        if (elev - lowestNeighborElev > 0 | edgeOfMap) {
+          for (int a=lowestNeighborElev; a<elev; a++) {
             // The prefab is loaded again on each pass of the layer loop. fillID comes from the
             // flagged space's own terrain entry.
             GameObject curTile = Resources.Load("Tiles/" + terrain[flaggedForFillCliffCheck[i]].fillID) as GameObject;
@@ -162,7 +162,7 @@ public partial class MapEditorScript: MonoBehaviour {
 
   /// <summary>
   /// Full rebuild of cliff fills. All existing fill objects are destroyed first, so fills are never
-  /// doubled. Unlike checkFlaggedForCliffs, this fills from the lowest neighbor's own layer up to
+  /// doubled. Like checkFlaggedForCliffs, this fills from the lowest neighbor's own layer up to
   /// elev-1. Example: elev 3 with lowest neighbor 1 places fills at layers 1 and 2. A bottom-row
   /// space with elev 0 still gets one fill at layer -1.
   /// </summary>
