@@ -735,11 +735,12 @@ public partial class MapEditorScript : MonoBehaviour
                 int itemCount = 0;
                 int usesLeft = 0;
                 // Drop spec looks like "true|item|count"; ":" in the item name stands for "/".
-                // dropItem itself stays false on every path.
+                // dropItem is set only when the spec contains "true".
                 if (infoSet.Count > 6)
                 {
                     if (Util.decapitalizeString(infoSet[6]).Contains("true") == true)
                     {
+                        dropItem = true;
                         List<string> pList2 = Util.splitString(infoSet[6], '|');
                         if (pList2.Count > 1)
                         {
@@ -814,6 +815,7 @@ public partial class MapEditorScript : MonoBehaviour
                 {
                     if (Util.decapitalizeString(infoSet[6]).Contains("true") == true)
                     {
+                        dropItem = true;
                         List<string> pList2 = Util.splitString(infoSet[6], '|');
                         if (pList2.Count > 1)
                         {
