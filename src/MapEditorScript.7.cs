@@ -832,16 +832,16 @@ public partial class MapEditorScript : MonoBehaviour {
                 insertionIterationCount++;
             }
         } else {
-            // For the last column the first copied tile is appended at the very end, and the
+            // For the last column the last row's copied tile is appended at the very end, and the
             // remaining rows are inserted from the bottom up.
-            terrain.Add(copyOfTargetCol[0]);
+            terrain.Add(copyOfTargetCol[copyOfTargetCol.Count - 1]);
             units.Add(new List<LoadedCharacter>());
             lightData.Add(null);
 
-            for (int b = copyOfTargetCol.Count - 1; b >= 1; b--) {
-                terrain.Insert(firstInsertSpotInRow-(insertionIterationCount*mapWidth),copyOfTargetCol[b]);
-                units.Insert(firstInsertSpotInRow-(insertionIterationCount*mapWidth),new List<LoadedCharacter>());
-                lightData.Insert(firstInsertSpotInRow-(insertionIterationCount*mapWidth),null);
+            for (int b = copyOfTargetCol.Count - 2; b >= 0; b--) {
+                terrain.Insert((b+1)*mapWidth,copyOfTargetCol[b]);
+                units.Insert((b+1)*mapWidth,new List<LoadedCharacter>());
+                lightData.Insert((b+1)*mapWidth,null);
                 insertionIterationCount++;
             }
             currX++;
@@ -937,16 +937,16 @@ public partial class MapEditorScript : MonoBehaviour {
             updateUnitProperties(unitsNeedCoordAdjust[a],unitsNeedCoordAdjust[a].unitArmy,unitsNeedCoordAdjust[a].coords[1],unitsNeedCoordAdjust[a].coords[0]-1,-1,unitsNeedCoordAdjust[a].facing,null,null,null);
         }
 
-        // The space lists are dropped last and from the end, so earlier indices stay valid while
-        // removing.
+        // The units below have moved up a row, so the old last row's space lists are empty; they
+        // are dropped from the end, leaving units as long as terrain.
         for (int a = units.Count - 1; a >= 0; a--) {
-            if (Util.isIntInList(rowsToRemove,a)) {
+            if (a >= terrain.Count) {
                 units.RemoveAt(a);
             }
         }
 
         // Lights use the same order: delete the lights in the row, shift the ones below, then drop
-        // their slots from lightData from the end.
+        // the old last row's slots from lightData from the end.
         List<int> lightsToRemove = new List<int>();
         List<int> lightsNeedCoordAdjust = new List<int>(); //if lights are in row, remove plus any new tiles; if they are below, prepare to shift up
         List<int> deleteLights = new List<int>();
@@ -970,7 +970,7 @@ public partial class MapEditorScript : MonoBehaviour {
             updateLightProperties(lightsNeedCoordAdjust[a],temp.coords[0]-1,temp.coords[1],temp.size,temp.intensity,temp.R,temp.G,temp.B,temp.animType);
         }
         for (int a = lightData.Count - 1; a >= 0; a--) {
-            if (Util.isIntInList(lightsToRemove,a)) {
+            if (a >= terrain.Count) {
                 lightData.RemoveAt(a);
             }
         }
