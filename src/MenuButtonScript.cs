@@ -57,6 +57,7 @@ public class MenuButtonScript : MonoBehaviour
 		// Re-passing data resets the button to an enabled, white state and drops any error or
 		// yes/no prompt set for a previous use.
 		grayOut(false);
+		redOut(false);
 		errorMsg = null;
 		yesNoMsg = null;
 		passedData = true;
@@ -101,7 +102,7 @@ public class MenuButtonScript : MonoBehaviour
 	}
 
 	private void createTooltip() {
-		if (toolTipScript == null) { 
+		if (toolTipScript == null && tooltip != null) { 
 			toolTipScript = tooltip.GetComponent<TooltipScript>();
 		}
 		if (toolTipScript != null) {
