@@ -15,6 +15,7 @@ public class MessageBoxScript : MonoBehaviour {
 	/// </summary>
 	public void addMessage(string newMessage) {
 		allMessages.Add(newMessage);
+		setText();
 		appear();
 	}
 
