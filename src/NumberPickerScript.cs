@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
@@ -196,7 +197,8 @@ public class NumberPickerScript : MonoBehaviour
 			if (showOutOf == true)
 			{
 				// Shows the upper bound with the same display offset, for example "3/5".
-				textBox.text = textBox.text + "/" + (allowedRange.max + displayWithAdditional).ToString();  
+				int outOfValue = (permittedIntegers == null) ? allowedRange.max : permittedIntegers.Max();
+				textBox.text = textBox.text + "/" + (outOfValue + displayWithAdditional).ToString();  
 			}
 
 		}
