@@ -365,15 +365,13 @@ namespace PGP
         }
 
         /// <summary>
-        /// type is forced to IncludeOnly and workingList is cleared before use, so XML values for
-        /// both are overwritten and finalList always comes out empty.
+        /// type and workingList keep their XML values, and finalList is built from them.
         /// </summary>
         public void setList()
         {
             masterList = new List<ClassType>();
-            workingList = new List<ClassType>();
+            workingList = workingList ?? new List<ClassType>();
             finalList = new List<ClassType>();
-            type = Type.IncludeOnly;
 
             // Create list of all class types and all species
             foreach (ValidEnemyClasses.ClassType type in Enum.GetValues(typeof(ValidEnemyClasses.ClassType)))
@@ -432,15 +430,14 @@ namespace PGP
         }
 
         /// <summary>
-        /// As in ValidEnemyClasses.setList, type and workingList are reset here, so XML settings
-        /// for them are replaced before finalList is built.
+        /// As in ValidEnemyClasses.setList, type and workingList keep their XML settings, and
+        /// finalList is built from them.
         /// </summary>
         public void setList()
         {
             masterList = new List<SpeciesType>();
-            workingList = new List<SpeciesType>();
+            workingList = workingList ?? new List<SpeciesType>();
             finalList = new List<SpeciesType>();
-            type = Type.IncludeOnly;
 
             // Create list of all class types and all species
             foreach (ValidEnemySpecies.SpeciesType type in Enum.GetValues(typeof(ValidEnemySpecies.SpeciesType)))
@@ -548,15 +545,14 @@ namespace PGP
         }
 
         /// <summary>
-        /// Same reset behaviour as the other setList methods: type becomes IncludeOnly, workingList
-        /// is emptied, and finalList stays empty.
+        /// Same behaviour as the other setList methods: type and workingList keep their XML
+        /// values, and finalList is built from them.
         /// </summary>
         public void setList()
         {
             masterList = new List<DestructibleType>();
-            workingList = new List<DestructibleType>();
+            workingList = workingList ?? new List<DestructibleType>();
             finalList = new List<DestructibleType>();
-            type = Type.IncludeOnly;
 
             // Create list of all class types and all species
             foreach (ValidDestructibleObjects.DestructibleType type in Enum.GetValues(typeof(ValidDestructibleObjects.DestructibleType)))
