@@ -905,10 +905,9 @@ namespace PGP
 
         public Algorithms.Point ConvertTileIDToCoordinate(int ID)
         {
-            // This returns (ID / mapWidth, ID % mapWidth), which is (row, column). That is the
-            // reverse of the (x, y) order ConvertCoordinateToTileID takes. With width 10, ID 23
-            // gives (2,3), not (3,2), so a round trip swaps the axes unless x equals y.
-            return new Algorithms.Point(ID / mapData.mapWidth, ID % mapData.mapWidth); //strict assumption of equal square maps
+            // This returns (ID % mapWidth, ID / mapWidth), which is (column, row). That matches
+            // the (x, y) order ConvertCoordinateToTileID takes. With width 10, ID 23 gives (3,2).
+            return new Algorithms.Point(ID % mapData.mapWidth, ID / mapData.mapWidth); //strict assumption of equal square maps
         }
 
         public TerrainTileMapEditorScript ConvertCoordinateToTileScript(int x, int y)
@@ -964,9 +963,10 @@ namespace PGP
                 {
                     // The gender field is checked case-insensitively for "true". Its '|'-separated
                     // parts then carry a portrait (with ':' standing for '/') and an invest-level
-                    // range. forceGender stays false in every branch.
+                    // range. forceGender is set to true in that case.
                     if (Util.decapitalizeString(splitLoadID[6]).Contains("true"))
                     {
+                        forceGender = true;
                         List<string> splitForceGender = Util.splitString(splitLoadID[6], '|');
                         if (splitForceGender.Count > 1)
                         {
@@ -1042,6 +1042,7 @@ namespace PGP
                 {
                     if (Util.decapitalizeString(splitLoadID[6]).Contains("true"))
                     {
+                        forceGender = true;
                         List<string> splitForceGender = Util.splitString(splitLoadID[6], '|');
                         if (splitForceGender.Count > 1)
                         {
