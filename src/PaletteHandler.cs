@@ -1091,7 +1091,7 @@ public static class PaletteHandler
     public static Material paletteSwap(Material material, int paletteNum, string paletteType, string species = "", float glowAmt = 1f)
     {
         // getPalette can return null when paletteNum has no entry, because TryGetValue sets its
-        // out value to null on a miss. The newPalette.Count check further down would then throw.
+        // out value to null on a miss. The loop further down then writes no "_New" colours.
         List<Color> newPalette = getPalette(paletteNum, paletteType, species);
 
         // The uniform name infix stays empty for "army", "jewel" and "clothes", so all three write
@@ -1129,7 +1129,7 @@ public static class PaletteHandler
         // to "_NewPalette6" only.
         for (int i = 1; i < 16; ++i)
         {
-            if ((i - 1) < newPalette.Count)
+            if (newPalette != null && (i - 1) < newPalette.Count)
             {
                 material.SetColor("_New" + formattedPalette + "Palette" + i, newPalette[i - 1]);
             }
