@@ -62,9 +62,9 @@ public class ParticleSystem2DScript : MonoBehaviour
     newData.usePreset(presetName);
     
     tempList.Add(newData);
-    // Passing velocityScale multiplies the base again, so calling this repeatedly keeps the scale
-    // at baseVelScale times the current value.
-    passData(tempList, velocityScale);
+    // Passing 1 resets the scale to baseVelScale, so calling this repeatedly keeps the scale
+    // at the inspector value.
+    passData(tempList, 1);
     startSystem();
   }
 
