@@ -370,6 +370,12 @@ public class PortraitScript : MonoBehaviour {
 
             this.species = portraitValues.race;
 
+            // Every dialogue build starts from normal scale, so a golem's enlargement below does
+            // not carry over to the next speaker.
+            if (inDialogue && this.layersHolder != null) {
+                this.layersHolder.transform.localScale = new Vector3(1, 1, 1);
+            }
+
             // The generated, layered path needs race, gender and class. Unique portraits, or
             // values missing any of these, take the other branches.
             if (!portraitValues.isUniquePortrait && portraitValues.race != null && portraitValues.gender != null && portraitValues.charClass != null) {
@@ -377,9 +383,8 @@ public class PortraitScript : MonoBehaviour {
                 
                 if (inDialogue && this.layersHolder != null) {
                     if (this.species == "Golem") {
-                        // Golems are enlarged only in dialogue. Nothing here resets this scale for
-                        // later non-golem dialogue builds; outside dialogue, the scale is set
-                        // further down.
+                        // Golems are enlarged only in dialogue; other dialogue builds keep the
+                        // normal scale set above. Outside dialogue, the scale is set further down.
                         this.layersHolder.transform.localScale = new Vector3(1.15f, 1.15f, 1f);
                     }
                 }
