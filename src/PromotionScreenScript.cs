@@ -559,14 +559,14 @@ public class PromotionScreenScript : MonoBehaviour
             }
         }
 
-        // The masteries line written here replaces the "New Masteries" text set by
-        // showNonStatChanges, because setText runs second. When the unit has no masteries, the
-        // last assigned value of the field is kept, which starts as "None".
+        // For a unit with masteries, the masteries line written here replaces the "New Masteries"
+        // text set by showNonStatChanges, because setText runs second. A unit with no masteries
+        // keeps that preview.
         if (unitData.masteries.Count > 0)
         {
             allMasteries = Util.concatenateStringList(unitData.masteries, ", ", false);
+            masteriesTextBox.text = "Masteries: " + allMasteries;
         }
-        masteriesTextBox.text = "Masteries: " + allMasteries;
     }
 
     /// <summary>
@@ -656,7 +656,7 @@ public class PromotionScreenScript : MonoBehaviour
                 if (currButtonSkill < skillButtons.Count)
                 {
                     skillButtons[currButtonSkill].passData(battlefieldScript, null, null, unitData, newSkill, unitData.uniqueID, true, null, null);
-                    int skilLCost = Util.getSkillCost(buttonSkillsList[currButtonSkill], unitData);
+                    int skilLCost = Util.getSkillCost(newSkill, unitData);
 
                     Logger.Log("   configuring skill button " + currButtonSkill + " in PromotionScreenScript with " + newSkill);
                     skillButtons[currButtonSkill].gameObject.SetActive(true);
