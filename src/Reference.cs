@@ -81,7 +81,7 @@ public class Reference
         if (foundTopic == false)
         {
             //look through subtopics
-            for (int i = (topics.Count - 1); i >= 0; i--)
+            for (int i = (topics.Count - 1); i >= 0 && !foundTopic; i--)
             {
                 for (int j = (topics[i].subTopics.Count - 1); j >= 0; j--)
                 {
