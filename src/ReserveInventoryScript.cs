@@ -204,6 +204,7 @@ public class ReserveInventoryScript : MonoBehaviour
         configureInvButtons();
 
         populateUnitButtonList();
+        if (unitPage * unitsPerPage >= unitsWithAccess.Count) { unitPage = 0; }
         configureUnitButtons();
         givenButNotEquipped = new List<int>();
         closeAfterAutoEquip = false;
@@ -981,12 +982,7 @@ public class ReserveInventoryScript : MonoBehaviour
             playSound("menuSelect");
         }
 
-        // yesAutoEquip then calls hideAutoEquipWindow, which checks this same flag again, so
-        // closing can be requested twice.
-        if (closeAfterAutoEquip)
-        {
-            clearReserveInventoryScreen();
-        }
+        // Closing, when requested, is left to hideAutoEquipWindow, which yesAutoEquip calls next.
 
 
     }
