@@ -470,11 +470,10 @@ public class SavedGame
                 for (int j = 0; j < individualCharIDs.Length; j++)
                 {
                     int charID = -1;
-                    Int32.TryParse(individualCharIDs[j], out charID);
-                    // TryParse yields 0 on failure, so an empty ID list ("3:") gives one empty
-                    // part that parses to 0 and passes this test; an empty roster therefore reads
-                    // back as containing ID 0.
-                    if (charID > -1)
+                    bool parsedID = Int32.TryParse(individualCharIDs[j], out charID);
+                    // Parts that fail to parse, such as the single empty part of an empty ID list
+                    // ("3:"), are skipped, so an empty roster reads back as empty.
+                    if (parsedID && charID > -1)
                     {
                         uniqueIDsOfUnitsInRoster.Add(charID);
                     }
