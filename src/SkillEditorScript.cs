@@ -703,6 +703,9 @@ public class SkillEditorScript : MonoBehaviour {
 						skillData.skillName = nameField.text;	//line
 						skillData.element = elementField.text;	//line
 						skillData.dependsUpon = dependsUponField.text;	//line
+						skillData.classReq = classReqField.text;
+						skillData.raceReq = raceReqField.text;
+						skillData.particles = particlesField.text;
 						// TryParse leaves 0 on any empty or non-numeric field. Blank numeric
 						// fields therefore save as 0 without an error.
 						Int32.TryParse(costField.text, out skillData.cost);	//line
