@@ -132,7 +132,7 @@ public class SoundManager : MonoBehaviour {
     /// Returns null for custom content even when the file exists, because that clip arrives later
     /// through the coroutine, which plays it itself. Callers then skip playing it.
     /// </summary>
-    private AudioClip loadAudioObject(string soundName, string soundType) {
+    private AudioClip loadAudioObject(string soundName, string soundType, bool playInLockedChannel = false) {
         //this function tries to load the requested sound from resources or link it to a file if it's custom content
 
         //if sound file is custom
@@ -154,7 +154,7 @@ public class SoundManager : MonoBehaviour {
             //if it exists, play it
             if (File.Exists(soundPath)) {
                 Logger.Log("valid custom audio detected!");
-                StartCoroutine(downloadAudio(soundPath, fileType, soundType));
+                StartCoroutine(downloadAudio(soundPath, fileType, soundType, soundName, playInLockedChannel));
             } else {
                 Logger.Log("ERROR: " + soundType + " file " + justSoundName + " not found!");
             }
@@ -171,7 +171,7 @@ public class SoundManager : MonoBehaviour {
     }
     
     // this function downloads a sound from the custom sound folder and plays it as the requested sound type (Dialogue, Sound, Loop, Music)
-    IEnumerator downloadAudio(string filePath, AudioType audioType, string soundType) {
+    IEnumerator downloadAudio(string filePath, AudioType audioType, string soundType, string soundName, bool playInLockedChannel) {
         Logger.Log("running downloadAudio() Coroutine in SoundManager");
         using (UnityWebRequest unityWebReq = UnityWebRequestMultimedia.GetAudioClip(filePath, audioType)) {
             yield return unityWebReq.SendWebRequest();
@@ -186,11 +186,11 @@ public class SoundManager : MonoBehaviour {
                 if (soundType == "Sound") {
                     playSound("attached", audioClip);
                 } else if (soundType == "Loop") {
-                    playLoop("attached", audioClip, false);
+                    playLoop(soundName, audioClip, playInLockedChannel);
                 } else if (soundType == "Dialogue") {
                     playDialogue("attached", audioClip);
                 } else if (soundType == "Music") {
-                    playMusic("attached", audioClip);
+                    playMusic(soundName, audioClip);
                 }
             }
         }
@@ -313,7 +313,7 @@ public class SoundManager : MonoBehaviour {
     public void playLoop(string sfxName, AudioClip clipObj = null, bool playInLockedChannel = false) {
         //ensure the sound exists
         if (clipObj == null) {
-            clipObj = loadAudioObject(sfxName, "Loop");
+            clipObj = loadAudioObject(sfxName, "Loop", playInLockedChannel);
         }
         if (clipObj != null) {
 
@@ -596,8 +596,8 @@ public class SoundManager : MonoBehaviour {
         for (int i = 0; i < sfxChannels.Count; i++) {
             //check to fade dialogue only
             if (sfxChannels[i].isPlaying && sfxChannelInfo.isChannelDialogue(i)) {
-                // Update multiplies this stored target by globalSoundVolume, not the dialogue
-                // global, so dialogue fades land on the product of both globals.
+                // Update lerps toward this stored target as is, so dialogue fades land on the
+                // dialogue global.
                 sfxChannelInfo.fadeChannel(i, dialogueVol, fadeRate, fadeToLevel);
             }
         }
@@ -658,9 +658,7 @@ public class SoundManager : MonoBehaviour {
     } 
 
     public void fadeMusic(float fadeToLevel, float fadeRate) {
-        // This scales by globalSoundVolume even though music levels elsewhere use
-        // globalMusicVolume.
-        float musicVol = fadeToLevel * globalSoundVolume;
+        float musicVol = fadeToLevel * globalMusicVolume;
         musicChannelInfo.fadeChannel(currMusicChannel, musicVol, fadeRate, fadeToLevel);
     }
 
@@ -682,13 +680,12 @@ public class SoundManager : MonoBehaviour {
         //fade in new track
         float tgtVol = globalMusicVolume;
         Logger.Log("   fading in music channel " + currMusicChannel.ToString() + " to fadeTarget " + tgtVol.ToString());
-        setMusicVolume(0f);
-        // The stored target here is already scaled by the global, and Update multiplies by the
-        // global again, so the fade heads toward global squared (0.5 gives 0.25).
-        musicChannelInfo.fadeChannel(currMusicChannel, tgtVol, fadeRate, globalMusicVolume);
         // If the track name equals currMusicTrack, nothing new starts and the faded-in channel may
         // be silent.
         playMusic(newTrackName, null);
+        setMusicVolume(0f);
+        // The stored target here is already scaled by the global, and Update lerps toward it as is.
+        musicChannelInfo.fadeChannel(currMusicChannel, tgtVol, fadeRate, globalMusicVolume);
     }
 
 
@@ -764,7 +761,7 @@ public class SoundManager : MonoBehaviour {
                 }
 
                 //apply volume changes
-                float tgtVol = musicChannelInfo.getChannelVolume(channelIndex) * globalMusicVolume;
+                float tgtVol = musicChannelInfo.getChannelVolume(channelIndex);
                 // Lerp by rate × deltaTime is exponential easing. At rate 8 and 60 fps each frame
                 // closes about 13% of the gap, so it never lands exactly without the snap below.
                 musicChannels[channelIndex].volume = Mathf.Lerp(musicChannels[channelIndex].volume, tgtVol, musicChannelInfo.getChannelFadeRate(channelIndex) * Time.deltaTime);
@@ -784,7 +781,7 @@ public class SoundManager : MonoBehaviour {
                 // touched here.
                 if (sfxLoopChannels[channelIndex].isPlaying) {
                     //apply volume changes
-                    float tgtVol = loopChannelInfo.getChannelVolume(channelIndex) * globalSoundVolume;
+                    float tgtVol = loopChannelInfo.getChannelVolume(channelIndex);
                     sfxLoopChannels[channelIndex].volume = Mathf.Lerp(sfxLoopChannels[channelIndex].volume, tgtVol, loopChannelInfo.getChannelFadeRate(channelIndex) * Time.deltaTime);
                     if (loopChannelInfo.checkForFadeCompletion(channelIndex, sfxLoopChannels[channelIndex].volume)) {
                         //snap volume to fade target to avoid endless lerping
@@ -801,7 +798,7 @@ public class SoundManager : MonoBehaviour {
                 int channelIndex = sfxChannelInfo.channelsFading[i];
                 if (sfxChannels[channelIndex].isPlaying) {
                     //apply volume changes
-                    float tgtVol = sfxChannelInfo.getChannelVolume(channelIndex) * globalSoundVolume;
+                    float tgtVol = sfxChannelInfo.getChannelVolume(channelIndex);
                     sfxChannels[channelIndex].volume = Mathf.Lerp(sfxChannels[channelIndex].volume, tgtVol, sfxChannelInfo.getChannelFadeRate(channelIndex) * Time.deltaTime);
                     if (sfxChannelInfo.checkForFadeCompletion(channelIndex, sfxChannels[channelIndex].volume)) {
                         //snap volume to fade target to avoid endless lerping
