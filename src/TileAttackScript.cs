@@ -141,7 +141,7 @@ public class TileAttackScript : MonoBehaviour {
 
     private void OnMouseDown()
     {
-        if (!EventSystem.current.IsPointerOverGameObject())
+        if (!isDummy && !EventSystem.current.IsPointerOverGameObject())
         { //don't allow clicks to pass through UI
             mousedDown = true;
         }
