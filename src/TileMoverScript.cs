@@ -66,8 +66,9 @@ public class TileMoverScript : MonoBehaviour {
         stepValTextField.text = "";
         bulletPointTextField.text = "";
         // This resets the warning for the case where a pooled tile is given new data. The
-        // foundMovesSeq cache is not reset, though.
+        // foundMovesSeq cache is reset as well.
         trapWarning = false;
+        foundMovesSeq = false;
         if (battlefieldScript.explorationMode)
         {
             // In exploration mode the highlight mesh is hidden, but the tile can still be hovered
