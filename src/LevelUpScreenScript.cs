@@ -601,12 +601,16 @@ public class LevelUpScreenScript : MonoBehaviour
 
     private void setMoveIcon()
     {
-        // "Land" keeps the sprite already assigned to moveImage; any other type loads a sprite
+        // "Land" shows the generic Movement icon; any other type loads a sprite
         // named after it, and a missing file sets the sprite to null.
         if (unitData.moveType != "Land")
         {
             Sprite sprite = Resources.Load<Sprite>("UI Sprites/Status Icons/" + unitData.moveType);
             moveImage.sprite = sprite;
+        }
+        else
+        {
+            moveImage.sprite = Resources.Load<Sprite>("UI Sprites/Status Icons/Movement");
         }
     }
 

@@ -693,7 +693,7 @@ public class PromotionScreenScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Land units keep whatever sprite is already on moveImage. Other move types load a sprite
+    /// Land units show the generic Movement icon. Other move types load a sprite
     /// named after the move type from Resources, and a missing asset leaves moveImage.sprite null.
     /// </summary>
     void setMoveIcon()
@@ -702,6 +702,10 @@ public class PromotionScreenScript : MonoBehaviour
         {
             Sprite thisSprite = Resources.Load<Sprite>("UI Sprites/Status Icons/" + unitData.moveType);
             moveImage.sprite = thisSprite;
+        }
+        else
+        {
+            moveImage.sprite = Resources.Load<Sprite>("UI Sprites/Status Icons/Movement");
         }
     }
 

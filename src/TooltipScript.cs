@@ -30,12 +30,16 @@ public class TooltipScript : MonoBehaviour
 
     public void setMoveIcon(string moveType)
     {
-        // "Land" leaves whatever sprite is already set. A move type with no sprite file gives a
+        // "Land" shows the generic Movement icon. A move type with no sprite file gives a
         // null sprite.
         if (moveIcon != null && moveType != "Land")
         {
             Sprite moveIconSprite = Resources.Load<Sprite>("UI Sprites/Status Icons/" + moveType);
             moveIcon.sprite = moveIconSprite;
+        }
+        else if (moveIcon != null)
+        {
+            moveIcon.sprite = Resources.Load<Sprite>("UI Sprites/Status Icons/Movement");
         }
     }
 
