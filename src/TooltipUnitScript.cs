@@ -33,10 +33,13 @@ public class TooltipUnitScript : MonoBehaviour
                 changeableIcon3.enabled = false;
                 return;
             }
+            changeableIcon3.enabled = true;
             if (moveType != "Land")
             {
                 Sprite moveIconSprite = Resources.Load<Sprite>("UI Sprites/Status Icons/" + moveType);
                 changeableIcon3.sprite = moveIconSprite;
+            } else {
+                changeableIcon3.sprite = Resources.Load<Sprite>("UI Sprites/Status Icons/Movement");
             }
         }
     }
@@ -183,8 +186,8 @@ public class TooltipUnitScript : MonoBehaviour
             titleTextBox.text = tooltipText[0];
         if (tooltipText.Count > 1)
             subtitleTextBox.text = tooltipText[1];
-        // bodyTextBox1 is not null-checked here, unlike the other body boxes.
-        if (tooltipText.Count > 2)
+        // bodyTextBox1 is null-checked here, like the other body boxes.
+        if (tooltipText.Count > 2 && bodyTextBox1 != null)
             bodyTextBox1.text = tooltipText[2];
         if (tooltipText.Count > 3 && bodyTextBox2 != null)
             bodyTextBox2.text = tooltipText[3];
