@@ -249,7 +249,7 @@ public class UnitScript : MonoBehaviour {
             if (File.Exists(filePath))
                 exists = true;
 		} else {
-			loadPath = "Units/Object Images";
+			loadPath = "Units/ObjSprites";
 			if (Resources.Load(loadPath + "/" + newSpriteSet) != null)
 				exists = true;
 		}
@@ -586,8 +586,8 @@ public class UnitScript : MonoBehaviour {
                         spriteAnim.Play(newClip, stepSpeed);
                         currAnim = animType;
                         // clipLength keeps its previous value when the controller has no clip with
-                        // this exact name; Update compares it with normalizedTime to fall back to
-                        // Rest.
+                        // this exact name; Update compares it with the seconds the state has played
+                        // to fall back to Rest.
                         foreach (AnimationClip clip in animator.runtimeAnimatorController.animationClips)
                             if (clip.name == currAnim) {
                                 clipLength = clip.length;
@@ -836,8 +836,9 @@ public class UnitScript : MonoBehaviour {
         }
         updateSort();
         showShadow(true);
-        // battlefieldScript is used here without a null check, unlike the coordinate lookup above.
-        battlefieldScript.finishedMoving(uniqueID, facing, runScriptsOnMoveComplete, immobilizedOnMoveComplete, forcedMove, true, wasInParabola);
+        // battlefieldScript is told the move ended only when it exists, like the coordinate lookup above.
+        if (battlefieldScript != null)
+            battlefieldScript.finishedMoving(uniqueID, facing, runScriptsOnMoveComplete, immobilizedOnMoveComplete, forcedMove, true, wasInParabola);
     }
 
     public void restoreTalkSymbol() {
@@ -846,7 +847,7 @@ public class UnitScript : MonoBehaviour {
     }
     
     public void resetLocalPosition() {
-        transform.Translate(resetPos, Space.World);
+        transform.position = resetPos;
     }
     
     void Update() {
@@ -857,7 +858,7 @@ public class UnitScript : MonoBehaviour {
             direction.Normalize();
             // base movement
             float dist = Vector3.Distance(transform.position, moveList[0]);
-            if (transform.position.z != moveList[0].z)
+            if (transform.position.z != moveList[0].z && battlefieldScript != null)
                 battlefieldScript.resortUnits();
             float savedLastDist = dist;
             // Once within 0.7 of a waypoint that has an elevation change, the target height
@@ -944,9 +945,9 @@ public class UnitScript : MonoBehaviour {
             }
                     lastDist = dist;
         } else if (animating) {
-            // normalizedTime counts loops of the state, so the comparison with a clip length in
-            // seconds matches only clips about one second long.
-            if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= clipLength)
+            // normalizedTime counts loops of the state, so it is scaled by the state length before
+            // it is compared with a clip length in seconds.
+            if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime * animator.GetCurrentAnimatorStateInfo(0).length >= clipLength)
                 newAnim("Rest", false, false, "");
         }
         if (dodging) {

@@ -56,6 +56,12 @@ namespace UnityEngine
         {
             get { return time; }
         }
+
+        // Blank states have no clip, so they last no time.
+        public float length
+        {
+            get { return 0f; }
+        }
     }
 
     public partial struct AnimatorClipInfo { }
