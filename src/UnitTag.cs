@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 /// <summary>
@@ -68,7 +69,7 @@ public class UnitTag
                     if(type == "TargetValue")
                     {
                         forAI = true;
-                        float.TryParse(stringParts[1], out floatProperty);
+                        float.TryParse(stringParts[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatProperty);
                     }
                     else if (type == "AggroGroup")
                     {
@@ -185,12 +186,12 @@ public class UnitTag
                         else if (type == "BackstabFactorPlus" || type == "SidestabFactorPlus")
                         {
                             affectingSkillOrCharacter = stringParts[1];
-                            float.TryParse(stringParts[2], out floatProperty);
+                            float.TryParse(stringParts[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatProperty);
                         }
                         else if (type == "DmgIgnoreRes")
                         {
                             affectingSkillOrCharacter = stringParts[1];
-                            float.TryParse(stringParts[2], out floatProperty);
+                            float.TryParse(stringParts[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatProperty);
                         }
                         else if (type == "IgnoreStatFXRes")
                         {
@@ -233,9 +234,9 @@ public class UnitTag
         toReturn += "," + type;
         if(type == "TargetValue")
         {
-            // float.ToString and float.TryParse both follow the current culture. Text written
-            // under one culture may not parse the same way under another.
-            toReturn += "," + floatProperty.ToString();
+            // float.ToString and float.TryParse both use the invariant culture, so text written
+            // under one culture parses the same way under another.
+            toReturn += "," + floatProperty.ToString(CultureInfo.InvariantCulture);
         }
         else if(type == "AggroGroup")
         {
@@ -312,11 +313,11 @@ public class UnitTag
         }
         else if (type == "BackstabFactorPlus" || type == "SidestabFactorPlus")
         {
-            toReturn += "," + affectingSkillOrCharacter + "," + floatProperty.ToString();
+            toReturn += "," + affectingSkillOrCharacter + "," + floatProperty.ToString(CultureInfo.InvariantCulture);
         }
         else if (type == "DmgIgnoreRes")
         {
-            toReturn += "," + affectingSkillOrCharacter + "," + floatProperty.ToString();
+            toReturn += "," + affectingSkillOrCharacter + "," + floatProperty.ToString(CultureInfo.InvariantCulture);
         }
         else if (type == "IgnoreStatFXRes")
         {
