@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System.Numerics;
 using TMPro;
+using System.Globalization;
 using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
 
@@ -64,7 +65,7 @@ public static partial class Util
 			// conditions.
 			if(condition.floatData.Count > 0) {
 				returnString += ("," + condition.forArmy.ToString());
-				returnString += ("," + condition.floatData[0].ToString());
+				returnString += ("," + condition.floatData[0].ToString(CultureInfo.InvariantCulture));
 			};
 		} else if(condition.name == "Fatigue") {
 			returnString += ("," + condition.forArmy.ToString());
@@ -74,7 +75,7 @@ public static partial class Util
 		} else if(condition.name == "Recover") {
 			returnString += ("," + condition.forArmy.ToString());
 			if(condition.floatData.Count>1) {
-				returnString += ("," + condition.floatData[0].ToString() + "," + condition.floatData[1].ToString());
+				returnString += ("," + condition.floatData[0].ToString(CultureInfo.InvariantCulture) + "," + condition.floatData[1].ToString(CultureInfo.InvariantCulture));
 			};	
 		} else if(condition.name == "Deployment") {
 			returnString += ("," + condition.forArmy.ToString());
@@ -109,7 +110,7 @@ public static partial class Util
 		} else if(condition.name == "Global Lighting") {
 			// Global Lighting needs all five floats. With fewer, only the name is written.
 			if(condition.floatData.Count > 4) {
-				returnString += ("," + condition.floatData[0].ToString() + "," + condition.floatData[1].ToString() + "," + condition.floatData[2].ToString() + "," + condition.floatData[3].ToString() + "," + condition.floatData[4].ToString());
+				returnString += ("," + condition.floatData[0].ToString(CultureInfo.InvariantCulture) + "," + condition.floatData[1].ToString(CultureInfo.InvariantCulture) + "," + condition.floatData[2].ToString(CultureInfo.InvariantCulture) + "," + condition.floatData[3].ToString(CultureInfo.InvariantCulture) + "," + condition.floatData[4].ToString(CultureInfo.InvariantCulture));
 			};
 		} else if(condition.name == "Calendar") {
 			if(condition.stringData.Count > 0) {
