@@ -113,6 +113,9 @@ public static partial class Util {
     	string modifierColor = "yellow";
     	string iconExpr = "";
 		foreach (KeyValuePair<string, int> entry in item.statModifiers) {
+			modifierExpr = "+";
+			modifierColor = "yellow";
+			iconExpr = "";
 			int val = entry.Value;
 		   	string tag = entry.Key;
 			// Damage and Drain use the opposite sign: a positive value is a loss and shows as "-"
