@@ -69,8 +69,8 @@ public static partial class Util {
 
 		// if afterDaysNum = 0, get the start date
 		if( afterDaysNum == 0 ){
-			// Day 0 returns startDay, but the else branch ignores startDay and always counts from
-			// day 1 of the start month.
+			// Day 0 returns startDay, and the else branch counts on from startDay of the start
+			// month.
 			retval.Add( startDay );
 			retval.Add( tempMonth );
 			retval.Add( startYear );
@@ -78,8 +78,8 @@ public static partial class Util {
 		else { // else, get the date calculated from daysPassed
 			// Integer division already truncates before the cast, so FloorToInt changes nothing;
 			// e.g. with 28-day months and a 336-day year, 700 days gives 2 years.
-			int numOfYears = Mathf.FloorToInt( (float)( afterDaysNum / daysInAYear ) ); // get the number of years that have passed with at least 1 day
-			int remainder = afterDaysNum % daysInAYear; // divide remainder by 365 to get the number of days that have progressed that year
+			int numOfYears = Mathf.FloorToInt( (float)( ( afterDaysNum + startDay - 1 ) / daysInAYear ) ); // get the number of years that have passed with at least 1 day
+			int remainder = ( afterDaysNum + startDay - 1 ) % daysInAYear; // divide remainder by 365 to get the number of days that have progressed that year
 			// Continuing the example: 700 % daysInAYear is 28, and 28 / 28 gives 1 month.
 			int numOfMonths = Mathf.FloorToInt( (float)( remainder / daysInAMonth ) ); // get the number of months from remainder
 			remainder = remainder % daysInAMonth; // divide remainder by 28 (number of days in a month)
@@ -87,10 +87,9 @@ public static partial class Util {
 			// is 0, so the date is day 1 of month startMonth-1+1, year startYear+2.
 			remainder++; // remainder will default to 0 on last day; add 1 to it to fix this
 			retval.Add( remainder ); // add remainder to retval to get the day
-			// The month is not wrapped at the end of the year, so the start month plus numOfMonths
-			// can reach or pass monthNames.Count and make getDate index out of range.
-			retval.Add( tempMonth + numOfMonths ); // add numOfMonths to start date month
-			retval.Add( numOfYears + startYear ); // add numOfYears to retval to get the current date's year
+			// The month wraps at the end of the year, and each wrap advances the year by one.
+			retval.Add( ( tempMonth + numOfMonths ) % monthNames.Count ); // add numOfMonths to start date month
+			retval.Add( numOfYears + ( ( tempMonth + numOfMonths ) / monthNames.Count ) + startYear ); // add numOfYears to retval to get the current date's year
 		}
 
 		return retval;
@@ -722,7 +721,9 @@ public static partial class Util {
 	public static int getSkillAccuracyFromData( Attack skillData, LoadedCharacter unitData, List<SpaceStatMod> unitSpaceStatMods ){ 
 		// return Attack.accuracyModifier (plus raw unit Accuracy stat) from skill, modified w/ accuracy bonuses, considerate of unit (its classExtra traits may modify accuracy in some way)
 		int retval = 100;
-		unitData.stats.TryGetValue( "Accuracy", out retval );
+		if( !unitData.stats.TryGetValue( "Accuracy", out retval ) ){
+			retval = 100;
+		}
 
 		// factor in spaceStatMods["Accuracy"] bonus/penalty
 		if( unitSpaceStatMods != null ){
