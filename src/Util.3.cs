@@ -1621,7 +1621,7 @@ public static partial class Util
                         }
                         else
                         {
-                            if (checkForAbsence)
+                            if (checkForAbsence && !list2.Contains(list1[r]))
                             {
                                 list1.RemoveAt(r);
                             }
@@ -1694,7 +1694,7 @@ public static partial class Util
                         }
                         else
                         {
-                            if (checkForAbsence)
+                            if (checkForAbsence && !list2.Any(t => t.ToString() == list1[r].ToString()))
                             {
                                 list1.RemoveAt(r);
                             }
