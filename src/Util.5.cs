@@ -209,7 +209,7 @@ public static partial class Util
             }
 
 			for (int aNarr = 0; aNarr < campActivityNarrations.Count; aNarr++) {
-                if (areNarrationReqsMet(activityType, campActivityNarrations[aNarr], unitData, unit2Data)) {
+                if (areNarrationReqsMet(activityType, campActivityNarrations[aNarr], unitData, unit2Data, waiveInterpersonalReqs)) {
                     narrationPossibilities.Add(cloneDictionaryStringString(campActivityNarrations[aNarr]));
                 }
 			}
@@ -226,7 +226,7 @@ public static partial class Util
     /// checks treat as "no requirement". The first failing check stops the rest, so later log lines
     /// only appear for narrations that got that far.
     /// </summary>
-    public static bool areNarrationReqsMet(string activity, Dictionary<string, string> narration, LoadedCharacter unitData, LoadedCharacter unit2Data)
+    public static bool areNarrationReqsMet(string activity, Dictionary<string, string> narration, LoadedCharacter unitData, LoadedCharacter unit2Data, bool waiveInterpersonalReqs = false)
 	{
         bool result = false;
         string thisID = "";
@@ -327,7 +327,7 @@ public static partial class Util
                                                     if (unit2Data != null) {
                                                         Logger.Log("      no single-char-specific exclusions apply; but what about interpersonal stuff btwn " + unitData.getName() + " and " + unit2Data.getName() + "?");
                                                     }
-                                                    if (areInterpersonalRequirementsMet(unitData, unit2Data, narration)) {
+                                                    if (waiveInterpersonalReqs || areInterpersonalRequirementsMet(unitData, unit2Data, narration)) {
                                                         Logger.Log("   all interpersonal requirements satisfied for " + thisID);
                                                         if (unit2Data != null) {
                                                             List<string> char2AttReq = new List<string>();
