@@ -971,7 +971,7 @@ public static partial class Util
                 }
                 if (frndChg1 != 0 && unit2CharacterName != null)
                 {
-                    newBranch.actions.Add("SetStat/" + characterName + ",Friendship, " + unit2CharacterName + ",+:" + frndChg1);
+                    newBranch.actions.Add("SetStat/" + characterName + ",Friendship " + unit2CharacterName + ",+:" + frndChg1);
                     if (frndChg1 > 0)
                     {
                         newBranch.actions.Add("PortraitParticles/" + characterName + ",Sparkles");
