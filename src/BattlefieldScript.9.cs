@@ -680,10 +680,8 @@ public partial class BattlefieldScript : MonoBehaviour {
     // specifically for restoring after returning from a liquid
     private void restoreLandSpeed(LoadedCharacter unitData) {
         Logger.Log("running restoreLandSpeed()");
-        int maxSteps = unitData.stats["Speed"];
-        int moveMods = unitData.getStatusEffectPower("Slowed");
-        // Max Steps is Speed minus the Slowed power. For example, Speed 5 with Slowed 2 gives 3.
-        unitData.stats["Max Steps"] = maxSteps - moveMods;
+        // Max Steps is Speed, which already has any active Slowed power taken off.
+        unitData.stats["Max Steps"] = unitData.stats["Speed"];
     }
 
     /// <summary>

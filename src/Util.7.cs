@@ -604,6 +604,20 @@ public static partial class Util {
         else if(sfx.name == "Blinded") {
             unitData.stats["Accuracy"] = unitData.stats["Accuracy"] + sfx.power;
         }
+        else if(sfx.name == "Clarity") {
+            unitData.stats["Accuracy"] = unitData.stats["Accuracy"] - sfx.power;
+        }
+        else if(sfx.name == "Clouded") {
+            unitData.stats["Psy"] = unitData.stats["Psy"] + sfx.power;
+        }
+        else if(sfx.name == "Frozen") {
+            unitData.stats["Pierce Res."] = unitData.stats["Pierce Res."] - sfx.power;
+            unitData.stats["Slash Res."] = unitData.stats["Slash Res."] - sfx.power;
+            unitData.stats["Crush Res."] = unitData.stats["Crush Res."] + (Util.roundToInt(0.5f * sfx.power));
+        }
+        else if(sfx.name == "Stunned") {
+            unitData.stats["Drowning Res."] = unitData.stats["Drowning Res."] + sfx.power;
+        }
         else if(sfx.name == "Shining") {
             unitData.stats["Dodge"] = unitData.stats["Dodge"] - sfx.power;
         }
@@ -617,12 +631,11 @@ public static partial class Util {
         }
         else if(sfx.name == "Heavy") {
             // The move type goes back to the default, and Max Steps is rebuilt from the current
-            // Speed minus any active Slowed power.
+            // Speed, which already has any active Slowed power taken off.
             unitData.moveType = unitData.defaultMoveType;
             int currSpeed = unitData.stats["Speed"];
-            int powerOfSlow = unitData.getStatusEffectPower("Slowed");
 
-            unitData.stats["Max Steps"] = currSpeed - powerOfSlow;
+            unitData.stats["Max Steps"] = currSpeed;
         }
         else if(sfx.name == "Levitating") {
             unitData.moveType = unitData.defaultMoveType;
@@ -801,7 +814,7 @@ public static partial class Util {
                 }
 
                 //if unit is not already affected by this status effect...
-                else if(!unitIsAlreadyAffected) {unitData.statusEffects.Add(sfx);}
+                else if(!unitIsAlreadyAffected || ofType == "Enthralled") {unitData.statusEffects.Add(sfx);}
 
                 //otherwise, the existing status effect should be lengthened
                 else {
