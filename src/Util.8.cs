@@ -228,19 +228,20 @@ public static partial class Util
 			}
 			else if (statFX.name == "Heavy") {
 				unitData.moveType = unitData.defaultMoveType;
-				// Heavy does not restore a stored delta. Max Steps is rebuilt as Speed minus any
-				// remaining Slowed power, so Speed 6 with Slowed 2 gives Max Steps 4.
+				// Heavy does not restore a stored delta. Max Steps is rebuilt from Speed, which
+				// already reflects any remaining Slowed power, so Speed 4 with Slowed 2 gives Max Steps 4.
 				int statNumA = unitData.stats["Speed"];
-				int statPowerA = unitData.getStatusEffectPower("Slowed");
-				unitData.stats["Max Steps"] = statNumA-statPowerA;
+				unitData.stats["Max Steps"] = statNumA;
 			}
 			else if (statFX.name == "Levitating") {
 				unitData.moveType = unitData.defaultMoveType;
 			}
+			else if (statFX.name == "Stunned") {
+				unitData.stats["Drowning Res."] += statFX.power;
+			}
 		}
 		
-		// Deletion comes after the loop so the reversals above can still read the unit's statuses,
-		// such as the Slowed power used for Heavy.
+		// Deletion comes after the loop, once every found instance has been reversed.
 		unitData.removeStatusesOfType(statusName);
 		return unitData;
 	}
