@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 public static partial class Util
@@ -194,7 +195,7 @@ public static partial class Util
 				// Only the difference in starting stats is moved into baseStats, so growth gained
 				// from levels stays. Example: starting Strength 8 to 11 gives +3, and base
 				// Strength 20 becomes 23.
-				int change = startingStats[stat] - unitData.startingStats[stat];
+				int change = startingStats[stat] - (unitData.startingStats.ContainsKey(stat) ? unitData.startingStats[stat] : 0);
 				Logger.Log("      - base " + stat + " getting changed by " + change + "...");
 				if (!unitData.baseStats.ContainsKey(stat))
 				{
@@ -237,7 +238,7 @@ public static partial class Util
 				}
 			}
 			unitData.skillProgression = charGen.generateSkillProgression(unitData.raceAndGender, targetClass, unitData.stats, unitData.skills, unitData.masteries, unitData.counterAttacks);
-			unitData.skillProgression = charGen.adjustSkillProgression(unitData.skillProgression, unitData.physicalAttributes, unitData.personalityAttributes, unitData.lifeSkill, unitData.stats["Starting Skills"]);
+			unitData.skillProgression = charGen.adjustSkillProgression(unitData.skillProgression, unitData.physicalAttributes, unitData.personalityAttributes, unitData.lifeSkill, unitData.stats.ContainsKey("Starting Skills") ? unitData.stats["Starting Skills"] : 2);
 			unitData.skillProgression = cullSkillProgression(unitData.skillProgression, unitData);
 			// Without a Starting Skills stat, a class change that is not a promotion gives 2
 			// starting skills.
@@ -547,7 +548,7 @@ public static partial class Util
 			{
 				int.TryParse(parts[1], out condition.forArmy);
 				float bridgeValue = 1f;
-				float.TryParse(parts[2], out bridgeValue);
+				float.TryParse(parts[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out bridgeValue);
 				// floatData is not created in this branch, so this relies on Condition creating
 				// the list itself; otherwise the catch below swallows the failure.
 				condition.floatData.Add(bridgeValue);
@@ -566,8 +567,8 @@ public static partial class Util
 				int.TryParse(parts[1], out condition.forArmy);
 				float firstValue = 0f;
 				float secondValue = 0f;
-				float.TryParse(parts[2], out firstValue);
-				float.TryParse(parts[3], out secondValue);
+				float.TryParse(parts[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out firstValue);
+				float.TryParse(parts[3], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out secondValue);
 				condition.floatData.Add(firstValue);
 				condition.floatData.Add(secondValue);
 			}
@@ -640,11 +641,11 @@ public static partial class Util
 					float value3 = 0f;
 					float value4 = 0f;
 					float value5 = 0f;
-					float.TryParse(parts[1], out value1);
-					float.TryParse(parts[2], out value2);
-					float.TryParse(parts[3], out value3);
-					float.TryParse(parts[4], out value4);
-					float.TryParse(parts[5], out value5);
+					float.TryParse(parts[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value1);
+					float.TryParse(parts[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value2);
+					float.TryParse(parts[3], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value3);
+					float.TryParse(parts[4], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value4);
+					float.TryParse(parts[5], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value5);
 					condition.floatData.Add(value1);
 					condition.floatData.Add(value2);
 					condition.floatData.Add(value3);
