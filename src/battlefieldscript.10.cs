@@ -295,8 +295,8 @@ public partial class BattlefieldScript : MonoBehaviour
 
 	/// <summary>
 	/// Picks the first placed tile, in row order, whose reticle covers a valid target; if none, a
-	/// knockback or shield tile with any unit on it; otherwise the first placed tile. placedAt must
-	/// hold at least one entry, since the fallback reads placedAt[0].
+	/// knockback or shield tile with any unit on it; otherwise the first placed tile, if placedAt
+	/// holds any entry.
 	/// </summary>
 	private void autoTargetAttackTile(LoadedCharacter unitData, Attack skillData, List<List<int>> placedAt)
 	{
@@ -365,9 +365,9 @@ public partial class BattlefieldScript : MonoBehaviour
 				}
 			}
 		}
-		if(!foundEnemies)
+		if(!foundEnemies && placedAt.Count > 0)
 		{
-			// placedAt must hold at least one entry here, since this fallback reads placedAt[0].
+			// This fallback reads placedAt[0], so it runs only when placedAt holds an entry.
 			int selPos = getVectorPosFromCoords(placedAt[0][0], placedAt[0][1]);
 			positionSelector(selPos);
 			selectorOverSpace(placedAt[0][0], placedAt[0][1]);
