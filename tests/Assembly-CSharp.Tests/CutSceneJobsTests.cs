@@ -116,6 +116,25 @@ public class CutSceneJobsTests
         });
     }
 
+    // A conversation's list actions: CombineLists joins the first list with every other list
+    // named, and a reverse CullListByList keeps the entries that the second list also holds.
+    [Fact]
+    public void ListActionsCombineEveryListAndReverseCullKeepsCommonEntries()
+    {
+        const string lists = "<Level mapname=\"Lists\" maptype=\"Cut Scene\" nextbattle=\"\"><Narration>-DIA:a-</Narration>"
+            + "<Dialogue trigger=\"none\" convID=\"a\"><Branch num=\"0\">/Lists.<Action>SetList/a,1|2</Action><Action>SetList/b,3</Action>"
+            + "<Action>SetList/c,4</Action><Action>CombineLists/a,b|c,all</Action><Action>CloneList/all,kept</Action>"
+            + "<Action>SetList/wanted,4|2</Action><Action>CullListByList/kept,wanted,true</Action><Reply>Done./NextScene</Reply></Branch></Dialogue></Level>";
+        CampaignTestRun.Run(new Dictionary<string, string> { { "Maps/Introduction", CampaignTestRun.Intro("Lists") }, { "Maps/Lists", lists } }, cut =>
+        {
+            cut = CampaignTestRun.NextScene(cut);        // Introduction -> Lists, which opens "a"
+            Frames(60);
+            Assert.Equal(new List<string> { "1", "2", "3", "4" }, ActionRunner.getList("all"));
+            Assert.Equal(new List<string> { "2", "4" }, ActionRunner.getList("kept"));
+            Assert.Empty(Host.Errors);
+        });
+    }
+
     static void TypeInConsole(CutSceneScript cut, string line)
     {
         Host.QueueButton("~");
