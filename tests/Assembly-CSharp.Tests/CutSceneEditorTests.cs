@@ -127,6 +127,82 @@ public class CutSceneEditorTests : EditorTest
         Assert.True(Host.Errors.Count == 0, EditorRun.Log());
     }
 
+    // A shop and a menu edited again: a shop's price expression that is kept while the window is
+    // confirmed unchanged and replaced by a plain number typed later, and a menu button's warning
+    // confirmed twice, which the scene saves once.
+    [Fact]
+    public void ReeditedShopAndMenuButtonAreSavedWithTheirLatestValues()
+    {
+        EditorRun.OpenCampaignEditor(root, "Test");
+        EditorRun.Editor<CampaignEditor>().newCutScene();
+        EditorRun.Frames(2);
+        CutSceneEditorScript editor = EditorRun.Editor<CutSceneEditorScript>();
+        editor.sceneNameField.text = "Market";
+        editor.validateNewSceneFields();
+        string saved = Path.Combine(EditorRun.CampaignPath("Test"), "Maps", "Market.xml");
+
+        editor.showEditShopsWindow();
+        editor.createNewShop();
+        editor.shopNameInputField.text = "Stall";
+        editor.costMultInputField.text = "-VAL:price-";
+        editor.validateEditShopWindow();
+        editor.editShop(0);
+        editor.validateEditShopWindow();
+        editor.clickSave();
+        Assert.Contains("costPercent=\"-VAL:price-\"", File.ReadAllText(saved));
+        editor.editShop(0);
+        editor.costMultInputField.text = "150";
+        editor.validateEditShopWindow();
+
+        editor.showEditMenusWindow();
+        editor.createNewMenu();
+        editor.menuNameInputField.text = "Main";
+        editor.showEditMenuButtonWindow(0);
+        editor.menuButtonNameInputField.text = "Buy";
+        editor.menuButtonRunsInputField.text = "Pay";
+        editor.menuButtonGrayOutInputField.text = "gold/0-10/Too poor";
+        editor.validateEditMenuButtonWindow();
+        editor.validateEditMenuWindow();
+        editor.editMenu(0);
+        editor.editMenuButtonSlot("Menu", 0, 0);
+        editor.validateEditMenuButtonWindow();
+        editor.validateEditMenuWindow();
+        editor.clickSave();
+
+        string xml = File.ReadAllText(saved);
+        Assert.True(xml.Contains("costPercent=\"150\"") && xml.Contains("grayOut=\"gold/0-10/Too poor\""), xml + EditorRun.Log());
+        Assert.True(Host.Errors.Count == 0, EditorRun.Log());
+    }
+
+    // A branch of seven actions opened in the dialogue editor: the Remove button of the one action
+    // on the second page removes that action.
+    [Fact]
+    public void ActionRemovedFromTheSecondPageOfABranchIsTheOneShown()
+    {
+        EditorRun.OpenCampaignEditor(root, "Test");
+        string actions = "";
+        for (int i = 0; i < 7; i++) actions += "<Action>SetVal/n,=," + i + "</Action>";
+        File.WriteAllText(Path.Combine(EditorRun.CampaignPath("Test"), "Maps", "Talk.xml"), "<Level mapname=\"Talk\" maptype=\"Cut Scene\" nextbattle=\"\">"
+            + "<Narration>Hi.</Narration><Dialogue trigger=\"none\" convID=\"a\"><Branch num=\"0\">/Hello." + actions + "</Branch></Dialogue></Level>");
+        CampaignEditor campaignEditor = EditorRun.Editor<CampaignEditor>();
+        campaignEditor.showOpenCampaignWindow();
+        campaignEditor.selectCampaign(0);
+        campaignEditor.confirmCampaign();
+        campaignEditor.clickedSlot("Scene", 1);   // 0 is always "Introduction"
+        EditorRun.Frames(2);
+        CutSceneEditorScript editor = EditorRun.Editor<CutSceneEditorScript>();
+
+        editor.showDialogueEditor();
+        DialogueScriptEditorScript dialogues = editor.dialogueEditorScript;
+        dialogues.showEditBranchWindow(0, 0, 0);
+        dialogues.editBranchActionsPicker.increment(1);
+        dialogues.incrementActionsPage();
+        dialogues.removeActionReplySlot("Action", 0, 0, 0);
+        Assert.Equal(new List<string> { "SetVal/n,=,0", "SetVal/n,=,1", "SetVal/n,=,2", "SetVal/n,=,3", "SetVal/n,=,4", "SetVal/n,=,5" },
+            dialogues.getDialogue()[0].branches[0].actions);
+        Assert.True(Host.Errors.Count == 0, EditorRun.Log());
+    }
+
     // The dialogue/script editor from the campaign editor's Global Dialogue button: a script for
     // the whole campaign, saved to PersistentDialogue.xml on leaving, and read back from it when
     // the campaign is opened again.
