@@ -220,6 +220,29 @@ public class CampJobsTests
         });
     }
 
+    // A roster that a conversation empties (Ann dismissed from roster 1) is saved on entering
+    // Day 2 and read back empty by Day 2's start.
+    [Fact]
+    public void EmptiedRosterIsSavedAndReadBackEmpty()
+    {
+        const string intro = "<Level mapname=\"Introduction\" maptype=\"Cut Scene\" nextbattle=\"Day 2\"><NewRoster num=\"0\">Ann</NewRoster><NewRoster num=\"1\">Ann</NewRoster>"
+            + "<Narration>-DIA:leave-</Narration><Dialogue trigger=\"none\" convID=\"leave\"><Branch num=\"0\">/Farewell.<Action>DismissByName/Ann,1</Action>"
+            + "<Reply>Bye./NewBranch/1</Reply></Branch><Branch num=\"1\">/Gone.</Branch></Dialogue></Level>";
+        const string ann = "<PremadeUnits><Allies><Unit loadID=\"Ann\" name=\"Ann\" category=\"character\"/></Allies></PremadeUnits>";
+        Run(new Dictionary<string, string> { { "Maps/Introduction", intro }, { "Maps/Day 2", Day2 }, { "PremadeUnits", ann } }, cut =>
+        {
+            cut.dialogueMenuScript.reply0.clickedReply();
+            for (int i = 0; i < 60; i++) Player.Frame();
+            cut.dialogueMenuScript.clickedMenu();
+            Assert.Empty(Util.getRoster(1));
+            cut = NextScene(cut);          // -> Day 2, saved in slot 0 and read back
+            Assert.Equal("Day 2", Util.currScene);
+            Assert.Equal(new List<int> { Ann(cut).uniqueID }, Util.getRoster(0));
+            Assert.Empty(Util.getRoster(1));
+            Assert.Empty(Host.Errors);
+        });
+    }
+
     // A battle (the premade Hero and Brute of Resources/XML/PremadeUnits.xml on a row of grass):
     // its save menu writes the battle in progress to another slot, which the title screen loads.
     const string Battle = "<Level mapname=\"Introduction\" maptype=\"Battle\" nextbattle=\"\">"
