@@ -205,6 +205,17 @@ public class BattleTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    [Fact]
+    public void TwoLevelToTagsRaiseAUnitToTheHigherLevel()
+    {
+        // the level's tag on her Unit: level 1 to 3, then to 5
+        StartLevel("<Level mapname=\"Tiny Battle\" maptype=\"Battle\" nextbattle=\"After\">" + Armies
+            + "<Tileset>g,app:/Tiles/Grass</Tileset><Row>g.a,g.a,g.a,g.a</Row><RowElev>0,0,0,0</RowElev>"
+            + "<Unit tag=\"LevelTo,3/LevelTo,5\">0,0,Hero,0,0,Right,None</Unit><Unit>0,1,Brute,0,3,Left,None</Unit></Level>");
+        Assert.Equal(5, At(0, 0).stats["Level"]);
+        Assert.Empty(Host.Errors);
+    }
+
     // Her character screen (a right click on her), its first item box, and Use in its options.
     void UseFirstItem(LoadedCharacter unit)
     {
