@@ -216,6 +216,26 @@ public class BattleTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    [Fact]
+    public void AUnitBothRegeneratingAndPoisonedTakesBothAtItsTurn()
+    {
+        // the scripts' addStatusByName action; her next turn heals 10% and poisons 20% of her Health,
+        // both on Health in one damageChar
+        StartBattle(8, "0,0,Hero,0,0,Right,None", "0,1,Brute,0,7,Left,None");
+        LoadedCharacter hero = At(0, 0);
+        controller.addStatusByName("Ada Hale", "Regenerating", "AutoAdd", 3, 10);
+        controller.addStatusByName("Ada Hale", "Poisoned", "AutoAdd", 3, 20);
+        Click(0, 0);
+        Click(0, 1);                        // she moves a step; the enemy stays out of reach
+        Frames(200);
+        controller.endTurnButtonClicked();
+        Frames(1500);
+        controller.turnBox.boxClicked();
+        Frames(200);
+        Assert.Equal(4, Unit(hero).stats["Damage"]);   // the heal comes first, on full Health
+        Assert.Empty(Host.Errors);
+    }
+
     // Her character screen (a right click on her), its first item box, and Use in its options.
     void UseFirstItem(LoadedCharacter unit)
     {
