@@ -352,6 +352,25 @@ public class EditorJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // A 3x2 map, whose deployment run reaches the centre tile, asked for more generated units
+    // than it has free tiles: the map is still made and saved.
+    [Fact]
+    public void GeneratedArmyLargerThanTheMapIsStillGenerated()
+    {
+        MapEditorScript me = GenerateWindow("Nook", 3, 2);
+        foreach (var field in new[] { me.genObjs1NumField, me.genObjs2NumField, me.genObjs3NumField, me.genGroup2NumField, me.genGroup3NumField })
+            field.text = "";
+        me.genGroup1NumField.text = "8";
+        me.genGroup1LvlField.text = "1";
+        me.genGroup1ClassesField.text = "Squire";
+        me.genGroup1SpeciesField.text = "Human";
+        me.validateGenerateMapFields();
+        Assert.Equal("New terrain generated! Now edit terrain and place units.", me.mainText.text);
+        me.clickSave();
+        Assert.True(File.Exists(CampaignPath("Sky Keep") + "/Maps/Nook.xml"));
+        Assert.Empty(Host.Errors);
+    }
+
     [Fact]
     public void GeneratedSnowMapWithLavaIsSavedAndOpenedWithItsTiles()
     {
