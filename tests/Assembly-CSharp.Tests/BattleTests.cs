@@ -236,6 +236,24 @@ public class BattleTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // The level bars skills but for Strike (<Condition>Bar Skills,Strike</Condition>): the Skill 1
+    // key still uses Strike.
+    [Fact]
+    public void ASkillExceptedFromBarredSkillsCanStillBeUsed()
+    {
+        StartLevel("<Level mapname=\"Tiny Battle\" maptype=\"Battle\" nextbattle=\"After\">" + Armies
+            + "<Tileset>g,app:/Tiles/Grass</Tileset><Row>g.a,g.a,g.a,g.a</Row><RowElev>0,0,0,0</RowElev>"
+            + "<Condition>Bar Skills,Strike</Condition><Unit>0,0,Hero,0,0,Right,None</Unit><Unit>0,1,Brute,0,1,Left,None</Unit></Level>");
+        field.overTile(4);
+        Click(0, 0);
+        Host.QueueButton("Skill 1");
+        Frames(5);
+        Click(0, 1);
+        Frames(600);
+        Assert.Equal(8, At(0, 1).stats["Damage"]);
+        Assert.Empty(Host.Errors);
+    }
+
     // Her character screen (a right click on her), its first item box, and Use in its options.
     void UseFirstItem(LoadedCharacter unit)
     {
