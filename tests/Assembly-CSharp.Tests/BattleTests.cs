@@ -254,6 +254,19 @@ public class BattleTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // A level's script lists army 0's units whose Class is Squire (UnitsToList, "Class:false:Squire").
+    [Fact]
+    public void AScriptListsTheUnitsWhoseClassMatches()
+    {
+        StartLevel("<Level mapname=\"Tiny Battle\" maptype=\"Battle\" nextbattle=\"After\">" + Armies
+            + "<Tileset>g,app:/Tiles/Grass</Tileset><Row>g.a,g.a,g.a,g.a</Row><RowElev>0,0,0,0</RowElev>"
+            + "<Script>Pick<Action>UnitsToList/Picked,0,Class:false:Squire</Action></Script>"
+            + "<Unit>0,0,Hero,0,0,Right,None</Unit><Unit>0,0,Page,0,1,Right,None</Unit><Unit>0,1,Brute,0,3,Left,None</Unit></Level>");
+        controller.runScripts(new List<string> { "Pick" }, controller.formatDialogueInfo(new Dialogue(), null, null));
+        Assert.Equal(new List<string> { "Tom Reed" }, ActionRunner.customLists["Picked"]);
+        Assert.Empty(Host.Errors);
+    }
+
     // Her character screen (a right click on her), its first item box, and Use in its options.
     void UseFirstItem(LoadedCharacter unit)
     {
