@@ -267,6 +267,24 @@ public class BattleTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // A Squire left without skills (the scripts' clearSkills action) previews the Knight's Strike
+    // as a new skill when the Knight is hovered on the promotion screen.
+    [Fact]
+    public void APromotionShowsNewSkillsBeyondTheUnitsOwn()
+    {
+        StartBattle(4, "0,0,Page,0,0,Right,None", "0,1,Brute,0,3,Left,None");
+        controller.clearSkills("Tom Reed");
+        controller.giveExperience("Tom Reed", 100, -1);
+        Frames(260);
+        controller.levelUpScreenScript.clickLevelScreen();
+        Frames(10);
+        PromotionScreenScript promotion = controller.promotionScreenScript;
+        promotion.mousedOverClass(0);       // Knight
+        Assert.Equal(1f, promotion.displayerCG.alpha);
+        Assert.True(promotion.skillButton1.gameObject.activeSelf);
+        Assert.Empty(Host.Errors);
+    }
+
     // Her character screen (a right click on her), its first item box, and Use in its options.
     void UseFirstItem(LoadedCharacter unit)
     {
