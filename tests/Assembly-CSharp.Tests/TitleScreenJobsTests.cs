@@ -401,6 +401,32 @@ public class TitleScreenJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // Job 5's rules: a Workshop campaign with an empty title names no folder within the custom
+    // campaigns; it stays in the download folder and the campaigns already there are kept.
+    [Fact]
+    public void DownloadOfAnUntitledCampaignKeepsTheCustomCampaigns()
+    {
+        Start();
+        string kept = Util.getCustomContentPath("Custom Campaigns/Sky Keep/CampaignInfo.xml");
+        Directory.CreateDirectory(Path.GetDirectoryName(kept));
+        File.WriteAllText(kept, "<CampaignInfo/>");
+        string item = Path.Combine(Application.persistentDataPath, "Workshop", "items", "8");
+        Directory.CreateDirectory(Path.Combine(item, "content"));
+        File.WriteAllText(Path.Combine(item, "content", "Items.xml"), "<Items/>");
+        File.WriteAllText(Path.Combine(item, "details.json"), "{\"Id\":8,\"Title\":\"\",\"Tags\":[\"Campaign\"],\"Public\":true}");
+
+        DownloadCampaignScreenScript screen = Host.Find<TitleScreenScript>().downloadCampaignScreen;
+        screen.beginQueryingCampaigns();
+        Assert.True(SpinWait.SpinUntil(() => { Player.Frame(); return screen.selectedText.text == "Select a campaign for more information."; }, 10000));
+        screen.clickedCampaignButton(0);
+        screen.clickedDownloadButton();
+        for (int f = 0; f < 120; f++) Player.Frame();
+
+        Assert.StartsWith("<b>Success!</b> Downloaded to " + Path.Combine(Application.persistentDataPath, "Workshop", "content"), screen.selectedText.text);
+        Assert.True(File.Exists(kept));
+        Assert.Empty(Host.Errors);
+    }
+
     static void Keys(string text)
     {
         Host.QueueText(text);
