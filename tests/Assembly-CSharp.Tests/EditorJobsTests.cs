@@ -249,6 +249,46 @@ public class EditorJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // The campaign editor's sort button: in either order each scene is listed with its own type,
+    // and its slot opens that type's editor.
+    [Fact]
+    public void SortedScenesKeepTheirTypesAndOpenTheirEditors()
+    {
+        MapEditorScript me = NewMap("Ambush", 4, 3);
+        me.hideMapSettingsWindow();
+        me.clickSave();
+        me.goToCampaignEditor();
+        Frames(2);
+        Host.Find<CampaignEditor>().newCutScene();
+        Frames(2);
+        CutSceneEditorScript cs = Host.Find<CutSceneEditorScript>();
+        cs.sceneNameField.text = "Camp";
+        cs.validateNewSceneFields();
+        cs.clickSave();
+        cs.goToCampaignEditor();
+        Frames(2);
+        Host.Find<CampaignEditor>().sceneButton1.clickedOpen();       // the Introduction leads to Camp
+        Frames(2);
+        cs = Host.Find<CutSceneEditorScript>();
+        cs.showSceneSettingsWindow();
+        cs.sceneSettingsNextSceneField.text = "Camp";
+        cs.validateSceneSettingsFields();
+        cs.clickSave();
+        cs.goToCampaignEditor();
+        Frames(2);
+
+        CampaignEditor ed = Host.Find<CampaignEditor>();
+        foreach (string[] order in new[] { new[] { "Camp (Cut Scene)", "Ambush (Battle)" }, new[] { "Ambush (Battle)", "Camp (Cut Scene)" } })
+        {
+            ed.sortButtonClicked();      // scene order, then alphabetical
+            Assert.Equal(order, new[] { ed.sceneButton2.nameText.text, ed.sceneButton3.nameText.text });
+        }
+        ed.sceneButton2.clickedOpen();
+        Frames(2);
+        Assert.Equal("MapEditor", Host.ActiveScene);
+        Assert.Empty(Host.Errors);
+    }
+
     static List<BattleSpace> Terrain(MapEditorScript me) => PathFindingTests.privateField<List<BattleSpace>>(me, "terrain");
 
     // Lava is a hazard: every Lava tile of the map is liquid
@@ -321,6 +361,33 @@ public class EditorJobsTests : IDisposable
         BattlefieldScript field = Host.Find<BattlefieldScript>();
         Assert.Equal("Hero", field.getTopTargetDataAtCoords(1, 2)?.loadID);
         Assert.Equal("Crate", field.getTopTargetDataAtCoords(2, 1)?.loadID);
+        Assert.Empty(Host.Errors);
+    }
+
+    // The map editor's row and column tools: a row deleted under a crate leaves the hero below
+    // it on the space it moves up to, and a column added at the right edge copies each row's last
+    // tile into that row.
+    [Fact]
+    public void DeletedRowAndColumnAddedAtTheEdgeKeepUnitsAndTilesInTheirRows()
+    {
+        MapEditorScript me = NewMap("Ridge", 4, 3);
+        me.hideMapSettingsWindow();
+        me.enterElevationUpMode();
+        Drag(me, 3);                 // row 0, column 3 raised
+        me.showNewUnitWindow();
+        me.selectNewUnit(0);         // "Hero"
+        Drag(me, 9);                 // row 2, column 1
+        me.showNewObjWindow();
+        me.selectNewUnit(0);         // "Crate"
+        Drag(me, 4);                 // row 1, column 0
+
+        me.enterDeleteRowMode();
+        me.clickTile(4);
+        Assert.Equal("character", me.getUnitOfCategoryOnSpace(5, "character", -1).category);    // row 1, column 1
+        me.enterNewColumnMode();
+        me.clickTile(3);
+        me.clickSave();
+        Assert.Equal(new[] { "1,1,1,2,2", "1,1,1,1,1" }, Texts(ReadLevel(CampaignPath("Sky Keep") + "/Maps/Ridge.xml"), "RowElev"));
         Assert.Empty(Host.Errors);
     }
 
