@@ -105,6 +105,20 @@ public class CharacterCreatorTests : EditorTest
         Assert.True(Host.Errors.Count == 0, EditorRun.Log());
     }
 
+    // An inventory entry that names no item of Items.xml is refused with the step's error, and
+    // the wizard stays at the inventory step.
+    [Fact]
+    public void UnknownItemInTheInventoryIsRefused()
+    {
+        EditorRun.OpenCampaignEditor(root, "Test");
+        EditorRun.Editor<CampaignEditor>().newCharacter();
+        EditorRun.Frames(2);
+        CreateCharacterScript creator = EditorRun.Editor<CreateCharacterScript>();
+        Build(creator, "Generic", 0, "Male", "Guard", "Tonic/Moonstone Flute");
+        Assert.Equal("Error: could not find an item in Items.xml corresponding to the name Moonstone Flute! Fix to proceed.", creator.invErrorText.text);
+        Assert.True(Host.Errors.Count == 0, EditorRun.Log());
+    }
+
     // The wizard's steps from unique or generic to the inventory, a human of the class on the given button.
     static void Build(CreateCharacterScript creator, string uniqueOrGeneric, int classButton, string gender, string firstName, string inventory)
     {
