@@ -53,6 +53,49 @@ public class ContentEditorsTests : EditorTest
         Assert.True(Host.Errors.Count == 0, EditorRun.Log());
     }
 
+    // The item's stat rows and the skill's class and race requirements and particles reach the
+    // saved files: a stat named in two rows keeps the later amount, a non-numeric amount is
+    // skipped, and the rest of the item is still saved.
+    [Fact]
+    public void ItemStatRowsAndSkillRequirementsAreSaved()
+    {
+        EditorRun.OpenCampaignEditor(root, "Test");
+        CampaignEditor campaignEditor = EditorRun.Editor<CampaignEditor>();
+
+        campaignEditor.newItem();
+        ItemEditorScript items = campaignEditor.itemEditorScript;
+        items.newItemNameField.text = "Charm";
+        items.newItemUsabilityField.text = "Head";
+        items.validateNewItemFields();
+        items.statName1Field.text = "Strength";
+        items.statAmt1Field.text = "2";
+        items.statName2Field.text = "Strength";
+        items.statAmt2Field.text = "3";
+        items.statName3Field.text = "Speed";
+        items.statAmt3Field.text = "1a";
+        items.saveItem();
+        campaignEditor.exitItemEditor();
+
+        campaignEditor.newSkill();
+        SkillEditorScript skills = campaignEditor.skillEditorScript;
+        skills.newSkillNameField.text = "Fire Bolt";
+        skills.newSkillElementField.text = "Shadow";
+        skills.validateNewSkillFields();
+        skills.classReqField.text = "Fighter";
+        skills.raceReqField.text = "Human";
+        skills.particlesField.text = "Sparks";
+        skills.saveSkill();
+        campaignEditor.exitSkillEditor();
+
+        string campaign = EditorRun.CampaignPath("Test");
+        Assert.Contains("statPlus=\"Strength,3\"", File.ReadAllText(Path.Combine(campaign, "Items.xml")));
+        string attacksXml = File.ReadAllText(Path.Combine(campaign, "Attacks.xml"));
+        Assert.Contains("classReq=\"Fighter\"", attacksXml);
+        Assert.Contains("raceReq=\"Human\"", attacksXml);
+        Assert.Contains("particles=\"Sparks\"", attacksXml);
+        Assert.True(Host.Errors.Count == 0, EditorRun.Log());
+    }
+
     // The map editor's Armies button and the window's confirm: a third army added (its slot's
     // default), the second renamed; the map saves them. Fewer than two armies is refused.
     [Fact]
