@@ -131,6 +131,29 @@ public class BattleTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // Two skills learned on one level-up that cost more than the unit's Energy each get the
+    // Energy top-up they still lack, so both can be cast: Energy 10, costs 13 then 15.
+    [Fact]
+    public void SkillsLearnedOnALevelUpGetTheEnergyToCastThem()
+    {
+        Player.Setup(Player.FindResources(), root);
+        string campaign = Util.getCustomContentPath("Custom Campaigns/Tiny Battle");
+        Directory.CreateDirectory(campaign);
+        File.WriteAllText(campaign + "/Attacks.xml", "<Attacks><Fire>"
+            + "<Attack name=\"Spark\" element=\"Heat\" affects=\"Health\" cost=\"13\" minRange=\"1\" maxRange=\"2\" AOE=\"1/1\"/>"
+            + "<Attack name=\"Blaze\" element=\"Heat\" affects=\"Health\" cost=\"15\" minRange=\"1\" maxRange=\"2\" AOE=\"1/1\"/></Fire></Attacks>");
+        File.WriteAllText(campaign + "/PremadeUnits.xml", "<PremadeUnits><Units><Unit loadID=\"Mage\" category=\"character\" name=\"Ida/Vane\" charClass=\"Fighter\" race=\"Human\" sex=\"Female\" moveType=\"Land\" skills=\"Strike\" "
+            + "skillProgression=\"2,Blaze/2,Spark\" stats=\"Level,1/Health,20/Energy,10/Strength,8/Psy,2/Speed,3/Dodge,0/Accuracy,100/Counter Limit,0/Reflexes,1\" statGrowths=\"Health,50\"/></Units></PremadeUnits>");
+        StartBattle(4, "0,0,Mage,0,0,Right,None", "0,1,Brute,0,3,Left,None");
+        LoadedCharacter mage = At(0, 0);
+        controller.giveExperience("Ida Vane", 100, -1);
+        Frames(100);
+        Assert.Equal(2, Unit(mage).stats["Level"]);
+        Assert.Contains("Blaze", Unit(mage).skills);
+        Assert.Equal(15, Unit(mage).baseStats["Energy"]);
+        Assert.Empty(Host.Errors);
+    }
+
     [Fact]
     public void ATonicFromTheInventoryHealsItsUserOnceATurn()
     {
