@@ -135,6 +135,29 @@ public class CutSceneJobsTests
         });
     }
 
+    // A script's GetDate counts on from the start date that SetStartDate gave (day 15 of the tenth
+    // of ten 28-day months): 30 days later is day 17 of the first month of the next year.
+    [Fact]
+    public void GetDateCountsFromTheStartDayIntoTheNextYear()
+    {
+        const string talk = "<Level mapname=\"Talk\" maptype=\"Cut Scene\" nextbattle=\"\"><Narration>-DIA:a-</Narration>"
+            + "<Dialogue trigger=\"none\" convID=\"a\"><Branch num=\"0\">/Hello.<Action>SetStartDate/15,10,4452</Action>"
+            + "<Action>GetDate/30</Action><Reply>Done./NextScene</Reply></Branch></Dialogue></Level>";
+        CampaignTestRun.Run(new Dictionary<string, string> { { "Maps/Introduction", CampaignTestRun.Intro("Talk") }, { "Maps/Talk", talk } }, cut =>
+        {
+            try
+            {
+                cut = CampaignTestRun.NextScene(cut);
+                Frames(60);
+                Assert.Equal("17", ActionRunner.getStringValue("CalendarDay"));
+                Assert.Equal("Unimensis", ActionRunner.getStringValue("CalendarMonth"));
+                Assert.Equal("4453", ActionRunner.getStringValue("CalendarYear"));
+                Assert.Empty(Host.Errors);
+            }
+            finally { Util.setStartDate(1, 1, 4452); }
+        });
+    }
+
     static void TypeInConsole(CutSceneScript cut, string line)
     {
         Host.QueueButton("~");
