@@ -158,6 +158,30 @@ public class CutSceneJobsTests
         });
     }
 
+    // A script's AddStatus then RemoveStatus of Clarity and Stunned leaves the unit's stats as they
+    // were: the game saved for the next scene keeps her Accuracy and Drowning Res.
+    [Fact]
+    public void RemovedStatusesGiveBackTheirStats()
+    {
+        const string units = "<PremadeUnits><Allies><Unit loadID=\"Ann\" name=\"Ann\" category=\"character\" stats=\"Accuracy,100/Drowning Res.,10\"/></Allies></PremadeUnits>";
+        const string talk = "<Level mapname=\"Talk\" maptype=\"Cut Scene\" nextbattle=\"After\"><Narration>-DIA:a-</Narration>"
+            + "<Dialogue trigger=\"none\" convID=\"a\"><Branch num=\"0\">/Hello.<Action>AddStatus/Ann,Clarity</Action><Action>AddStatus/Ann,Stunned</Action>"
+            + "<Action>RemoveStatus/Ann,Clarity</Action><Action>RemoveStatus/Ann,Stunned</Action><Reply>Done./NextScene</Reply></Branch></Dialogue></Level>";
+        CampaignTestRun.Run(new Dictionary<string, string> { { "Maps/Introduction", CampaignTestRun.Intro("Talk") }, { "Maps/Talk", talk },
+            { "Maps/After", "<Level mapname=\"After\" maptype=\"Cut Scene\"><Narration>Later.</Narration></Level>" }, { "PremadeUnits", units } }, cut =>
+        {
+            cut = CampaignTestRun.NextScene(cut);
+            Frames(60);
+            cut.dialogueMenuScript.clickedMenu();
+            for (int i = 0; i < 300 && Util.currScene != "After"; i++) Player.Frame();
+            LoadedCharacter ann = new LoadedCharacter();
+            ann.convert(SaveLoad.loadGame(0, false).savedCharacters.Find(c => c.loadID == "Ann"));
+            Assert.Equal(100, ann.stats["Accuracy"]);
+            Assert.Equal(10, ann.stats["Drowning Res."]);
+            Assert.Empty(Host.Errors);
+        });
+    }
+
     static void TypeInConsole(CutSceneScript cut, string line)
     {
         Host.QueueButton("~");
