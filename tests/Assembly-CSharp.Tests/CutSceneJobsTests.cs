@@ -96,6 +96,23 @@ public class CutSceneJobsTests
         });
     }
 
+    // The action FadeMusic (typed in the console) fades the music to its level of the music volume,
+    // however the sound volume is set, and stays there.
+    [Fact]
+    public void FadeMusicLandsOnTheMusicVolume()
+    {
+        Run(root =>
+        {
+            CutSceneScript cut = NewGame(root);
+            SoundManager.player.setGlobalMusicVolume(0.5f);
+            SoundManager.player.setGlobalSoundVolume(0.8f);
+            TypeInConsole(cut, "FadeMusic/1,8\n");
+            Frames(120);
+            Assert.Equal(0.5f, SoundManager.player.musicSource01.volume, 3);
+            Assert.Empty(Host.Errors);
+        });
+    }
+
     // A conversation that loads another (LoadConv): the loaded one's actions all run, including
     // those after its Wait.
     [Fact]
