@@ -160,6 +160,27 @@ public class ContentEditorsTests : EditorTest
         Assert.True(Host.Errors.Count == 0, EditorRun.Log());
     }
 
+    // The browser's Play on one of the campaign's tracks, then on another: the other is played.
+    [Fact]
+    public void TwoCustomTracksPlayedInTheBrowserPlayOneAfterTheOther()
+    {
+        EditorRun.OpenCampaignEditor(root, "Test");
+        string music = Path.Combine(EditorRun.CampaignPath("Test"), "Music");
+        Directory.CreateDirectory(music);
+        File.WriteAllBytes(Path.Combine(music, "Campfire.ogg"), new byte[0]);
+        File.WriteAllBytes(Path.Combine(music, "March.ogg"), new byte[0]);
+        MapEditorScript map = NewMap();
+
+        map.showMapSettingsWindow();
+        map.showAudioBrowser();
+        Slot(map.audioBrowserScript, "Custom/Campfire").clickedPlay();
+        EditorRun.Frames(5);
+        Slot(map.audioBrowserScript, "Custom/March").clickedPlay();
+        EditorRun.Frames(5);
+        Assert.Equal("March", SoundManager.player.musicSource01.clip.name);
+        Assert.True(Host.Errors.Count == 0, EditorRun.Log());
+    }
+
     // The cut scene editor's dialogue editor opens its own browser for a PlaySound action; the
     // sound chosen there is the action's parameter.
     [Fact]
