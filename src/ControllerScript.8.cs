@@ -688,9 +688,9 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
 
         clearBattleMenu();
         // The objectives are joined with "-NL--NL-" between them, then run through processText
-        // with every battlefield unit and loaded character available. This dereferences
-        // battlefieldScript without a null check.
-        string objString = Util.processText(Util.concatenateStringList(objectives, "-NL--NL-", false, 0), formatDialogueInfo(new Dialogue(), null, null), false, Util.combineUnitLists(battlefieldScript.getAllUnits(), loadedCharacters, false), false);
+        // with every battlefield unit and loaded character available. Without a battlefield, only
+        // the loaded characters are available.
+        string objString = Util.processText(Util.concatenateStringList(objectives, "-NL--NL-", false, 0), formatDialogueInfo(new Dialogue(), null, null), false, Util.combineUnitLists(battlefieldScript != null ? battlefieldScript.getAllUnits() : new List<LoadedCharacter>(), loadedCharacters, false), false);
         showReport("Objectives", objString);
     }
 
@@ -1225,10 +1225,11 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
         Logger.Log("running getInventory() in ControllerScript; name = " + name);
         List<Item> returnList = new List<Item>();
         // The match is case-insensitive, so "Reserve Supplies" also reads the current roster's
-        // common inventory. That dictionary key must exist or this throws.
+        // common inventory. A roster with no stored common inventory gives an empty list.
         if (Util.decapitalizeString(name) == "reserve supplies")
         {
-            returnList = Util.cloneListOfItems(commonInventories[Util.currRoster]);
+            List<Item> reserveItems;
+            if (commonInventories.TryGetValue(Util.currRoster, out reserveItems)) { returnList = Util.cloneListOfItems(reserveItems); }
         }
         else {
             LoadedCharacter useChar = getUnitDataFromName(name);

@@ -131,6 +131,29 @@ public class BattleTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // Two skills learned on one level-up that cost more than the unit's Energy each get the
+    // Energy top-up they still lack, so both can be cast: Energy 10, costs 13 then 15.
+    [Fact]
+    public void SkillsLearnedOnALevelUpGetTheEnergyToCastThem()
+    {
+        Player.Setup(Player.FindResources(), root);
+        string campaign = Util.getCustomContentPath("Custom Campaigns/Tiny Battle");
+        Directory.CreateDirectory(campaign);
+        File.WriteAllText(campaign + "/Attacks.xml", "<Attacks><Fire>"
+            + "<Attack name=\"Spark\" element=\"Heat\" affects=\"Health\" cost=\"13\" minRange=\"1\" maxRange=\"2\" AOE=\"1/1\"/>"
+            + "<Attack name=\"Blaze\" element=\"Heat\" affects=\"Health\" cost=\"15\" minRange=\"1\" maxRange=\"2\" AOE=\"1/1\"/></Fire></Attacks>");
+        File.WriteAllText(campaign + "/PremadeUnits.xml", "<PremadeUnits><Units><Unit loadID=\"Mage\" category=\"character\" name=\"Ida/Vane\" charClass=\"Fighter\" race=\"Human\" sex=\"Female\" moveType=\"Land\" skills=\"Strike\" "
+            + "skillProgression=\"2,Blaze/2,Spark\" stats=\"Level,1/Health,20/Energy,10/Strength,8/Psy,2/Speed,3/Dodge,0/Accuracy,100/Counter Limit,0/Reflexes,1\" statGrowths=\"Health,50\"/></Units></PremadeUnits>");
+        StartBattle(4, "0,0,Mage,0,0,Right,None", "0,1,Brute,0,3,Left,None");
+        LoadedCharacter mage = At(0, 0);
+        controller.giveExperience("Ida Vane", 100, -1);
+        Frames(100);
+        Assert.Equal(2, Unit(mage).stats["Level"]);
+        Assert.Contains("Blaze", Unit(mage).skills);
+        Assert.Equal(15, Unit(mage).baseStats["Energy"]);
+        Assert.Empty(Host.Errors);
+    }
+
     [Fact]
     public void ATonicFromTheInventoryHealsItsUserOnceATurn()
     {
@@ -202,6 +225,86 @@ public class BattleTests : IDisposable
         Assert.Equal(1, Unit(page).stats["Level"]);
         Assert.Equal(2, Unit(page).stats["PromotionLevels"]);
         Assert.Equal(strength + 3, Unit(page).baseStats["Strength"]);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TwoLevelToTagsRaiseAUnitToTheHigherLevel()
+    {
+        // the level's tag on her Unit: level 1 to 3, then to 5
+        StartLevel("<Level mapname=\"Tiny Battle\" maptype=\"Battle\" nextbattle=\"After\">" + Armies
+            + "<Tileset>g,app:/Tiles/Grass</Tileset><Row>g.a,g.a,g.a,g.a</Row><RowElev>0,0,0,0</RowElev>"
+            + "<Unit tag=\"LevelTo,3/LevelTo,5\">0,0,Hero,0,0,Right,None</Unit><Unit>0,1,Brute,0,3,Left,None</Unit></Level>");
+        Assert.Equal(5, At(0, 0).stats["Level"]);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AUnitBothRegeneratingAndPoisonedTakesBothAtItsTurn()
+    {
+        // the scripts' addStatusByName action; her next turn heals 10% and poisons 20% of her Health,
+        // both on Health in one damageChar
+        StartBattle(8, "0,0,Hero,0,0,Right,None", "0,1,Brute,0,7,Left,None");
+        LoadedCharacter hero = At(0, 0);
+        controller.addStatusByName("Ada Hale", "Regenerating", "AutoAdd", 3, 10);
+        controller.addStatusByName("Ada Hale", "Poisoned", "AutoAdd", 3, 20);
+        Click(0, 0);
+        Click(0, 1);                        // she moves a step; the enemy stays out of reach
+        Frames(200);
+        controller.endTurnButtonClicked();
+        Frames(1500);
+        controller.turnBox.boxClicked();
+        Frames(200);
+        Assert.Equal(4, Unit(hero).stats["Damage"]);   // the heal comes first, on full Health
+        Assert.Empty(Host.Errors);
+    }
+
+    // The level bars skills but for Strike (<Condition>Bar Skills,Strike</Condition>): the Skill 1
+    // key still uses Strike.
+    [Fact]
+    public void ASkillExceptedFromBarredSkillsCanStillBeUsed()
+    {
+        StartLevel("<Level mapname=\"Tiny Battle\" maptype=\"Battle\" nextbattle=\"After\">" + Armies
+            + "<Tileset>g,app:/Tiles/Grass</Tileset><Row>g.a,g.a,g.a,g.a</Row><RowElev>0,0,0,0</RowElev>"
+            + "<Condition>Bar Skills,Strike</Condition><Unit>0,0,Hero,0,0,Right,None</Unit><Unit>0,1,Brute,0,1,Left,None</Unit></Level>");
+        field.overTile(4);
+        Click(0, 0);
+        Host.QueueButton("Skill 1");
+        Frames(5);
+        Click(0, 1);
+        Frames(600);
+        Assert.Equal(8, At(0, 1).stats["Damage"]);
+        Assert.Empty(Host.Errors);
+    }
+
+    // A level's script lists army 0's units whose Class is Squire (UnitsToList, "Class:false:Squire").
+    [Fact]
+    public void AScriptListsTheUnitsWhoseClassMatches()
+    {
+        StartLevel("<Level mapname=\"Tiny Battle\" maptype=\"Battle\" nextbattle=\"After\">" + Armies
+            + "<Tileset>g,app:/Tiles/Grass</Tileset><Row>g.a,g.a,g.a,g.a</Row><RowElev>0,0,0,0</RowElev>"
+            + "<Script>Pick<Action>UnitsToList/Picked,0,Class:false:Squire</Action></Script>"
+            + "<Unit>0,0,Hero,0,0,Right,None</Unit><Unit>0,0,Page,0,1,Right,None</Unit><Unit>0,1,Brute,0,3,Left,None</Unit></Level>");
+        controller.runScripts(new List<string> { "Pick" }, controller.formatDialogueInfo(new Dialogue(), null, null));
+        Assert.Equal(new List<string> { "Tom Reed" }, ActionRunner.customLists["Picked"]);
+        Assert.Empty(Host.Errors);
+    }
+
+    // A Squire left without skills (the scripts' clearSkills action) previews the Knight's Strike
+    // as a new skill when the Knight is hovered on the promotion screen.
+    [Fact]
+    public void APromotionShowsNewSkillsBeyondTheUnitsOwn()
+    {
+        StartBattle(4, "0,0,Page,0,0,Right,None", "0,1,Brute,0,3,Left,None");
+        controller.clearSkills("Tom Reed");
+        controller.giveExperience("Tom Reed", 100, -1);
+        Frames(260);
+        controller.levelUpScreenScript.clickLevelScreen();
+        Frames(10);
+        PromotionScreenScript promotion = controller.promotionScreenScript;
+        promotion.mousedOverClass(0);       // Knight
+        Assert.Equal(1f, promotion.displayerCG.alpha);
+        Assert.True(promotion.skillButton1.gameObject.activeSelf);
         Assert.Empty(Host.Errors);
     }
 

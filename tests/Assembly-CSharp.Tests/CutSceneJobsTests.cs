@@ -96,6 +96,23 @@ public class CutSceneJobsTests
         });
     }
 
+    // The action FadeMusic (typed in the console) fades the music to its level of the music volume,
+    // however the sound volume is set, and stays there.
+    [Fact]
+    public void FadeMusicLandsOnTheMusicVolume()
+    {
+        Run(root =>
+        {
+            CutSceneScript cut = NewGame(root);
+            SoundManager.player.setGlobalMusicVolume(0.5f);
+            SoundManager.player.setGlobalSoundVolume(0.8f);
+            TypeInConsole(cut, "FadeMusic/1,8\n");
+            Frames(120);
+            Assert.Equal(0.5f, SoundManager.player.musicSource01.volume, 3);
+            Assert.Empty(Host.Errors);
+        });
+    }
+
     // A conversation that loads another (LoadConv): the loaded one's actions all run, including
     // those after its Wait.
     [Fact]
@@ -112,6 +129,72 @@ public class CutSceneJobsTests
             Assert.Equal("b", cut.dialogueMenuScript.getCurrConvID());
             Assert.Equal(1, ActionRunner.getIntValue("x"));
             Assert.Equal(1, ActionRunner.getIntValue("y"));
+            Assert.Empty(Host.Errors);
+        });
+    }
+
+    // A conversation's list actions: CombineLists joins the first list with every other list
+    // named, and a reverse CullListByList keeps the entries that the second list also holds.
+    [Fact]
+    public void ListActionsCombineEveryListAndReverseCullKeepsCommonEntries()
+    {
+        const string lists = "<Level mapname=\"Lists\" maptype=\"Cut Scene\" nextbattle=\"\"><Narration>-DIA:a-</Narration>"
+            + "<Dialogue trigger=\"none\" convID=\"a\"><Branch num=\"0\">/Lists.<Action>SetList/a,1|2</Action><Action>SetList/b,3</Action>"
+            + "<Action>SetList/c,4</Action><Action>CombineLists/a,b|c,all</Action><Action>CloneList/all,kept</Action>"
+            + "<Action>SetList/wanted,4|2</Action><Action>CullListByList/kept,wanted,true</Action><Reply>Done./NextScene</Reply></Branch></Dialogue></Level>";
+        CampaignTestRun.Run(new Dictionary<string, string> { { "Maps/Introduction", CampaignTestRun.Intro("Lists") }, { "Maps/Lists", lists } }, cut =>
+        {
+            cut = CampaignTestRun.NextScene(cut);        // Introduction -> Lists, which opens "a"
+            Frames(60);
+            Assert.Equal(new List<string> { "1", "2", "3", "4" }, ActionRunner.getList("all"));
+            Assert.Equal(new List<string> { "2", "4" }, ActionRunner.getList("kept"));
+            Assert.Empty(Host.Errors);
+        });
+    }
+
+    // A script's GetDate counts on from the start date that SetStartDate gave (day 15 of the tenth
+    // of ten 28-day months): 30 days later is day 17 of the first month of the next year.
+    [Fact]
+    public void GetDateCountsFromTheStartDayIntoTheNextYear()
+    {
+        const string talk = "<Level mapname=\"Talk\" maptype=\"Cut Scene\" nextbattle=\"\"><Narration>-DIA:a-</Narration>"
+            + "<Dialogue trigger=\"none\" convID=\"a\"><Branch num=\"0\">/Hello.<Action>SetStartDate/15,10,4452</Action>"
+            + "<Action>GetDate/30</Action><Reply>Done./NextScene</Reply></Branch></Dialogue></Level>";
+        CampaignTestRun.Run(new Dictionary<string, string> { { "Maps/Introduction", CampaignTestRun.Intro("Talk") }, { "Maps/Talk", talk } }, cut =>
+        {
+            try
+            {
+                cut = CampaignTestRun.NextScene(cut);
+                Frames(60);
+                Assert.Equal("17", ActionRunner.getStringValue("CalendarDay"));
+                Assert.Equal("Unimensis", ActionRunner.getStringValue("CalendarMonth"));
+                Assert.Equal("4453", ActionRunner.getStringValue("CalendarYear"));
+                Assert.Empty(Host.Errors);
+            }
+            finally { Util.setStartDate(1, 1, 4452); }
+        });
+    }
+
+    // A script's AddStatus then RemoveStatus of Clarity and Stunned leaves the unit's stats as they
+    // were: the game saved for the next scene keeps her Accuracy and Drowning Res.
+    [Fact]
+    public void RemovedStatusesGiveBackTheirStats()
+    {
+        const string units = "<PremadeUnits><Allies><Unit loadID=\"Ann\" name=\"Ann\" category=\"character\" stats=\"Accuracy,100/Drowning Res.,10\"/></Allies></PremadeUnits>";
+        const string talk = "<Level mapname=\"Talk\" maptype=\"Cut Scene\" nextbattle=\"After\"><Narration>-DIA:a-</Narration>"
+            + "<Dialogue trigger=\"none\" convID=\"a\"><Branch num=\"0\">/Hello.<Action>AddStatus/Ann,Clarity</Action><Action>AddStatus/Ann,Stunned</Action>"
+            + "<Action>RemoveStatus/Ann,Clarity</Action><Action>RemoveStatus/Ann,Stunned</Action><Reply>Done./NextScene</Reply></Branch></Dialogue></Level>";
+        CampaignTestRun.Run(new Dictionary<string, string> { { "Maps/Introduction", CampaignTestRun.Intro("Talk") }, { "Maps/Talk", talk },
+            { "Maps/After", "<Level mapname=\"After\" maptype=\"Cut Scene\"><Narration>Later.</Narration></Level>" }, { "PremadeUnits", units } }, cut =>
+        {
+            cut = CampaignTestRun.NextScene(cut);
+            Frames(60);
+            cut.dialogueMenuScript.clickedMenu();
+            for (int i = 0; i < 300 && Util.currScene != "After"; i++) Player.Frame();
+            LoadedCharacter ann = new LoadedCharacter();
+            ann.convert(SaveLoad.loadGame(0, false).savedCharacters.Find(c => c.loadID == "Ann"));
+            Assert.Equal(100, ann.stats["Accuracy"]);
+            Assert.Equal(10, ann.stats["Drowning Res."]);
             Assert.Empty(Host.Errors);
         });
     }
