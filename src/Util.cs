@@ -8,7 +8,7 @@ using System.Globalization;
 
 public static partial class Util{
 
-#if false // left out: Util.13.cs declares these fields again and its copy is built (README: duplicates)
+#if false // left out: Util.Globals.cs declares these fields again and its copy is built (README: duplicates)
 	public static string currCulture; // "en-US" is American English; "en-GB" is English for Great Britain or United Kingdom
 
     public static string gameName;
@@ -20,7 +20,7 @@ public static partial class Util{
 
     // one-time achievements  --------
     // NOTE: these are NOT savable in the save/load system, and are NEVER reset (except for testing)
-#if false // left out: Util.13.cs declares these fields again and its copy is built (README: duplicates)
+#if false // left out: Util.Globals.cs declares these fields again and its copy is built (README: duplicates)
     public static  Dictionary<string, bool> achievements;
 #endif
     public static void resetAchievements(){
@@ -54,7 +54,7 @@ public static partial class Util{
 
     // temporary saveable on/off unlocks --------
     // these are durable across saves and loads, but can also be RE-LOCKED LATER
-#if false // left out: Util.13.cs declares these fields again and its copy is built (README: duplicates)
+#if false // left out: Util.Globals.cs declares these fields again and its copy is built (README: duplicates)
     public static List<string> startsLocked;
     public static List<string> unlocked = new List<string>();
 #endif
@@ -86,7 +86,7 @@ public static partial class Util{
         Logger.Log("   wasLocked = "+wasLocked.ToString()+"; new unlocked.Count =  "+unlocked.Count.ToString());
         return wasLocked;
     }
-#if false // left out: Util.13.cs declares these fields again and its copy is built (README: duplicates)
+#if false // left out: Util.Globals.cs declares these fields again and its copy is built (README: duplicates)
     public static List<CampaignInfo> campaignLibrary = null;
     // --------------
     public static bool playedIntroMovie = false; // set this to false ONLY when player clicks NEW CAMPAIGN, or NEW GAME while in a running campaign
@@ -94,7 +94,7 @@ public static partial class Util{
 	public static List<Resolution> supportedResolutions;
 #endif
 	public static Resolution currResolution;
-#if false // left out: Util.13.cs declares these fields again and its copy is built (README: duplicates)
+#if false // left out: Util.Globals.cs declares these fields again and its copy is built (README: duplicates)
     public static string displayRatio; // NOT serializable
     public static string visualQuality; // NOT serializable
 	public static bool fullscreen;
@@ -105,7 +105,7 @@ public static partial class Util{
 #endif
     public static Dictionary<int, string> testRosters;
 
-#if false // left out: Util.13.cs declares these fields again and its copy is built (README: duplicates)
+#if false // left out: Util.Globals.cs declares these fields again and its copy is built (README: duplicates)
     public static string loadingPrefix = "";
 
     public static bool allowPathClearingBehavior = false;
@@ -113,7 +113,7 @@ public static partial class Util{
     public static string controllerSetting;
 #endif
     public static bool usingGamepad = false;
-#if false // left out: Util.13.cs declares these fields again and its copy is built (README: duplicates)
+#if false // left out: Util.Globals.cs declares these fields again and its copy is built (README: duplicates)
     public static bool hitGamepadButton = false;
     public static GamepadControls gamepadControls;
 

@@ -26,7 +26,8 @@ public static class Scenes
         Host.Scenes["Title Screen"] = new Type[] { typeof(SoundManager), typeof(SteamManager), typeof(TitleScreenScript), typeof(TitleScreenMenus), typeof(UnityEngine.EventSystems.EventSystem) };
 
         // TitleScreenScript.goToCampaignEditor loads it; the map, cut scene and character
-        // editors (MapEditorScript.9, CutSceneEditorScript, CreateCharacterScript) return to it.
+        // editors (MapEditorScript.ScenePromptsAndUpdate.cs, CutSceneEditorScript,
+        // CreateCharacterScript) return to it.
         // ItemEditorScript, SkillEditorScript: the campaign editor's own item and skill editor
         // windows (CampaignEditor.itemEditorCG/skillEditorCG); ItemMenuScript and SubMenuScript,
         // used in the other editors too, call them only when set ("if (itemEditorScript != null)").
@@ -42,7 +43,7 @@ public static class Scenes
         // test window (testCampaignScript.openTestingWindow), a window of the scene with its scene
         // list (scenesWindow) and pickers.
         // CampaignEditor opens a battle scene's map (sceneTypes "Battle") and newMap() here;
-        // MapEditorScript.9 leaves it for "Campaign Editor".
+        // MapEditorScript.ScenePromptsAndUpdate.cs leaves it for "Campaign Editor".
         // MapEditorSceneContent: the light animation picker's options (see there).
         // ArmiesEditorContent: the armies window's six army modules (see there).
         Host.Scenes["MapEditor"] = new Type[] { typeof(MapEditorScript), typeof(MapEditorSceneContent), typeof(TestCampaignScript), typeof(ArmiesEditorContent), typeof(UnityEngine.EventSystems.EventSystem) };
@@ -65,8 +66,8 @@ public static class Scenes
         // LoadLevel.getSceneType answers "Battle" for maptype Battle, Single Player and
         // Multiplayer; FaderScript.newScene and TestCampaignScript load that name.
         // ControllerScript runs the battle: it instantiates the "Battlefield" prefab, ends a
-        // battle for the next scene (ControllerScript.2 newScene) and is the navigator's
-        // controllerScript.
+        // battle for the next scene (ControllerScript.LevelLoadAndDeployment.cs: newScene) and
+        // is the navigator's controllerScript.
         Host.Scenes["Battle"] = new Type[] { typeof(ControllerScript), typeof(BattleSceneContent) };
 
         // LoadLevel.getSceneType answers "Cut Scene" for any other maptype; CutSceneScript runs

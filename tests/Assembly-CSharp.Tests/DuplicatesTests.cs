@@ -1,6 +1,6 @@
 using Xunit;
 
-// Util.13.cs's copies of the Util fields are the ones built (README: duplicates). Its
+// Util.Globals.cs's copies of the Util fields are the ones built (README: duplicates). Its
 // nativeCampaignList names the base campaigns that TitleScreenScript.getCampaigns lists, so their
 // XML comes from the Resources folder; its startsLocked keeps the campaign that must be unlocked
 // locked. Util.cs's copies (an empty list, null) would make every campaign custom and throw in
