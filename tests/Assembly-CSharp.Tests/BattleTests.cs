@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 8: a battle, started by the title screen's New Game (TitleScreenScript.newGame) of a campaign
+// A battle, started by the title screen's New Game (TitleScreenScript.newGame) of a campaign
 // whose first scene is a battle (Util.resetGameValues, the starter save, the scene type that
 // LoadLevel.getSceneType reads),
 // on a custom campaign made here: a one-row map, the premade units "Hero" (army 0, human) and
@@ -318,7 +318,7 @@ public class BattleTests : IDisposable
         Frames(100);
     }
 
-    // Job 9: a generated battle ("procgen" level with its ProcGenRules): BattlefieldScript.randomizeMap
+    // A generated battle ("procgen" level with its ProcGenRules): BattlefieldScript.randomizeMap
     // makes the map with BattleGen and an army group with CharGen (Resources/XML/Classes.xml,
     // Species.xml) from a map seed that each new game draws afresh, with the rules' ranged settings
     // picked from that seed; a mid-battle save keeps the seed, so the battle loaded back from the

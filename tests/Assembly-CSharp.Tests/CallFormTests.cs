@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using Xunit;
 
-// Call forms mended by giving a method defaults, where the default picks a branch that a job
-// rests on. Camp night (job 10): Nighttime.createActivityDialogue opens a talk with
+// Camp night: Nighttime.createActivityDialogue opens a talk with
 // Util.convertDictionaryToDialogue(unit1, approach, unit2, "right", "unit1") and then adds the
 // talk's own lines after it. So the approach must start with its narration and lead into the next
 // branch instead of ending the conversation.

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static CampaignTestRun;
 
-// Jobs 10-12: a custom campaign "Camp Test" made by the test (Custom Campaigns/Camp Test/*.xml),
+// A custom campaign "Camp Test" made by the test (Custom Campaigns/Camp Test/*.xml),
 // started as the title screen starts a new game; its scenes are played with the handlers that the
 // buttons hold (CutSceneScript.clickedBackground, Nighttime.executeNextActivity, the shop's item
 // boxes, the save menu's slot and Save buttons, the title screen's Load Game, ...).

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 18: the character creator, reached from the campaign editor's New Character button
+// The character creator, reached from the campaign editor's New Character button
 // (CampaignEditor.newCharacter loads "Character Creator"): a unit built step by step, saved to
 // the campaign's PremadeUnits.xml, listed in the campaign editor and opened again from there.
 public class CharacterCreatorTests : EditorTest

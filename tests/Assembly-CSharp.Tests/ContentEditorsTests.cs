@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 19: the campaign editor's item and skill editors (New Item / New Skill open them; Save
+// The campaign editor's item and skill editors (New Item / New Skill open them; Save
 // writes Items.xml / Attacks.xml in the campaign folder; the item's and skill's buttons in the
 // campaign editor open them again from those files), the map editor's armies editor and the
 // audio browsers.

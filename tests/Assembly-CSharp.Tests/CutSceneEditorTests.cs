@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 17: the cut scene editor, reached from the campaign editor's New Scene button
+// The cut scene editor, reached from the campaign editor's New Scene button
 // (CampaignEditor.newCutScene loads "Cut Scene Editor"). A scene is named, given frames and
 // narration, a conversation and a script written in the dialogue/script editor, and a shop with
 // its prices, saved into the campaign's Maps folder; back in the campaign editor the scene's

@@ -4,8 +4,9 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Jobs 7, 13 and 14, run as the game joins them. "Telepath Tourney" (Resources/XML/Telepath Tourney)
-// starts with the cut scene "Introduction": a frame of narration, then the conversation "Welcome"
+// A cut scene, its console and the campaign editor's reference screen, run as the game joins
+// them. "Telepath Tourney" (Resources/XML/Telepath Tourney) starts with the cut scene
+// "Introduction": a frame of narration, then the conversation "Welcome"
 // (a portrait that walks to its place, two replies). "Yes." leads to a branch that sets a value
 // and runs the script "Enter" on the condition that the value is 1, which names "Arrival" the next
 // scene; its one reply ends the conversation and the scene. "Not yet." leads to a branch that
@@ -14,7 +15,7 @@ public class CutSceneJobsTests
 {
     const string MainMenuReached = "   ...currMenu: Main Menu";
 
-    // Job 7: the title screen's new game loads the campaign's first cut scene; a click on the
+    // The title screen's new game loads the campaign's first cut scene; a click on the
     // background shows the conversation; the reply buttons and a click on the dialogue box run it
     // to its next-scene reply, after which the fader loads "Arrival" and the game was saved for it.
     [Fact]
@@ -75,7 +76,7 @@ public class CutSceneJobsTests
         });
     }
 
-    // Job 14: "~" opens the cut scene's console; the typed line, ended by Enter, runs as an action.
+    // "~" opens the cut scene's console; the typed line, ended by Enter, runs as an action.
     // A line that is no action is logged as such and closes the console, leaving the scene as it was.
     [Fact]
     public void ConsoleRunsTypedAction()
@@ -208,7 +209,7 @@ public class CutSceneJobsTests
         Frames(1);
     }
 
-    // Job 13: the campaign editor's reference screen lists the topics of XML/ActionsReplies; a
+    // The campaign editor's reference screen lists the topics of XML/ActionsReplies; a
     // topic shows its entries, an entry its description and parameters; back returns to the root.
     [Fact]
     public void ReferenceScreenListsAndShowsTopics()

@@ -8,7 +8,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-// Jobs 15 and 16: the campaign editor and the map editor, reached as a user reaches them: the
+// The campaign editor and the map editor, reached as a user reaches them: the
 // title screen's Campaign Editor button (TitleScreenScript.goToCampaignEditor), then the handlers
 // that the editors' buttons hold. Each test runs on its own temp folders.
 public class EditorJobsTests : IDisposable

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static CampaignTestRun;
 
-// Job 11, recruitment: a cut scene's conversation runs ShowRecruits, the character generator
+// Recruitment: a cut scene's conversation runs ShowRecruits, the character generator
 // (CharGen, on Resources/XML/CharNames.xml and CharAttributes.xml) makes the recruits, and the
 // recruitment screen's portrait and Hire buttons (portraitBtnClicked, attemptRecruitment) hire both.
 public class RecruitmentTests

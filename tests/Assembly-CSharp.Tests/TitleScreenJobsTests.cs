@@ -5,8 +5,9 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2-6 of the title screen, run as the Player runs "Title Screen" (its scene table, the repo's
-// Resources/, a temp data folder), through the handlers that the screen's buttons hold.
+// The title screen's new game, load game, options, Workshop downloads and news, run as the
+// Player runs "Title Screen" (its scene table, the repo's Resources/, a temp data folder),
+// through the handlers that the screen's buttons hold.
 public class TitleScreenJobsTests : IDisposable
 {
     const string MainMenuReached = "   ...currMenu: Main Menu";   // GamepadMenuNavigator.switchToMenu's log
@@ -21,7 +22,7 @@ public class TitleScreenJobsTests : IDisposable
         if (Directory.Exists(root)) Directory.Delete(root, true);
     }
 
-    // Job 2: the campaign picked, then the slot; newGame writes the slot's starter save and fades
+    // New game: the campaign picked, then the slot; newGame writes the slot's starter save and fades
     // out to the first scene's scene type ("Introduction" is a cut scene).
     [Fact]
     public void NewGameSavesToTheSlotAndLoadsTheCampaignsFirstScene()
@@ -50,7 +51,7 @@ public class TitleScreenJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
-    // Job 2 in the game's other builds: the demo's New Game starts its one campaign (startDemo) with
+    // New game in the game's other builds: the demo's New Game starts its one campaign (startDemo) with
     // the demo's time-out in force; the isTelepathTactics build's second campaign is refused until the
     // "Liberator" achievement unlocks it. Each native campaign's first scene loads from Resources/XML.
     [Fact]
@@ -103,7 +104,7 @@ public class TitleScreenJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
-    // Job 3: games saved by the game's own save (SaveLoad.saveGame), listed in the load window; one
+    // Load game: games saved by the game's own save (SaveLoad.saveGame), listed in the load window; one
     // deleted (both its parts), an emptied slot refused, the other loaded into its scene.
     [Fact]
     public void SavedGamesAreListedDeletedAndLoaded()
@@ -142,7 +143,7 @@ public class TitleScreenJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
-    // Job 4: the options screen changes audio, speeds, grid, combat zoom, display size, windowed mode
+    // The options screen changes audio, speeds, grid, combat zoom, display size, windowed mode
     // and quality; its close keeps them in the settings, which the next start finds.
     [Fact]
     public void OptionsAreKeptInTheSettingsAndFoundAtTheNextStart()
@@ -217,7 +218,7 @@ public class TitleScreenJobsTests : IDisposable
         Util.setDialogueSpeed(dialogueSpeed);
     }
 
-    // Job 6, the full game: the news ticker reads the news file that the scene's setting names
+    // The full game: the news ticker reads the news file that the scene's setting names
     // (PLAYER_NEWS_URL) and shows its first item, whose link a click opens; quit is refused during
     // the intro, then quits.
     [Fact]
@@ -256,7 +257,7 @@ public class TitleScreenJobsTests : IDisposable
         }
     }
 
-    // Job 6, the offline demo: it times out, asks for an e-mail at once and cannot quit; Tab and
+    // The offline demo: it times out, asks for an e-mail at once and cannot quit; Tab and
     // Enter on the title screen move between the fields and sign up.
     [Fact]
     public void DemoSignsUpByTabAndEnterAndCannotQuit()
@@ -304,7 +305,7 @@ public class TitleScreenJobsTests : IDisposable
         }
     }
 
-    // Job 2's rules: no campaign or no slot chosen is refused; an occupied slot warns of its
+    // New game's rules: no campaign or no slot chosen is refused; an occupied slot warns of its
     // overwrite; a custom campaign is listed from its folder, and "Multiplayer" skips the slot
     // window for slot 100, beyond the players' slots, reading its first scene from its own folder.
     [Fact]
@@ -340,7 +341,7 @@ public class TitleScreenJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
-    // Job 3's rules: with no saves the load window stays shut; both windows open on the page of
+    // Load game's rules: with no saves the load window stays shut; both windows open on the page of
     // the last-used slot (kept in the settings); loading needs a selection; a delete in the new
     // game's slot window counts on that window's page.
     [Fact]
@@ -376,7 +377,7 @@ public class TitleScreenJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
-    // Job 5's rules: a download needs a selected campaign; a Workshop title that names a folder
+    // Workshop download's rules: a download needs a selected campaign; a Workshop title that names a folder
     // outside the custom campaigns ("..") is left where Steam put it.
     [Fact]
     public void DownloadNeedsASelectionAndKeepsOutsideTitlesInTheDownloadFolder()
@@ -401,7 +402,7 @@ public class TitleScreenJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
-    // Job 5's rules: a Workshop campaign with an empty title names no folder within the custom
+    // Workshop download's rules: a Workshop campaign with an empty title names no folder within the custom
     // campaigns; it stays in the download folder and the campaigns already there are kept.
     [Fact]
     public void DownloadOfAnUntitledCampaignKeepsTheCustomCampaigns()

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 1: "Title Screen" loaded as the Player loads it (stubs/Player: its scene table, the repo's
+// "Title Screen" loaded as the Player loads it (stubs/Player: its scene table, the repo's
 // Resources/, a temp data folder). TitleScreenScript.Start loads the settings, palettes and saved
 // games; the intro ends in introOver, whose last step switches the menus to "Main Menu". Settings
 // kept as the options screen keeps them (SaveLoad.saveGameSettings) are found by the next start.

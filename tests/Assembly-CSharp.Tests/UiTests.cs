@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// The e-mail sign-up screen (EmailSignUpScript, job 6) driven through its input fields and its
+// The e-mail sign-up screen (EmailSignUpScript, the demo's) driven through its input fields and its
 // Complete button, as a user does: the field asked to take focus takes it at the frame's
 // LateUpdate and keeps the typing, Tab (focusOnNextInputField) reads isFocused to move on, and
 // selecting one field takes the focus from the other through the EventSystem.
