@@ -7,7 +7,7 @@ using Xunit;
 // file's fields, the seeded generators, the parsers of data text and the generated dialogue.
 // Util's seed and randomizer are static: these tests share one collection.
 [Collection("Util statics")]
-public class UtilGapTests
+public class UtilTests
 {
     // ---- save files: the fields written with '|', '/', ',' come back in their places ----
 
