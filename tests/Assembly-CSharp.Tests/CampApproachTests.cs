@@ -5,7 +5,7 @@ using Xunit;
 // Util.convertDictionaryToDialogue(unit1, approach, unit2, "right", "unit1") and then adds the
 // talk's own lines after it. So the approach must start with its narration and lead into the next
 // branch instead of ending the conversation.
-public class CallFormTests
+public class CampApproachTests
 {
     static LoadedCharacter camper(string firstName)
     {
