@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine core: declarations of the UI-side core types (their members are in the files of the "ui" part).
+// Stand-in for the Unity engine core: declarations of the UI-side core types (their members are in RectTransform.cs, Canvas.cs, CanvasGroup.cs and CanvasRenderer.cs).
 namespace UnityEngine
 {
     public partial class RectTransform : Transform { }
