@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public static partial class Application
     {
-        internal static string dataPath;   // set by the host or a test
+        internal static string persistentDataFolder;   // set by the host or a test
         internal static bool quitRequested;
 
         public static RuntimePlatform platform
@@ -18,7 +18,7 @@ namespace UnityEngine
         {
             get
             {
-                string path = dataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", "unity3d", "Assembly-CSharp");
+                string path = persistentDataFolder ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", "unity3d", "Assembly-CSharp");
                 Directory.CreateDirectory(path);
                 return path;
             }

@@ -21,8 +21,8 @@ namespace UnityEngine
         /// <summary>Application.persistentDataPath; null: a folder under the user's home.</summary>
         public static string PersistentDataPath
         {
-            get { return Application.dataPath; }
-            set { Application.dataPath = value; }
+            get { return Application.persistentDataFolder; }
+            set { Application.persistentDataFolder = value; }
         }
 
         /// <summary>Scene name to the script types of its root objects, one object each.</summary>
@@ -200,7 +200,7 @@ namespace UnityEngine
             Time.frameCount = 0;
             Time.frameTime = 1f / 60f;
             Application.quitRequested = false;
-            Application.dataPath = null;
+            Application.persistentDataFolder = null;
             ResourcesPath = null;
             quitSent = false;
             context = new FrameContext();
