@@ -371,7 +371,7 @@ namespace UnityEngine
             {
                 if (c.destroyed) continue;
                 Component copy = c is Transform
-                    ? (Component)ReplaceTransform(clone, c.GetType())
+                    ? ReplaceTransform(clone, c.GetType())
                     : (Component)Activator.CreateInstance(c.GetType(), true);
                 if (!(c is Transform))
                 {
