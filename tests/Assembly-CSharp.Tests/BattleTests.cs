@@ -437,8 +437,8 @@ public class BattleTests : IDisposable
     // A one-row battle map of the given width with these units, its nextbattle a cut scene.
     void StartBattle(int width, params string[] units)
     {
-        string row = string.Join(",", new List<string>(Repeat("g.a", width)));
-        string elev = string.Join(",", new List<string>(Repeat("0", width)));
+        string row = string.Join(",", Repeat("g.a", width));
+        string elev = string.Join(",", Repeat("0", width));
         string map = "<Level mapname=\"Tiny Battle\" maptype=\"Battle\" nextbattle=\"After\">" + Armies
             + "<Tileset>g,app:/Tiles/Grass</Tileset><Row>" + row + "</Row><RowElev>" + elev + "</RowElev>";
         foreach (string unit in units) map += "<Unit>" + unit + "</Unit>";
