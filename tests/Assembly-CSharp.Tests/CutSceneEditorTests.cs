@@ -250,7 +250,6 @@ public class CutSceneEditorTests : EditorTest
     }
 }
 
-/// <summary>Starts the editors as the Player does, on a campaign of the test's own.</summary>
 // A test of an editor: its own temp folder for the game's data and home, cleared afterwards.
 public abstract class EditorTest : IDisposable
 {
@@ -265,6 +264,7 @@ public abstract class EditorTest : IDisposable
     }
 }
 
+/// <summary>Starts the editors as the Player does, on a campaign of the test's own.</summary>
 static class EditorRun
 {
     public static string CampaignPath(string name)
