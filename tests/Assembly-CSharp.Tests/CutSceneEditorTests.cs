@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 17: the cut scene editor, reached from the campaign editor's New Scene button
+// The cut scene editor, reached from the campaign editor's New Scene button
 // (CampaignEditor.newCutScene loads "Cut Scene Editor"). A scene is named, given frames and
 // narration, a conversation and a script written in the dialogue/script editor, and a shop with
 // its prices, saved into the campaign's Maps folder; back in the campaign editor the scene's
@@ -250,7 +250,6 @@ public class CutSceneEditorTests : EditorTest
     }
 }
 
-/// <summary>Starts the editors as the Player does, on a campaign of the test's own.</summary>
 // A test of an editor: its own temp folder for the game's data and home, cleared afterwards.
 public abstract class EditorTest : IDisposable
 {
@@ -265,6 +264,7 @@ public abstract class EditorTest : IDisposable
     }
 }
 
+/// <summary>Starts the editors as the Player does, on a campaign of the test's own.</summary>
 static class EditorRun
 {
     public static string CampaignPath(string name)
