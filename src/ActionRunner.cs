@@ -1093,13 +1093,13 @@ public static class ActionRunner
                 // different from initial background load referenced in SocketCubeC_.cs
                 if (actionParams.Count > 0)
                 {
-                    bool tempSeed = false;
+                    bool skipTransitionAnim = false;
                     if (actionParams.Count > 1)
                     {
-                        tempSeed = Util.stringToBool(actionParams[1], false);
+                        skipTransitionAnim = Util.stringToBool(actionParams[1], false);
                     }
 
-                    actionBridge.newBackground(actionParams[0], tempSeed);
+                    actionBridge.newBackground(actionParams[0], skipTransitionAnim);
                 }
             }
             else if (actionType == "ChangeNarration")
