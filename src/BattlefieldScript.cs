@@ -655,12 +655,12 @@ public partial class BattlefieldScript : MonoBehaviour
         
 
         
-		bool flagAll = false;
-		// After the first turn, flagAll is passed on to unit generation for units that appear
+		bool spawnSmoke = false;
+		// After the first turn, spawnSmoke is passed on to unit generation for units that appear
 		// mid-battle.
 		if(absoluteTurn > 0)
 		{
-			flagAll = true; //ignore explicit spawn turns for turns past the first
+			spawnSmoke = true; //ignore explicit spawn turns for turns past the first
 		}
         
         //instance each character AFTER planned ROSTERS of type LoadedCharacter, so we can hand that list along for status effect calc of spouses, etc.
@@ -974,7 +974,7 @@ public partial class BattlefieldScript : MonoBehaviour
 		        			// The true passed here marks the generic path; the unique path passes
 		        			// false.
 		        			new_unit = generateUnitOfType(yCoord, xCoord, forPlayer, facing, currForceClass, forceName, forceSpecies, 
-		        			forceSex, forceZOC, forceInv, willCarrySwitch, willCarryItems, willCarryChance, tags, triggers, genLevel, flagAll, true, itemSlot1, itemSlot2);
+		        			forceSex, forceZOC, forceInv, willCarrySwitch, willCarryItems, willCarryChance, tags, triggers, genLevel, spawnSmoke, true, itemSlot1, itemSlot2);
 		        		}
 		        	}
 		        	else if(unitLoadID.Contains("Unique:"))
@@ -1052,7 +1052,7 @@ public partial class BattlefieldScript : MonoBehaviour
 	    					
 	    					Logger.Log("   generating unique unit; forceClass = " + forceClass + ", forceSpecies = " + forceSpecies + ", forceName = " + forceName + ", level " + uniqueLevel);
 							new_unit = generateUnitOfType(yCoord, xCoord, forPlayer, facing, forceClass, forceName, forceSpecies, 
-	        			forceSex, forceZOC, forceInv, willCarrySwitch, willCarryItems, willCarryChance, tags, triggers, uniqueLevel, flagAll, false, itemSlot1, itemSlot2);
+	        			forceSex, forceZOC, forceInv, willCarrySwitch, willCarryItems, willCarryChance, tags, triggers, uniqueLevel, spawnSmoke, false, itemSlot1, itemSlot2);
 		        		}
 		        	}
 		        	else //this is not a task to generate manually from the XML file, look in planned rosters, then default to XML
@@ -1119,7 +1119,7 @@ public partial class BattlefieldScript : MonoBehaviour
 				        if(new_unit == -1) //only search the XML if we couldn't find a saved version
 				        {
 				        	Logger.Log("     proceeding to load unit by loadID " + unitLoadID + " from XML");
-				        	new_unit = createUnitOfType(yCoord, xCoord, forPlayer, facing, unitLoadID, forceInv, tags, triggers, flagAll);
+				        	new_unit = createUnitOfType(yCoord, xCoord, forPlayer, facing, unitLoadID, forceInv, tags, triggers, spawnSmoke);
 				        }
 		        	}
 		        	
