@@ -357,13 +357,13 @@ public partial class BattlefieldScript : MonoBehaviour
 			        }
 			        
 			        // The prefab is loaded once and cloned for every fogged space.
-			        GameObject test = (GameObject)Resources.Load("Fog of War Tile");
+			        GameObject fogOfWarTile = (GameObject)Resources.Load("Fog of War Tile");
 			        for (int i = 0; i < terrain.Count; i++)
 			        {
 			        	//where there should be fog of war, but there's no game object holding one
 			        	if(terrain[i].fogCovered && !hasFogOfWarTile(i))
 			        	{
-			        		placeFogOfWarTile(i, test);
+			        		placeFogOfWarTile(i, fogOfWarTile);
 			        	}
 			        }
 			        
