@@ -159,21 +159,21 @@ public partial class BattlefieldScript : MonoBehaviour {
 		particleFountainInstance.transform.Rotate(270f, 0f, 0f, Space.Self);
 		particleFountains.Add(particleFountainInstance);
 
-		int elevation = 0;
+		int yCoord = 0;
 		if (spacePos > -1) {
 			if (ofType == "Terrain") {
 				ofType = getParticlesOnSpace(spacePos, ignoreUniqueID); //pass any special particle comments about the terrain the fountain is spawning on
 				Logger.Log(terrain[spacePos].description + " terrain has " + terrain[spacePos].particles + " particles; ofType now = " + ofType);
 			}
 
-			elevation = getCoordsFromVectorPos(spacePos)[0];
+			yCoord = getCoordsFromVectorPos(spacePos)[0];
 		}
 		ParticleFountainScript pfScript = particleFountainInstance.GetComponent<ParticleFountainScript>();
 		// The id is the fountain's index in particleFountains, which is what
 		// removeParticleFountain expects; it stays valid only because removal renumbers the
 		// entries after it.
 		pfScript.id = particleFountains.Count - 1;
-		pfScript.spray(ofType, elevation, battlefieldInstance);
+		pfScript.spray(ofType, yCoord, battlefieldInstance);
 
 		return pfScript;
 	}
