@@ -68,7 +68,7 @@ public partial class BattlefieldScript : MonoBehaviour
 
         if ( path.Count > 0 ) {
             List<string> directionList = new List<string>();
-            List<int> isFlying = new List<int>();
+            List<int> elevShifts = new List<int>();
             List<string> facingList = new List<string>();
 
             //directionList will be the dirToMove they get--it's what's needed to animate the appearance
@@ -178,9 +178,9 @@ public partial class BattlefieldScript : MonoBehaviour
             // A parabolic move is a single arc, so it gets one elevation shift from start to
             // landing instead of one per step.
             if ( attackInfo.extraData == "Parabolic" ) {
-                isFlying.Add( getElevShift( targetData.coords[ 0 ], targetData.coords[ 1 ], newLocationX, newLocationY, targetData.isFlying(), false ) );
+                elevShifts.Add( getElevShift( targetData.coords[ 0 ], targetData.coords[ 1 ], newLocationX, newLocationY, targetData.isFlying(), false ) );
             } else {
-                isFlying = generateElevShifts( targetData.coords, directionList, targetData.isFlying(), targetData.isFlyOnlyObject() );
+                elevShifts = generateElevShifts( targetData.coords, directionList, targetData.isFlying(), targetData.isFlyOnlyObject() );
             }
 
             List<bool> moveAppearance = generateAppearList( targetData.coords, directionList );
@@ -205,7 +205,7 @@ public partial class BattlefieldScript : MonoBehaviour
 
                 moveUnit( targetData.uniqueID,
                     directionList,
-                    isFlying,
+                    elevShifts,
                     facingList,
                     newLocationX,
                     newLocationY,
@@ -228,12 +228,12 @@ public partial class BattlefieldScript : MonoBehaviour
             }
 
             //falling damage for units that drop down during the knockback
-            if ( isFlying.Count > 0 && ( attackInfo.extraData == "Parabolic" || targetData.moveType != "Flying" ) ) {
+            if ( elevShifts.Count > 0 && ( attackInfo.extraData == "Parabolic" || targetData.moveType != "Flying" ) ) {
                 int maxFallHeight = 0;
-                for ( int a = 0; a < isFlying.Count; a++ ) {
+                for ( int a = 0; a < elevShifts.Count; a++ ) {
                     // A negative elevation shift is a drop, so the largest drop along the path
                     // becomes the fall height; rises never count.
-                    int fallHeight = isFlying[ a ] * -1;
+                    int fallHeight = elevShifts[ a ] * -1;
                     if ( fallHeight > maxFallHeight ) {
                         maxFallHeight = fallHeight;
                     }
@@ -316,7 +316,7 @@ public partial class BattlefieldScript : MonoBehaviour
 
         //there's not really a way to animate a direction without listing the directions you want the unit to be facing, even if it's going to be facing one direction the whole time
         List<string> directionList = new List<string>();
-        List<int> isFlying = new List<int>();
+        List<int> elevShifts = new List<int>();
         List<string> facingList = new List<string>();
 
         // Util.getValFromMove must return at least two values to be used as an offset; anything
@@ -328,7 +328,7 @@ public partial class BattlefieldScript : MonoBehaviour
 
             // An empty step list, a move count of 0 and the unit's current coords give an
             // overshoot that bounces back in place, with coordChanges setting which way it leans.
-            moveUnit( unitData.uniqueID, directionList, isFlying, facingList, unitData.coords[ 0 ], unitData.coords[ 1 ], 0, attackInfo.extraData, new List<string>(), false, true, false, coordChanges, null );
+            moveUnit( unitData.uniqueID, directionList, elevShifts, facingList, unitData.coords[ 0 ], unitData.coords[ 1 ], 0, attackInfo.extraData, new List<string>(), false, true, false, coordChanges, null );
 
         }
         else {
@@ -439,7 +439,7 @@ public partial class BattlefieldScript : MonoBehaviour
             List<List<int>> shortenedPath = getKnockbackPath( unitData.moveType, unitData.category, unitData.coords, dirToMove, initialmoveCount, attackInfo.extraData, 0, 0, unitData.uniqueID, unitData.uniqueID, 0, 0, true, true, unitData.isItemSack );
             if ( shortenedPath.Count > 0 ) {
                 List<string> directionList = new List<string>();
-                List<int> isFlying = new List<int>();
+                List<int> elevShifts = new List<int>();
                 List<string> facingList = new List<string>();
                 List<bool> moveAppearance;
 
@@ -503,10 +503,10 @@ public partial class BattlefieldScript : MonoBehaviour
                 }
 
                 if ( attackInfo.extraData == "Parabolic" ) {
-                    isFlying.Add( getElevShift( unitData.coords[ 0 ], unitData.coords[ 1 ], newLocationX2, newLocationY2, unitData.isFlying(), false ) );
+                    elevShifts.Add( getElevShift( unitData.coords[ 0 ], unitData.coords[ 1 ], newLocationX2, newLocationY2, unitData.isFlying(), false ) );
                 }
                 else {
-                    isFlying = generateElevShifts( unitData.coords, directionList, unitData.isFlying(), unitData.isFlyOnlyObject() );
+                    elevShifts = generateElevShifts( unitData.coords, directionList, unitData.isFlying(), unitData.isFlyOnlyObject() );
                 }
 
                 moveAppearance = generateAppearList( unitData.coords, directionList );
@@ -514,7 +514,7 @@ public partial class BattlefieldScript : MonoBehaviour
                 Logger.Log( "   detected a viable move path; target will be moved " + shortenedPath.Count.ToString() + " spaces to " + newLocationX2.ToString() + " , " + newLocationY2.ToString() );
                 if ( directionList.Count > 0 ) {
                     unitsBeingMoved.Add( unitData.uniqueID );
-                    moveUnit( unitData.uniqueID, directionList, isFlying, facingList, newLocationX2, newLocationY2, shortenedPath.Count, attackInfo.extraData, scriptsTriggered, hitHold, true, false, null, moveAppearance );
+                    moveUnit( unitData.uniqueID, directionList, elevShifts, facingList, newLocationX2, newLocationY2, shortenedPath.Count, attackInfo.extraData, scriptsTriggered, hitHold, true, false, null, moveAppearance );
 
                     List<int> newCamCoords = new List<int>() { newLocationX2, newLocationY2 };
 
