@@ -1137,20 +1137,20 @@ public static class ActionRunner
 
                 string eventToSchedule = actionParams[1];
 
-                // Recurring defaults to true but becomes false when the fourth parameter is given
+                // canShare defaults to true but becomes false when the fourth parameter is given
                 // and cannot be read as true.
-                bool recurring = true;
-                string nonRecurrAction = "";
+                bool canShare = true;
+                string eventIcon = "";
                 if (actionParams.Count > 2)
                 {
-                    nonRecurrAction = actionParams[2];
+                    eventIcon = actionParams[2];
                 }
                 if (actionParams.Count > 3)
                 {
-                    recurring = Util.stringToBool(actionParams[3], false);
+                    canShare = Util.stringToBool(actionParams[3], false);
                 }
 
-                Util.scheduleEvent(dayToSchedule, eventToSchedule, nonRecurrAction, recurring);
+                Util.scheduleEvent(dayToSchedule, eventToSchedule, eventIcon, canShare);
             }
             else if (actionType == "GetDate")
             {
