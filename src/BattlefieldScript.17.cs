@@ -779,7 +779,7 @@ public partial class BattlefieldScript : MonoBehaviour
         if (unit.category == "character")
         {
             // The global expScaling multiplier is applied before leveling, and rounded to an int.
-            int adjustedAmt = Util.roundToInt((float)Util.expScaling * amt);
+            int adjustedAmt = Util.roundToInt(Util.expScaling * amt);
             
             int oldExp = unit.stats["Experience"];
             int oldLevel = unit.stats["Level"];

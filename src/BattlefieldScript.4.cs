@@ -1111,8 +1111,8 @@ public partial class BattlefieldScript : MonoBehaviour
 		GameObject giveTileObj = Instantiate(Resources.Load("TileGive"), new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
 		giveTileObj.transform.SetParent(this.transform);
 		giveTileObj.transform.rotation = this.transform.rotation;
-		float placeAtX = (float)(atCoordX * spaceSize) + spaceOffset;
-		float placeAtZ = (float)(atCoordY * spaceSize) + spaceOffset;
+		float placeAtX = (atCoordX * spaceSize) + spaceOffset;
+		float placeAtZ = (atCoordY * spaceSize) + spaceOffset;
 		// The tile sits slightly above the terrain surface so it draws over the ground tile.
 		float placeAtY = (this.getElevAtCoords(atCoordY, atCoordX, false) * elevHeightUnit) + 0.002f;
 		Logger.Log("      placeAtX = " + placeAtX.ToString() + " , placeAtY = " + placeAtY.ToString() + " , placeAtZ = " + placeAtZ.ToString());
