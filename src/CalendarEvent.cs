@@ -24,7 +24,6 @@ public class CalendarEvent
 
     public string GetString()
     {
-        string conv = eventName + ":" + eventIcon;
-        return conv;
+        return eventName + ":" + eventIcon;
     }
 }
