@@ -3354,14 +3354,14 @@ public class CreateCharacterScript : MonoBehaviour {
 	}
 
 	public void createCharScreen() {
-		bool altHealth = false;
+		bool isUnderPlayersControl = false;
 		characterReviewScreenCG.alpha = 1f;
 		characterReviewScreenCG.blocksRaycasts = true;
 		characterReviewScreenCG.interactable = true;
 		// Equipment effects are applied before the character screen draws, so the stats it shows
 		// include them.
 		unitData.applyEqEffects( false );
-		characterScreenScript.newCharacter( unitData, null, null, null, "Blue", altHealth );
+		characterScreenScript.newCharacter( unitData, null, null, null, "Blue", isUnderPlayersControl );
 	}
 
 	private void hideCharScreen() {
