@@ -184,13 +184,13 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge {
 	public void createCharScreen(LoadedCharacter unitData) {
 		clearTooltips();
 		hideActionsMenu();
-		bool armyLeader = false;
+		bool isUnderPlayersControl = false;
 		// The screen grants control to the current army for its own units and for units it has
 		// enthralled; the Enthralled power holds the controlling army number.
 		if (currArmyNum == unitData.unitArmy) {
-			armyLeader = true;
+			isUnderPlayersControl = true;
 		} else if (unitData.hasStatus ("Enthralled", -1) && unitData.getStatusEffectPower ("Enthralled") == currArmyNum) { //an enthralled unit is controlled by the army that enthralled it
-			armyLeader = true;
+			isUnderPlayersControl = true;
 		}
 		Logger.Log("running createCharScreen() in ControllerScript for " + unitData.getName() + ", unit " + unitData.uniqueID.ToString());
 		characterScreenCanvas.enabled = true;
@@ -201,9 +201,9 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge {
 		// During deployment no battlefield is passed, so the character screen works without
 		// battlefield data.
 		if (nowDeploying == -1) {
-			charScreenScript.newCharacter(unitData, battlefieldScript, null, resScript, getUnitColor(unitData), armyLeader);
+			charScreenScript.newCharacter(unitData, battlefieldScript, null, resScript, getUnitColor(unitData), isUnderPlayersControl);
 		} else {
-			charScreenScript.newCharacter(unitData, null, null, resScript, getUnitColor(unitData), armyLeader);
+			charScreenScript.newCharacter(unitData, null, null, resScript, getUnitColor(unitData), isUnderPlayersControl);
 		}
 		inCharacterScreen = true;
 		battlefieldScript.pauseGame(true);
