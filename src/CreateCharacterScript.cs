@@ -3719,7 +3719,7 @@ public class CreateCharacterScript : MonoBehaviour {
 		Logger.Log( "running configureCharButtons() in CreateCharacterScript" );
 		if ( characterLibrary != null ) {
 			float totalCharStatuses = (float)characterLibrary.Count;
-			loadCharTotalPages = Mathf.CeilToInt( (float)totalCharStatuses / (float)loadCharsPerPage ); //rounds up if there's a remainder
+			loadCharTotalPages = Mathf.CeilToInt( totalCharStatuses / (float)loadCharsPerPage ); //rounds up if there's a remainder
 			loadCharPagePicker.passData( loadCharPage, "0-" + loadCharTotalPages, 5, "Next", "Prev." );
 			Logger.Log( "   characterLibrary.Count = " + characterLibrary.Count + "; loadCharsPerPage = " + loadCharsPerPage + "; loadCharTotalPages = " + loadCharTotalPages );
 			int firstStatusOnPage = loadCharPage * loadCharsPerPage;
