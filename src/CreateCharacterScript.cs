@@ -3718,13 +3718,13 @@ public class CreateCharacterScript : MonoBehaviour {
 	private void configureCharButtons() {
 		Logger.Log( "running configureCharButtons() in CreateCharacterScript" );
 		if ( characterLibrary != null ) {
-			float totalCharStatuses = (float)characterLibrary.Count;
-			loadCharTotalPages = Mathf.CeilToInt( totalCharStatuses / (float)loadCharsPerPage ); //rounds up if there's a remainder
+			float totalChars = (float)characterLibrary.Count;
+			loadCharTotalPages = Mathf.CeilToInt( totalChars / (float)loadCharsPerPage ); //rounds up if there's a remainder
 			loadCharPagePicker.passData( loadCharPage, "0-" + loadCharTotalPages, 5, "Next", "Prev." );
 			Logger.Log( "   characterLibrary.Count = " + characterLibrary.Count + "; loadCharsPerPage = " + loadCharsPerPage + "; loadCharTotalPages = " + loadCharTotalPages );
-			int firstStatusOnPage = loadCharPage * loadCharsPerPage;
+			int firstCharOnPage = loadCharPage * loadCharsPerPage;
 			for ( int i=0; i < loadCharsPerPage; i++ ) {
-				int newCharNum = firstStatusOnPage + i;
+				int newCharNum = firstCharOnPage + i;
 				if ( newCharNum < characterLibrary.Count ) {
 					string unitDisplayName = "";
 					characterLibrary[ newCharNum ].TryGetValue( "loadID", out unitDisplayName );
