@@ -420,7 +420,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge{
 			// Load the save before the unit, skill and item libraries are built and before
 			// loadLevel runs. The units it returns come from a mid-battle save and go to
 			// addBattlefield, so this call has to stay ahead of that step.
-			List<LoadedCharacter> removeFromLoaded = this.loadGameData(SaveLoad.lastUsedSaveSlot);
+			List<LoadedCharacter> battleCharacters = this.loadGameData(SaveLoad.lastUsedSaveSlot);
 
 			buildUnitLibrary();
 			buildSkillLibrary();
@@ -445,7 +445,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge{
 			// Every army added by conditions gets a true entry keyed by its army num. An army
 			// added after this point has no entry.
 			populateKillAllDictionary();
-			addBattlefield(removeFromLoaded);
+			addBattlefield(battleCharacters);
 			populateSkillButtonList();
 			undoButton.image.color = Util.reddedOut;
 			rotateButton.image.color = Util.reddedOut;
@@ -630,7 +630,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge{
 		Logger.Log("   loaded battleStartSlot = "+battleStartSlot.ToString());
 
 		loadedCharacters = new List<LoadedCharacter>();
-		List<LoadedCharacter> removeFromLoaded = new List<LoadedCharacter>();
+		List<LoadedCharacter> battleCharacters = new List<LoadedCharacter>();
 		// A mid-battle save brings back the turn counters, the win and loss thresholds, music,
 		// holds, objectives and active conditions. These override the level defaults. Battle units
 		// go only into the returned list for placement, and roster units go into loadedCharacters.
@@ -686,7 +686,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge{
 			for(int i = 0; i < loadedData.battleCharacters.Count; i++){
 				LoadedCharacter newlyLoaded = new LoadedCharacter();
 				newlyLoaded.convert(loadedData.battleCharacters[i]);
-				removeFromLoaded.Add(newlyLoaded);
+				battleCharacters.Add(newlyLoaded);
 				// Units with moveType "Item" are loot piles on the field and get flagged as item
 				// sacks.
 				if(newlyLoaded.moveType == "Item"){
@@ -720,7 +720,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge{
 
 		Logger.Log("      total loadedCharacters: "+loadedCharacters.Count.ToString());
 		
-		return removeFromLoaded;
+		return battleCharacters;
 	}
 	
 	public void addArmy(string armyName, string colorName, bool aiControlled, List<string> allyNames, string aiProfile){
