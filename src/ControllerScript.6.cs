@@ -378,7 +378,7 @@ public partial class ControllerScript : MonoBehaviour, IActionBridge
     void awardDefeatSpoils()
     {
         Logger.Log("running awardDefeatSpoils() in ControllerScript; granting " + defeatFraction + " of " + auraForVictory + " aura, morale incrementing by " + moraleForLoss);
-        auraForVictory = (int)Mathf.RoundToInt(defeatFraction * auraForVictory);
+        auraForVictory = Mathf.RoundToInt(defeatFraction * auraForVictory);
         Util.setAura("+", auraForVictory);
 
         int mainPlayerArmy = 0;
