@@ -955,35 +955,35 @@ namespace PGP
                     charLevel = charLevelRange.ChooseFromRange();
                 }
                 Logger.Log("   charLevelStr is " + charLevelStr + ", which has resulted in charLevel = " + charLevel);
-                bool forceGender = false;
-                string forcePortrait = "";
-                int forceInvestLvl = 0;
+                bool generateInv = false;
+                string generateInvMaterials = "";
+                int generateInvQuality = 0;
                 //optional arguments
                 if (splitLoadID.Count > 6)
                 {
                     // The gender field is checked case-insensitively for "true". Its '|'-separated
                     // parts then carry a portrait (with ':' standing for '/') and an invest-level
-                    // range. forceGender is set to true in that case.
+                    // range. generateInv is set to true in that case.
                     if (Util.decapitalizeString(splitLoadID[6]).Contains("true"))
                     {
-                        forceGender = true;
-                        List<string> splitForceGender = Util.splitString(splitLoadID[6], '|');
-                        if (splitForceGender.Count > 1)
+                        generateInv = true;
+                        List<string> splitGenerateInv = Util.splitString(splitLoadID[6], '|');
+                        if (splitGenerateInv.Count > 1)
                         {
-                            forcePortrait = splitForceGender[1].Replace(":", "/");
+                            generateInvMaterials = splitGenerateInv[1].Replace(":", "/");
                         }
-                        if (splitForceGender.Count > 2)
+                        if (splitGenerateInv.Count > 2)
                         {
-                            intRng investLvlRange = new intRng(0, 0);
-                            if (investLvlRange.Parse(splitForceGender[2]))
+                            intRng invQualityRange = new intRng(0, 0);
+                            if (invQualityRange.Parse(splitGenerateInv[2]))
                             {
-                                forceInvestLvl = investLvlRange.ChooseFromRange();
+                                generateInvQuality = invQualityRange.ChooseFromRange();
                             }
                         }
                     }
                     else
                     {
-                        forceGender = false;
+                        generateInv = false;
                     }
                 }
                 int forceX = 0;
@@ -997,7 +997,7 @@ namespace PGP
                 {
                     Int32.TryParse(splitLoadID[8], out forceY);
                 }
-                loadedCharacter = mapEditor.charGenerator.generateGeneric(forceName, forceSkills, forceStats, forceClass, forceNumber, "", forceGender, forcePortrait, forceInvestLvl, "", "", charLevel, forceX, forceY);
+                loadedCharacter = mapEditor.charGenerator.generateGeneric(forceName, forceSkills, forceStats, forceClass, forceNumber, "", generateInv, generateInvMaterials, generateInvQuality, "", "", charLevel, forceX, forceY);
             }
             else if (type == ProcGenEntityType.UniqueUnit)
             {
@@ -1034,32 +1034,32 @@ namespace PGP
                     Int32.TryParse(charLevelStr, out charLevel);
                 }
                 Logger.Log("   charLevelStr is " + charLevelStr + ", which has resulted in charLevel = " + charLevel);
-                bool forceGender = false;
-                string forcePortrait = "";
-                int forceInvestLvl = 0;
+                bool generateInv = false;
+                string generateInvMaterials = "";
+                int generateInvQuality = 0;
                 //optional arguments
                 if (splitLoadID.Count > 6)
                 {
                     if (Util.decapitalizeString(splitLoadID[6]).Contains("true"))
                     {
-                        forceGender = true;
-                        List<string> splitForceGender = Util.splitString(splitLoadID[6], '|');
-                        if (splitForceGender.Count > 1)
+                        generateInv = true;
+                        List<string> splitGenerateInv = Util.splitString(splitLoadID[6], '|');
+                        if (splitGenerateInv.Count > 1)
                         {
-                            forcePortrait = splitForceGender[1].Replace(":", "/");
+                            generateInvMaterials = splitGenerateInv[1].Replace(":", "/");
                         }
-                        if (splitForceGender.Count > 2)
+                        if (splitGenerateInv.Count > 2)
                         {
-                            intRng investLvlRange = new intRng(0, 0);
-                            if (investLvlRange.Parse(splitForceGender[2]))
+                            intRng invQualityRange = new intRng(0, 0);
+                            if (invQualityRange.Parse(splitGenerateInv[2]))
                             {
-                                forceInvestLvl = investLvlRange.ChooseFromRange();
+                                generateInvQuality = invQualityRange.ChooseFromRange();
                             }
                         }
                     }
                     else
                     {
-                        forceGender = false;
+                        generateInv = false;
                     }
 
                 }
@@ -1075,7 +1075,7 @@ namespace PGP
                 }
                 Logger.Log("   generating unique unit; forceClass = " + forceClass + ", forceName = " + forceName + ", level " + charLevel);
                 // The same value is passed as both the minimum and maximum level.
-                loadedCharacter = mapEditor.charGenerator.generateChar(null, charLevel, charLevel, forceClass, forceName, forceAccessories, forceGender, forcePortrait, forceInvestLvl, "", "", forceX, forceY, null, null);   //this returns the LoadedCharacter...
+                loadedCharacter = mapEditor.charGenerator.generateChar(null, charLevel, charLevel, forceClass, forceName, forceAccessories, generateInv, generateInvMaterials, generateInvQuality, "", "", forceX, forceY, null, null);   //this returns the LoadedCharacter...
             }
             return loadedCharacter;
         }
