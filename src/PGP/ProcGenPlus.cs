@@ -986,18 +986,18 @@ namespace PGP
                         generateInv = false;
                     }
                 }
-                int forceX = 0;
+                int salaryPercentageMultiplier = 0;
                 if (splitLoadID.Count > 7)
                 {
                     // If parsing fails, TryParse writes 0, so a malformed coordinate becomes 0.
-                    Int32.TryParse(splitLoadID[7], out forceX);
+                    Int32.TryParse(splitLoadID[7], out salaryPercentageMultiplier);
                 }
-                int forceY = 0;
+                int salaryVariance = 0;
                 if (splitLoadID.Count > 8)
                 {
-                    Int32.TryParse(splitLoadID[8], out forceY);
+                    Int32.TryParse(splitLoadID[8], out salaryVariance);
                 }
-                loadedCharacter = mapEditor.charGenerator.generateGeneric(forceName, forceSkills, forceStats, forceClass, forceNumber, "", generateInv, generateInvMaterials, generateInvQuality, "", "", charLevel, forceX, forceY);
+                loadedCharacter = mapEditor.charGenerator.generateGeneric(forceName, forceSkills, forceStats, forceClass, forceNumber, "", generateInv, generateInvMaterials, generateInvQuality, "", "", charLevel, salaryPercentageMultiplier, salaryVariance);
             }
             else if (type == ProcGenEntityType.UniqueUnit)
             {
@@ -1063,19 +1063,19 @@ namespace PGP
                     }
 
                 }
-                int forceX = 0;
+                int salaryPercentageMultiplier = 0;
                 if (splitLoadID.Count > 7)
                 {
-                    Int32.TryParse(splitLoadID[7], out forceX);
+                    Int32.TryParse(splitLoadID[7], out salaryPercentageMultiplier);
                 }
-                int forceY = 0;
+                int salaryVariance = 0;
                 if (splitLoadID.Count > 8)
                 {
-                    Int32.TryParse(splitLoadID[8], out forceY);
+                    Int32.TryParse(splitLoadID[8], out salaryVariance);
                 }
                 Logger.Log("   generating unique unit; forceClass = " + forceClass + ", forceName = " + forceName + ", level " + charLevel);
                 // The same value is passed as both the minimum and maximum level.
-                loadedCharacter = mapEditor.charGenerator.generateChar(null, charLevel, charLevel, forceClass, forceName, forceAccessories, generateInv, generateInvMaterials, generateInvQuality, "", "", forceX, forceY, null, null);   //this returns the LoadedCharacter...
+                loadedCharacter = mapEditor.charGenerator.generateChar(null, charLevel, charLevel, forceClass, forceName, forceAccessories, generateInv, generateInvMaterials, generateInvQuality, "", "", salaryPercentageMultiplier, salaryVariance, null, null);   //this returns the LoadedCharacter...
             }
             return loadedCharacter;
         }
