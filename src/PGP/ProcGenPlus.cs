@@ -928,12 +928,12 @@ namespace PGP
                 DialogueInfo di = new DialogueInfo();   //this is necessary because processText() uses the data from DialogueInfo for substitutions, which we will not be needing here.
                 string forceClass = Util.processText(splitLoadID[0], di, false, new List<LoadedCharacter>(), false);
                 string forceName = splitLoadID[1];
-                string forceNumber = splitLoadID[2];
-                string forceSkills = splitLoadID[3];
-                string forceStats = splitLoadID[4];
+                string forceSpecies = splitLoadID[2];
+                string forceGender = splitLoadID[3];
+                string forceFaction = splitLoadID[4];
                 if (forceClass == "RANDOM")
                 {
-                    forceClass = Util.pickClassAtRandom(forceNumber, new List<string>());
+                    forceClass = Util.pickClassAtRandom(forceSpecies, new List<string>());
                 }
                 string charLevelStr = "";   //Optional
                 int charLevel = 1;
@@ -997,7 +997,7 @@ namespace PGP
                 {
                     Int32.TryParse(splitLoadID[8], out salaryVariance);
                 }
-                loadedCharacter = mapEditor.charGenerator.generateGeneric(forceName, forceSkills, forceStats, forceClass, forceNumber, "", generateInv, generateInvMaterials, generateInvQuality, "", "", charLevel, salaryPercentageMultiplier, salaryVariance);
+                loadedCharacter = mapEditor.charGenerator.generateGeneric(forceName, forceGender, forceFaction, forceClass, forceSpecies, "", generateInv, generateInvMaterials, generateInvQuality, "", "", charLevel, salaryPercentageMultiplier, salaryVariance);
             }
             else if (type == ProcGenEntityType.UniqueUnit)
             {
@@ -1011,9 +1011,9 @@ namespace PGP
                     forceClass = Util.processText(splitLoadID[0], di, false, new List<LoadedCharacter>(), false);
                 }
                 string forceName = splitLoadID[1];
-                string forceNumber = splitLoadID[2];
-                string forceAccessories = splitLoadID[3];
-                string forceElement = splitLoadID[4];
+                string forceSpecies = splitLoadID[2];
+                string forceGender = splitLoadID[3];
+                string forceFaction = splitLoadID[4];
                 string charLevelStr = splitLoadID[5];
                 int charLevel = 0;
                 forceName = forceName.Replace("|", "/");
@@ -1075,7 +1075,7 @@ namespace PGP
                 }
                 Logger.Log("   generating unique unit; forceClass = " + forceClass + ", forceName = " + forceName + ", level " + charLevel);
                 // The same value is passed as both the minimum and maximum level.
-                loadedCharacter = mapEditor.charGenerator.generateChar(null, charLevel, charLevel, forceClass, forceName, forceAccessories, generateInv, generateInvMaterials, generateInvQuality, "", "", salaryPercentageMultiplier, salaryVariance, null, null);   //this returns the LoadedCharacter...
+                loadedCharacter = mapEditor.charGenerator.generateChar(null, charLevel, charLevel, forceClass, forceName, forceGender, generateInv, generateInvMaterials, generateInvQuality, "", "", salaryPercentageMultiplier, salaryVariance, null, null);   //this returns the LoadedCharacter...
             }
             return loadedCharacter;
         }
