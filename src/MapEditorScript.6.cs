@@ -702,13 +702,13 @@ public partial class MapEditorScript : MonoBehaviour
                 // fields throws.
                 List<string> infoSet = Util.splitString(loadID.Replace("Generate:", ""), '/');
                 string forceClass = Util.processText(infoSet[0], new DialogueInfo(), false, new List<LoadedCharacter>(), false);
-                string forceLevel = infoSet[1];
-                string useFaction = infoSet[2];
-                string assignColorTheme = infoSet[3];
-                string assignUnitAnim = infoSet[4];
+                string forceName = infoSet[1];
+                string forceSpecies = infoSet[2];
+                string forceGender = infoSet[3];
+                string forceFaction = infoSet[4];
                 if (forceClass == "RANDOM")
                 {
-                    forceClass = Util.pickClassAtRandom(useFaction, new List<string>());
+                    forceClass = Util.pickClassAtRandom(forceSpecies, new List<string>());
                 }
                 string charLevelStr = "";
                 int charLevel = 1;
@@ -718,10 +718,10 @@ public partial class MapEditorScript : MonoBehaviour
                 }
                 // Inside the level field "|" stands for "/", since "/" is the field separator. The
                 // result always contains a "/".
-                forceLevel = forceLevel.Replace("|", "/");
-                if (forceLevel.Contains("/") == false)
+                forceName = forceName.Replace("|", "/");
+                if (forceName.Contains("/") == false)
                 {
-                    forceLevel = forceLevel + "/";
+                    forceName = forceName + "/";
                 }
                 intRng levelRng = new intRng(0, 0);
                 if (levelRng.Parse(charLevelStr))
@@ -769,7 +769,7 @@ public partial class MapEditorScript : MonoBehaviour
                 {
                     int.TryParse(infoSet[8], out weaponChance);
                 }
-                result = charGenerator.generateGeneric(forceLevel, assignColorTheme, assignUnitAnim, forceClass, useFaction, "", dropItem, itemName, itemCount, "", "", charLevel, usesLeft, weaponChance);
+                result = charGenerator.generateGeneric(forceName, forceGender, forceFaction, forceClass, forceSpecies, "", dropItem, itemName, itemCount, "", "", charLevel, usesLeft, weaponChance);
             } else if (loadID.Contains("Unique:") == true)
             {
                 List<string> infoSet = Util.splitString(loadID.Replace("Unique:", ""), '/');
@@ -779,9 +779,9 @@ public partial class MapEditorScript : MonoBehaviour
                     forceClass = Util.processText(infoSet[0], new DialogueInfo(), false, new List<LoadedCharacter>(), false);
                 }
                 string forceName = infoSet[1];
-                string assignUnitAnim = infoSet[2];
-                string useFaction = infoSet[3];
-                string assignColorTheme = infoSet[4];
+                string forceSpecies = infoSet[2];
+                string forceGender = infoSet[3];
+                string forceFaction = infoSet[4];
                 string charLevelStr = infoSet[5];
                 int charLevel = 0;
                 forceName = forceName.Replace("|", "/");
@@ -789,10 +789,10 @@ public partial class MapEditorScript : MonoBehaviour
                 {
                     forceName = forceName + "/";
                 }
-                List<string> tags = null;
-                if (assignUnitAnim != null && assignUnitAnim != "")
+                List<string> potentialRaces = null;
+                if (forceSpecies != null && forceSpecies != "")
                 {
-                    tags = new List<string>() { assignUnitAnim };
+                    potentialRaces = new List<string>() { forceSpecies };
                 }
                 // A range such as "3-6" uses Random.Range with integers, whose upper bound is
                 // exclusive, so this gives 3, 4 or 5. Non-numeric parts throw.
@@ -845,7 +845,7 @@ public partial class MapEditorScript : MonoBehaviour
                     int.TryParse(infoSet[8], out weaponChance);
                 }
                 Logger.Log("   generating unique unit; forceClass = " + forceClass + ", forceName = " + forceName + ", level " + charLevel.ToString());
-                result = charGenerator.generateChar(tags, charLevel, charLevel, forceClass, forceName, useFaction, dropItem, itemName, itemCount, "", "", usesLeft, weaponChance, null, null);
+                result = charGenerator.generateChar(potentialRaces, charLevel, charLevel, forceClass, forceName, forceGender, dropItem, itemName, itemCount, "", "", usesLeft, weaponChance, null, null);
             } else 
             {
                 for (int k = 0; k < characterLibrary.Count; k++)
