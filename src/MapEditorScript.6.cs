@@ -730,34 +730,34 @@ public partial class MapEditorScript : MonoBehaviour
                 }
                 Logger.Log("   charLevelStr is " + charLevelStr + ", which has resulted in charLevel = " + charLevel.ToString());
 
-                bool dropItem = false;
-                string itemName = "";
-                int itemCount = 0;
+                bool generateInv = false;
+                string generateInvMaterials = "";
+                int generateInvQuality = 0;
                 int usesLeft = 0;
                 // Drop spec looks like "true|item|count"; ":" in the item name stands for "/".
-                // dropItem is set only when the spec contains "true".
+                // generateInv is set only when the spec contains "true".
                 if (infoSet.Count > 6)
                 {
                     if (Util.decapitalizeString(infoSet[6]).Contains("true") == true)
                     {
-                        dropItem = true;
+                        generateInv = true;
                         List<string> pList2 = Util.splitString(infoSet[6], '|');
                         if (pList2.Count > 1)
                         {
-                            itemName = pList2[1].Replace(":", "/");
+                            generateInvMaterials = pList2[1].Replace(":", "/");
                         }
                         if (pList2.Count > 2)
                         {
-                            intRng itemCountRng = new intRng(0, 0);
-                            if (itemCountRng.Parse(pList2[2]))
+                            intRng invQualityRange = new intRng(0, 0);
+                            if (invQualityRange.Parse(pList2[2]))
                             {
-                                itemCount = itemCountRng.ChooseFromRange();
+                                generateInvQuality = invQualityRange.ChooseFromRange();
                             }
                         }
                     }
                     else
                     {
-                        dropItem = false;
+                        generateInv = false;
                     }
                 }
                 if (infoSet.Count > 7)
@@ -769,7 +769,7 @@ public partial class MapEditorScript : MonoBehaviour
                 {
                     int.TryParse(infoSet[8], out weaponChance);
                 }
-                result = charGenerator.generateGeneric(forceName, forceGender, forceFaction, forceClass, forceSpecies, "", dropItem, itemName, itemCount, "", "", charLevel, usesLeft, weaponChance);
+                result = charGenerator.generateGeneric(forceName, forceGender, forceFaction, forceClass, forceSpecies, "", generateInv, generateInvMaterials, generateInvQuality, "", "", charLevel, usesLeft, weaponChance);
             } else if (loadID.Contains("Unique:") == true)
             {
                 List<string> infoSet = Util.splitString(loadID.Replace("Unique:", ""), '/');
@@ -807,32 +807,32 @@ public partial class MapEditorScript : MonoBehaviour
                 }
                 Logger.Log("   charLevelStr is " + charLevelStr + ", which has resulted in charLevel = " + charLevel.ToString());
 
-                bool dropItem = false;
-                string itemName = "";
-                int itemCount = 0;
+                bool generateInv = false;
+                string generateInvMaterials = "";
+                int generateInvQuality = 0;
                 int usesLeft = 0;
                 if (infoSet.Count > 6)
                 {
                     if (Util.decapitalizeString(infoSet[6]).Contains("true") == true)
                     {
-                        dropItem = true;
+                        generateInv = true;
                         List<string> pList2 = Util.splitString(infoSet[6], '|');
                         if (pList2.Count > 1)
                         {
-                            itemName = pList2[1].Replace(":", "/");
+                            generateInvMaterials = pList2[1].Replace(":", "/");
                         }
                         if (pList2.Count > 2)
                         {
-                            intRng itemCountRng = new intRng(0, 0);
-                            if (itemCountRng.Parse(pList2[2]))
+                            intRng invQualityRange = new intRng(0, 0);
+                            if (invQualityRange.Parse(pList2[2]))
                             {
-                                itemCount = itemCountRng.ChooseFromRange();
+                                generateInvQuality = invQualityRange.ChooseFromRange();
                             }
                         }
                     }
                     else
                     {
-                        dropItem = false;
+                        generateInv = false;
                     }
                 }
                 if (infoSet.Count > 7)
@@ -845,7 +845,7 @@ public partial class MapEditorScript : MonoBehaviour
                     int.TryParse(infoSet[8], out weaponChance);
                 }
                 Logger.Log("   generating unique unit; forceClass = " + forceClass + ", forceName = " + forceName + ", level " + charLevel.ToString());
-                result = charGenerator.generateChar(potentialRaces, charLevel, charLevel, forceClass, forceName, forceGender, dropItem, itemName, itemCount, "", "", usesLeft, weaponChance, null, null);
+                result = charGenerator.generateChar(potentialRaces, charLevel, charLevel, forceClass, forceName, forceGender, generateInv, generateInvMaterials, generateInvQuality, "", "", usesLeft, weaponChance, null, null);
             } else 
             {
                 for (int k = 0; k < characterLibrary.Count; k++)
