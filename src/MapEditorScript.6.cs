@@ -733,7 +733,7 @@ public partial class MapEditorScript : MonoBehaviour
                 bool generateInv = false;
                 string generateInvMaterials = "";
                 int generateInvQuality = 0;
-                int usesLeft = 0;
+                int salaryPercentageMultiplier = 0;
                 // Drop spec looks like "true|item|count"; ":" in the item name stands for "/".
                 // generateInv is set only when the spec contains "true".
                 if (infoSet.Count > 6)
@@ -762,14 +762,14 @@ public partial class MapEditorScript : MonoBehaviour
                 }
                 if (infoSet.Count > 7)
                 {
-                    int.TryParse(infoSet[7], out usesLeft);
+                    int.TryParse(infoSet[7], out salaryPercentageMultiplier);
                 }
-                int weaponChance = 0;
+                int salaryVariance = 0;
                 if (infoSet.Count > 8)
                 {
-                    int.TryParse(infoSet[8], out weaponChance);
+                    int.TryParse(infoSet[8], out salaryVariance);
                 }
-                result = charGenerator.generateGeneric(forceName, forceGender, forceFaction, forceClass, forceSpecies, "", generateInv, generateInvMaterials, generateInvQuality, "", "", charLevel, usesLeft, weaponChance);
+                result = charGenerator.generateGeneric(forceName, forceGender, forceFaction, forceClass, forceSpecies, "", generateInv, generateInvMaterials, generateInvQuality, "", "", charLevel, salaryPercentageMultiplier, salaryVariance);
             } else if (loadID.Contains("Unique:") == true)
             {
                 List<string> infoSet = Util.splitString(loadID.Replace("Unique:", ""), '/');
@@ -810,7 +810,7 @@ public partial class MapEditorScript : MonoBehaviour
                 bool generateInv = false;
                 string generateInvMaterials = "";
                 int generateInvQuality = 0;
-                int usesLeft = 0;
+                int salaryPercentageMultiplier = 0;
                 if (infoSet.Count > 6)
                 {
                     if (Util.decapitalizeString(infoSet[6]).Contains("true") == true)
@@ -837,15 +837,15 @@ public partial class MapEditorScript : MonoBehaviour
                 }
                 if (infoSet.Count > 7)
                 {
-                    int.TryParse(infoSet[7], out usesLeft);
+                    int.TryParse(infoSet[7], out salaryPercentageMultiplier);
                 }
-                int weaponChance = 0;
+                int salaryVariance = 0;
                 if (infoSet.Count > 8)
                 {
-                    int.TryParse(infoSet[8], out weaponChance);
+                    int.TryParse(infoSet[8], out salaryVariance);
                 }
                 Logger.Log("   generating unique unit; forceClass = " + forceClass + ", forceName = " + forceName + ", level " + charLevel.ToString());
-                result = charGenerator.generateChar(potentialRaces, charLevel, charLevel, forceClass, forceName, forceGender, generateInv, generateInvMaterials, generateInvQuality, "", "", usesLeft, weaponChance, null, null);
+                result = charGenerator.generateChar(potentialRaces, charLevel, charLevel, forceClass, forceName, forceGender, generateInv, generateInvMaterials, generateInvQuality, "", "", salaryPercentageMultiplier, salaryVariance, null, null);
             } else 
             {
                 for (int k = 0; k < characterLibrary.Count; k++)
