@@ -658,7 +658,7 @@ public class Nighttime : MonoBehaviour
                                     // Health removes 20. Text that cannot be parsed heals 0.
                                     if (_hp1 == "Recovery Rate")
                                     {
-                                        float recoverMult = (float)(curr.unitData.stats["Recovery Rate"] * 0.01f);
+                                        float recoverMult = curr.unitData.stats["Recovery Rate"] * 0.01f;
                                         healthChanged = Mathf.RoundToInt(recoverMult * curr.unitData.stats["Health"]);
                                         Logger.Log("   recovering " + recoverMult + " of total health, or " + healthChanged);
                                     }
@@ -685,7 +685,7 @@ public class Nighttime : MonoBehaviour
                                     // Same rule as for the first unit, applied to the partner.
                                     if (_hp2 == "Recovery Rate")
                                     {
-                                        float recoverMult = (float)(curr.unit2Data.stats["Recovery Rate"] * 0.01f);
+                                        float recoverMult = curr.unit2Data.stats["Recovery Rate"] * 0.01f;
                                         healthChanged = Mathf.RoundToInt(recoverMult * curr.unit2Data.stats["Health"]);
                                         Logger.Log("   recovering " + recoverMult + " of total health, or " + healthChanged);
                                     }
@@ -710,7 +710,7 @@ public class Nighttime : MonoBehaviour
                                     // example, "0.25" on 40 Energy removes 10 Drain.
                                     if (_en1 == "Recovery Rate")
                                     {
-                                        float recoverMult = (float)(curr.unitData.stats["Recovery Rate"] * 0.01f);
+                                        float recoverMult = curr.unitData.stats["Recovery Rate"] * 0.01f;
                                         energyChanged = Mathf.RoundToInt(recoverMult * curr.unitData.stats["Energy"]);
                                         Logger.Log("   recovering " + recoverMult + " of total energy, or " + energyChanged);
                                     }
@@ -733,7 +733,7 @@ public class Nighttime : MonoBehaviour
                                     int energyChanged = 0;
                                     if (_en2 == "Recovery Rate")
                                     {
-                                        float recoverMult = (float)(curr.unit2Data.stats["Recovery Rate"] * 0.01f);
+                                        float recoverMult = curr.unit2Data.stats["Recovery Rate"] * 0.01f;
                                         energyChanged = Mathf.RoundToInt(recoverMult * curr.unit2Data.stats["Energy"]);
                                         Logger.Log("   recovering " + recoverMult + " of total energy, or " + energyChanged);
                                     }
@@ -764,7 +764,7 @@ public class Nighttime : MonoBehaviour
                                             // is not carried from one unit to the next.
                                             if (_enG == "Recovery Rate")
                                             {
-                                                float recoverMult = (float)(lc.stats["Recovery Rate"] * 0.01f);
+                                                float recoverMult = lc.stats["Recovery Rate"] * 0.01f;
                                                 energyChanged = Mathf.RoundToInt(recoverMult * lc.stats["Energy"]);
                                             }
                                             else
