@@ -2001,9 +2001,9 @@ public class Nighttime : MonoBehaviour
                 else
                 {
                     //swap so that unit2data goes first, unitdata second
-                    LoadedCharacter text1 = Util.cloneUnit(unitData);
+                    LoadedCharacter unitDataCopy = Util.cloneUnit(unitData);
                     unitData = Util.cloneUnit(unit2Data);
-                    unit2Data = text1;
+                    unit2Data = unitDataCopy;
                 }
             }
 
