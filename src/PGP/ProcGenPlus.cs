@@ -928,12 +928,12 @@ namespace PGP
                 DialogueInfo di = new DialogueInfo();   //this is necessary because processText() uses the data from DialogueInfo for substitutions, which we will not be needing here.
                 string forceClass = Util.processText(splitLoadID[0], di, false, new List<LoadedCharacter>(), false);
                 string forceName = splitLoadID[1];
-                string forceNumber = splitLoadID[2];
-                string forceSkills = splitLoadID[3];
-                string forceStats = splitLoadID[4];
+                string forceSpecies = splitLoadID[2];
+                string forceGender = splitLoadID[3];
+                string forceFaction = splitLoadID[4];
                 if (forceClass == "RANDOM")
                 {
-                    forceClass = Util.pickClassAtRandom(forceNumber, new List<string>());
+                    forceClass = Util.pickClassAtRandom(forceSpecies, new List<string>());
                 }
                 string charLevelStr = "";   //Optional
                 int charLevel = 1;
@@ -955,49 +955,49 @@ namespace PGP
                     charLevel = charLevelRange.ChooseFromRange();
                 }
                 Logger.Log("   charLevelStr is " + charLevelStr + ", which has resulted in charLevel = " + charLevel);
-                bool forceGender = false;
-                string forcePortrait = "";
-                int forceInvestLvl = 0;
+                bool generateInv = false;
+                string generateInvMaterials = "";
+                int generateInvQuality = 0;
                 //optional arguments
                 if (splitLoadID.Count > 6)
                 {
                     // The gender field is checked case-insensitively for "true". Its '|'-separated
                     // parts then carry a portrait (with ':' standing for '/') and an invest-level
-                    // range. forceGender is set to true in that case.
+                    // range. generateInv is set to true in that case.
                     if (Util.decapitalizeString(splitLoadID[6]).Contains("true"))
                     {
-                        forceGender = true;
-                        List<string> splitForceGender = Util.splitString(splitLoadID[6], '|');
-                        if (splitForceGender.Count > 1)
+                        generateInv = true;
+                        List<string> splitGenerateInv = Util.splitString(splitLoadID[6], '|');
+                        if (splitGenerateInv.Count > 1)
                         {
-                            forcePortrait = splitForceGender[1].Replace(":", "/");
+                            generateInvMaterials = splitGenerateInv[1].Replace(":", "/");
                         }
-                        if (splitForceGender.Count > 2)
+                        if (splitGenerateInv.Count > 2)
                         {
-                            intRng investLvlRange = new intRng(0, 0);
-                            if (investLvlRange.Parse(splitForceGender[2]))
+                            intRng invQualityRange = new intRng(0, 0);
+                            if (invQualityRange.Parse(splitGenerateInv[2]))
                             {
-                                forceInvestLvl = investLvlRange.ChooseFromRange();
+                                generateInvQuality = invQualityRange.ChooseFromRange();
                             }
                         }
                     }
                     else
                     {
-                        forceGender = false;
+                        generateInv = false;
                     }
                 }
-                int forceX = 0;
+                int salaryPercentageMultiplier = 0;
                 if (splitLoadID.Count > 7)
                 {
                     // If parsing fails, TryParse writes 0, so a malformed coordinate becomes 0.
-                    Int32.TryParse(splitLoadID[7], out forceX);
+                    Int32.TryParse(splitLoadID[7], out salaryPercentageMultiplier);
                 }
-                int forceY = 0;
+                int salaryVariance = 0;
                 if (splitLoadID.Count > 8)
                 {
-                    Int32.TryParse(splitLoadID[8], out forceY);
+                    Int32.TryParse(splitLoadID[8], out salaryVariance);
                 }
-                loadedCharacter = mapEditor.charGenerator.generateGeneric(forceName, forceSkills, forceStats, forceClass, forceNumber, "", forceGender, forcePortrait, forceInvestLvl, "", "", charLevel, forceX, forceY);
+                loadedCharacter = mapEditor.charGenerator.generateGeneric(forceName, forceGender, forceFaction, forceClass, forceSpecies, "", generateInv, generateInvMaterials, generateInvQuality, "", "", charLevel, salaryPercentageMultiplier, salaryVariance);
             }
             else if (type == ProcGenEntityType.UniqueUnit)
             {
@@ -1011,9 +1011,9 @@ namespace PGP
                     forceClass = Util.processText(splitLoadID[0], di, false, new List<LoadedCharacter>(), false);
                 }
                 string forceName = splitLoadID[1];
-                string forceNumber = splitLoadID[2];
-                string forceAccessories = splitLoadID[3];
-                string forceElement = splitLoadID[4];
+                string forceSpecies = splitLoadID[2];
+                string forceGender = splitLoadID[3];
+                string forceFaction = splitLoadID[4];
                 string charLevelStr = splitLoadID[5];
                 int charLevel = 0;
                 forceName = forceName.Replace("|", "/");
@@ -1034,48 +1034,48 @@ namespace PGP
                     Int32.TryParse(charLevelStr, out charLevel);
                 }
                 Logger.Log("   charLevelStr is " + charLevelStr + ", which has resulted in charLevel = " + charLevel);
-                bool forceGender = false;
-                string forcePortrait = "";
-                int forceInvestLvl = 0;
+                bool generateInv = false;
+                string generateInvMaterials = "";
+                int generateInvQuality = 0;
                 //optional arguments
                 if (splitLoadID.Count > 6)
                 {
                     if (Util.decapitalizeString(splitLoadID[6]).Contains("true"))
                     {
-                        forceGender = true;
-                        List<string> splitForceGender = Util.splitString(splitLoadID[6], '|');
-                        if (splitForceGender.Count > 1)
+                        generateInv = true;
+                        List<string> splitGenerateInv = Util.splitString(splitLoadID[6], '|');
+                        if (splitGenerateInv.Count > 1)
                         {
-                            forcePortrait = splitForceGender[1].Replace(":", "/");
+                            generateInvMaterials = splitGenerateInv[1].Replace(":", "/");
                         }
-                        if (splitForceGender.Count > 2)
+                        if (splitGenerateInv.Count > 2)
                         {
-                            intRng investLvlRange = new intRng(0, 0);
-                            if (investLvlRange.Parse(splitForceGender[2]))
+                            intRng invQualityRange = new intRng(0, 0);
+                            if (invQualityRange.Parse(splitGenerateInv[2]))
                             {
-                                forceInvestLvl = investLvlRange.ChooseFromRange();
+                                generateInvQuality = invQualityRange.ChooseFromRange();
                             }
                         }
                     }
                     else
                     {
-                        forceGender = false;
+                        generateInv = false;
                     }
 
                 }
-                int forceX = 0;
+                int salaryPercentageMultiplier = 0;
                 if (splitLoadID.Count > 7)
                 {
-                    Int32.TryParse(splitLoadID[7], out forceX);
+                    Int32.TryParse(splitLoadID[7], out salaryPercentageMultiplier);
                 }
-                int forceY = 0;
+                int salaryVariance = 0;
                 if (splitLoadID.Count > 8)
                 {
-                    Int32.TryParse(splitLoadID[8], out forceY);
+                    Int32.TryParse(splitLoadID[8], out salaryVariance);
                 }
                 Logger.Log("   generating unique unit; forceClass = " + forceClass + ", forceName = " + forceName + ", level " + charLevel);
                 // The same value is passed as both the minimum and maximum level.
-                loadedCharacter = mapEditor.charGenerator.generateChar(null, charLevel, charLevel, forceClass, forceName, forceAccessories, forceGender, forcePortrait, forceInvestLvl, "", "", forceX, forceY, null, null);   //this returns the LoadedCharacter...
+                loadedCharacter = mapEditor.charGenerator.generateChar(null, charLevel, charLevel, forceClass, forceName, forceGender, generateInv, generateInvMaterials, generateInvQuality, "", "", salaryPercentageMultiplier, salaryVariance, null, null);   //this returns the LoadedCharacter...
             }
             return loadedCharacter;
         }
