@@ -52,13 +52,13 @@ public partial class BattlefieldScript : MonoBehaviour
 			intRng rangeData = Util.getSkillRangeFromData(skillData, unitData);
 			minRange = rangeData.min;
 			maxRange = rangeData.max;
-			int Nickname = -1;
+			int forceElevation = -1;
 			if(skillData.element == "Create" && Util.getUnitTemplateProperty(skillData.extraData, "category") == "bridge")
 			{
 				// Bridge-creating skills draw their tiles at the caster's own elevation
 				// (coords[2]) instead of each target space's height, so the preview sits level
 				// with the bridge that would be built.
-				Nickname = unitData.coords[2];
+				forceElevation = unitData.coords[2];
 			}
 			List<SpaceAtkRow> attackableSpots = AttackMap.findAttackableSpots(controllerScript, bFieldWidth, bFieldHeight, minRange, maxRange, unitData.coords[0], unitData.coords[1], unitData.moveType, skillData, unitData.unitArmy, units, terrain);
 			for(int i = 0; i < attackableSpots.Count; i++)
@@ -67,7 +67,7 @@ public partial class BattlefieldScript : MonoBehaviour
 				{
 					if(attackableSpots[i].col[i2].spaceVal > -1)
 					{
-						placeDummyAttackTile(i, i2, Nickname);
+						placeDummyAttackTile(i, i2, forceElevation);
 					}
 				}
 			}
@@ -216,10 +216,10 @@ public partial class BattlefieldScript : MonoBehaviour
 
 		// Bridge-creating skills draw their tiles at the caster's own elevation (coords[2])
 		// instead of each target space's height.
-		int Nickname = -1;
+		int forceElevation = -1;
 		if(skillData.element == "Create" && Util.getUnitTemplateProperty(skillData.extraData, "category") == "bridge")
 		{
-			Nickname = unitData.coords[2];
+			forceElevation = unitData.coords[2];
 		}
 		List<List<int>> spotsPlacedAt = new List<List<int>>();
 		// Rebuilt for every skill; it stays empty with a mouse, which leaves the selector
@@ -231,7 +231,7 @@ public partial class BattlefieldScript : MonoBehaviour
 			{
 				if(attackableSpots[i].col[i2].spaceVal > -1)
 				{
-					placeAttackTile(i, i2, unitData, cost, baseDmg, bonusDmg, baseAccuracy, displayDmg, attackableSpots[i].col[i2], reticlePattern2D, ignoreStatFXRes, skillData, Nickname);
+					placeAttackTile(i, i2, unitData, cost, baseDmg, bonusDmg, baseAccuracy, displayDmg, attackableSpots[i].col[i2], reticlePattern2D, ignoreStatFXRes, skillData, forceElevation);
 					spotsPlacedAt.Add(new List<int>{i, i2});
 					// Gamepad players can only move the selector among tiles that were actually
 					// placed.
