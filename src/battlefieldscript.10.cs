@@ -649,8 +649,8 @@ public partial class BattlefieldScript : MonoBehaviour
 			{
 				int targetPos = reticlePositions[i];
 				List<int> targetCoords = getCoordsFromVectorPos(targetPos);
-				bool siOut = placeReticle(targetCoords[0], targetCoords[1], displayDmg, baseDmg, bonusDmg, baseAccuracy, unitData, skillData, atkDirection, distPastMin, attackerElev, causesHeavy);
-				if(siOut)
+				bool hasTarget = placeReticle(targetCoords[0], targetCoords[1], displayDmg, baseDmg, bonusDmg, baseAccuracy, unitData, skillData, atkDirection, distPastMin, attackerElev, causesHeavy);
+				if(hasTarget)
 				{
 					foundTarget = true;
 				}
