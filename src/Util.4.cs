@@ -685,7 +685,7 @@ public static partial class Util
             {
                 Logger.Log( "     detected 1 or more NPCs referenced in text:" + processedText );
                 // The expected form is
-                // -NPC:format|name,nationality,nationType,gender,language,faith-. The fields are
+                // -NPC:format|name,relation,location,species,gender,isAliveStr-. The fields are
                 // read by position, so to give a later filter, every earlier field must be
                 // present, even if empty. No part may contain a hyphen.
                 var toDeal = new Regex( @"-{1}NPC:[^\-]*\-{1}" ).Matches( processedText );
@@ -707,11 +707,11 @@ public static partial class Util
                         format = parsablePhrase[0];
                     }
                     string name = "";
-                    string nationality = "";
-                    string nationType = "";
+                    string relation = "";
+                    string location = "";
+                    string species = "";
                     string gender = "";
-                    string language = "";
-                    string faith = "";
+                    string isAliveStr = "";
                     if ( parsablePhrase.Count > 1 )
                     {
                         List<string> nPhraseParsed = splitString( parsablePhrase[1], ',' );
@@ -720,19 +720,19 @@ public static partial class Util
                             name = nPhraseParsed[0];
                             if ( nPhraseParsed.Count > 1 )
                             {
-                                nationality = nPhraseParsed[1];
+                                relation = nPhraseParsed[1];
                                 if ( nPhraseParsed.Count > 2 )
                                 {
-                                    nationType = nPhraseParsed[2];
+                                    location = nPhraseParsed[2];
                                     if ( nPhraseParsed.Count > 3 )
                                     {
-                                        gender = nPhraseParsed[3];
+                                        species = nPhraseParsed[3];
                                         if ( nPhraseParsed.Count > 4 )
                                         {
-                                            language = nPhraseParsed[4];
+                                            gender = nPhraseParsed[4];
                                             if ( nPhraseParsed.Count > 5 )
                                             {
-                                                faith = nPhraseParsed[5];
+                                                isAliveStr = nPhraseParsed[5];
                                             }
                                         }
                                     }
@@ -747,7 +747,7 @@ public static partial class Util
                     // ok, if that's not what we want then call by the qualifiers assigned in the string itself
                     if ( foundNPC == null )
                     {
-                        List<NPC> possibleNPCs = char1Data.getNPCs( nationality, nationType, gender, language, faith );
+                        List<NPC> possibleNPCs = char1Data.getNPCs( relation, location, species, gender, isAliveStr );
                         if ( possibleNPCs.Count > 0 )
                         {
                             // One NPC is picked at random from those that match all the given
