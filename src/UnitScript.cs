@@ -645,10 +645,10 @@ public class UnitScript : MonoBehaviour {
                         // Only shifts that line up with a move entry are split, because each split
                         // adds a matching "None" move.
                         if (i < movesSeq.Count) {
-                            int diffift = elevShifts[i];
+                            int elevShift = elevShifts[i];
                             movesSeq.Insert(i + 1, "None");
                             elevShifts[i] = -1;
-                            elevShifts.Insert(i + 1, diffift + 1);
+                            elevShifts.Insert(i + 1, elevShift + 1);
                             stuffHopList[i] = true;
                             stuffHopList.Insert(i + 1, true);
                         }
@@ -663,10 +663,10 @@ public class UnitScript : MonoBehaviour {
                     if (elevShifts[i] > 1) {
                         Logger.Log("   steep ascent detected at elevShifts[" + i + "]: " + elevShifts[i] + " elevation. Breaking up into steps...");
                         if (i < movesSeq.Count) {
-                            int diffift = elevShifts[i];
+                            int elevShift = elevShifts[i];
                             movesSeq.Insert(i, "None");
                             elevShifts[i] = 1;
-                            elevShifts.Insert(i, diffift - 1);
+                            elevShifts.Insert(i, elevShift - 1);
                             stuffHopList[i] = true;
                             stuffHopList.Insert(i, true);
                         }
