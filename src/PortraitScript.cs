@@ -532,11 +532,11 @@ public class PortraitScript : MonoBehaviour {
                 if (portraitValues.hasAccessory("HairAccessory")) {
                     // A hair accessory shares the hairF2 layer with the second hair or horn
                     // element. When that element is set, the accessory is not drawn at all.
-                    bool hasHomrs = false;
+                    bool hasHorns = false;
                     if (portraitValues.hairHornsSpikes2.elementID != null && portraitValues.hairHornsSpikes2.elementID != "") {
-                        hasHomrs = true;
+                        hasHorns = true;
                     }
-                    if (!hasHomrs) {
+                    if (!hasHorns) {
                         this.hairF2.enabled = true;
                         PortraitElement data = portraitValues.getAccessory("HairAccessory");
                         this.hairF2.sprite = getSprite(currFolder, data.image, this.hairF2.sprite);
