@@ -31,7 +31,7 @@ public class ProcGenInfo
         string hazArea = "";
         string elev = "";
         string smooth = "";
-        string deplSprwn = "";
+        string deplSpawns = "";
         string deplArmy = "";
 
         for (int e = 0; e < ruleNodes.Count; e++)
@@ -76,7 +76,7 @@ public class ProcGenInfo
             // Deployment Rules
             else if (ruleNodes[e].Name == "Deployment")
             {
-                deplSprwn = ruleNodes[e].Attributes.GetNamedItem("numOfSpots").Value.ToString();
+                deplSpawns = ruleNodes[e].Attributes.GetNamedItem("numOfSpots").Value.ToString();
                 deplArmy = ruleNodes[e].Attributes.GetNamedItem("army").Value.ToString();
             }
             // Objects
@@ -134,7 +134,7 @@ public class ProcGenInfo
         maxElev.Parse(elev);
         elevSmoothing.Parse(smooth);
 
-        deploymentSpawns.Parse(deplSprwn);
+        deploymentSpawns.Parse(deplSpawns);
         // A missing Deployment node leaves deplArmy empty, so deploymentArmy becomes 0.
         int.TryParse(deplArmy, out deploymentArmy);
     }
