@@ -765,7 +765,7 @@ public class RecruitmentScript : MonoBehaviour
 				tempRecruit.tags = Util.cloneTagsList(recruit.tags);
 				for (int ei = 0; ei < equippedItems.Count; ei++) {
 					foreach (KeyValuePair<string, int> _recruitEqMod in equippedItems[ei].statModifiers) {
-						string modStat = ((string)_recruitEqMod.Key).ToString();
+						string modStat = _recruitEqMod.Key.ToString();
 						int modVal = _recruitEqMod.Value;
 						// Every modified stat, and Max Steps when Speed changes, must already
 						// exist in the cloned stats, or the indexer throws.

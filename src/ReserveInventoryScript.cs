@@ -198,7 +198,7 @@ public class ReserveInventoryScript : MonoBehaviour
         // Integer division runs before CeilToInt, so the result is rounded down: 100 items / 48
         // gives 2, not 3. totalPages is not read anywhere else in this class; paging is driven by
         // page and configurePageButtons instead.
-        totalPages = (int)Mathf.CeilToInt(commonInventory.Count/itemsPerPage);
+        totalPages = Mathf.CeilToInt(commonInventory.Count/itemsPerPage);
 
         populateInvButtonList();
         configureInvButtons();
@@ -1367,7 +1367,7 @@ public class ReserveInventoryScript : MonoBehaviour
             // The same integer division happens here: 20 units / 18 gives 1, so the picker's range
             // string becomes "0-1". With 36 units it gives 2, so "0-2" even though only pages 0
             // and 1 hold units.
-            int numPages = (int)Mathf.CeilToInt(unitsWithAccess.Count/unitsPerPage); 
+            int numPages = Mathf.CeilToInt(unitsWithAccess.Count/unitsPerPage); 
             unitPagePicker.passData(unitPage, "0-" + numPages, 3, "Next", "Prev.");
             unitPagePicker.show();
         }

@@ -305,7 +305,7 @@ public static partial class Util {
 	public static Color createColor( int r, int g, int b, int a = 255 ){
 		// The 0-255 channels map to Unity's 0-1 floats; e.g. 128 becomes about 0.502. Values are
 		// not clamped.
-		return new Color( (float)((float)r / 255f), (float)((float)g / 255f), (float)((float)b / 255f), (float)((float)a / 255f) );
+		return new Color( (float)r / 255f, (float)g / 255f, (float)b / 255f, (float)a / 255f );
 	}
 
 	public static List<ArmyInfo> getDefaultArmyInfo( int numberOfArmies ){

@@ -872,18 +872,18 @@ public static partial class Util
         for (int i = 0; i < moodDictionaries.Count; i++) {
             Mood newEntry = new Mood();
             foreach (KeyValuePair<string, string> kvp in moodDictionaries[i]) {
-                if (((string)kvp.Key).ToString() == "name") {
-                    newEntry.name = ((string)kvp.Value).ToString();
-                } else if (((string)kvp.Key).ToString() == "preface") {
-                    newEntry.narrPreface = ((string)kvp.Value).ToString();
-                } else if (((string)kvp.Key).ToString() == "statFX") {
-                    string statFXList = ((string)kvp.Value).ToString();
+                if (kvp.Key.ToString() == "name") {
+                    newEntry.name = kvp.Value.ToString();
+                } else if (kvp.Key.ToString() == "preface") {
+                    newEntry.narrPreface = kvp.Value.ToString();
+                } else if (kvp.Key.ToString() == "statFX") {
+                    string statFXList = kvp.Value.ToString();
                     newEntry.imposesStatusFX = splitString(statFXList, '/');
-                } else if (((string)kvp.Key).ToString() == "allowedActivities") {
-                    string acceptedCampActivities = ((string)kvp.Value).ToString();
+                } else if (kvp.Key.ToString() == "allowedActivities") {
+                    string acceptedCampActivities = kvp.Value.ToString();
                     newEntry.allowsCampActivities = splitString(acceptedCampActivities, '/');
-                } else if (((string)kvp.Key).ToString() == "grantsActivities") {
-                    string grantedCampActivities = ((string)kvp.Value).ToString();
+                } else if (kvp.Key.ToString() == "grantsActivities") {
+                    string grantedCampActivities = kvp.Value.ToString();
                     newEntry.grantsCampActivities = splitString(grantedCampActivities, '/');
                 }
             }
