@@ -758,8 +758,7 @@ public static partial class Util
                     }
                     if ( foundNPC == null )
                     {
-                        string invalidNameFilterString = nPhrase;
-                        Logger.Log ( "     OOPS! couldn't find an NPC matching these narrowing params: " + invalidNameFilterString + "! replacing " + stringValue + " with ellipses" );
+                        Logger.Log ( "     OOPS! couldn't find an NPC matching these narrowing params: " + nPhrase + "! replacing " + stringValue + " with ellipses" );
                         // If no NPC is found, the token becomes "..." so that raw token text never
                         // shows.
                         processedText = processedText.Replace( stringValue, "..." );
