@@ -97,7 +97,7 @@ public static class SaveLoad
 	{
 		int retVal = 0;
 		int saveCountForPage = 0;
-		for (int i=0; i <= 99; i++)
+		for (int i=0; i <= maxSaveSlot; i++)
 		{
 			saveCountForPage += 1; 
 			if (File.Exists(Util.getAppDataPath()+"/savedGame"+i+".telepath")) {
