@@ -4026,27 +4026,27 @@ public static class ActionRunner
             }
             else if (actionType == "FadeMusic")
             {
-                float startVol = 0.0f;
-                float endVol = 1.0f;
+                float fadeToLevel = 0.0f;
+                float fadeRate = 1.0f;
                 if (actionParams.Count > 0)
                 {
-                    float.TryParse(actionParams[0], out startVol);
+                    float.TryParse(actionParams[0], out fadeToLevel);
                 }
                 if (actionParams.Count > 1)
                 {
-                    float.TryParse(actionParams[1], out endVol);
+                    float.TryParse(actionParams[1], out fadeRate);
                 }
 
                 if (SoundManager.player != null)
                 {
-                    SoundManager.player.fadeMusic(startVol, endVol);
+                    SoundManager.player.fadeMusic(fadeToLevel, fadeRate);
                 }
             }
             else if (actionType == "FadeLoop")
             {
                 string loopName = "";
-                float startVol = 0.0f;
-                float endVol = 1.0f;
+                float fadeToLevel = 0.0f;
+                float fadeRate = 1.0f;
 
                 if (actionParams.Count > 0)
                 {
@@ -4054,16 +4054,16 @@ public static class ActionRunner
                 }
                 if (actionParams.Count > 1)
                 {
-                    float.TryParse(actionParams[1], out startVol);
+                    float.TryParse(actionParams[1], out fadeToLevel);
                 }
                 if (actionParams.Count > 2)
                 {
-                    float.TryParse(actionParams[2], out endVol);
+                    float.TryParse(actionParams[2], out fadeRate);
                 }
 
                 if (SoundManager.player != null)
                 {
-                    SoundManager.player.fadeLoop(loopName, startVol, endVol);
+                    SoundManager.player.fadeLoop(loopName, fadeToLevel, fadeRate);
                 }
             }
             else if (actionType == "FadeSound")
