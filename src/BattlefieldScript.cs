@@ -876,7 +876,7 @@ public partial class BattlefieldScript : MonoBehaviour
 		        		string finalText = Util.processText(replacedFirstText, controllerScript.formatDialogueInfo(new Dialogue(), null, null), false, allUnitsFirst, false);
 		        		
 	        			// After the prefix, fields are split on '/':
-	        			// class/name/species/sex/ZOC/level, then optional carry/slot1/slot2. Fewer
+	        			// class/name/species/sex/faction/level, then optional carry/base cost/cost variance. Fewer
 	        			// than six fields spawns nothing and logs "not found".
 	        			List<string> generationInfo = Util.splitString(finalText, '/'); //index 0 is the class
 		        		
@@ -888,7 +888,7 @@ public partial class BattlefieldScript : MonoBehaviour
 		        			string forceName = generationInfo[1];
 		        			string forceSpecies = generationInfo[2];
 		        			string forceSex = generationInfo[3];
-		        			string forceZOC = generationInfo[4];
+		        			string forceFaction = generationInfo[4];
 		        			string forceLevel = generationInfo[5];
 		        			
 		        			int genLevel = 0;
@@ -925,56 +925,56 @@ public partial class BattlefieldScript : MonoBehaviour
 	    					}
 
 	    					// Generic units start with carrying off. The carry field sets items
-	    					// and chance here, and a true value switches carrying on.
-	    					bool willCarrySwitch = false;
-	    					string willCarryItems = ""; 
-	    					int willCarryChance = 0;
-	    					int itemSlot1 = 0;
-	    					int itemSlot2 = 0;
+	    					// and quality here, and a true value switches carrying on.
+	    					bool generateInv = false;
+	    					string generateInvMaterials = ""; 
+	    					int generateInvQuality = 0;
+	    					int baseCost = 0;
+	    					int costVariance = 0;
 	    					
 	    					if(generationInfo.Count > 6 && generationInfo[6].Length > 0)
 	    					{	 
 	    						if(Util.decapitalizeString(generationInfo[6]).Contains("true"))
 	    						{
-	    							willCarrySwitch = true;
-	    							// The carry field reads true|items|chance. ':' in the items
+	    							generateInv = true;
+	    							// The carry field reads true|items|quality. ':' in the items
 	    							// becomes '/'; for example, "true|a:b|10" gives items "a/b".
-	    							List<string> willCarryParams = Util.splitString(generationInfo[6], '|');
+	    							List<string> generateInvParams = Util.splitString(generationInfo[6], '|');
 	    							
-	    							if(willCarryParams.Count > 1)
+	    							if(generateInvParams.Count > 1)
 	    							{
-		    							willCarryItems = willCarryParams[1].Replace(":", "/");
+		    							generateInvMaterials = generateInvParams[1].Replace(":", "/");
 	    							}
-	    							if(willCarryParams.Count > 2)
+	    							if(generateInvParams.Count > 2)
 	    							{
-		       							intRng willCarryProbRng = new intRng(0, 0);
-		       							if(willCarryProbRng.Parse(willCarryParams[2]))
+		       							intRng invQualityRange = new intRng(0, 0);
+		       							if(invQualityRange.Parse(generateInvParams[2]))
 		       							{
-		       								willCarryChance = willCarryProbRng.ChooseFromRange();
+		       								generateInvQuality = invQualityRange.ChooseFromRange();
 		       							}
 	    							}
 	    						}
 	    						else
 	    						{
-	    							willCarrySwitch = false;
+	    							generateInv = false;
 	    						}
 	    					}
 	    					
 	    					if(generationInfo.Count > 7)
 	    					{
-	    						// Slots that are absent or fail to parse stay 0.
-	    						int.TryParse(generationInfo[7], out itemSlot1);
+	    						// Costs that are absent or fail to parse stay 0.
+	    						int.TryParse(generationInfo[7], out baseCost);
 	    					}
 	    					if(generationInfo.Count > 8)
 	    					{
-	    						int.TryParse(generationInfo[8], out itemSlot2);
+	    						int.TryParse(generationInfo[8], out costVariance);
 	    					}
 	    					
 	    					Logger.Log("   generating generic of class " + currForceClass + ", forceSpecies = " + forceSpecies + ", name " + forceName + ", level " + genLevel);
 		        			// The true passed here marks the generic path; the unique path passes
 		        			// false.
 		        			new_unit = generateUnitOfType(yCoord, xCoord, forPlayer, facing, currForceClass, forceName, forceSpecies, 
-		        			forceSex, forceZOC, forceInv, willCarrySwitch, willCarryItems, willCarryChance, tags, triggers, genLevel, spawnSmoke, true, itemSlot1, itemSlot2);
+		        			forceSex, forceFaction, forceInv, generateInv, generateInvMaterials, generateInvQuality, tags, triggers, genLevel, spawnSmoke, true, baseCost, costVariance);
 		        		}
 		        	}
 		        	else if(unitLoadID.Contains("Unique:"))
@@ -992,7 +992,7 @@ public partial class BattlefieldScript : MonoBehaviour
 		        			string forceName = generationInfo[1];
 		        			string forceSpecies = generationInfo[2];
 		        			string forceSex = generationInfo[3];
-		        			string forceZOC = generationInfo[4];
+		        			string forceFaction = generationInfo[4];
 		        			string forceLevel = generationInfo[5];
 		        			// Level 1 is used unless the level field parses as a range.
 		        			int uniqueLevel = 1;//you must explicitly overwrite this with custom values in the XML, or it won't really work for anything above level 1 (scaling never calibrated that way)
@@ -1011,48 +1011,48 @@ public partial class BattlefieldScript : MonoBehaviour
 		        			
 		        			// Unique units carry by default. Only a non-empty carry field without
 		        			// "true" switches carrying off.
-		        			bool willCarrySwitch = true; 
-	    					string willCarryItems = ""; 
-	    					int willCarryChance = 0;
-	    					int itemSlot1 = 0;
-	    					int itemSlot2 = 0;
+		        			bool generateInv = true; 
+	    					string generateInvMaterials = ""; 
+	    					int generateInvQuality = 0;
+	    					int baseCost = 0;
+	    					int costVariance = 0;
 	    					
 	    					if(generationInfo.Count > 6 && generationInfo[6].Length > 0)
 	    					{	 
 	    						if(Util.decapitalizeString(generationInfo[6]).Contains("true"))
 	    						{
-	    							List<string> willCarryParams = Util.splitString(generationInfo[6], '|');
-	    							if(willCarryParams.Count > 1)
+	    							List<string> generateInvParams = Util.splitString(generationInfo[6], '|');
+	    							if(generateInvParams.Count > 1)
 	    							{
-		    							willCarryItems = willCarryParams[1].Replace(":", "/");
+		    							generateInvMaterials = generateInvParams[1].Replace(":", "/");
 	    							}
-	    							if(willCarryParams.Count > 2)
+	    							if(generateInvParams.Count > 2)
 	    							{
-		    							intRng willCarryProbRng = new intRng(0, 0);
-		    							if(willCarryProbRng.Parse(willCarryParams[2]))
+		    							intRng invQualityRange = new intRng(0, 0);
+		    							if(invQualityRange.Parse(generateInvParams[2]))
 		    							{
-		    								willCarryChance = willCarryProbRng.ChooseFromRange();
+		    								generateInvQuality = invQualityRange.ChooseFromRange();
 		    							}
 	    							}
 	    						}
 	    						else
 	    						{
-	    							willCarrySwitch = false;
+	    							generateInv = false;
 	    						}
 	    					}
 	    					
 	    					if(generationInfo.Count > 7)
 	    					{
-	    						int.TryParse(generationInfo[7], out itemSlot1);
+	    						int.TryParse(generationInfo[7], out baseCost);
 	    					}
 	    					if(generationInfo.Count > 8)
 	    					{
-	    						int.TryParse(generationInfo[8], out itemSlot2);
+	    						int.TryParse(generationInfo[8], out costVariance);
 	    					}
 	    					
 	    					Logger.Log("   generating unique unit; forceClass = " + forceClass + ", forceSpecies = " + forceSpecies + ", forceName = " + forceName + ", level " + uniqueLevel);
 							new_unit = generateUnitOfType(yCoord, xCoord, forPlayer, facing, forceClass, forceName, forceSpecies, 
-	        			forceSex, forceZOC, forceInv, willCarrySwitch, willCarryItems, willCarryChance, tags, triggers, uniqueLevel, spawnSmoke, false, itemSlot1, itemSlot2);
+	        			forceSex, forceFaction, forceInv, generateInv, generateInvMaterials, generateInvQuality, tags, triggers, uniqueLevel, spawnSmoke, false, baseCost, costVariance);
 		        		}
 		        	}
 		        	else //this is not a task to generate manually from the XML file, look in planned rosters, then default to XML
