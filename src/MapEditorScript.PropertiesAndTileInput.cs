@@ -697,8 +697,8 @@ public partial class MapEditorScript : MonoBehaviour
                 result.spriteSet = loadID;
             } else if (loadID.Contains("Generate:") == true)
             {
-                // Fields are split on "/": class, level, faction, colour theme, animation, then
-                // optional level range, drop spec, uses left and weapon chance. Fewer than five
+                // Fields are split on "/": class, name, species, gender, faction, then
+                // optional level range, carry spec, salary multiplier and variance. Fewer than five
                 // fields throws.
                 List<string> infoSet = Util.splitString(loadID.Replace("Generate:", ""), '/');
                 string forceClass = Util.processText(infoSet[0], new DialogueInfo(), false, new List<LoadedCharacter>(), false);
@@ -716,7 +716,7 @@ public partial class MapEditorScript : MonoBehaviour
                 {
                     charLevelStr = infoSet[5];
                 }
-                // Inside the level field "|" stands for "/", since "/" is the field separator. The
+                // Inside the name field "|" stands for "/", since "/" is the field separator. The
                 // result always contains a "/".
                 forceName = forceName.Replace("|", "/");
                 if (forceName.Contains("/") == false)
@@ -734,7 +734,7 @@ public partial class MapEditorScript : MonoBehaviour
                 string generateInvMaterials = "";
                 int generateInvQuality = 0;
                 int salaryPercentageMultiplier = 0;
-                // Drop spec looks like "true|item|count"; ":" in the item name stands for "/".
+                // Carry spec looks like "true|materials|quality"; ":" in the materials stands for "/".
                 // generateInv is set only when the spec contains "true".
                 if (infoSet.Count > 6)
                 {

@@ -921,8 +921,8 @@ namespace PGP
 
             if (type == ProcGenEntityType.GenericUnit)
             {
-                // Expected format after "Generate:" is class/name/number/skills/stats, followed by
-                // optional level, gender flag, and x and y. Fewer than five fields throws on
+                // Expected format after "Generate:" is class/name/species/gender/faction, followed by
+                // optional level, carry field, and salary multiplier and variance. Fewer than five fields throws on
                 // indexing.
                 List<string> splitLoadID = Util.splitString(loadID.Replace("Generate:", ""), '/');
                 DialogueInfo di = new DialogueInfo();   //this is necessary because processText() uses the data from DialogueInfo for substitutions, which we will not be needing here.
@@ -961,8 +961,8 @@ namespace PGP
                 //optional arguments
                 if (splitLoadID.Count > 6)
                 {
-                    // The gender field is checked case-insensitively for "true". Its '|'-separated
-                    // parts then carry a portrait (with ':' standing for '/') and an invest-level
+                    // The carry field is checked case-insensitively for "true". Its '|'-separated
+                    // parts then carry the inventory materials (with ':' standing for '/') and a quality
                     // range. generateInv is set to true in that case.
                     if (Util.decapitalizeString(splitLoadID[6]).Contains("true"))
                     {
@@ -989,7 +989,7 @@ namespace PGP
                 int salaryPercentageMultiplier = 0;
                 if (splitLoadID.Count > 7)
                 {
-                    // If parsing fails, TryParse writes 0, so a malformed coordinate becomes 0.
+                    // If parsing fails, TryParse writes 0, so a malformed number becomes 0.
                     Int32.TryParse(splitLoadID[7], out salaryPercentageMultiplier);
                 }
                 int salaryVariance = 0;
@@ -1001,7 +1001,7 @@ namespace PGP
             }
             else if (type == ProcGenEntityType.UniqueUnit)
             {
-                // Unique format: class/name/number/accessories/element/level, with the same
+                // Unique format: class/name/species/gender/faction/level, with the same
                 // optional trailing fields. All six leading fields are required here.
                 List<string> splitLoadID = Util.splitString(loadID.Replace("Unique:", ""), '/');
                 string forceClass = null;
