@@ -1337,12 +1337,11 @@ public class DialogueMenuScript : MonoBehaviour
 		}
 
 
-		//remove the last queued movement with this portrait's name
+		//remove every queued movement with this portrait's name
 		for (int i = portraitMoves.Count - 1; i >= 0; i--)
 		{
 			if (portraitMoves[i].portraitName == portraitName) {
 				portraitMoves.RemoveAt(i);
-				break;
 			}
 		}
 	}

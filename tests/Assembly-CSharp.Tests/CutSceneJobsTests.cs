@@ -55,6 +55,23 @@ public class CutSceneJobsTests
         });
     }
 
+    // A portrait sent on two moves and removed while they still run: both moves go with it, and the
+    // frames after run without a script error.
+    [Fact]
+    public void RemovedPortraitTakesAllItsQueuedMovesWithIt()
+    {
+        const string talk = "<Level mapname=\"Talk\" maptype=\"Cut Scene\" nextbattle=\"\"><Narration>-DIA:a-</Narration>"
+            + "<Dialogue trigger=\"none\" convID=\"a\"><Branch num=\"0\">/Hello.<Action>AddPortrait/Mira</Action><Action>MovePortrait/Mira,4,0,300</Action>"
+            + "<Action>MovePortrait/Mira,8,0,300</Action><Action>RemovePortrait/Mira</Action><Reply>Done./NextScene</Reply></Branch></Dialogue></Level>";
+        CampaignTestRun.Run(new Dictionary<string, string> { { "Maps/Introduction", CampaignTestRun.Intro("Talk") }, { "Maps/Talk", talk } }, cut =>
+        {
+            cut = CampaignTestRun.NextScene(cut);        // Introduction -> Talk, which opens "a"
+            Frames(150);
+            Assert.Null(cut.dialogueMenuScript.getPortrait("Mira"));
+            Assert.Empty(Host.Errors);
+        });
+    }
+
     // The other reply skips the condition's script: no next scene is named, so the scene's end
     // goes back to the title screen.
     [Fact]
