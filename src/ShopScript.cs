@@ -92,13 +92,13 @@ public class ShopScript : MonoBehaviour
 
     public void passData(GameObject controllerInstance)
     {
-        // The controller is static and set only once, so later scenes' calls keep the first
-        // controller and its action bridge.
+        // The controller is static and set only once, so later calls keep the first controller;
+        // each instance still takes its action bridge from it.
         if(controller == null) //we don't want to erase its data by accident
         {
             controller = controllerInstance;
-            actionBridge = controller.GetComponent<IActionBridge>();
         }
+        actionBridge = controller.GetComponent<IActionBridge>();
     }
 
     public void setupShopScene()
