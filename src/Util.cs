@@ -751,9 +751,6 @@ public static partial class Util{
         foreach(KeyValuePair<int,List<int>> pair in rosters){
             if(isCharInRoster(pair.Key, uniqueID)){
                 rostersContainingUnit.Add(pair.Key);
-                // Stops at the first roster that matches, so the result holds at most one roster
-                // ID even if the unit is in several.
-                break;
             }
         }
 

@@ -76,6 +76,20 @@ public class UtilTests
         Assert.Equal(lists, saved.stringListListListString(saved.listListStringToStringList(lists)));
     }
 
+    // A unit deployed in roster 0 and kept in the stronghold's roster 1 is found in both (the
+    // rosters whose mates react to its death).
+    [Fact]
+    public void AUnitInTwoRostersIsFoundInBoth()
+    {
+        Dictionary<int, List<int>> before = Util.rosters;
+        try
+        {
+            Util.setRosters(new Dictionary<int, List<int>> { { 0, new List<int> { 5, 7 } }, { 1, new List<int> { 7, 9 } }, { 2, new List<int> { 9 } } });
+            Assert.Equal(new List<int> { 0, 1 }, Util.findRostersContaining(7));
+        }
+        finally { Util.rosters = before; }
+    }
+
     // ---- seeds: a seed set before generating gives the same result again ----
 
     [Fact]
