@@ -1991,7 +1991,7 @@ public class Nighttime : MonoBehaviour
             //confirm that at least one unit has a valid approach, or else skip this block
             bool proceed = true;
             // When only the partner has an approach of this type, the partner opens instead. The
-            // swapped units are copies made by Util.cloneUnit.
+            // units themselves are swapped, so what the talk records goes to them.
             if (!unitData.hasDialogueOfType(approachType))
             {
                 if (!unit2Data.hasDialogueOfType(approachType))
@@ -2001,9 +2001,9 @@ public class Nighttime : MonoBehaviour
                 else
                 {
                     //swap so that unit2data goes first, unitdata second
-                    LoadedCharacter unitDataCopy = Util.cloneUnit(unitData);
-                    unitData = Util.cloneUnit(unit2Data);
-                    unit2Data = unitDataCopy;
+                    LoadedCharacter firstUnit = unitData;
+                    unitData = unit2Data;
+                    unit2Data = firstUnit;
                 }
             }
 

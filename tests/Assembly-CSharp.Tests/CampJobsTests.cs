@@ -105,6 +105,24 @@ public class CampJobsTests
         });
     }
 
+    // Ann talks with Bo, but only Bo has an approach, so Bo opens: the Greeting is recorded for
+    // the two units of the army themselves.
+    [Fact]
+    public void TalkOpenedByThePartnerRecordsTheGreetingForBoth()
+    {
+        Dictionary<string, string> files = AnnAndBo("Talk", Practice("8"));
+        files["PremadeUnits"] = files["PremadeUnits"].Replace("\"Practice\"", "\"Practice\" approachLine=\"[-NAME- walks up to -CHAR2-.]\" greetingLines=\"Hello, -CHAR2-. I am -NAME-.\"");
+        Run(files, cut =>
+        {
+            cut = NextScene(cut);
+            Assert.Equal("[Bo walks up to Ann.]", cut.dialogueMenuScript.text.text);
+            LoadedCharacter ann = Unit(cut, "Ann"), bo = Unit(cut, "Bo");
+            Assert.Equal(new List<string> { "Greeting" }, bo.getDialogueHadWith(ann.uniqueID));
+            Assert.Equal(new List<string> { "Greeting" }, ann.getDialogueHadWith(bo.uniqueID));
+            Assert.Empty(Host.Errors);
+        });
+    }
+
     // The activities' texts that the night shows, one per activity, until it ends (the meal's and
     // the mess's left out).
     static List<string> RunNight(CutSceneScript cut)
