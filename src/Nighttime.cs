@@ -867,8 +867,8 @@ public class Nighttime : MonoBehaviour
                                 }
                             }
 
-                            //finish up updating hunger level
-                            if (activityPos == (activityList.Count - 1) && curr.activity != "Hungry"){ updateFoodLevels(ignoreHunger); }
+                            //finish up updating hunger level; a loadConv Dialogue does it when its conversation starts
+                            if (activityPos == (activityList.Count - 1) && curr.activity != "Hungry" && curr.activity != "Dialogue"){ updateFoodLevels(ignoreHunger); }
 
                             //end
                             activityText.text = displayString;

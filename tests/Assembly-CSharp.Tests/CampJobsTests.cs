@@ -153,6 +153,23 @@ public class CampJobsTests
         });
     }
 
+    // Ann's cleaning, the night's last activity, runs on into a conversation (loadConv) on the
+    // next click: the night's meal is eaten once, leaving 3 of the 8 she brought.
+    [Fact]
+    public void ANightEndingInALoadedConversationEatsOneMeal()
+    {
+        string camp = CampScene("").Replace("</Level>", "<Dialogue trigger=\"none\" convID=\"chat\"><Branch num=\"0\">/Well done.<Reply>Thanks./NewBranch/1</Reply></Branch><Branch num=\"1\">/Rest now.</Branch></Dialogue></Level>");
+        Run(new Dictionary<string, string> { { "Maps/Camp", camp }, { "PremadeUnits", Units.Replace("Practice", "Clean") },
+            { "CampActivities", "<CampActivities><Clean><N id=\"c1\" type=\"Clean\" txt=\"-NAME- cleans.\" n=\"1\" food=\"8\" loadConv=\"chat\"/></Clean></CampActivities>" } }, cut =>
+        {
+            cut = NextScene(cut);
+            cut.campActivitiesScript.executeNextActivity();     // the next click starts the conversation
+            Assert.True(cut.campActivitiesScript.dialogueActive);
+            Assert.Equal(3, Util.food);
+            Assert.Empty(Host.Errors);
+        });
+    }
+
     // Market: the conversation gives 20 aura and opens the shop, which sells Rope for 5 and Tent for
     // 50 (Items).
     const string Market = "<Level mapname=\"Market\" maptype=\"Cut Scene\" nextbattle=\"Day 2\"><Narration>-DIA:shop-|Bye.</Narration>"
