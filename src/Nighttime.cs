@@ -2041,7 +2041,7 @@ public class Nighttime : MonoBehaviour
                     else { Logger.Log("   rolled below chanceOfNoDialogue, but these characters have no valid Talk narration--having them Talk normally"); }
 
                 }
-                else if (chosenDialogue == null)
+                if (hasNarrResult && chosenDialogue == null)
                 {
                     result = null;
                     hasNarrResult = false;
