@@ -867,8 +867,8 @@ public class Nighttime : MonoBehaviour
                                 }
                             }
 
-                            //finish up updating hunger level
-                            if (activityPos == (activityList.Count - 1) && curr.activity != "Hungry"){ updateFoodLevels(ignoreHunger); }
+                            //finish up updating hunger level; a loadConv Dialogue does it when its conversation starts
+                            if (activityPos == (activityList.Count - 1) && curr.activity != "Hungry" && curr.activity != "Dialogue"){ updateFoodLevels(ignoreHunger); }
 
                             //end
                             activityText.text = displayString;
@@ -1991,7 +1991,7 @@ public class Nighttime : MonoBehaviour
             //confirm that at least one unit has a valid approach, or else skip this block
             bool proceed = true;
             // When only the partner has an approach of this type, the partner opens instead. The
-            // swapped units are copies made by Util.cloneUnit.
+            // units themselves are swapped, so what the talk records goes to them.
             if (!unitData.hasDialogueOfType(approachType))
             {
                 if (!unit2Data.hasDialogueOfType(approachType))
@@ -2001,9 +2001,9 @@ public class Nighttime : MonoBehaviour
                 else
                 {
                     //swap so that unit2data goes first, unitdata second
-                    LoadedCharacter unitDataCopy = Util.cloneUnit(unitData);
-                    unitData = Util.cloneUnit(unit2Data);
-                    unit2Data = unitDataCopy;
+                    LoadedCharacter firstUnit = unitData;
+                    unitData = unit2Data;
+                    unit2Data = firstUnit;
                 }
             }
 
@@ -2041,7 +2041,7 @@ public class Nighttime : MonoBehaviour
                     else { Logger.Log("   rolled below chanceOfNoDialogue, but these characters have no valid Talk narration--having them Talk normally"); }
 
                 }
-                else if (chosenDialogue == null)
+                if (hasNarrResult && chosenDialogue == null)
                 {
                     result = null;
                     hasNarrResult = false;

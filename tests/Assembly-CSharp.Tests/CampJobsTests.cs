@@ -105,6 +105,24 @@ public class CampJobsTests
         });
     }
 
+    // Ann talks with Bo, but only Bo has an approach, so Bo opens: the Greeting is recorded for
+    // the two units of the army themselves.
+    [Fact]
+    public void TalkOpenedByThePartnerRecordsTheGreetingForBoth()
+    {
+        Dictionary<string, string> files = AnnAndBo("Talk", Practice("8"));
+        files["PremadeUnits"] = files["PremadeUnits"].Replace("\"Practice\"", "\"Practice\" approachLine=\"[-NAME- walks up to -CHAR2-.]\" greetingLines=\"Hello, -CHAR2-. I am -NAME-.\"");
+        Run(files, cut =>
+        {
+            cut = NextScene(cut);
+            Assert.Equal("[Bo walks up to Ann.]", cut.dialogueMenuScript.text.text);
+            LoadedCharacter ann = Unit(cut, "Ann"), bo = Unit(cut, "Bo");
+            Assert.Equal(new List<string> { "Greeting" }, bo.getDialogueHadWith(ann.uniqueID));
+            Assert.Equal(new List<string> { "Greeting" }, ann.getDialogueHadWith(bo.uniqueID));
+            Assert.Empty(Host.Errors);
+        });
+    }
+
     // The activities' texts that the night shows, one per activity, until it ends (the meal's and
     // the mess's left out).
     static List<string> RunNight(CutSceneScript cut)
@@ -131,6 +149,23 @@ public class CampJobsTests
             for (int i = 0; i < 5 && !Logger.consoleLog.Contains("running endCampActivities() in CutSceneScript"); i++) night.executeNextActivity();
             Assert.Equal(0, Util.food);
             Assert.Contains(Logger.consoleLog, l => l.Contains("out of 3: Hungry"));
+            Assert.Empty(Host.Errors);
+        });
+    }
+
+    // Ann's cleaning, the night's last activity, runs on into a conversation (loadConv) on the
+    // next click: the night's meal is eaten once, leaving 3 of the 8 she brought.
+    [Fact]
+    public void ANightEndingInALoadedConversationEatsOneMeal()
+    {
+        string camp = CampScene("").Replace("</Level>", "<Dialogue trigger=\"none\" convID=\"chat\"><Branch num=\"0\">/Well done.<Reply>Thanks./NewBranch/1</Reply></Branch><Branch num=\"1\">/Rest now.</Branch></Dialogue></Level>");
+        Run(new Dictionary<string, string> { { "Maps/Camp", camp }, { "PremadeUnits", Units.Replace("Practice", "Clean") },
+            { "CampActivities", "<CampActivities><Clean><N id=\"c1\" type=\"Clean\" txt=\"-NAME- cleans.\" n=\"1\" food=\"8\" loadConv=\"chat\"/></Clean></CampActivities>" } }, cut =>
+        {
+            cut = NextScene(cut);
+            cut.campActivitiesScript.executeNextActivity();     // the next click starts the conversation
+            Assert.True(cut.campActivitiesScript.dialogueActive);
+            Assert.Equal(3, Util.food);
             Assert.Empty(Host.Errors);
         });
     }
