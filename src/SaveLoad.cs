@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 public static class SaveLoad
@@ -221,6 +222,7 @@ public static class SaveLoad
         string filePath = Util.getAppDataPath()+"/savedGame"+addPrefix+saveSlotNum+".telepath";
 		if (File.Exists(filePath)) {
 			BinaryFormatter bf = new BinaryFormatter();
+			bf.Binder = new SavedTypesBinder();
 			FileStream file = File.Open(filePath, FileMode.Open);
 			returnSavedGame = (SavedGame)bf.Deserialize(file);
 			file.Close();
@@ -270,6 +272,7 @@ public static class SaveLoad
 		GameSettings gameSettingsInstance = new GameSettings();
 		if (File.Exists(Util.getAppDataPath()+"/GameSettings.telepath")) {
 			BinaryFormatter bf = new BinaryFormatter();
+			bf.Binder = new SavedTypesBinder();
 			FileStream file = File.Open(Util.getAppDataPath()+"/GameSettings.telepath", FileMode.Open);
 			gameSettingsInstance = (GameSettings)bf.Deserialize(file);
 			file.Close();
@@ -337,6 +340,7 @@ public static class SaveLoad
 		TestSettings testSettingsInstance = new TestSettings();
 		if (File.Exists(Util.getAppDataPath()+"/TestSettings ("+campaignName+").telepath")) {
 			BinaryFormatter bf = new BinaryFormatter();
+			bf.Binder = new SavedTypesBinder();
 			FileStream file = File.Open(Util.getAppDataPath()+"/TestSettings ("+campaignName+").telepath", FileMode.Open);
 			testSettingsInstance = (TestSettings)bf.Deserialize(file);
 			file.Close();
@@ -347,5 +351,20 @@ public static class SaveLoad
 		return testSettingsInstance;
 	}
 	
+	// The files read above hold only these types (a SavedGame, GameSettings or TestSettings, with their
+	// lists); any other type named in a file is refused before an object of it is made.
+	private sealed class SavedTypesBinder : SerializationBinder
+	{
+		private static readonly List<System.Type> savedTypes = new List<System.Type> { typeof(SavedGame), typeof(SavedCharacter), typeof(GameSettings), typeof(TestSettings),
+			typeof(List<SavedCharacter>), typeof(List<string>), typeof(List<int>) };
+		
+		public override System.Type BindToType(string assemblyName, string typeName)
+		{
+			System.Type savedType = System.Type.GetType(typeName+", "+assemblyName);
+			if (!savedTypes.Contains(savedType))
+			{ throw new SerializationException("refused type "+typeName+" in a save file"); }
+			return savedType;
+		}
+	}
 	
 }

@@ -143,6 +143,21 @@ public class TitleScreenJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // A save file from elsewhere (shared online) that holds a type no save holds: the load refuses
+    // the type as it reads its name, before an object of it is made.
+    [Fact]
+    public void ASaveFileHoldingAnotherTypeIsRefusedBeforeItIsMade()
+    {
+        Start();
+        using (FileStream file = File.Create(Util.getAppDataPath() + "/savedGame5.telepath"))
+        {
+            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file,
+                new System.Collections.Generic.Dictionary<string, string> { { "campaign", "Telepath Tourney" } });
+        }
+        var refused = Assert.Throws<System.Runtime.Serialization.SerializationException>(() => SaveLoad.loadGame(5));
+        Assert.Contains("System.Collections.Generic.Dictionary", refused.Message);
+    }
+
     // The options screen changes audio, speeds, grid, combat zoom, display size, windowed mode
     // and quality; its close keeps them in the settings, which the next start finds.
     [Fact]
