@@ -594,9 +594,8 @@ public class SavedGame
     public void addCommonInventory(int forRoster, List<Item> commonInventory)
     {
         Logger.Log("running addCommonInventory() " + forRoster + " in SaveLoad; contains " + commonInventory.Count + " items");
-        // Round-trips all inventories through the string form, so this inventory is reserialized
-        // with the full item format, while the others pass through the read path and lose the
-        // fields it does not restore.
+        // Round-trips all inventories through the string form, so the others are read back and
+        // written again with this one.
         Dictionary<int, List<Item>> deserializedInventories = deserializeCommonInventories();
         if (deserializedInventories.ContainsKey(forRoster))
         {
@@ -793,15 +792,27 @@ public class SavedGame
                         newItem.grantsExperience = Int32.Parse(itemAttributes[16]);
                         newItem.expScaledAgainstLevel = Int32.Parse(itemAttributes[17]);
                         // Entries with only 18 fields keep the Item defaults for personalItem and
-                        // sellable; fields from index 20 onward (generatedFrom, loadID,
-                        // removedStatus, altersEquipment, bookContents) are written by
-                        // itemListToString but never read here.
+                        // sellable, and entries with fewer than 25 keep them for generatedFrom,
+                        // loadID, removedStatus, altersEquipment and bookContents.
                         if (itemAttributes.Count > 18)
                         {
                             newItem.personalItem = Util.stringToBool(itemAttributes[18]);
                             // When index 18 exists, index 19 is read as well, so an entry with
                             // exactly 19 fields throws here.
                             newItem.sellable = Util.stringToBool(itemAttributes[19], defaultToValue: true);
+                        }
+                        if (itemAttributes.Count > 24)
+                        {
+                            newItem.generatedFrom = itemAttributes[20];
+                            newItem.loadID = itemAttributes[21];
+                            newItem.removedStatus = itemAttributes[22];
+                            newItem.altersEquipment = itemAttributes[23];
+                            // Every field from index 24 on is a page; the single empty field written
+                            // for an item with no pages reads back as no pages.
+                            if (itemAttributes.Count > 25 || itemAttributes[24].Length > 0)
+                            {
+                                newItem.bookContents = itemAttributes.GetRange(24, itemAttributes.Count - 24);
+                            }
                         }
                         commonInventory.Add(newItem);
                     }

@@ -53,6 +53,30 @@ public class UtilTests
         Assert.Empty(back[1].statModifiers);
     }
 
+    // An item's later fields, as the battle and cut scene read the common inventories of a loaded save.
+    [Fact]
+    public void ASavedCommonInventoryKeepsItsItemsLaterFieldsAndBookPages()
+    {
+        Item book = new Item();
+        book.itemName = "Fire Tome";
+        book.generatedFrom = "Tome";
+        book.loadID = "FireTome";
+        book.removedStatus = "Frozen/Wet";
+        book.altersEquipment = "Main Hand/value/+5";
+        book.bookContents = new List<string> { "page one", "page two" };
+
+        SavedGame saved = new SavedGame();
+        saved.saveCommonInventories(new Dictionary<int, List<Item>> { { 0, new List<Item> { book, new Item { itemName = "Bread" } } } });
+        List<Item> back = saved.deserializeCommonInventories()[0];
+
+        Assert.Equal("Tome", back[0].generatedFrom);
+        Assert.Equal("FireTome", back[0].loadID);
+        Assert.Equal("Frozen/Wet", back[0].removedStatus);
+        Assert.Equal("Main Hand/value/+5", back[0].altersEquipment);
+        Assert.Equal(new List<string> { "page one", "page two" }, back[0].bookContents);
+        Assert.Empty(back[1].bookContents);
+    }
+
     [Fact]
     public void SavedAlliesAndListsOfListsReadBackAsWritten()
     {
