@@ -1137,8 +1137,13 @@ public class SavedGame
             {
                 string[] stringIntPair = str.Split('|');
                 string key = stringIntPair[0];
-                // An entry with no '|' makes this index throw; a repeated key makes Add throw.
-                List<string> value = Util.splitString(stringIntPair[1], ',');
+                // An entry with no '|' makes this index throw; a repeated key makes Add throw. The
+                // empty value written for an empty list reads back as an empty list.
+                List<string> value = new List<string>();
+                if (stringIntPair[1].Length > 0)
+                {
+                    value = Util.splitString(stringIntPair[1], ',');
+                }
                 dictionary.Add(key, value);
             }
         }

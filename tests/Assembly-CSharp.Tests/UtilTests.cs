@@ -77,6 +77,19 @@ public class UtilTests
         Assert.Empty(back[1].bookContents);
     }
 
+    // A script's custom list that is empty when the game is saved (SetList/Met with no entries) is
+    // read back empty by the load, as SaveLoad.saveGame and loadGame convert ActionRunner.customLists.
+    [Fact]
+    public void ASavedEmptyCustomListReadsBackEmpty()
+    {
+        SavedGame saved = new SavedGame();
+        Dictionary<string, List<string>> lists = new Dictionary<string, List<string>> { { "Met", new List<string>() }, { "Faces", new List<string> { "Wink", "Mean" } } };
+        Dictionary<string, List<string>> back = saved.stringListToStringStringListDictionary(saved.stringStringListDictionaryToStringList(lists));
+
+        Assert.Empty(back["Met"]);
+        Assert.Equal(new List<string> { "Wink", "Mean" }, back["Faces"]);
+    }
+
     [Fact]
     public void SavedAlliesAndListsOfListsReadBackAsWritten()
     {
