@@ -385,6 +385,8 @@ public static partial class Util {
         clonedItem.grantsExperience = itemToBeCloned.grantsExperience;
         clonedItem.expScaledAgainstLevel = itemToBeCloned.expScaledAgainstLevel;
         clonedItem.generatedFrom = itemToBeCloned.generatedFrom;
+        clonedItem.altersEquipment = itemToBeCloned.altersEquipment;
+        clonedItem.bookContents = cloneStringList(itemToBeCloned.bookContents);
         if (giveNewID) {
             clonedItem.itemID = UniqueID.nextItemID();
         }

@@ -75,6 +75,10 @@ public class UtilTests
         Assert.Equal("Main Hand/value/+5", back[0].altersEquipment);
         Assert.Equal(new List<string> { "page one", "page two" }, back[0].bookContents);
         Assert.Empty(back[1].bookContents);
+        // The cut scene takes the loaded reserve as clones of its items.
+        Item carried = Util.cloneListOfItems(back)[0];
+        Assert.Equal("Main Hand/value/+5", carried.altersEquipment);
+        Assert.Equal(new List<string> { "page one", "page two" }, carried.bookContents);
     }
 
     // A script's custom list that is empty when the game is saved (SetList/Met with no entries) is
