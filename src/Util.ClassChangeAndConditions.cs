@@ -531,9 +531,8 @@ public static partial class Util
 				condition.stringData = new List<string>();
 				if (parts.Length > 1)
 				{
-					// parts[1] has already been split on commas, so this list holds at most one
-					// entry; any later skills are in parts[2] and beyond and are not read.
-					condition.stringData = splitString(parts[1], ',');
+					// The skills were written joined with commas, so they are parts[1] and beyond.
+					condition.stringData = new List<string>(parts[1..]);
 				}
 			}
 			else if (condition.name == "Use Items")

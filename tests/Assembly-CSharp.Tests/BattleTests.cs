@@ -277,6 +277,24 @@ public class BattleTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // The level excepts two skills from the bar (<Condition>Bar Skills,Guard,Strike</Condition>):
+    // Strike, the second, is still used by the Skill 1 key.
+    [Fact]
+    public void EachSkillExceptedFromBarredSkillsCanStillBeUsed()
+    {
+        StartLevel("<Level mapname=\"Tiny Battle\" maptype=\"Battle\" nextbattle=\"After\">" + Armies
+            + "<Tileset>g,app:/Tiles/Grass</Tileset><Row>g.a,g.a,g.a,g.a</Row><RowElev>0,0,0,0</RowElev>"
+            + "<Condition>Bar Skills,Guard,Strike</Condition><Unit>0,0,Hero,0,0,Right,None</Unit><Unit>0,1,Brute,0,1,Left,None</Unit></Level>");
+        field.overTile(4);
+        Click(0, 0);
+        Host.QueueButton("Skill 1");
+        Frames(5);
+        Click(0, 1);
+        Frames(600);
+        Assert.Equal(8, At(0, 1).stats["Damage"]);
+        Assert.Empty(Host.Errors);
+    }
+
     // A level's script lists army 0's units whose Class is Squire (UnitsToList, "Class:false:Squire").
     [Fact]
     public void AScriptListsTheUnitsWhoseClassMatches()
