@@ -222,23 +222,24 @@ public class TileMoverScript : MonoBehaviour {
 
     private bool trapWarning = false;
     /// <summary>
-    /// Only the tile's own facingSeq and movesSeq are changed, not moveData.facingSeq. The loop
-    /// reads movesSeq[i], so movesSeq must be at least as long as facingSeq.
+    /// Recomputes moveData.facingSeq, which the move uses, from moveData.movesSeq for the new
+    /// rotation; a path not yet found is computed with it.
     /// </summary>
     public void adjustFacingSequence(int _rotatedTo)
     {
         rotatedTo = _rotatedTo;
+        movesSeqGen.rotatedTo = _rotatedTo;
         if (foundMovesSeq)
         {
             Logger.Log("adjusting facing sequence in TileMoverScript at " + this.coordY + " , " + this.coordX);
             List<string> adjustedFacingSeq = new List<string>();
-            for (int i = 0; i < this.facingSeq.Count; i++)
+            for (int i = 0; i < moveData.facingSeq.Count; i++)
             {
-                string adjustedFacing = getAdjustedFacing(this.movesSeq[i]);
+                string adjustedFacing = getAdjustedFacing(moveData.movesSeq[i]);
                 adjustedFacingSeq.Add(adjustedFacing);
 
             }
-            this.facingSeq = Util.cloneStringList(adjustedFacingSeq);
+            moveData.facingSeq = Util.cloneStringList(adjustedFacingSeq);
         }
     }
 

@@ -86,6 +86,27 @@ public class BattleTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // The board turned (BattlefieldScript.adjustFacingSequences, which the camera's rotation calls)
+    // turns the facings that a move ends in: of a path the keys' selector showed before, and of one
+    // hovered after.
+    [Fact]
+    public void AMoveAfterTheBoardTurnsFacesTheTurnedWay()
+    {
+        StartBattle(8, "0,0,Hero,0,0,Right,None", "0,1,Brute,0,4,Left,None", "0,0,Page,0,7,Left,None");
+        Click(0, 0);
+        field.moveSelector(0, 3);           // the selector onto her move tile shows its path
+        field.adjustFacingSequences(180);
+        field.selectCurrSpace();
+        Frames(200);
+        Assert.Equal("Left", At(0, 3).facing);      // Right, seen from the other side
+        Click(0, 7);
+        field.adjustFacingSequences(90);
+        Click(0, 5);
+        Frames(200);
+        Assert.Equal("Down", At(0, 5).facing);      // Left, turned a quarter
+        Assert.Empty(Host.Errors);
+    }
+
     [Fact]
     public void AStrikeInTheBackDealsHalfAgainAsMuch()
     {
