@@ -102,6 +102,7 @@ namespace PGP
     [System.Serializable]
     public struct MapSize
     {
+        [System.Xml.Serialization.XmlType("MapSizeType")]
         public enum Type { HardValue, RangeValue }
         public Type type;
         // if you set HardValue, X and Y will be used.
@@ -244,6 +245,7 @@ namespace PGP
         /// Number of player deployable units.
         /// Need to specify the number of units to deploy on map.
         /// </summary>
+        [System.Xml.Serialization.XmlType("NumberOfPlayerDeployableUnitsType")]
         public enum Type { HardValue, RangeValue }
         public Type type;
         public int baseValue;
@@ -275,6 +277,7 @@ namespace PGP
     [System.Serializable]
     public struct NumberOfEnemies
     {
+        [System.Xml.Serialization.XmlType("NumberOfEnemiesType")]
         public enum Type { HardRange, PlayerBasedRange }
         public Type type;
 
@@ -340,6 +343,7 @@ namespace PGP
             StoneGolem,
             Swordsman
         };
+        [System.Xml.Serialization.XmlType("ValidEnemyClassesType")]
         public enum Type { IncludeOnly, ExemptOnly }
         public Type type;
 
@@ -407,6 +411,7 @@ namespace PGP
         {
             Human, Lissit, Shadowling, Spriggat, Spirit, Golem
         };
+        [System.Xml.Serialization.XmlType("ValidEnemySpeciesType")]
         public enum Type { IncludeOnly, ExemptOnly }
         public Type type;
 
@@ -469,6 +474,7 @@ namespace PGP
     [System.Serializable]
     public struct ValidEnemyLevelRange
     {
+        [System.Xml.Serialization.XmlType("ValidEnemyLevelRangeType")]
         public enum Type { HardRange }
         public Type type;
 
@@ -523,6 +529,7 @@ namespace PGP
         {
             Test1, Test2, Test3
         };
+        [System.Xml.Serialization.XmlType("ValidDestructibleObjectsType")]
         public enum Type { IncludeOnly, ExemptOnly }
         public Type type;
 

@@ -412,6 +412,27 @@ public class BattleTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // A battle template of "Battle Templates" (ProcGenPlus: PGPTemplateGenerator.Load, rollTemplate)
+    // rolls what it sets: four player units.
+    [Fact]
+    public void ABattleTemplateRollsWhatItSets()
+    {
+        Player.Setup(Player.FindResources(), root);
+        string templates = Util.getCustomContentPath("Battle Templates/");
+        Directory.CreateDirectory(templates);
+        File.WriteAllText(templates + "Ambush.xml", "<PGPTemplate><mapParameters><validMusicTitles/><validObjectives/>"
+            + "<validTerrainTypes/><validHazardTypes/></mapParameters>"
+            + "<numberOfPlayerDeployableUnits><type>HardValue</type><baseValue>4</baseValue></numberOfPlayerDeployableUnits>"
+            + "</PGPTemplate>");
+        PGP.PGPTemplateGenerator generator = new GameObject("Templates", typeof(PGP.PGPTemplateGenerator)).GetComponent<PGP.PGPTemplateGenerator>();
+        generator.loadFileName = "Ambush";
+        generator.Load();
+        Util.setSeed(7);
+        generator.rollTemplate();
+        Assert.Equal(4, generator.template.numberOfPlayerDeployableUnits.finalValue);
+        Assert.Empty(Host.Errors);
+    }
+
     // A hand-made battle after a generated one is built from its own map.
     [Fact]
     public void AHandMadeBattleAfterAGeneratedOneStarts()
