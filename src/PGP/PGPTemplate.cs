@@ -283,11 +283,11 @@ namespace PGP
 
         public int finalValue;
         /// <summary>
-        /// These two ranges are private, so XmlSerializer never fills them from a template file and
-        /// they keep their default values.
+        /// HardRange rolls hardRange; PlayerBasedRange rolls playerBasedRange around the player's
+        /// unit count. Both are read from the template file.
         /// </summary>
-        Range hardRange;
-        DeviatedRange playerBasedRange;
+        public Range hardRange;
+        public DeviatedRange playerBasedRange;
 
         public void setRange(int numDeployedPlayerUnits)
         {

@@ -413,7 +413,7 @@ public class BattleTests : IDisposable
     }
 
     // A battle template of "Battle Templates" (ProcGenPlus: PGPTemplateGenerator.Load, rollTemplate)
-    // rolls what it sets: four player units.
+    // rolls what it sets: four player units, and one to two enemies more than that.
     [Fact]
     public void ABattleTemplateRollsWhatItSets()
     {
@@ -423,6 +423,7 @@ public class BattleTests : IDisposable
         File.WriteAllText(templates + "Ambush.xml", "<PGPTemplate><mapParameters><validMusicTitles/><validObjectives/>"
             + "<validTerrainTypes/><validHazardTypes/></mapParameters>"
             + "<numberOfPlayerDeployableUnits><type>HardValue</type><baseValue>4</baseValue></numberOfPlayerDeployableUnits>"
+            + "<numberOfEnemies><type>PlayerBasedRange</type><playerBasedRange><minimumMod>1</minimumMod><maximumMod>3</maximumMod></playerBasedRange></numberOfEnemies>"
             + "</PGPTemplate>");
         PGP.PGPTemplateGenerator generator = new GameObject("Templates", typeof(PGP.PGPTemplateGenerator)).GetComponent<PGP.PGPTemplateGenerator>();
         generator.loadFileName = "Ambush";
@@ -430,6 +431,7 @@ public class BattleTests : IDisposable
         Util.setSeed(7);
         generator.rollTemplate();
         Assert.Equal(4, generator.template.numberOfPlayerDeployableUnits.finalValue);
+        Assert.InRange(generator.template.numberOfEnemies.finalValue, 5, 6);
         Assert.Empty(Host.Errors);
     }
 
