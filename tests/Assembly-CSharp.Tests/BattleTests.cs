@@ -86,6 +86,27 @@ public class BattleTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // The board turned (BattlefieldScript.adjustFacingSequences, which the camera's rotation calls)
+    // turns the facings that a move ends in: of a path the keys' selector showed before, and of one
+    // hovered after.
+    [Fact]
+    public void AMoveAfterTheBoardTurnsFacesTheTurnedWay()
+    {
+        StartBattle(8, "0,0,Hero,0,0,Right,None", "0,1,Brute,0,4,Left,None", "0,0,Page,0,7,Left,None");
+        Click(0, 0);
+        field.moveSelector(0, 3);           // the selector onto her move tile shows its path
+        field.adjustFacingSequences(180);
+        field.selectCurrSpace();
+        Frames(200);
+        Assert.Equal("Left", At(0, 3).facing);      // Right, seen from the other side
+        Click(0, 7);
+        field.adjustFacingSequences(90);
+        Click(0, 5);
+        Frames(200);
+        Assert.Equal("Down", At(0, 5).facing);      // Left, turned a quarter
+        Assert.Empty(Host.Errors);
+    }
+
     [Fact]
     public void AStrikeInTheBackDealsHalfAgainAsMuch()
     {
@@ -277,6 +298,24 @@ public class BattleTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // The level excepts two skills from the bar (<Condition>Bar Skills,Guard,Strike</Condition>):
+    // Strike, the second, is still used by the Skill 1 key.
+    [Fact]
+    public void EachSkillExceptedFromBarredSkillsCanStillBeUsed()
+    {
+        StartLevel("<Level mapname=\"Tiny Battle\" maptype=\"Battle\" nextbattle=\"After\">" + Armies
+            + "<Tileset>g,app:/Tiles/Grass</Tileset><Row>g.a,g.a,g.a,g.a</Row><RowElev>0,0,0,0</RowElev>"
+            + "<Condition>Bar Skills,Guard,Strike</Condition><Unit>0,0,Hero,0,0,Right,None</Unit><Unit>0,1,Brute,0,1,Left,None</Unit></Level>");
+        field.overTile(4);
+        Click(0, 0);
+        Host.QueueButton("Skill 1");
+        Frames(5);
+        Click(0, 1);
+        Frames(600);
+        Assert.Equal(8, At(0, 1).stats["Damage"]);
+        Assert.Empty(Host.Errors);
+    }
+
     // A level's script lists army 0's units whose Class is Squire (UnitsToList, "Class:false:Squire").
     [Fact]
     public void AScriptListsTheUnitsWhoseClassMatches()
@@ -370,6 +409,29 @@ public class BattleTests : IDisposable
         controller.finishDeployment(true);
         Frames(30);
         Assert.Equal(1, field.getAllUnits().Find(u => u.getName() == "Ada Hale").unitArmy);
+        Assert.Empty(Host.Errors);
+    }
+
+    // A battle template of "Battle Templates" (ProcGenPlus: PGPTemplateGenerator.Load, rollTemplate)
+    // rolls what it sets: four player units, and one to two enemies more than that.
+    [Fact]
+    public void ABattleTemplateRollsWhatItSets()
+    {
+        Player.Setup(Player.FindResources(), root);
+        string templates = Util.getCustomContentPath("Battle Templates/");
+        Directory.CreateDirectory(templates);
+        File.WriteAllText(templates + "Ambush.xml", "<PGPTemplate><mapParameters><validMusicTitles/><validObjectives/>"
+            + "<validTerrainTypes/><validHazardTypes/></mapParameters>"
+            + "<numberOfPlayerDeployableUnits><type>HardValue</type><baseValue>4</baseValue></numberOfPlayerDeployableUnits>"
+            + "<numberOfEnemies><type>PlayerBasedRange</type><playerBasedRange><minimumMod>1</minimumMod><maximumMod>3</maximumMod></playerBasedRange></numberOfEnemies>"
+            + "</PGPTemplate>");
+        PGP.PGPTemplateGenerator generator = new GameObject("Templates", typeof(PGP.PGPTemplateGenerator)).GetComponent<PGP.PGPTemplateGenerator>();
+        generator.loadFileName = "Ambush";
+        generator.Load();
+        Util.setSeed(7);
+        generator.rollTemplate();
+        Assert.Equal(4, generator.template.numberOfPlayerDeployableUnits.finalValue);
+        Assert.InRange(generator.template.numberOfEnemies.finalValue, 5, 6);
         Assert.Empty(Host.Errors);
     }
 
