@@ -45,13 +45,18 @@ public partial class MapEditorScript : MonoBehaviour
         List<LoadedCharacter> unitsMarkedForReducingXCoordByOneList = new List<LoadedCharacter>();
         for (int i = 0; i < units.Count; i++)
         {
+            // units still has one space list per tile of the old width (mapWidth + 1), so every
+            // space of the deleted column is marked, with or without a unit on it.
+            if (i % (mapWidth + 1) == xCoord)
+            {
+                unitsMarkedForDeletion.Add(i);
+            }
             for (int j = 0; j < units[i].Count; j++)
             {
                 if (units[i][j].coords[1] == xCoord)
                 {
                     Logger.Log("   !!! " + units[i][j].getName() + " found in column " + xCoord + "; removing!");
                     unitsToDelete.Add(units[i][j].uniqueID);
-                    unitsMarkedForDeletion.Add(i);
                 }
                 else if (units[i][j].coords[1] > xCoord)
                 {
@@ -67,19 +72,20 @@ public partial class MapEditorScript : MonoBehaviour
         {
             removeUnit(unitsToDelete[i]);
         }
-        for (int i = 0; i < unitsMarkedForReducingXCoordByOneList.Count; i++)
-        {
-            // Arguments are passed as column minus one, then row, which is the reverse of the
-            // coords array order.
-            updateUnitProperties(unitsMarkedForReducingXCoordByOneList[i], unitsMarkedForReducingXCoordByOneList[i].unitArmy, unitsMarkedForReducingXCoordByOneList[i].coords[1] - 1, unitsMarkedForReducingXCoordByOneList[i].coords[0], -1, unitsMarkedForReducingXCoordByOneList[i].facing);
-        }
-        //remove unitsToDelete from list of units
+        //remove the deleted column's spaces from list of units, so every other unit's space list
+        //sits at its index in the narrower map before the units to the right move one column left
         for (int i = units.Count - 1; i >= 0; i--)
         {
             if (Util.isIntInList(unitsMarkedForDeletion, i))
             {
                 units.RemoveAt(i);
             }
+        }
+        for (int i = 0; i < unitsMarkedForReducingXCoordByOneList.Count; i++)
+        {
+            // Arguments are passed as column minus one, then row, which is the reverse of the
+            // coords array order.
+            updateUnitProperties(unitsMarkedForReducingXCoordByOneList[i], unitsMarkedForReducingXCoordByOneList[i].unitArmy, unitsMarkedForReducingXCoordByOneList[i].coords[1] - 1, unitsMarkedForReducingXCoordByOneList[i].coords[0], -1, unitsMarkedForReducingXCoordByOneList[i].facing);
         }
 
         //delete lights

@@ -391,6 +391,30 @@ public class EditorJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // A column deleted under a hero takes only the hero: the crate to its right moves into the
+    // column and the hero's comrade in the bottom row stays on his space; both are saved.
+    [Fact]
+    public void DeletedColumnTakesOnlyTheUnitsStandingInIt()
+    {
+        MapEditorScript me = NewMap("Ridge", 4, 3);
+        me.hideMapSettingsWindow();
+        me.showNewUnitWindow();
+        me.selectNewUnit(0);         // "Hero"
+        Drag(me, 2);                 // row 0, column 2
+        Drag(me, 9);                 // row 2, column 1
+        me.showNewObjWindow();
+        me.selectNewUnit(0);         // "Crate"
+        Drag(me, 3);                 // row 0, column 3
+
+        me.enterDeleteColumnMode();
+        me.clickTile(2);
+        Assert.Equal("object", me.getUnitOfCategoryOnSpace(2, "object", -1).category);         // row 0, column 2
+        Assert.Equal("character", me.getUnitOfCategoryOnSpace(7, "character", -1).category);   // row 2, column 1
+        me.clickSave();
+        Assert.Equal(new[] { "0,99,Crate,0,2,None,None", "0,0,Hero,2,1,,None" }, Texts(ReadLevel(CampaignPath("Sky Keep") + "/Maps/Ridge.xml"), "Unit"));
+        Assert.Empty(Host.Errors);
+    }
+
     [Fact]
     public void GeneratedMapIsSavedWithItsDeploymentSpots()
     {
