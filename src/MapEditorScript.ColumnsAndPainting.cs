@@ -167,14 +167,9 @@ public partial class MapEditorScript : MonoBehaviour
 
             //lookup the tile to see what its special properties are (e.g., holes, slopes, etc)
             Dictionary<string, string> tileData = LoadLevel.getDataForTileByID(tileSet, terrain[i].tileID);
-            // TryGetValue writes null to its out argument when a key is missing, so these starting
-            // values do not act as fallbacks; an absent key leaves the field null.
-            string description = swatchName;
-            string phase = "solid";
-            string fillID = "cliffFill";
-            tileData.TryGetValue("desc", out description);
-            tileData.TryGetValue("phase", out phase);
-            tileData.TryGetValue("fillType", out fillID);
+            string description = tileData.GetValueOrDefault("desc", swatchName);
+            string phase = tileData.GetValueOrDefault("phase", "solid");
+            string fillID = tileData.GetValueOrDefault("fillType", "cliffFill");
             terrain[i].description = description;
             terrain[i].phase = phase;
             terrain[i].fillID = fillID;
@@ -209,13 +204,9 @@ public partial class MapEditorScript : MonoBehaviour
 
         //lookup the tile to see what its special properties are (e.g., holes, slopes, etc)
         Dictionary<string, string> tileData = LoadLevel.getDataForTileByID(paintSet, terrain[tileNum].tileID);
-        string description = swatchName;
-        string phase = "solid";
-        string fillID = "cliffFill";
-        // As in fillMap, a missing key leaves null rather than the starting value.
-        tileData.TryGetValue("desc", out description);
-        tileData.TryGetValue("phase", out phase);
-        tileData.TryGetValue("fillType", out fillID);
+        string description = tileData.GetValueOrDefault("desc", swatchName);
+        string phase = tileData.GetValueOrDefault("phase", "solid");
+        string fillID = tileData.GetValueOrDefault("fillType", "cliffFill");
         terrain[tileNum].description = description;
         terrain[tileNum].phase = phase;
         terrain[tileNum].fillID = fillID;

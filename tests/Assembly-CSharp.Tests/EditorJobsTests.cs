@@ -488,6 +488,21 @@ public class EditorJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // Dirt and Grass, whose TileData rows name no phase, are solid ground once painted or filled.
+    [Fact]
+    public void PaintedAndFilledTilesWithoutAPhaseAreSolid()
+    {
+        MapEditorScript me = NewMap("Ridge", 4, 3);
+        me.hideMapSettingsWindow();
+        me.selectPalette("Dirt");
+        Drag(me, 5);                 // row 1, column 1
+        Assert.Equal("solid", Terrain(me)[5].phase);
+        me.enterFillMode();
+        me.selectPalette("Grass");
+        Assert.All(Terrain(me), t => Assert.Equal("solid", t.phase));
+        Assert.Empty(Host.Errors);
+    }
+
     [Fact]
     public void MapEditorRefusesBadInputAndKeepsElevationInRange()
     {
