@@ -416,9 +416,8 @@ public static class LoadLevel{
 
 				procGenInfo.ParseXMLNodes(procGenList[0].ChildNodes);
 
-				// The size comes from ProcGenInfo after its rules are parsed, but the <Row> pass
-				// below still overwrites levelHeight, and levelWidth too whenever a row pairs with
-				// an elevation row.
+				// The size comes from ProcGenInfo after its rules are parsed; the <Row> pass below
+				// leaves it as it is.
 				levelWidth = procGenInfo.mapWidth; //Size may have been updated according to peak height generation
 				levelHeight = procGenInfo.mapHeight;
 			}
@@ -540,9 +539,11 @@ public static class LoadLevel{
 		//Parsing Rows of Tile Elevations
 		XmlNodeList rowList = xmlDoc.GetElementsByTagName ("Row"); //list of <Row> nodes
 		XmlNodeList rowElevsList = xmlDoc.GetElementsByTagName ("RowElev"); //list of <RowElev> nodes
-		// Height is the count of <Row> nodes, including rows skipped below. For a procgen level
-		// this replaces the height taken from ProcGenRules.
-		levelHeight = rowList.Count;
+		// Height is the count of <Row> nodes, including rows skipped below. A procgen level keeps
+		// the height taken from ProcGenRules.
+		if (!procGenLevel){
+			levelHeight = rowList.Count;
+		}
 		for (int row = 0; row < rowList.Count; row++){
 			// Rows and elevation rows are paired by position. A <Row> with no <RowElev> at the
 			// same index is logged and skipped.
@@ -550,8 +551,10 @@ public static class LoadLevel{
 				string[] rowChars = rowList[row].InnerText.Split(','); //character data for the tiles in this row; e.g. "Grass_0,Grass_0,mountalt_0,Grass_0,mountainpeak2_0"
 				string[] rowElevations = rowElevsList[row].InnerText.Split(','); //array of tile elevations for the tiles in this row; e.g. "0,0,1,0,2"
 				// levelWidth is overwritten by each row that has an elevation row, so the last
-				// such row sets the final width.
-				levelWidth = rowChars.Length;
+				// such row sets the final width. A procgen level keeps its generated width.
+				if (!procGenLevel){
+					levelWidth = rowChars.Length;
+				}
 
 				// A row is only used when its char count equals its elevation count. A row that
 				// fails the check adds no tiles at all, yet still counts toward levelHeight.

@@ -383,6 +383,16 @@ public class BattleTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // A generated battle, whose level has no <Row>, is sized by its rules: the controller takes
+    // the generated 12 rows, and the zoom-out that the longer side allows, from the loaded level.
+    [Fact]
+    public void AGeneratedBattleTallerThanWideIsSizedByItsRules()
+    {
+        StartLevel(Generated("0").Replace("width=\"6\" height=\"5\"", "width=\"4\" height=\"12\""), "Hero");
+        Assert.Contains("   bFieldHeight = 12; bFieldWidth = 4; maxZoomOut now being set to 5", Logger.consoleLog);
+        Assert.Empty(Host.Errors);
+    }
+
     static string Generated(string deploymentArmy, string conditions = "")
     {
         return "<Level mapname=\"Generated\" maptype=\"Battle\" procgen=\"true\">" + Armies + conditions
