@@ -391,6 +391,30 @@ public class EditorJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // A column deleted under a hero takes only the hero: the crate to its right moves into the
+    // column and the hero's comrade in the bottom row stays on his space; both are saved.
+    [Fact]
+    public void DeletedColumnTakesOnlyTheUnitsStandingInIt()
+    {
+        MapEditorScript me = NewMap("Ridge", 4, 3);
+        me.hideMapSettingsWindow();
+        me.showNewUnitWindow();
+        me.selectNewUnit(0);         // "Hero"
+        Drag(me, 2);                 // row 0, column 2
+        Drag(me, 9);                 // row 2, column 1
+        me.showNewObjWindow();
+        me.selectNewUnit(0);         // "Crate"
+        Drag(me, 3);                 // row 0, column 3
+
+        me.enterDeleteColumnMode();
+        me.clickTile(2);
+        Assert.Equal("object", me.getUnitOfCategoryOnSpace(2, "object", -1).category);         // row 0, column 2
+        Assert.Equal("character", me.getUnitOfCategoryOnSpace(7, "character", -1).category);   // row 2, column 1
+        me.clickSave();
+        Assert.Equal(new[] { "0,99,Crate,0,2,None,None", "0,0,Hero,2,1,,None" }, Texts(ReadLevel(CampaignPath("Sky Keep") + "/Maps/Ridge.xml"), "Unit"));
+        Assert.Empty(Host.Errors);
+    }
+
     [Fact]
     public void GeneratedMapIsSavedWithItsDeploymentSpots()
     {
@@ -461,6 +485,21 @@ public class EditorJobsTests : IDisposable
         XmlElement again = ReadLevel(file);
         foreach (string tag in new[] { "Tileset", "Row", "RowElev" })
             Assert.Equal(Texts(level, tag), Texts(again, tag));
+        Assert.Empty(Host.Errors);
+    }
+
+    // Dirt and Grass, whose TileData rows name no phase, are solid ground once painted or filled.
+    [Fact]
+    public void PaintedAndFilledTilesWithoutAPhaseAreSolid()
+    {
+        MapEditorScript me = NewMap("Ridge", 4, 3);
+        me.hideMapSettingsWindow();
+        me.selectPalette("Dirt");
+        Drag(me, 5);                 // row 1, column 1
+        Assert.Equal("solid", Terrain(me)[5].phase);
+        me.enterFillMode();
+        me.selectPalette("Grass");
+        Assert.All(Terrain(me), t => Assert.Equal("solid", t.phase));
         Assert.Empty(Host.Errors);
     }
 
