@@ -280,32 +280,16 @@ public class BattleTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
-    // The level bars skills but for Strike (<Condition>Bar Skills,Strike</Condition>): the Skill 1
-    // key still uses Strike.
-    [Fact]
-    public void ASkillExceptedFromBarredSkillsCanStillBeUsed()
+    // The level bars skills but for those it lists (<Condition>Bar Skills,Strike</Condition>), one or
+    // more: the Skill 1 key still uses Strike, the first or the second listed.
+    [Theory]
+    [InlineData("Strike")]
+    [InlineData("Guard,Strike")]
+    public void ASkillExceptedFromBarredSkillsCanStillBeUsed(string excepted)
     {
         StartLevel("<Level mapname=\"Tiny Battle\" maptype=\"Battle\" nextbattle=\"After\">" + Armies
             + "<Tileset>g,app:/Tiles/Grass</Tileset><Row>g.a,g.a,g.a,g.a</Row><RowElev>0,0,0,0</RowElev>"
-            + "<Condition>Bar Skills,Strike</Condition><Unit>0,0,Hero,0,0,Right,None</Unit><Unit>0,1,Brute,0,1,Left,None</Unit></Level>");
-        field.overTile(4);
-        Click(0, 0);
-        Host.QueueButton("Skill 1");
-        Frames(5);
-        Click(0, 1);
-        Frames(600);
-        Assert.Equal(8, At(0, 1).stats["Damage"]);
-        Assert.Empty(Host.Errors);
-    }
-
-    // The level excepts two skills from the bar (<Condition>Bar Skills,Guard,Strike</Condition>):
-    // Strike, the second, is still used by the Skill 1 key.
-    [Fact]
-    public void EachSkillExceptedFromBarredSkillsCanStillBeUsed()
-    {
-        StartLevel("<Level mapname=\"Tiny Battle\" maptype=\"Battle\" nextbattle=\"After\">" + Armies
-            + "<Tileset>g,app:/Tiles/Grass</Tileset><Row>g.a,g.a,g.a,g.a</Row><RowElev>0,0,0,0</RowElev>"
-            + "<Condition>Bar Skills,Guard,Strike</Condition><Unit>0,0,Hero,0,0,Right,None</Unit><Unit>0,1,Brute,0,1,Left,None</Unit></Level>");
+            + "<Condition>Bar Skills," + excepted + "</Condition><Unit>0,0,Hero,0,0,Right,None</Unit><Unit>0,1,Brute,0,1,Left,None</Unit></Level>");
         field.overTile(4);
         Click(0, 0);
         Host.QueueButton("Skill 1");
