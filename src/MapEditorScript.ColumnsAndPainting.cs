@@ -32,6 +32,41 @@ public partial class MapEditorScript : MonoBehaviour
                 terrain.RemoveAt(i);
             }
         }
+
+        //delete lights
+        List<int> lightsMarkedForDeletion = new List<int>();
+        List<int> lightsToDelete = new List<int>();
+        List<LightInfo> lightsMarkedForReducingXCoordByOne = new List<LightInfo>();
+        for (int i = lightData.Count - 1; i >= 0; i--)
+        {
+            // lightData has one entry per space, null where there is no light, so every space of
+            // the deleted column is marked, with or without a light on it.
+            if (getCoordsFromVectorPos(i)[1] == xCoord)
+            {
+                lightsMarkedForDeletion.Add(i);
+            }
+            if (lightData[i] != null)
+            {
+                if (lightData[i].coords[1] == xCoord)
+                {
+                    Logger.Log("   !!! light found in column " + xCoord + "; removing!");
+                    lightsToDelete.Add(i);
+                }
+                else if (lightData[i].coords[1] > xCoord)
+                {
+                    Logger.Log("   !!! light found in column " + lightData[i].coords[0] + "; marked for reducing X coord by 1!");
+                    lightsMarkedForReducingXCoordByOne.Add(lightData[i]);
+                }
+            }
+        }
+
+        for (int i = 0; i < lightsToDelete.Count; i++)
+        {
+            // Deleted while mapWidth is still the old width, as deleteLight finds the light's object
+            // by the coordinates that its index gives.
+            deleteLight(lightsToDelete[i]);
+        }
+
         clearTiles();
         // Width has to drop before placeTiles, which lays the remaining terrain out row by row at
         // the new width.
@@ -88,49 +123,19 @@ public partial class MapEditorScript : MonoBehaviour
             updateUnitProperties(unitsMarkedForReducingXCoordByOneList[i], unitsMarkedForReducingXCoordByOneList[i].unitArmy, unitsMarkedForReducingXCoordByOneList[i].coords[1] - 1, unitsMarkedForReducingXCoordByOneList[i].coords[0], -1, unitsMarkedForReducingXCoordByOneList[i].facing);
         }
 
-        //delete lights
-        List<int> lightsMarkedForDeletion = new List<int>();
-        List<int> lightsToDelete = new List<int>();
-        List<int> lightsMarkedForReducingXCoordByOne = new List<int>();
-        // Null entries are skipped, so lightData may contain gaps.
-        for (int i = lightData.Count - 1; i >= 0; i--)
-        {
-            if (lightData[i] != null)
-            {
-                if (lightData[i].coords[1] == xCoord)
-                {
-                    Logger.Log("   !!! light found in column " + xCoord + "; removing!");
-                    lightsToDelete.Add(i);
-                    lightsMarkedForDeletion.Add(i);
-
-                }
-                else if (lightData[i].coords[1] > xCoord)
-                {
-                    Logger.Log("   !!! light found in column " + lightData[i].coords[0] + "; marked for reducing X coord by 1!");
-                    lightsMarkedForReducingXCoordByOne.Add(i);
-                }
-            }
-        }
-
-        for (int i = 0; i < lightsToDelete.Count; i++)
-        {
-            // Deleted by index while lightData still has its full length, so the indices collected
-            // above stay valid here and in the shift loop below.
-            deleteLight(lightsToDelete[i]);
-        }
-        for (int i = 0; i < lightsMarkedForReducingXCoordByOne.Count; i++)
-        {
-            LightInfo li = lightData[lightsMarkedForReducingXCoordByOne[i]];
-            updateLightProperties(lightsMarkedForReducingXCoordByOne[i], li.coords[0], li.coords[1] - 1, li.size, li.intensity, li.R, li.G, li.B, li.animType);
-        }
-
-        //remove lightsToDelete from list of lights
+        //remove the deleted column's spaces from list of lights, so every other light sits at its
+        //index in the narrower map before the lights to the right move one column left
         for (int i = lightData.Count - 1; i >= 0; i--)
         {
             if (Util.isIntInList(lightsMarkedForDeletion, i))
             {
                 lightData.RemoveAt(i);
             }
+        }
+        for (int i = 0; i < lightsMarkedForReducingXCoordByOne.Count; i++)
+        {
+            LightInfo li = lightsMarkedForReducingXCoordByOne[i];
+            updateLightProperties(lightData.IndexOf(li), li.coords[0], li.coords[1] - 1, li.size, li.intensity, li.R, li.G, li.B, li.animType);
         }
     }
 

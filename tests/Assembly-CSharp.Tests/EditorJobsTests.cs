@@ -415,6 +415,30 @@ public class EditorJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // Likewise for lights: the column's lights in the top and bottom rows go, the light to their
+    // right moves into the column and the one in the bottom row left of it stays; the save and the
+    // editor's lights agree.
+    [Fact]
+    public void DeletedColumnTakesOnlyTheLightsStandingInIt()
+    {
+        MapEditorScript me = NewMap("Ridge", 4, 3);
+        me.hideMapSettingsWindow();
+        me.enterNewLightMode();
+        Drag(me, 2);                 // row 0, column 2
+        Drag(me, 3);                 // row 0, column 3
+        Drag(me, 9);                 // row 2, column 1
+        Drag(me, 10);                // row 2, column 2
+
+        me.enterDeleteColumnMode();
+        me.clickTile(2);
+        me.clickSave();
+        XmlElement level = ReadLevel(CampaignPath("Sky Keep") + "/Maps/Ridge.xml");
+        List<string> saved = level.GetElementsByTagName("Light").Cast<XmlElement>().Select(l => l.GetAttribute("y") + "," + l.GetAttribute("x")).ToList();
+        Assert.Equal(new[] { "0,2", "2,1" }, saved);
+        Assert.Equal(saved, PathFindingTests.privateField<List<GameObject>>(me, "lights").Select(l => string.Join(",", l.GetComponent<PointLightScript>().info.coords)).OrderBy(c => c));
+        Assert.Empty(Host.Errors);
+    }
+
     [Fact]
     public void GeneratedMapIsSavedWithItsDeploymentSpots()
     {
