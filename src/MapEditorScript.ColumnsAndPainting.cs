@@ -37,7 +37,9 @@ public partial class MapEditorScript : MonoBehaviour
         List<int> lightsMarkedForDeletion = new List<int>();
         List<int> lightsToDelete = new List<int>();
         List<LightInfo> lightsMarkedForReducingXCoordByOne = new List<LightInfo>();
-        for (int i = lightData.Count - 1; i >= 0; i--)
+        // Marked left to right, so each light moves one column left after its left neighbour has
+        // moved on: updateLightProperties finds a light's object by its current coordinates.
+        for (int i = 0; i < lightData.Count; i++)
         {
             // lightData has one entry per space, null where there is no light, so every space of
             // the deleted column is marked, with or without a light on it.

@@ -439,6 +439,30 @@ public class EditorJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
+    // Two lights side by side right of a deleted column both move left, each keeping its own
+    // size in the editor, as in the save.
+    [Fact]
+    public void LightsRightOfADeletedColumnKeepTheirOwnSize()
+    {
+        MapEditorScript me = NewMap("Ridge", 4, 3);
+        me.hideMapSettingsWindow();
+        me.enterNewLightMode();
+        Drag(me, 2);                 // row 0, column 2
+        Drag(me, 3);                 // row 0, column 3
+        Drag(me, 3);                 // its properties window
+        me.lightSizePropertyField.text = "5";
+        me.validateLightPropertiesFields();
+
+        me.enterDeleteColumnMode();
+        me.clickTile(1);
+        me.clickSave();
+        XmlElement level = ReadLevel(CampaignPath("Sky Keep") + "/Maps/Ridge.xml");
+        List<string> saved = level.GetElementsByTagName("Light").Cast<XmlElement>().Select(l => l.GetAttribute("y") + "," + l.GetAttribute("x") + "," + l.GetAttribute("size")).ToList();
+        Assert.Equal(new[] { "0,1,2", "0,2,5" }, saved);
+        Assert.Equal(saved, PathFindingTests.privateField<List<GameObject>>(me, "lights").Select(l => l.GetComponent<PointLightScript>().info).Select(li => li.coords[0] + "," + li.coords[1] + "," + li.size).OrderBy(c => c));
+        Assert.Empty(Host.Errors);
+    }
+
     [Fact]
     public void GeneratedMapIsSavedWithItsDeploymentSpots()
     {
