@@ -72,6 +72,27 @@ public class CutSceneJobsTests
         });
     }
 
+    // A conversation whose only branch has no replies, opened as the scene starts: it runs its
+    // action and ends at once, without a script error or a dialogue box left open, and a click
+    // goes on to the next frame of narration.
+    [Fact]
+    public void ConversationWithoutRepliesEndsAsItStarts()
+    {
+        const string talk = "<Level mapname=\"Talk\" maptype=\"Cut Scene\" nextbattle=\"\"><Narration>-DIA:a-|After.</Narration>"
+            + "<Dialogue trigger=\"none\" convID=\"a\"><Branch num=\"0\">/Hello.<Action>SetVal/met,=,1</Action></Branch></Dialogue></Level>";
+        CampaignTestRun.Run(new Dictionary<string, string> { { "Maps/Introduction", CampaignTestRun.Intro("Talk") }, { "Maps/Talk", talk } }, cut =>
+        {
+            cut = CampaignTestRun.NextScene(cut);        // Introduction -> Talk, which opens "a"
+            Frames(150);
+            Assert.Equal(1, ActionRunner.getIntValue("met"));
+            Assert.False(cut.dialogueMenuScript.isAcceptingInputs());
+            cut.clickedBackground();
+            Frames(150);
+            Assert.Equal("After.", cut.narrationText.text);
+            Assert.Empty(Host.Errors);
+        });
+    }
+
     // The other reply skips the condition's script: no next scene is named, so the scene's end
     // goes back to the title screen.
     [Fact]
