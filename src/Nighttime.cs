@@ -922,17 +922,21 @@ public class Nighttime : MonoBehaviour
                 }
                 else
                 {
+                    //finish up updating hunger level
+                    if (activityPos == (activityList.Count - 1) && curr.activity != "Hungry") { updateFoodLevels(ignoreHunger); }
+
                     // Second click on a Dialogue activity: hide the narration panel and start the
-                    // conversation. endConv continues once it ends.
+                    // conversation. endConv continues once it ends, which for a branch 0 without
+                    // replies is inside startDialogue, so it comes last.
                     if (activityDialogue != null)
                     {
                         Logger.Log("   generated valid character dialogue for this activity! now starting it");
                         dialogueActive = true;
                         cutSceneScript.resetBackground();
-                        dialogueMenuScript.startDialogue(activityDialogue);
                         disappear();
                         activityText.text = "";
                         openDialogueWithNextClick = false;
+                        dialogueMenuScript.startDialogue(activityDialogue);
                     }
                     else
                     {
@@ -943,9 +947,6 @@ public class Nighttime : MonoBehaviour
                         // screen.
                         executeNextActivity();
                     }
-
-                    //finish up updating hunger level
-                    if (activityPos == (activityList.Count - 1) && curr.activity != "Hungry") { updateFoodLevels(ignoreHunger); }
                 }
             }
             else

@@ -170,6 +170,39 @@ public class CampJobsTests
         });
     }
 
+    // The same night's conversation with no reply (it ends as it starts): the meal is still eaten
+    // once; with Bo's practice after it, that activity follows.
+    const string Note = "<Dialogue trigger=\"none\" convID=\"note\"><Branch num=\"0\">/The fire crackles.</Branch></Dialogue></Level>";
+    const string CleanNote = "<Clean><N id=\"c1\" type=\"Clean\" txt=\"-NAME- cleans.\" n=\"1\" food=\"8\" loadConv=\"note\"/></Clean>";
+
+    [Fact]
+    public void ANightEndingInALoadedConversationWithoutRepliesEatsTheMeal()
+    {
+        Run(new Dictionary<string, string> { { "Maps/Camp", CampScene("").Replace("</Level>", Note) }, { "PremadeUnits", Units.Replace("Practice", "Clean") },
+            { "CampActivities", "<CampActivities>" + CleanNote + "</CampActivities>" } }, cut =>
+        {
+            cut = NextScene(cut);
+            cut.campActivitiesScript.executeNextActivity();     // the conversation starts and ends the night
+            Assert.Contains("running endCampActivities() in CutSceneScript", Logger.consoleLog);
+            Assert.Equal(3, Util.food);
+            Assert.Empty(Host.Errors);
+        });
+    }
+
+    [Fact]
+    public void ALoadedConversationWithoutRepliesGoesOnToTheNextActivity()
+    {
+        Dictionary<string, string> files = AnnAndBo("Clean", Practice("8").Replace("<Practice>", CleanNote + "<Practice>"));
+        files["Maps/Introduction"] = files["Maps/Introduction"].Replace("</Level>", Note);
+        Run(files, cut =>
+        {
+            cut = NextScene(cut);
+            Assert.Equal(new[] { "Bo practices." }, RunNight(cut));   // shown after Ann's conversation
+            Assert.Equal(6, Util.food);                          // 8 from each, less the meal of 5 each
+            Assert.Empty(Host.Errors);
+        });
+    }
+
     // Market: the conversation gives 20 aura and opens the shop, which sells Rope for 5 and Tent for
     // 50 (Items).
     const string Market = "<Level mapname=\"Market\" maptype=\"Cut Scene\" nextbattle=\"Day 2\"><Narration>-DIA:shop-|Bye.</Narration>"
