@@ -364,25 +364,25 @@ public class DialogueMenuScript : MonoBehaviour
 					autoCloseAfter = newDialogue.autoCloseAfter;
 
 					updateMenu();
-					// A branch 0 without replies ends the conversation inside updateMenu (buildReplies
-					// calls endConv, which empties currDialogue); the menu is then not shown.
-					if (endConvTriggered == false)
-					{
-						startAnimatingText = false;
-						cancelWaitToAllowAnim();
+					// A branch 0 without replies ends the conversation inside updateMenu (buildReplies calls
+					// endConv, which empties currDialogue); the menu is then not shown.
+					if (endConvTriggered) {
+						return;
+					}
+					startAnimatingText = false;
+					cancelWaitToAllowAnim();
 
-						// updateMenu runs first, so the text and replies are already built when the
-						// menu appears.
-						showMenus();		//just show the menu
+					// updateMenu runs first, so the text and replies are already built when the
+					// menu appears.
+					showMenus();		//just show the menu
 
-						// Text animation and babbling begin 0.7 seconds after the menu opens.
-						waitToAnimateRoutine = StartCoroutine(waitToAllowAnimation());
+					// Text animation and babbling begin 0.7 seconds after the menu opens.
+					waitToAnimateRoutine = StartCoroutine(waitToAllowAnimation());
 
-						Logger.Log("now wrapping up startDialogue() in DialogueMenuScript");
+					Logger.Log("now wrapping up startDialogue() in DialogueMenuScript");
 
-						if (currDialogue.dialogue.branches == null) {
-							Logger.Log("   currDialogue.dialogue.branches = null");
-						}
+					if (currDialogue.dialogue.branches == null) {
+						Logger.Log("   currDialogue.dialogue.branches = null");
 					}
 				}
 				else {
