@@ -391,74 +391,36 @@ public class EditorJobsTests : IDisposable
         Assert.Empty(Host.Errors);
     }
 
-    // A column deleted under a hero takes only the hero: the crate to its right moves into the
-    // column and the hero's comrade in the bottom row stays on his space; both are saved.
+    // A column deleted under a hero and a light takes only what stands in it: the crate and the two
+    // lights to its right (the second of size 5) move one column left, each keeping its own size,
+    // and the hero and the light in the bottom row left of it stay; the save and the editor agree.
     [Fact]
-    public void DeletedColumnTakesOnlyTheUnitsStandingInIt()
-    {
-        MapEditorScript me = NewMap("Ridge", 4, 3);
-        me.hideMapSettingsWindow();
-        me.showNewUnitWindow();
-        me.selectNewUnit(0);         // "Hero"
-        Drag(me, 2);                 // row 0, column 2
-        Drag(me, 9);                 // row 2, column 1
-        me.showNewObjWindow();
-        me.selectNewUnit(0);         // "Crate"
-        Drag(me, 3);                 // row 0, column 3
-
-        me.enterDeleteColumnMode();
-        me.clickTile(2);
-        Assert.Equal("object", me.getUnitOfCategoryOnSpace(2, "object", -1).category);         // row 0, column 2
-        Assert.Equal("character", me.getUnitOfCategoryOnSpace(7, "character", -1).category);   // row 2, column 1
-        me.clickSave();
-        Assert.Equal(new[] { "0,99,Crate,0,2,None,None", "0,0,Hero,2,1,,None" }, Texts(ReadLevel(CampaignPath("Sky Keep") + "/Maps/Ridge.xml"), "Unit"));
-        Assert.Empty(Host.Errors);
-    }
-
-    // Likewise for lights: the column's lights in the top and bottom rows go, the light to their
-    // right moves into the column and the one in the bottom row left of it stays; the save and the
-    // editor's lights agree.
-    [Fact]
-    public void DeletedColumnTakesOnlyTheLightsStandingInIt()
+    public void DeletedColumnTakesOnlyTheUnitsAndLightsStandingInIt()
     {
         MapEditorScript me = NewMap("Ridge", 4, 3);
         me.hideMapSettingsWindow();
         me.enterNewLightMode();
-        Drag(me, 2);                 // row 0, column 2
-        Drag(me, 3);                 // row 0, column 3
-        Drag(me, 9);                 // row 2, column 1
-        Drag(me, 10);                // row 2, column 2
-
-        me.enterDeleteColumnMode();
-        me.clickTile(2);
-        me.clickSave();
-        XmlElement level = ReadLevel(CampaignPath("Sky Keep") + "/Maps/Ridge.xml");
-        List<string> saved = level.GetElementsByTagName("Light").Cast<XmlElement>().Select(l => l.GetAttribute("y") + "," + l.GetAttribute("x")).ToList();
-        Assert.Equal(new[] { "0,2", "2,1" }, saved);
-        Assert.Equal(saved, PathFindingTests.privateField<List<GameObject>>(me, "lights").Select(l => string.Join(",", l.GetComponent<PointLightScript>().info.coords)).OrderBy(c => c));
-        Assert.Empty(Host.Errors);
-    }
-
-    // Two lights side by side right of a deleted column both move left, each keeping its own
-    // size in the editor, as in the save.
-    [Fact]
-    public void LightsRightOfADeletedColumnKeepTheirOwnSize()
-    {
-        MapEditorScript me = NewMap("Ridge", 4, 3);
-        me.hideMapSettingsWindow();
-        me.enterNewLightMode();
-        Drag(me, 2);                 // row 0, column 2
-        Drag(me, 3);                 // row 0, column 3
+        foreach (int space in new[] { 1, 2, 3, 8, 9 }) Drag(me, space);   // row 0, columns 1 to 3; row 2, columns 0 and 1
         Drag(me, 3);                 // its properties window
         me.lightSizePropertyField.text = "5";
         me.validateLightPropertiesFields();
+        me.showNewUnitWindow();
+        me.selectNewUnit(0);         // "Hero"
+        Drag(me, 1);                 // row 0, column 1
+        Drag(me, 8);                 // row 2, column 0
+        me.showNewObjWindow();
+        me.selectNewUnit(0);         // "Crate"
+        Drag(me, 2);                 // row 0, column 2
 
         me.enterDeleteColumnMode();
         me.clickTile(1);
+        Assert.Equal("object", me.getUnitOfCategoryOnSpace(1, "object", -1).category);         // row 0, column 1
+        Assert.Equal("character", me.getUnitOfCategoryOnSpace(6, "character", -1).category);   // row 2, column 0
         me.clickSave();
         XmlElement level = ReadLevel(CampaignPath("Sky Keep") + "/Maps/Ridge.xml");
+        Assert.Equal(new[] { "0,99,Crate,0,1,None,None", "0,0,Hero,2,0,,None" }, Texts(level, "Unit"));
         List<string> saved = level.GetElementsByTagName("Light").Cast<XmlElement>().Select(l => l.GetAttribute("y") + "," + l.GetAttribute("x") + "," + l.GetAttribute("size")).ToList();
-        Assert.Equal(new[] { "0,1,2", "0,2,5" }, saved);
+        Assert.Equal(new[] { "0,1,2", "0,2,5", "2,0,2" }, saved);
         Assert.Equal(saved, PathFindingTests.privateField<List<GameObject>>(me, "lights").Select(l => l.GetComponent<PointLightScript>().info).Select(li => li.coords[0] + "," + li.coords[1] + "," + li.size).OrderBy(c => c));
         Assert.Empty(Host.Errors);
     }
